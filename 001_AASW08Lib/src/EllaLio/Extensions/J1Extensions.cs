@@ -1,0 +1,102 @@
+using System;
+using EllaLio.Core.Data.Analyzer;
+using mitevex.j1grpc;
+using MITEVEX.Lang.Core;
+
+namespace EllaLio.Extensions
+{
+    public static class J1Extensions
+    {
+        public static DataloggerMode ToJ1DLModeEnum(this e_DataLoggerModesU chemistMode, Action<string> err)
+        {
+            switch (chemistMode)
+            {
+                case e_DataLoggerModesU.DATA_LOGGER_MANUAL:
+                    return DataloggerMode.DmManual;
+                case e_DataLoggerModesU.DATA_LOGGER_UNI10389:
+                    return DataloggerMode.DmUni10389;
+                case e_DataLoggerModesU.DATA_LOGGER_DATALOGGER:
+                    return DataloggerMode.DmDatalogging;
+                case e_DataLoggerModesU.DATA_LOGGER_ATESTATION:
+                    return DataloggerMode.DmUsMtt;
+                case e_DataLoggerModesU.DATA_LOGGER_SNAPSHOT:
+                    return DataloggerMode.DmSnapshot;
+                case e_DataLoggerModesU.DATA_LOGGER_UNI10389_2:
+                    return DataloggerMode.DmUni10389Attended;
+            }
+
+            err?.Invoke(string.Format("Chemist mode {0} not covered by universal mode", chemistMode));
+
+            return DataloggerMode.DmDatalogging;
+        }
+
+        public static e_DataLoggerModesU ToUniversalDlModeEnum(this DataloggerMode j1Mode, Action<string> err)
+        {
+            switch (j1Mode)
+            {
+                case DataloggerMode.DmDatalogging:
+                    return e_DataLoggerModesU.DATA_LOGGER_DATALOGGER;
+                case DataloggerMode.DmUni10389:
+                    return e_DataLoggerModesU.DATA_LOGGER_UNI10389;
+                case DataloggerMode.DmSnapshot:
+                    return e_DataLoggerModesU.DATA_LOGGER_SNAPSHOT;
+                case DataloggerMode.DmManual:
+                    return e_DataLoggerModesU.DATA_LOGGER_MANUAL;
+                case DataloggerMode.DmUsMtt:
+                    return e_DataLoggerModesU.DATA_LOGGER_ATESTATION;
+                case DataloggerMode.DmUni10389Attended:
+                    return e_DataLoggerModesU.DATA_LOGGER_UNI10389_2;
+            }
+            err?.Invoke(string.Format("Universal mode {0} not covered by j1 mode (grpc)", j1Mode));
+
+            return e_DataLoggerModesU.DATA_LOGGER_MANUAL;
+        }
+
+        public static AnalysisType ToJ1AnalysisTypeEnum(this DATA_LOGGER_MODE_ENUM chemistMode, uint recordNumber)
+        {
+            switch (chemistMode)
+            {
+                case DATA_LOGGER_MODE_ENUM.DATA_LOGGER_UNI10389:
+                    return AnalysisType.TypeUni10389;
+                case DATA_LOGGER_MODE_ENUM.DATA_LOGGER_BImSchV:
+                    return AnalysisType.TypeBimschv;
+                case DATA_LOGGER_MODE_ENUM.DATA_LOGGER_ATESTATION:
+                    return AnalysisType.TypeUsMtt;
+                default:
+                    return AnalysisType.TypeUnspecified;
+            }
+        }
+
+        public static string ToTrans(this DataloggerMode dlmJ1, bool americas, Action<string> err)
+        {
+            return ToTrans(ToUniversalDlModeEnum(dlmJ1, err), americas, err);
+        }
+
+        public static string ToTrans(this e_DataLoggerModesU dlm, bool americas, Action<string> err)
+        {
+            switch (dlm)
+            {
+                case e_DataLoggerModesU.DATA_LOGGER_MANUAL:
+                    return LangConsts.ManualSnapshot(americas);
+                case e_DataLoggerModesU.DATA_LOGGER_UNI10389:
+                    return "Unattended EN 1125";
+                case e_DataLoggerModesU.DATA_LOGGER_BImSchV:
+                    return "Bimschv measurement report";
+                case e_DataLoggerModesU.DATA_LOGGER_DATALOGGER:
+                    return LanguageManager.Instance[3140, false];
+                case e_DataLoggerModesU.DATA_LOGGER_PERIODIC:
+                    return LanguageManager.Instance[3255, false];
+                case e_DataLoggerModesU.DATA_LOGGER_ATESTATION:
+                    return "Unattended US MTT";
+                case e_DataLoggerModesU.DATA_LOGGER_SNAPSHOT:
+                    return LanguageManager.Instance[3712, false];
+                case e_DataLoggerModesU.DATA_LOGGER_UNI10389_2:
+                    return "Unattended EN 1125 (2)";
+            }
+
+            err?.Invoke(string.Format("Chemist mode {0} not covered by universal mode", dlm));
+
+            return "Unsupported";
+        }
+    }
+}

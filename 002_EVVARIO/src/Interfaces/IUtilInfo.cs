@@ -1,0 +1,25 @@
+namespace EVVARIO.Interfaces {
+  public enum e_RuntimePlatform {
+    Android,
+    iOS,
+    Windows,
+  }
+
+  /// <summary>
+  /// Device and runtime facts the shared code cannot obtain itself.
+  /// </summary>
+  public interface IUtilInfo
+  {
+    string GetVersionNumber();
+
+    string GetBuildNumber();
+
+    int NavigationBarHeight { get; }
+
+    e_RuntimePlatform RuntimePlatform { get; }
+
+    string RuntimePlatformVersion { get; }
+
+    bool Windows7TLSBug { get; }
+  }
+}

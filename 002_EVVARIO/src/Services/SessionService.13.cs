@@ -1,0 +1,179 @@
+using System;
+using System.Threading.Tasks;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Communication.Commands;
+using AASW08_Lib.Core.Data;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using AASW08_Lib.Core.Data.Analyzer.Logging;
+using AASW08_Lib.Core.Data.Analyzer.Logging.VCOM_Messages;
+using AASW08_Lib.Core.Data.Models;
+using AASW08_Lib.Services;
+using EVVARIO.Communications;
+using EVVARIO.Database;
+using EVVARIO.Functions;
+using EVVARIO.Models.Data;
+using EVVARIO.Repositories;
+using MvvmCross.Plugin.Messenger;
+using Newtonsoft.Json;
+using MITEVEX.Utility.Core;
+
+namespace EVVARIO.Services
+{
+    // Service to handle session
+    public sealed partial class SessionService : ISessionService
+    {
+        public async Task<bool> End(bool userInteraction)
+        {
+            AddInfoLogEntiy(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, userInteraction), nameof(End));
+            this.Sleeping = userInteraction;
+            if (userInteraction)
+            {
+                AddInfoLogEntiy("User Interaction, Clearning Cache", nameof(End));
+                ClearCache();
+                var R = this.Stop(nameof(End), false);
+                return R;
+            }
+            else
+            {
+                AddInfoLogEntiy("Service Call, Starting Bootstrap to LOAD Cache", nameof(End));
+                PrepareCacheReload();
+                if (this.currentAasw == null)
+                    return true;
+                var R = await this.Bootstrap(this.currentAasw, false, false);
+                return R.Item1;
+            }
+        }
+
+        public async Task<bool> SetConfigurationParamterSets(AnalyzerConfiguration config)
+        {
+            try
+            {
+                AddLogEntiy("Updating Analyzer Configuration", nameof(SetConfigurationParamterSets));
+                bool UpdateSucceded = false;
+                var result = await this.AnaSrv.ConfigSet(config, sessionCancellation.Token);
+                this.messenger.Publish(new MessagePrefsChanged(this,result?MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed,"Configuration Changed"));
+                UpdateSucceded = result;
+                return UpdateSucceded;
+
+            }
+            catch (Exception ex)
+            {
+                AddExceptionLogEntiy("", ex, nameof(SetConfigurationParamterSets));
+                return false;
+            }
+        }
+
+        public async Task<bool> SetMeasurements(AnalyzerConfiguration config)
+        {
+            try
+            {
+                AddLogEntiy("Updating Analyzer Configuration Measurements", nameof(SetMeasurements));
+                bool UpdateSucceded = false;
+                var result = await this.AnaSrv.ConfigMeasListSet(config, sessionCancellation.Token);
+                this.messenger.Publish(new MessagePrefsChanged(this,result? MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed, "Measurement Changed"));
+                UpdateSucceded = result;
+                return UpdateSucceded;
+            }
+            catch (Exception ex)
+            {
+                AddExceptionLogEntiy("", ex, nameof(SetMeasurements));
+                return false;
+            }
+        }
+
+        async Task<bool> EnableSensorAlarms(Alarms alarm)
+        {
+            try
+            {
+                //Create command
+                AddLogEntiy("Preparing Command", nameof(EnableSensorAlarms));
+                var command0 = new UploadOperation(Upload.FIRST_SEGMENT,
+                                                   CommunicationUtils.SubArray<byte>(alarm.ToRawByte(), 0, 256),
+                                                   CommandConstants.WRITE_CONFIGURATION_FUNCTION,
+                                                   0x01,
+                                                   CommandConstants.WRITE_ALARMS_CODE,
+                                                   CommunicationEnums.e_CommandPrivilege.USER).GetWriteCommand();
+                var request = Request.NewAsync(command0);
+
+                var ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+                if (ok)
+                {
+                    AddLogEntiy("Write_Cfg_Fun Part 0 ok", nameof(EnableSensorAlarms));
+                    //Create command  
+                    var command1 = new UploadOperation(Upload.LAST_SEGMENT,
+                                                       CommunicationUtils.SubArray<byte>(alarm.ToRawByte(), 256, 256),
+                                                       CommandConstants.WRITE_CONFIGURATION_FUNCTION,
+                                                       0x02,
+                                                       CommandConstants.WRITE_ALARMS_CODE,
+                                                       CommunicationEnums.e_CommandPrivilege.USER).GetWriteCommand();
+                    request = Request.NewAsync(command1);
+
+                    ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+                    if (ok)
+                    {
+                        AddLogEntiy("Write_Cfg_Fun Part 1 ok", nameof(EnableSensorAlarms));
+                        ok = await AnaSrv.UpdateAlarms(alarm.ToRawByte());
+
+                        AddLogEntiy($"Result:{ok.ToString()}", nameof(EnableSensorAlarms));
+
+                        this.messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.AlarmsUpdated, "updsate"));
+                        return true;
+                    }
+                }
+                AddExceptionLogEntiy("Failed to write wrmsts config command part 1 out of two ", null, nameof(EnableSensorAlarms));
+                return ok;
+            }
+            catch (Exception ex)
+            {
+                AddExceptionLogEntiy("Failed to write wrmsts config command", ex, nameof(EnableSensorAlarms));
+                return false;
+            }
+        }
+
+        async Task<SENSOR_CORRECTION> GetSensorCorrections(byte sensnr)
+        {
+            AddLogEntiy($"Preparing Command, sensor {sensnr}", nameof(GetSensorCorrections));
+            var command = CommandConstants.PRODUCTION_K2_FLEX_READ(sensnr, 0, 129);
+            var request = Request.NewAsync(command);
+            request.CRCAddon = this.GetWrappertCounter();
+            var ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+            if (ok)
+            {
+                var correctionsRAWDATA = request.Responses[0];
+                return correctionsRAWDATA.FromRawByte<SENSOR_CORRECTION>();
+            }
+            else
+            {
+                AddExceptionLogEntiy($"Failed to get sensor {sensnr} corrections ", null, nameof(GetSensorCorrections));
+                throw new Exception("Wrmsts not applied correctly");
+            }
+        }
+
+        async Task<bool> SetSensorCorrections(SENSOR_CORRECTION newWrmsts, byte sensnr)
+        {
+            try
+            {
+                //Create command
+                var raw = newWrmsts.ToRawByte();
+                AddLogEntiy($"raw len:{raw.Length}, snr{sensnr} ", nameof(SetSensorCorrections));
+                if (raw.Length != 129)
+                    throw new Exception();
+                var command = CommandConstants.PRODUCTION_K2_FLEX_WRITE(sensnr, 0, raw);
+                var request = Request.NewAsync(command);
+                request.CRCAddon = this.GetWrappertCounter();
+                var ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+                if (!ok)
+                    AddExceptionLogEntiy($"Failed to set sensor {sensnr} corrections ", null, nameof(SetSensorCorrections));
+                return ok;
+            }
+            catch (Exception ex)
+            {
+                AddExceptionLogEntiy("Failed to set sensor corrections", ex, nameof(SetSensorCorrections));
+                return false;
+            }
+        }
+    }
+
+
+}

@@ -1,0 +1,431 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using MvvmCross.Commands;
+using MvvmCross.Plugin.Messenger;
+using Newtonsoft.Json;
+using MITEVEX.Lang.Core;
+using MITEVEX.Utility.Core;
+
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.K2.Analyzer;
+using AASW08_Lib.Core.K2.Common.Models;
+using AASW08_Lib.Core.K2.Data.Analyzer;
+
+using EVVARIO.Common;
+using EVVARIO.Functions;
+using EVVARIO.Functions.Prefs;
+using EVVARIO.Interfaces;
+using EVVARIO.Models;
+using EVVARIO.Models.Charts;
+using EVVARIO.Services;
+using EVVARIO.Views;
+
+namespace EVVARIO.ViewModels
+{
+    public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelParameter>
+    {
+        string GetStepDescription(K2LibSessionManager.H2Steps df)
+        {
+            switch (df)
+            {
+                case K2LibSessionManager.H2Steps.EXIT_FLOW_ADJUST:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_EXIT_FLOW_ADJUST, false];
+
+                case K2LibSessionManager.H2Steps.AUTOZERO:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - autozero";
+
+                case K2LibSessionManager.H2Steps.AUTOZERO_FORCED:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - forced autozero";
+
+                case K2LibSessionManager.H2Steps.MATCHING_EDGES:
+                case K2LibSessionManager.H2Steps.READY_AUTOZERO_VALID:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_READY, false];
+
+                case K2LibSessionManager.H2Steps.READY_NO_MATCH:
+                case K2LibSessionManager.H2Steps.OPERATOR_FLOW_ADJUST:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_FLOWING, false];
+
+                case K2LibSessionManager.H2Steps.VENT:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_VENT, false];
+
+                case K2LibSessionManager.H2Steps.SAMPLE_PREP:
+                    return LanguageManager.Instance[(int)e__Sd.ANA_SAMPLE_PREP, false];
+
+                default:
+                    return "";
+            }
+        }
+
+        void UpdateDataLoggerStatus()
+        {
+            try
+            {
+                var ana = apy;
+
+                if (ana == null)
+                {
+                    DataLoggerStatistics = "";
+                    return;
+                }
+
+                if (_SessionService.AnaSrv.AnalysisIsDataLogger == true
+                    && ana.DataLoggerRealWorldStatus != DataOutput.e_DataLoggerSimplifiedState.Stopped)
+                {
+                    string statNow = string.Format("Samples: {0}  Next: {1}s", ana.DataLoggerSamplesAcquiredCount, ana.DataLoggerCountdownSeconds);
+
+                    DataLoggerStatistics = statNow;
+                }
+                else
+                {
+                    DataLoggerStatistics = "";
+                }
+
+                if (_SessionService.AnaSrv.AnalysisIsDataLogger == true)
+                {
+                    try
+                    {
+                        if (ana.DataLoggerSamplesAcquiredCount != apu)
+                        {
+                            apu = ana.DataLoggerSamplesAcquiredCount;
+                            apv = DateTime.Now;
+                            apw = ana.DataLoggerPeriodSeconds;
+
+                            if (ana.DataLoggerPeriodSeconds > 1)
+                            {
+                                j_CTS_SignalAndWait();
+                                apt = new CancellationTokenSource();
+                                apx = Task.Run(j_BGWK_Ticker, apt.Token);
+                            }
+                        }
+                    }
+                    catch { }
+                }
+
+                if (apz != ana.DataLoggerRealWorldStatus)
+                {
+                    DLW(string.Format("{0}>{1}", apz, ana.DataLoggerRealWorldStatus), "DLog_KCB");
+
+                    apz = ana.DataLoggerRealWorldStatus;
+
+                    RaisePropertyChanged(() => StartPauseAnalysisText);
+                    RaisePropertyChanged(() => StartPauseAnalysisIcon);
+                    RaisePropertyChanged(() => ImportButtonEnabled);
+                    RaisePropertyChanged(() => PrintSupportedByAna);
+                    RaisePropertyChanged(() => SampleNotesCurrent);
+
+                    LogoVisible = (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Stopped);
+                    MultiPurposeHeaderIconVisible = (LogoVisible == false && (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Running || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Paused));
+
+                    if (apc == true
+                        && (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Stopped
+                        || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Waiting
+                        || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Running))
+                    {
+                        apc = false;
+                        j_HeaderInfo_Hostname();
+                    }
+
+                    SampleNotesEnabled = j_SampleNotesAllowed();
+                }
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "DLog_KCB");
+            }
+        }
+
+        void j_BGWK_Ticker()
+        {
+            while (apt.IsCancellationRequested == false)
+            {
+                try
+                {
+                    var ana = apy;
+
+                    if (ana == null)
+                    {
+                        Thread.Sleep(200);
+                        continue;
+                    }
+
+                    var timMe = DateTime.Now - apv;
+                    int timForBg = ((int)timMe.TotalSeconds);
+                    int timUntilNextMeas = ((int)apw) - timForBg;
+
+                    if (timUntilNextMeas < 0)
+                        timUntilNextMeas = 0;
+
+                    if (timUntilNextMeas > 0)
+                    {
+                        I("Countdown " + timForBg.ToString() + " sec since last meas " + apw.ToString() + " sec period, remaining " + this.DataLoggerStatistics, "DLog_BGWK");
+                    }
+                    else
+                    {
+                        break;
+                    }
+
+                    Thread.Sleep(200);
+                }
+                catch (Exception ex)
+                {
+                    DL_E("Err", ex, "DLog_BGWK");
+                }
+            }
+        }
+
+        void j_CTS_SignalAndWait()
+        {
+            if (apx != null)
+            {
+                apt?.Cancel();
+
+                while (apx.IsCompleted == false)
+                {
+                    DLW("Background countdown completed", "DLog_CTS");
+
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
+        void OnPrintingProgress(MessageProgressPrinting m)
+        {
+            try
+            {
+                I("Printing " + m?.ToString() + " progress " + _SessionService.Stage.ToString(), "ANA_PRNPRG/DE");
+
+                if (m.Progress == 100)
+                {
+                    j_HeaderInfo_Hostname();
+                }
+            }
+            catch (Exception ex)
+            {
+                DL_E("ANA_PRNPRG/E", ex, "ANA_PRNPRG/DE");
+            }
+        }
+
+        protected override void SessionChangedBase(MessageSessionStageChanged m)
+        {
+            try
+            {
+                base.SessionChangedBase(m);
+
+                if (m.Stage != e_SessionStage.Print)
+                    this.PrintButtonBusy = false;
+
+                j_HeaderInfo_Hostname();
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "DLog_SCB");
+            }
+        }
+
+        void OnPumpResponse(MessagePumpResponse m)
+        {
+            PumpButtonBusy = false;
+            RaisePropertyChanged(() => PumpButtonText);
+        }
+
+        private void DL(string into, [CallerMemberName] String memberNameMtd = "ANA_D")
+        {
+            Logger.D(memberNameMtd + " " + into, "---");
+        }
+
+        private void I(string into, [CallerMemberName] String memberNameMtd = "ANA_I")
+        {
+            Logger.I(memberNameMtd + " " + into, "---");
+        }
+
+        private void DLW(string into, [CallerMemberName] String memberNameMtd = "ANA_W")
+        {
+            Logger.W(memberNameMtd + " " + into, "---");
+        }
+
+        private void DL_E(string into, Exception exception = null, [CallerMemberName] String memberNameMtd = "ANA_E")
+        {
+            Logger.E(memberNameMtd + " " + into, exception, "---");
+        }
+
+        void handle_MessageTranslation(MessageTranslation m)
+        {
+            PromptToast(m.MessageStr);
+        }
+
+        void HandleLinesOverlay()
+        {
+            Charts = true;
+        }
+
+        void HandleTiles()
+        {
+            Charts = false;
+        }
+
+        void AddChartSeries(ChartSeriesConfig series)
+        {
+            try
+            {
+                ChartLinesChoosen.Add(series);
+                SaveChartSeriesConfigCommand.Execute();
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_SERADD");
+            }
+        }
+
+        void RemoveChartSeries(ChartSeriesConfig series)
+        {
+            try
+            {
+                ChartLinesChoosen.Remove(series);
+                SaveChartSeriesConfigCommand.Execute();
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_SERDEL");
+            }
+        }
+
+        void SaveChartSeriesConfig()
+        {
+            try
+            {
+                _Prefs.Set<APP_CHART_SERIES>(APP_CHART_SERIES.SeriesToString(ChartLinesChoosen));
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_SERSAVE");
+            }
+        }
+
+        void SaveChartConfig()
+        {
+            try
+            {
+                _Prefs.Set<APP_CHART_CONFIG>(APP_CHART_CONFIG.ConfigToString(ChartConfig));
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_CFGSAVE");
+            }
+        }
+
+        void ToggleChartsRealtime()
+        {
+            try
+            {
+                aov = !aov;
+
+                RaisePropertyChanged(() => ChartsRealtimeIcon);
+                RaisePropertyChanged(() => ChartsRealTimeEnabled);
+                RaisePropertyChanged(() => ChartsRealtimeTooltip);
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_RTTOGGLE");
+            }
+        }
+
+        void AcknowledgeAlarm(string tag)
+        {
+            try
+            {
+                Alarmed = false;
+                AlarmDescription = "";
+                AlarmTag = "";
+
+                if (!string.IsNullOrWhiteSpace(tag))
+                {
+                    apg.AddOrUpdate(tag, new AlarmTriggered(tag, true, true), DisableAlarm);
+                }
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_ALMACK");
+            }
+        }
+
+        AlarmTriggered DisableAlarm(string tag, AlarmTriggered existing)
+        {
+            try
+            {
+                existing.Disabled = true;
+            }
+            catch (Exception ex)
+            {
+                DL_E("Err", ex, "ANA_ALMDIS");
+            }
+
+            return existing;
+        }
+
+        void ForceAutozero()
+        {
+            const string AFA = "AFA";
+
+            try
+            {
+                string re = "Force autozero requested";
+
+                I(re, AFA);
+
+                ForceAutozeroEnabled = false;
+
+                BaseContentViewModel._SessionService.AutozeroH2ForcedStart();
+            }
+            catch (Exception excep)
+            {
+                DL_E("Err", excep, AFA);
+            }
+        }
+
+        void SampleNotesSave()
+        {
+            try
+            {
+                string strMsg
+                    = "SampleNotesSave requested, ParamData has "
+                    + aot.SampleNotes1Based?.Count.ToString();
+
+                I(strMsg, "ANA_SNS");
+
+                if (_UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows)   // Don't crash under iOS
+                {
+                    SampleNotesSaving = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                ManageViewModelException(false, "Failed to save note", ex, "ANA_SNS");
+            }
+        }
+
+        void SampleNotesCancel()
+        {
+            try
+            {
+                string strMsg
+                    = "SampleNotesSave requested, ParamData has "
+                    + aot.SampleNotes1Based?.Count.ToString();
+
+                I(strMsg, "ANA_SNS");
+
+                if (_UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows)   // Don't crash under iOS
+                {
+                    SampleNotesSaving = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                ManageViewModelException(false, "Failed to save note", ex, "ANA_SNS");
+            }
+        }
+    }
+}

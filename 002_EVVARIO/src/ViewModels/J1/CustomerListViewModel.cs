@@ -1,0 +1,240 @@
+using AASW08.Entities.ApiModels.Customers;
+using AASW08.Entities.ApiModels.Sito;
+using EVVARIO.Backend;
+using EVVARIO.Backend.Abstractions.Services;
+using EVVARIO.Extensions;
+using EVVARIO.Interfaces;
+using EVVARIO.Models;
+using EVVARIO.Services;
+using EVVARIO.Views.J1;
+using MvvmCross.Base;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.Plugin.Messenger;
+using MvvmCross.ViewModels;
+using SW.ACL.Core.Interfaces;
+using MITEVEX.J1Comm.Commands;
+using MITEVEX.J1Comm.Commands.Abstractions;
+using MITEVEX.J1Comm.Commands.Models.Requests;
+using MITEVEX.Lang.Core;
+using MITEVEX.Lang.Trans.Gen;
+using MITEVEX.Lang.Trans.Gen.Defaults;
+using MITEVEX.Utility.Core;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using static EVVARIO.Models.AppModels;
+
+namespace EVVARIO.ViewModels.J1
+{
+    public class CustomerListViewModelParameter
+    {
+        public CustomerListViewModelParameter(uint? customerId)
+        {
+            CustomerId = customerId;
+        }
+
+        public uint? CustomerId { get; private set; }
+    }
+
+    public class CustomerListViewModelParameterOut
+    {
+        public CustomerListViewModelParameterOut(uint customerId)
+        {
+            SelectedCustomerId = customerId;
+        }
+
+        public uint SelectedCustomerId { get; private set; }
+    }
+
+    public sealed class CustomerListViewModel : BaseContentViewModel<CustomerListViewModelParameter, CustomerListViewModelParameterOut>
+    {
+        private readonly EVVARIO.Services.IMemoriesService memoriesService;
+
+        private CustomerListViewModelParameter pars;
+
+        private e_AnalysisArchiveOrder currOrd;
+
+        private string curSearchTerm;
+
+        private List<TabCustomer> customersL;
+
+        private TabCustomer customerSelected;
+
+        private readonly ObservableCollection<TabCustomer> customers = new ObservableCollection<TabCustomer>();
+        #region Construction
+
+        public CustomerListViewModel(
+            Microsoft.Extensions.Logging.ILoggerFactory logP,
+            IMvxNavigationService navigation,
+            IUtilInfo util,
+            IMvxMessenger messenger,
+            IPrefService prefs,
+            IUIDialog dialog,
+            IVComService vcomService,
+            EVVARIO.Services.IMemoriesService memoriesService)
+            : base(logP, navigation, util, messenger, prefs, dialog, vcomService, true)
+        {
+            this.memoriesService = memoriesService;
+            currOrd = e_AnalysisArchiveOrder.DateDes;
+            curSearchTerm = "";
+            customersL = new List<TabCustomer>();
+            HeaderText = string.Format(LanguageManager.Instance[3714],
+                                       LanguageManager.Instance[262]);
+            FooterVisibled = false;
+        }
+        #endregion Construction
+
+        public override void Prepare(CustomerListViewModelParameter parameter)
+        {
+            pars = parameter;
+        }
+
+        public override async Task Initialize()
+        {
+            #region Method code rows
+            try
+            {
+                await base.Initialize();
+                Busy = true;
+
+                var l = (await memoriesService.GetAllMemories()).J1Customers();
+
+                var idd = pars?.CustomerId;
+                if (idd != null)
+                    l = l.Where(x => x.Id.Value != idd.Value);
+
+                customersL.Clear();
+                customersL.AddRange(l);
+
+                FillEntry(SearchTerm, currOrd);
+                I(string.Format("Read customers: {0}",
+                                customersL.Count));
+            } catch (Exception exc) {
+                E("Some error in Initialize()", exc);
+            } finally {
+                Busy = false;
+            }
+            #endregion Method code rows
+        }
+
+        public override void ViewAppearing()
+        {
+            #region Method code rows
+            try
+            {
+                base.ViewAppearing();
+
+                CustomerSelected = null;
+            } catch (Exception exc) {
+                E("Some error in ViewAppearing()", exc);
+            }
+            #endregion Method code rows
+        }
+        #region Pages
+
+
+        public string SearchPlaceholder => string.Format(
+           LanguageManager.Instance[3713],
+           LanguageManager.Instance[262]);
+
+        public string SearchTerm
+        {
+            get { return curSearchTerm; }
+            set
+            {
+                var z = SetProperty(ref curSearchTerm, value);
+
+                if (value == null)
+                    return;
+                FillEntry(value, currOrd);
+            }
+        }
+
+        public ObservableCollection<TabCustomer> Customers => customers;
+
+        private void FillEntry(string me, e_AnalysisArchiveOrder mf)
+        {
+            try
+            {
+                var l = customersL.ToOrderedItems(me, mf);
+                Customers.Clear();
+                foreach (var p in l)
+                {
+                    Customers.Add(p);
+                }
+
+                RaisePropertyChanged(() => CustomersIsEmpty);
+            } catch (Exception exc) {
+                E("Some error in SearchEntry()", exc);
+            }
+        }
+
+        public TabCustomer CustomerSelected
+        {
+            get { return customerSelected; }
+            set
+            {
+                #region Property code rows
+                try
+                {
+                    if (SetProperty(ref customerSelected, value))
+                    { 
+                        var l = customerSelected?.Id;
+                        if (l != null)
+                        {
+                            NavigationService.Close(this, 
+                                new CustomerListViewModelParameterOut(l.Value));
+                        }
+                    }
+                } catch (Exception exc) {
+                    E("Some error in CustomerSelected Set",
+                             exc);
+                }
+                #endregion Property code rows
+            }
+        }
+
+        public bool CustomersIsEmpty => Customers.Count == 0;
+
+        public string CustomersIsEmptyWarning => string.Format(LanguageManager.Instance[3514],
+                                                               LanguageManager.Instance[262]) +
+                                                                 "!";
+
+        public override IMvxCommand<int?> GoBackContentPageCommand
+        {
+            get
+            {
+                return new MvxCommand<int?>(mn =>
+                {
+                    try
+                    {
+                        I($"Back pressed {mn}");
+
+                        base.GoBackContentPageCommand.Execute(mn);
+                    } catch (Exception exc) {
+                        E("Some error in GoBackCommand", exc);
+                    }
+                });
+            }
+        }
+        #endregion Pages
+        #region Private methods
+
+        private void I(string mg, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_I") =>
+            Logger.I(memberName + " | " +
+                     mg);
+
+        private void W(string mi, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_W") =>
+            Logger.W(memberName + " | " +
+                     mi);
+
+        private void E(string mk, Exception ml = null, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_E") =>
+            Logger.E(memberName + " | " +
+                     mk,
+                     ml);
+        #endregion Private methods
+    }
+}

@@ -1,0 +1,7 @@
+namespace EVVARIO.ViewModels.WPF
+{
+    public class AnalysesImportInfo
+    {
+        public bool FromArchive { get; set; } = false;
+    }
+}

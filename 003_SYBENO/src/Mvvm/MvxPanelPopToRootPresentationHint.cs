@@ -1,0 +1,11 @@
+using MvvmCross.ViewModels;
+
+namespace SYBENO.Mvvm
+{
+    public class MvxPanelPopToRootPresentationHint : MvxPresentationHint
+    {
+        public MvxPanelPopToRootPresentationHint() : base((MvxBundle)null)
+        {
+        }
+    }
+}

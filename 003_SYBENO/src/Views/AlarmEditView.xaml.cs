@@ -1,0 +1,19 @@
+using EVVARIO.ViewModels.WPF;
+using SYBENO.Charts.UI;
+using SYBENO.Mvvm;
+using SYBENO.UI;
+using MvvmCross.Platforms.Wpf.Views;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SYBENO.Views
+{
+    [MvxRegion("PageContent")]
+    public partial class AlarmEditView : MvxWpfView
+    {
+        public AlarmEditView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,98 @@
+namespace AASW08_Lib.Core.PMCLONE
+{
+    public enum e_MEASURE_STATUS : byte
+    {
+        // NULL = EVENT_TYPE_NULL
+        MEASURE_STATUS_NULL = 0x00,
+
+        // Sempre EVENT_TYPE_MEASURE:accesso a false
+        MEASURE_STATUS_NOK,
+        MEASURE_STATUS_OK,
+        MEASURE_STATUS_LIM_SUP,
+        MEASURE_STATUS_LIM_INF,
+        MEASURE_STATUS_OVF,
+
+        // Solo EVENT_TYPE_ALARM:accesso a true
+        ALARM_STATUS,
+        ALARM_STATUS_HIGH,
+        ALARM_STATUS_LOW,
+        ALARM_STATUS_STEL,
+        ALARM_STATUS_TWA,
+
+        // EVENT_TYPE_ERROR
+        ERROR_SENSOR_CALIB_ZERO,
+        ERROR_SENSOR_CALIB_SPAN,
+        ERROR_ADC,
+        ERROR_SENSOR_AZ,
+        ERROR_SENSOR_END_LIFE,
+
+        // Aggiunto per HI
+        ERROR_SENSOR_BUMP_TEST,
+
+        // Obsolete
+        ERROR_SENSOR_CALIB,
+        ERROR_WDT_EXPIRED,
+        ERROR_CONFIG,
+
+        // Aggiunto per RTC
+        ERROR_DATE_LOST,
+
+        // EVENT_TYPE_NOTIFY
+        NOTIFY_BATTERY_OK,
+
+        // Aggiunto per HI
+        NOTIFY_SENSOR_BUMP_TEST_REQUIRED,
+
+        // Aggiunto per HI
+        NOTIFY_SENSOR_BUMP_TEST_OK,
+
+        // Aggiunto per HI
+        NOTIFY_SENSOR_BUMP_TEST_FAILED,
+
+        NOTIFY_SENSOR_CALIB_ZERO_OK,
+        NOTIFY_SENSOR_CALIB_SPAN_OK,
+        NOTIFY_SENSOR_CALIB_MISSED,
+        NOTIFY_SENSOR_CALIB_REMINDER,
+        NOTIFY_SENSOR_AZ_OK,
+        NOTIFY_BATTERY_LOW,
+        NOTIFY_BETTERY_OFF,             // dalle specifiche origine va letta "NOTIFY_BATTERY_OFF"
+        NOTIFY_FW_UPDATE_OK,
+        NOTIFY_ADC_OK,
+        NOTIFY_INSTRUMENT_ON,
+        NOTIFY_INSTRUMENT_OFF,
+        NOTIFY_RESET_PW_CALIBRAZ,       // dalle specifiche origine va letta "NOTIFY_RESET_CALIBRATION"
+        NOTIFY_CONFIG_INSTRUM_CHANGED,
+        NOTIFY_CONFIG_SENSOR_CHANGED,
+        NOTIFY_FIRST_ON,
+        NOTIFY_ALARM_TWA_CLEAR,
+        NOTIFY_ALARM_LOW_CHANGED,
+        NOTIFY_ALARM_HIGH_CHANGED,
+        NOTIFY_ALARM_STEL_CHANGED,
+        NOTIFY_ALARM_TWA_CHANGED,
+        NOTIFY_RESET_ALL_PEAKS,
+        NOTIFY_READ_MEMORY_EVENT,
+        NOTIFY_READ_MEMORY_CONFIG,
+        NOTIFY_WRITE_MEMORY_CONFIG,
+        NOTIFY_CONFIG_OK,
+        NOTIFY_CONFIG_CHANGED,
+        BUMP_STATUS_REQUIRED,
+        BUMP_STATUS_OK,
+        BUMP_STATUS_FAIL,
+        BUMP_STATUS_RUNNING,
+
+        SW_NOTIFY_NEW_SENSOR,
+        SW_NOTIFY_NEW_BATTERY,
+        SW_NOTIFY_NEW_DISPLAY,
+        SW_NOTIFY_NEW_MOTOR,
+        SW_NOTIFY_NEW_FILTER,
+        SW_NOTIFY_NEW_SUP_CASING,
+        SW_NOTIFY_NEW_CLIP,
+        SW_NOTIFY_SET_INSTRUM_FIRSTON,
+        SW_NOTIFY_EVENT_RESET,
+        SW_NOTIFY_CONFIG_RESET,
+        SW_NOTIFY_LOGGER_RESET,
+
+        MEASURE_STATUS_MAX,
+        MEASURE_STATUS_INVALID = 0xFF
+    }
+}

@@ -1,0 +1,103 @@
+using ApiService.Models;
+using ApiService.Services;
+using ApiService.Utility;
+using Microsoft.Extensions.Logging;
+
+using System;
+using System.Threading.Tasks;
+
+namespace ApiService
+{
+    public partial class Manager : IApiIotV1, IApiIotV2
+    {
+        
+                #region REFRESH TOKEN
+        public async  Task<ApiAnalyzerStatistics> PostAnalyzerStatistics(string jwt, string id_token, ApiAnalyzerStatistics ApiPsz)
+        {
+            string token;
+            // An invalid or expired jwt is renewed with id_token before the request is sent.
+            if(JwtUtility.Instance.JwtIsValid(jwt)==false)
+            {
+                token = await RefreshTokenAsyncV1(id_token, jwt);
+            }
+            else
+            {
+                token = jwt;
+            }
+            string fixEndpoint = new UriBuilder(ApiConstants.API_ROOT_GALRELIA)
+            {
+                Path = ApiConstants.API_UPLOAD(ApiConstants.API_V1)
+            }.ToString();
+
+            var apiDeviceResponse = await hi.PostAsync<ApiAnalyzerStatistics>(fixEndpoint, ApiPsz,token);
+
+            // Reference comparison on strings in C# is value equality, so this is true only when a
+            // refresh produced a different token; the caller stores valid_token in that case.
+            if (token != jwt)
+            {
+                
+                apiDeviceResponse.valid_token = token;
+                
+            }
+            
+
+            return apiDeviceResponse;
+        }
+
+        #endregion
+
+        #region LIST - Minimal
+        public async Task<ApiBeagleAlarmList> DeleteBeagleAlarmListTransaction(string jwt, string id_token, ApiBeagleAlarmList list)
+        {
+            string token;
+            if (JwtUtility.Instance.JwtIsValid(jwt) == false)
+            {
+                // This call renews through the V2 refresh path, matching the V2 delete endpoint;
+                // the upload above uses V1.
+                token = await RefreshTokenAsyncV2(id_token, jwt);
+            }
+            else
+            {
+                token = jwt;
+            }
+            string fixEndpoint = new UriBuilder(ApiConstants.API_ROOT_GALRELIA)
+            {
+                Path =
+                    ApiConstants.API_ALARM_DELETE_LIST(ApiConstants.API_V2)
+            }.ToString();
+
+            var apiDeviceResponse =
+                await hi.PostAsync<ApiBeagleAlarmList>(fixEndpoint, list, token);
+
+            // Unlike the statistics upload, the token is always returned in IdToken, renewed or
+            // not, so the caller can keep it unconditionally.
+            apiDeviceResponse.IdToken = token;
+           
+
+            return apiDeviceResponse;
+        }
+
+        #endregion
+
+        #region API - Minimal
+
+        public async Task<ApiPublicIP> GetPublicIp()
+        {
+           //jwt is not nessesary because this one of end point is exclude for the jwt and device control process
+            string fixEndpoint = new UriBuilder(ApiConstants.API_PUBLIC_IP)
+            {
+                
+            }.ToString();
+
+
+            // No token is passed because this endpoint is called without authentication.
+            var apiDeviceResponse = await hi.GetAsync<ApiPublicIP>(fixEndpoint,"");
+
+            return apiDeviceResponse;
+
+
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,180 @@
+using ApiService.Models;
+using ApiService.Services;
+using ApiService.Utility;
+using System;
+using System.Threading.Tasks;
+
+namespace ApiService
+{
+    public partial class Manager : IApiIotV1, IApiIotV2
+    {
+        #region 魔方抓取
+        /// <summary>
+        /// 获取魔方列表
+        /// </summary>
+        /// <param name="galreliaSession"></param>
+        /// <param name="refreshToken"></param>
+        /// <returns></returns>
+        public async Task<ApiGatewayList> ThermoListAsyncV2(string galreliaSession, string refreshToken)
+        {
+            var token = JwtUtility.Instance.JwtIsValid(galreliaSession, null)
+                ? galreliaSession
+                : await RefreshTokenAsyncV1(refreshToken, galreliaSession);
+            var response = await f(true, null, token);
+            response.IdToken = token;
+            return response;
+        }
+
+        /// <summary>
+        /// 添加魔方
+        /// </summary>
+        /// <param name="isGalrelia"></param>
+        /// <param name="gateway"></param>
+        /// <param name="idToken"></param>
+        /// <param name="galreliaSession"></param>
+        /// <returns></returns>
+        private async Task<ApiGateway> ThermoAddAsync(bool isGalrelia, ApiGateway gateway, string idToken, string galreliaSession)
+        {
+            var builder = new UriBuilder(isGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT)
+            {
+                Path = ApiConstants.API_THERMO_ADD(ApiConstants.API_V1)
+            };
+            var response = await hi.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
+            return response;
+        }
+
+        /// <summary>
+        /// 添加魔方
+        /// </summary>
+        /// <param name="gateway"></param>
+        /// <param name="idToken"></param>
+        /// <returns></returns>
+        public async Task<ApiGateway> ThermoAddAsyncV1(ApiGateway gateway, string idToken)
+        {
+            var response = await ThermoAddAsync(false, gateway, idToken, null);
+            return response;
+        }
+
+        /// <summary>
+        /// 添加魔方
+        /// </summary>
+        /// <param name="galreliaSession"></param>
+        /// <param name="refreshToken"></param>
+        /// <param name="gateway"></param>
+        /// <returns></returns>
+        public async Task<ApiGateway> ThermoAddAsyncV2(string galreliaSession, string refreshToken, ApiGateway gateway)
+        {
+            var token = JwtUtility.Instance.JwtIsValid(galreliaSession, null)
+                ? galreliaSession
+                : await RefreshTokenAsyncV1(refreshToken, galreliaSession);
+            var response = await ThermoAddAsync(true, gateway, null, token);
+            response.IdToken = token;
+            return response;
+        }
+
+        /// <summary>
+        /// 获取魔方
+        /// </summary>
+        /// <param name="isGalrelia"></param>
+        /// <param name="userid"></param>
+        /// <param name="page"></param>
+        /// <param name="pagesize"></param>
+        /// <param name="idToken"></param>
+        /// <param name="galreliaSession"></param>
+        /// <returns></returns>
+        private async Task<ApiGateway> ThermoGetAsync(bool isGalrelia, string userid, byte page, byte pagesize, string idToken, string galreliaSession)
+        {
+            var builder = new UriBuilder(isGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT)
+            {
+                Path = ApiConstants.API_THERMO_GET(ApiConstants.API_V1) + userid
+            };
+            var url = builder
+                .BuildQuery(ApiConstants.PAGE + page)
+                .BuildQuery(ApiConstants.PAGE_SIZE + pagesize)
+                .ToString();
+            var response = await hi.GetAsync<ApiGateway>(url, (isGalrelia ? galreliaSession : idToken), true, false);
+            return response;
+        }
+
+        /// <summary>
+        /// 获取魔方
+        /// </summary>
+        /// <param name="userid"></param>
+        /// <param name="page"></param>
+        /// <param name="pagesize"></param>
+        /// <param name="idToken"></param>
+        /// <returns></returns>
+        public async Task<ApiGateway> ThermoGetAsyncV1(string userid, byte page, byte pagesize, string idToken)
+        {
+            var response = await ThermoGetAsync(false, userid, page, pagesize, idToken, null);
+            return response;
+        }
+
+        /// <summary>
+        /// 获取魔方
+        /// </summary>
+        /// <param name="galreliaSession"></param>
+        /// <param name="refreshToken"></param>
+        /// <param name="userid"></param>
+        /// <param name="page"></param>
+        /// <param name="pagesize"></param>
+        /// <returns></returns>
+        public async Task<ApiGateway> ThermoGetAsyncV2(string galreliaSession, string refreshToken, string userid, byte page, byte pagesize)
+        {
+            var token = JwtUtility.Instance.JwtIsValid(galreliaSession, null)
+                ? galreliaSession
+                : await RefreshTokenAsyncV1(refreshToken, galreliaSession);
+            var response = await ThermoGetAsync(true, userid, page, pagesize, null, token);
+            response.IdToken = token;
+            return response;
+        }
+
+        /// <summary>
+        /// 编辑添加魔方
+        /// </summary>
+        /// <param name="isGalrelia"></param>
+        /// <param name="gateway"></param>
+        /// <param name="idToken"></param>
+        /// <param name="galreliaSession"></param>
+        /// <returns></returns>
+        private async Task<ApiGateway> ThermoEditAsync(bool isGalrelia, ApiGateway gateway, string idToken, string galreliaSession)
+        {
+            var builder = new UriBuilder(isGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT)
+            {
+                Path = ApiConstants.API_THERMO_EDIT(ApiConstants.API_V1)
+            };
+            var response = await hi.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
+            return response;
+        }
+
+        /// <summary>
+        /// 编辑魔方
+        /// </summary>
+        /// <param name="gateway"></param>
+        /// <param name="idToken"></param>
+        /// <returns></returns>
+        public async Task<ApiGateway> ThermoEditAsyncV1(ApiGateway gateway, string idToken)
+        {
+            var response = await ThermoEditAsync(false, gateway, idToken, null);
+            return response;
+        }
+
+        /// <summary>
+        /// 编辑魔方
+        /// </summary>
+        /// <param name="galreliaSession"></param>
+        /// <param name="refreshToken"></param>
+        /// <param name="gateway"></param>
+        /// <returns></returns>
+        public async Task<ApiGateway> ThermoEditAsyncV2(string galreliaSession, string refreshToken, ApiGateway gateway)
+        {
+            var token = JwtUtility.Instance.JwtIsValid(galreliaSession, null)
+                ? galreliaSession
+                : await RefreshTokenAsyncV1(refreshToken, galreliaSession);
+            var response = await ThermoEditAsync(true, gateway, null, token);
+            response.IdToken = token;
+            return response;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApiService.Models
+{
+    public class ApiPublicIP
+    {
+        public string ip { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using MITEVEX.Lang.Core;
+using ApiService.Models;
+
+namespace ApiService.Utility
+{
+    public class GS0001MCore
+    {
+    }
+}

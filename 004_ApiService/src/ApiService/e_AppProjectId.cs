@@ -1,0 +1,9 @@
+namespace ApiService
+{
+    public enum e_AppProjectId : byte
+    {
+        NONE = 0,
+        GALRELIA_SMART = 1,
+        GALRELIA_SMART_ANALYSIS = 2
+    }
+}

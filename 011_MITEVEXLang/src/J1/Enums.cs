@@ -1,0 +1,6 @@
+namespace MITEVEX.Lang.J1
+{
+    public partial class Enums
+    {
+    }
+}
