@@ -96,6 +96,17 @@ namespace MITEVEX.VCom
         int ConnectStart(string deviceName, int scanTimeoutMs, int connectTimeoutMs);
 
         /// <summary>
+        /// Connection with a read/write timeout for the layers that have one (serial);
+        /// the others ignore it.
+        /// </summary>
+        int ConnectStart(string deviceName, int scanTimeoutMs, int connectTimeoutMs, int rwTimeoutMs) => ConnectStart(deviceName, scanTimeoutMs, connectTimeoutMs);
+
+        /// <summary>
+        /// True when the analyzer's printer is reached through this link.
+        /// </summary>
+        bool PrintBleSupported => false;
+
+        /// <summary>
         /// Method to stop connection to the device currently in.
         /// </summary>
         void ConnectStop();

@@ -27,7 +27,14 @@ namespace MITEVEX.VCom
         /// <summary>
         /// Bluetooth Classic Serial Port Profile device
         /// </summary>
-        BleSPP = 5
+        BleSPP = 5,
+
+        // The names other parts give the same layers.
+        USB = Usb, HWSerial = Usb, UART_FTDI = Usb, eVC_Serial = Usb,
+        BLE_TIO = BleTIO, Network = BleTIO, eVC_B120_Serial = BleTIO,
+        GRPC = Grpc, COM2LAYER = Grpc, eVC_Grpc = Grpc,
+        GRPC_BLE = GrpcOverBle, edgeGprc = GrpcOverBle, eVC_J1BLE_Impl = GrpcOverBle,
+        BLE_SPP = BleSPP, edgeBt = BleSPP, eVC_Over_Ble = BleSPP,
     }
 
     /// <summary>
@@ -58,7 +65,18 @@ namespace MITEVEX.VCom
         /// <summary>
         /// Not scanning, not connected. Error occured
         /// </summary>
-        Error
+        Error,
+        /// <summary>
+        /// Connected, the analyzer session is being set up
+        /// </summary>
+        CONFIGURING,
+
+        // The names other parts give the same states.
+        Disconnected = Idle, Discnct = Idle, IDLE = Idle, DISCONNECTED = Idle,
+        Scanng = Scanning, FINDING_DEVICES = Scanning, DETECTINGLAYER = Scanning,
+        Connng = Connecting, CONNECTING = Connecting,
+        Connctd = Connected, CONNECTED = Connected, eConnected = Connected,
+        Errored = Error, ERROR = Error, PortClsd = Error,
     }
 
 
@@ -68,6 +86,7 @@ namespace MITEVEX.VCom
     public enum e_VComErrors : byte
     {
         None = 0,
+        NO_ERROR = None, ErrOK = None,
 
         /// <summary>
         /// Fail to init or unsupported device

@@ -96,7 +96,7 @@ namespace MITEVEX.VComOverBle
 
         public e_VComStatus Status { get { return (e_VComStatus)(byte)(_BleManager?.Status ?? 0); } }
 
-        public e_VComErrors Errors { get { return _BleManager?.Errors ?? 0; } }
+        public e_VComErrors Errors { get { return (e_VComErrors)(byte)(_BleManager?.Errors ?? 0); } }
 
         public Action<e_VComStatus> StatusChanged { get; set; }
         public bool IsOpen { get { return Status == e_VComStatus.eConnected; } }
@@ -190,7 +190,7 @@ namespace MITEVEX.VComOverBle
 
         public Action<byte[]> ReceivedData { get; set; }
 
-        public bool PrintSupported { get { return ((e_BLEFeatures)_BleManager.Features & e_BLEFeatures.eReceipt) == e_BLEFeatures.eReceipt; } }
+        public bool PrintBleSupported { get { return (_BleManager.Features & e_BleFeatureSupport.Print) == e_BleFeatureSupport.Print; } }
 
         public void ClearBuffer()
         {
@@ -283,27 +283,27 @@ namespace MITEVEX.VComOverBle
 
         protected bool SafeLock(object locker, int timeoutMs, Action action)
         {
-            return Utility.SafeLocker(locker, timeoutMs, action);
+            return MITEVEX.Utility.Core.Utility.SafeLocker(locker, timeoutMs, action);
         }
 
         protected virtual void VCOM_DS(string message, byte[] pack = null, [CallerMemberName] string caller = "VCOM_OBLE_DS")
         {
-            Logger.DS($"{caller}:\t{message}", pack, category: "BV");
+            Logger.DS($"{caller}:\t{message}", pack, caller: "BV");
         }
 
         protected virtual void VCOM_D(string message, [CallerMemberName] string caller = "VCOM_OBLE_D")
         {
-            Logger.D($"{caller}-\t{message}", category: "BD");
+            Logger.D($"{caller}-\t{message}", caller: "BD");
         }
 
         protected virtual void VCOM_E(string message, Exception ex = null, [CallerMemberName] string caller = "VCOM_OBLE_E")
         {
-            Logger.E($"{caller}E\t{message}", ex, category: "BE");
+            Logger.E($"{caller}E\t{message}", ex, caller: "BE");
         }
 
         protected virtual void VCOM_W(string message, [CallerMemberName] string caller = "VCOM_OBLE_W")
         {
-            Logger.W($"{caller}:\t{message}", category: "BW");
+            Logger.W($"{caller}:\t{message}", caller: "BW");
         }
         #endregion
     }

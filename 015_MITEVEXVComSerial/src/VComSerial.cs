@@ -132,6 +132,8 @@ namespace MITEVEX.VComSerial
         public e_VComErrors Errors => e_VComErrors.NO_ERROR;
         public bool PrintBleSupported => true;
 
+        public int ConnectStart(string portName, int scanTimeoutMs, int connectTimeoutMs) => ConnectStart(portName, scanTimeoutMs, connectTimeoutMs, LayerUtility.COMM_TIMEOUT_WRITE_MS);
+
         public int ConnectStart(string portName, int bogusScanTimeoutMs, int bogusConnectTimeoutMs, int serialPortRWTimeoutMs)
         {
             Status = e_VComStatus.Connng; //start

@@ -163,6 +163,8 @@ namespace MITEVEX.VComSerial
 
         public bool PrintBleSupported => true;
 
+        public int ConnectStart(string portName, int scanTimeoutMs, int connectTimeoutMs) => ConnectStart(portName, scanTimeoutMs, connectTimeoutMs, LayerUtility.COMM_TIMEOUT_WRITE_MS);
+
         /// <summary>
         /// Begins async connect with timeout.
         /// </summary>

@@ -96,6 +96,14 @@ namespace MITEVEX.Lang.Core
                     _Init(nameof(TranslRes.Slovenský), e_Languages.Slovenský, TranslRes.ResourceManager.GetString(nameof(TranslRes.Slovenský)), "Slovenský.png", "sk-SK");
                     break;
 
+                case e_Languages.Türkçe:
+                    _Init(nameof(TranslRes.Türkçe), e_Languages.Türkçe, TranslRes.ResourceManager.GetString(nameof(TranslRes.Türkçe)), "Türkçe.png", "tr-TR");
+                    break;
+
+                case e_Languages.Українська:
+                    _Init(nameof(TranslRes.Українська), e_Languages.Українська, TranslRes.ResourceManager.GetString(nameof(TranslRes.Українська)), "Українська.png", "uk-UA");
+                    break;
+
                 default:
                     throw new NotImplementedException("Language undefined: " + lang.ToString()) { };
             }
@@ -131,7 +139,7 @@ namespace MITEVEX.Lang.Core
             }
 
             //Carico la bandiera
-            Flag = (Byte[])TranslRes.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(image));
+            Flag = TranslRes.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(image)) as Byte[];
 
             //Inserisco le traduzioni custom successivamente, cosi se vengono riscritte hanno priorità sulle traduzioni di default
             foreach (Int32 customStringsID in LangConsts.HshCustomTranslations.Keys)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace MITEVEX.Lang.J1
 {
-    public class Enums
+    public partial class Enums
     {
         public static Dictionary<int, List<string>> langs = new Dictionary<int, List<string>>
         {
