@@ -12,7 +12,7 @@ namespace MITEVEX.Utility.Core
 	/// Helpers shared by every part: byte dumps for the logs, timed locks, device time stamps,
 	/// raw struct marshalling and JSON.
 	/// </summary>
-	public static class Utility
+	public static partial class Utility
 	{
 		private static readonly DateTime SNTP_EPOCH = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 

@@ -8,7 +8,7 @@ namespace MITEVEX.Lang.Core
     /// <summary>
     /// The current language of the app: its string table, its culture and the list it was chosen from.
     /// </summary>
-    public class LanguageManager
+    public partial class LanguageManager
     {
         private static readonly Lazy<LanguageManager> _Instance = new Lazy<LanguageManager>(() => new LanguageManager());
 
