@@ -35,6 +35,7 @@ namespace MITEVEX.VCom
         GRPC = Grpc, COM2LAYER = Grpc, eVC_Grpc = Grpc,
         GRPC_BLE = GrpcOverBle, edgeGprc = GrpcOverBle, eVC_J1BLE_Impl = GrpcOverBle,
         BLE_SPP = BleSPP, edgeBt = BleSPP, eVC_Over_Ble = BleSPP,
+        SERIAL = Usb, VComLayerCobs = Usb, Protocol = Usb, Driver = Usb, NetworkNoPing = BleSPP,
     }
 
     /// <summary>
@@ -77,6 +78,7 @@ namespace MITEVEX.VCom
         Connng = Connecting, CONNECTING = Connecting,
         Connctd = Connected, CONNECTED = Connected, eConnected = Connected,
         Errored = Error, ERROR = Error, PortClsd = Error,
+        Open = Connected, Opening = Connecting,
     }
 
 

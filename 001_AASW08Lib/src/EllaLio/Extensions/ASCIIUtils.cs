@@ -1,8 +1,8 @@
-using EllaLio.Core.Data.Utils;
+using AASW08_Lib.Core.Data.Utils;
 using System;
 using System.Text;
 
-namespace EllaLio.Extensions
+namespace AASW08_Lib.Extensions
 {
     public static class ASCIIUtils
     {

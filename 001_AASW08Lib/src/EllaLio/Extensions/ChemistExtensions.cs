@@ -1,7 +1,7 @@
 using System;
-using EllaLio.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Analyzer;
 
-namespace EllaLio.Extensions
+namespace AASW08_Lib.Extensions
 {
     public static class ChemistExtensions
     {

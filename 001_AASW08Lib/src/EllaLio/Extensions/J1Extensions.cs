@@ -1,9 +1,9 @@
 using System;
-using EllaLio.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Analyzer;
 using mitevex.j1grpc;
 using MITEVEX.Lang.Core;
 
-namespace EllaLio.Extensions
+namespace AASW08_Lib.Extensions
 {
     public static class J1Extensions
     {

@@ -1,8 +1,6 @@
 using static AASW08_Lib.Core.Communication.CommunicationEnums;
 using static AASW08_Lib.Core.Communication.CommandConstants;
 using AASW08_Lib.Core.Communication.PM;
-using AASW08_Lib.Core.PropertyHandler.PM;
-using AASW08_Lib.Core.AnalyzerData.XML;
 using static AASW08_Lib.Core.Communication.CommandExtensions;
 using MITEVEX.Utility.Core;
 using MITEVEX.Lang;
@@ -24,7 +22,11 @@ namespace AASW08_Lib.Core.Communication
         {
             OPERATOR = 0x00,
             DEALER = 0x01,
-            MANUF = 0x02
+            MANUF = 0x02,
+
+            // The names other callers give the lowest level.
+            Basic = OPERATOR,
+            VIEWER = OPERATOR,
         }
 
         public enum e_AnalyzerSessionPath
@@ -42,6 +44,10 @@ namespace AASW08_Lib.Core.Communication
             H2Periodic,
             H2DataLoggerPC,
             H2DataLoggerPCAZWaiting,
+
+            // The names the K6 session manager gives the same paths.
+            DownloadMemories = Bootstrap,
+            DownloadRecords = DownloadSingleRecord,
         }
 
         public enum e_CommandResult : byte
@@ -54,6 +60,12 @@ namespace AASW08_Lib.Core.Communication
             DATA_ERROR = 0x05,
             PRIVILEGE_ERROR = 0x06,
             NO_CONNECTION = 0x07
+        }
+
+        public enum CommunicationFailureReason
+        {
+            CommandFailed,
+            FailedToStop,
         }
         #endregion
     }

@@ -5,7 +5,7 @@ using static AASW08_Lib.Core.K1.K1Constants;
 
 namespace AASW08_Lib.Core.K1
 {
-    public class EERep : Data.Analyzer.VComBindable
+    public class EERep : Core.Data.Analyzer.VComBindable
     {
         K1DataStructs.EEREP D;
         public K1DataStructs.EEREP Instance => D;

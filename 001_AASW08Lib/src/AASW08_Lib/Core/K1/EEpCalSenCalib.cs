@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using AASW08_Lib.Core.J1;
 
 namespace AASW08_Lib.Core.K1
 {

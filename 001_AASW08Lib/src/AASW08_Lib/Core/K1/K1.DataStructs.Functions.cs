@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using AASW08_Lib.Core;
 using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.J1;
 using MITEVEX.Lang.Core;
 
 namespace AASW08_Lib.Core.K1 {

@@ -1,4 +1,4 @@
-using CommunicationEnums;
+using static AASW08_Lib.Core.Communication.CommunicationEnums;
 using MITEVEX.Utility.Core;
 using System;
 using System.Collections.Generic;

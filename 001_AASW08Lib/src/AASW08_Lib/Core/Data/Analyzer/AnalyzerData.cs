@@ -1,10 +1,7 @@
-using AASW08_Lib.Core.Data.Header;
-using AASW08_Lib.Core.Data.Info;
 using AASW08_Lib.Core.Data.Serialization;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using MITEVEX.Lang.Core;
 using MITEVEX.VCom;
-using MITEVEX.VCom.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,12 +4,12 @@ namespace AASW08_Lib.Core.Data.Analyzer
 {
 	public abstract class AnalyzerMeta : MemorySlotLib
 	{
-		public abstract string Client { get; set; }
+		public abstract override string Client { get; set; }
 		public abstract string ClientAddr1 { get; set; }
 		public abstract string ClientAddr2 { get; set; }
 		public abstract string ClientAddr3 { get; set; }
 		public abstract string ClientTel { get; set; }
-		public abstract string Burner { get; set; }
+		public abstract override string Burner { get; set; }
 		public abstract string BurnerAddr1 { get; set; }
 		public abstract string BurnerAddr2 { get; set; }
 		public abstract string BurnerAddr3 { get; set; }

@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using MITEVEX.Lang.Core;
 using MITEVEX.VCom;
 
-using AASW08_Lib.Data;
-using AASW08_Lib.Data.Analyzer;
 using AASW08_Lib.Core.Report;
 
 namespace AASW08_Lib.Core.Data.Analyzer
@@ -50,17 +48,17 @@ namespace AASW08_Lib.Core.Data.Analyzer
 			set { _ReportData = value; }
 		}
 
-		public virtual bool DataLoggerAutoZeroDone { get { return analysisDataLogger.AutozeroDone(); } }
-		public virtual bool DataLoggerCleanDone { get { return analysisDataLogger.CleanDone(); } }
-		public virtual bool DataLoggerL1 { get { return (analysisDataLogger.statuses & DL_STATUSES_ENUM.L1_STATUS) == DL_STATUSES_ENUM.L1_STATUS; } }
-		public virtual bool DataLoggerL2 { get { return (analysisDataLogger.statuses & DL_STATUSES_ENUM.L2_STATUS) == DL_STATUSES_ENUM.L2_STATUS; } }
+		public virtual bool DataLoggerAutoZeroDone { get { return DataloggerSample.AutozeroDone(); } }
+		public virtual bool DataLoggerCleanDone { get { return DataloggerSample.CleanDone(); } }
+		public virtual bool DataLoggerL1 { get { return (DataloggerSample.statuses & DL_STATUSES_ENUM.L1_STATUS) == DL_STATUSES_ENUM.L1_STATUS; } }
+		public virtual bool DataLoggerL2 { get { return (DataloggerSample.statuses & DL_STATUSES_ENUM.L2_STATUS) == DL_STATUSES_ENUM.L2_STATUS; } }
 		public virtual e_DataLoggerSimplifiedState DataLoggerRealWorldStatus 
 		{
 			get 
 			{
-				if (analysisDataLogger.on == 1)
+				if (DataloggerSample.on == 1)
 				{
-					switch (analysisDataLogger.status)
+					switch (DataloggerSample.status)
 					{
 						case DL_STATUS_ENUM.DL_RUN: return e_DataLoggerSimplifiedState.Running;
 						case DL_STATUS_ENUM.DL_WAIT: return e_DataLoggerSimplifiedState.WaitingToPause;
@@ -74,10 +72,10 @@ namespace AASW08_Lib.Core.Data.Analyzer
 				}
 			}
 		}
-		public virtual uint DataLoggerSamplesAcquiredCount { get { return analysisDataLogger.number; } }
-		public virtual uint DataLoggerSamplesToAcquireCount { get { return analysisDataLogger.sample; } }
-		public virtual uint DataLoggerCountdownSeconds { get { return (uint)analysisDataLogger.time; } }
-		public virtual uint DataLoggerPeriodSeconds { get { return (uint)analysisDataLogger.period_s; } }
+		public virtual uint DataLoggerSamplesAcquiredCount { get { return DataloggerSample.number; } }
+		public virtual uint DataLoggerSamplesToAcquireCount { get { return DataloggerSample.sample; } }
+		public virtual uint DataLoggerCountdownSeconds { get { return (uint)DataloggerSample.time; } }
+		public virtual uint DataLoggerPeriodSeconds { get { return (uint)DataloggerSample.period_s; } }
 
 		#endregion Properties
 
@@ -86,8 +84,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
 		public abstract byte[] ToRawByte();
 		#region not exposed in Properties : but exposed in public methods.
 		// Resultats de export rapport d'analyse PDF
-		internal abstract DataStructs.ANALYSIS_AVG_RANGE reportAverageRangeSemantic { get; set; }
-		internal abstract DataStructs.DATA_LOGGER_SAMPLE analysisDataLogger { get; set; }
+		internal abstract DataStructs.ANALYSIS_AVG_RANGE AvgRange { get; set; }
+		internal abstract DataStructs.DATA_LOGGER_SAMPLE DataloggerSample { get; set; }
 		#endregion not exposed in Properties : but exposed in public methods.
 
 		public enum e_DataLoggerSimplifiedState

@@ -2,7 +2,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 {
     public class Diagnostic
     {
-        public mV.MIRON.mV.m64 PlowInt { get; set; }
-        public mV.MIRON.mV.m64 PlowExt { get; set; }
+        public m64 PlowInt { get; set; }
+        public m64 PlowExt { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using mV.MIRON.mV;
 using System;
 using System.Collections.Generic;
 using AASW08_Lib.Core.Communication;

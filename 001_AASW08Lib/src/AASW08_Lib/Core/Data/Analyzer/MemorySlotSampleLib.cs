@@ -1,5 +1,5 @@
 using System;
-using AASW08_Lib.Core.Data.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using AASW08_Lib.Core.Data.Utils;
 using mitevex.j1grpc;
 

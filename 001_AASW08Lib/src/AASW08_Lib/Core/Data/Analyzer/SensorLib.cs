@@ -1,4 +1,3 @@
-using MITEVEX.VCom.Core;
 
 namespace AASW08_Lib.Core.Data.Analyzer
 {

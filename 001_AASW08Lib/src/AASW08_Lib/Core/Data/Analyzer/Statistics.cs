@@ -1,4 +1,3 @@
-using MITEVEX.VCom.Core;
 using System;
 
 namespace AASW08_Lib.Core.Data.Analyzer

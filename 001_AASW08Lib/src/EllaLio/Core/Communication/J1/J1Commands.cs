@@ -1,6 +1,6 @@
 using System;
 
-namespace EllaLio.Core.Communication.J1
+namespace AASW08_Lib.Core.Communication.J1
 {
     /// <summary>
     /// Constants for the J1 link: the seven-byte header layout, numeric message codes and the names

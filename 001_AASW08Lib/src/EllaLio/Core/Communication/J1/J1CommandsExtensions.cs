@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using MITEVEX.Utility.Core;
 
-namespace EllaLio.Core.Communication.J1
+namespace AASW08_Lib.Core.Communication.J1
 {
     public static class J1CommandsExtensions
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace EllaLio.Core.Communication.PM
+namespace AASW08_Lib.Core.Communication.PM
 {
     /// <summary>
     /// Constants for the PM frame: command codes, option enums and the six-byte header. Members

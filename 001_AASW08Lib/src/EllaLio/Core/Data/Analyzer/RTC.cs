@@ -1,12 +1,9 @@
 using System;
 
-using MITEVEX.VCom.Comms;
-using MITEVEX.VCom.Comms.Tcp;
-using MITEVEX.VCom.Utility;
 
-using DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 
-namespace EllaLio.Core.Data.Analyzer
+namespace AASW08_Lib.Core.Data.Analyzer
 {
     public class RTC : VComBindable
     {

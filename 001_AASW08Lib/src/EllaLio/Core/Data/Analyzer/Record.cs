@@ -2,23 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using sw.j1;
 using mitevex.j1grpc;
-using sw.lang;
 
-using DataStructs;
-using MITEVEX.VCom.Comms;
-using MITEVEX.VCom.Comms.Tcp;
-using MITEVEX.VCom.Utility;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 
-using EllaLio.Core.Data;
-using EllaLio.Core.Data.Utils;
-using EllaLio.Extensions;
-using EllaLio.Core.K6.Data.Analyzer;
-using EllaLio.Core.K2.Data.Analyzer;
-using EllaLio.Core.K0.Data.Analyzer;
+using AASW08_Lib.Core.Data;
+using AASW08_Lib.Core.Data.Utils;
+using AASW08_Lib.Extensions;
+using AASW08_Lib.Core.K6.Data.Analyzer;
+using AASW08_Lib.Core.K2.Data.Analyzer;
+using AASW08_Lib.Core.K0.Data.Analyzer;
 
-namespace EllaLio.Core.Data.Analyzer
+namespace AASW08_Lib.Core.Data.Analyzer
 {
     public abstract class Record : MemorySlotLib
     {

@@ -1,20 +1,15 @@
 using System;
 using System.Data;
 
-using MITEVEX.VCom.Comms;
-using MITEVEX.VCom.Comms.Tcp;
-using MITEVEX.VCom.Utility;
-using sw.j1;
-using sw.lang;
 using mitevex.j1grpc;
-using EllaLio.Extensions;
-using EllaLio.Core.Data.Utils;
-using EllaLio.Core.K0.Data.Analyzer;
-using EllaLio.Core.K6.Data.Analyzer;
-using EllaLio.Core.K2.Data.Analyzer;
-using DataStructs;
+using AASW08_Lib.Extensions;
+using AASW08_Lib.Core.Data.Utils;
+using AASW08_Lib.Core.K0.Data.Analyzer;
+using AASW08_Lib.Core.K6.Data.Analyzer;
+using AASW08_Lib.Core.K2.Data.Analyzer;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 
-namespace EllaLio.Core.Data.Analyzer
+namespace AASW08_Lib.Core.Data.Analyzer
 {
     public abstract class Sample : MemorySlotSampleLib
     {

@@ -6,7 +6,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
     /// Configurazione dello strumento.
     /// </summary>
     [System.Serializable]
-    public class K0Configuration0 : Data.Analyzer.Configuration02, ISerializable
+    public class K0Configuration0 : Core.Data.Analyzer.Configuration02, ISerializable
     {
         private K0DataStructs.CONFIGURATION_0 CONFIGURATION;
         /// <summary>
@@ -44,18 +44,18 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
         /// <inheritdoc/>
         public override byte Pattern { get => CONFIGURATION.pattern; set => CONFIGURATION.pattern = value; }
         /// <inheritdoc/>
-        public override Data.Analyzer.DataStructs.CONFIGURATION_TYPE Type { get => CONFIGURATION.type; set => CONFIGURATION.type = value; }
+        public override Core.Data.Analyzer.DataStructs.CONFIGURATION_TYPE Type { get => CONFIGURATION.type; set => CONFIGURATION.type = value; }
         /// <inheritdoc/>
-        public override string PasswordCalibStandard { get => Data.Utils.HexUtils.GetString4Class(CONFIGURATION.password_calib_standard); set => Data.Utils.HexUtils.SetString4Class(value, CONFIGURATION.password_calib_standard, 0xFF); }
+        public override string PasswordCalibStandard { get => Core.Data.Utils.HexUtils.GetString4Class(CONFIGURATION.password_calib_standard); set => Core.Data.Utils.HexUtils.SetString4Class(value, CONFIGURATION.password_calib_standard, 0xFF); }
         /// <inheritdoc/>
-        public override string PasswordCalibGas { get => Data.Utils.HexUtils.GetString4Class(CONFIGURATION.password_calib_gas); set => Data.Utils.HexUtils.SetString4Class(value, CONFIGURATION.password_calib_gas, 0xFF); }
+        public override string PasswordCalibGas { get => Core.Data.Utils.HexUtils.GetString4Class(CONFIGURATION.password_calib_gas); set => Core.Data.Utils.HexUtils.SetString4Class(value, CONFIGURATION.password_calib_gas, 0xFF); }
         /// <inheritdoc/>
-        public override uint Sernum => Data.Analyzer.DataStructsFunctions.TracciabilitàPatchToDecimal(Data.Utils.HexUtils.GetString4Class(CONFIGURATION.sernum));
+        public override uint Sernum => Core.Data.Analyzer.DataStructsFunctions.TracciabilitàPatchToDecimal(Core.Data.Utils.HexUtils.GetString4Class(CONFIGURATION.sernum));
         /// <inheritdoc/>
-        public override void SerNumSet(uint value) => Data.Utils.HexUtils.SetString4Class(Data.Analyzer.DataStructsFunctions.TracciabilitàPatchToString8(value), CONFIGURATION.sernum, 0xFF);
+        public override void SerNumSet(uint value) => Core.Data.Utils.HexUtils.SetString4Class(Core.Data.Analyzer.DataStructsFunctions.TracciabilitàPatchToString8(value), CONFIGURATION.sernum, 0xFF);
 
         /// <inheritdoc/>
-        public override string Model { get => Data.Utils.HexUtils.GetString4Class(CONFIGURATION.model); set => Data.Utils.HexUtils.SetString4Class(value, CONFIGURATION.model, 0xFF); }
+        public override string Model { get => Core.Data.Utils.HexUtils.GetString4Class(CONFIGURATION.model); set => Core.Data.Utils.HexUtils.SetString4Class(value, CONFIGURATION.model, 0xFF); }
         /// <inheritdoc/>
         public override ushort GasPosition { get => CONFIGURATION.gas_position; set => CONFIGURATION.gas_position = value; }
         /// <inheritdoc/>
@@ -86,6 +86,6 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
         public override byte[] ToRawByte() => ToRawByte<K0DataStructs.CONFIGURATION_0>(CONFIGURATION);
 
         /// <inheritdoc/>
-        public override Data.Analyzer.Configuration02 Copy() => new K0Configuration0(ToRawByte());
+        public override Core.Data.Analyzer.Configuration02 Copy() => new K0Configuration0(ToRawByte());
     }
 }

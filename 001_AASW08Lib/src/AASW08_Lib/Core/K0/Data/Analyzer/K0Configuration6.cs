@@ -6,7 +6,6 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Report;
 using MITEVEX.Lang;
 using MITEVEX.Lang.Core;
-using MITEVEX.Lang.Utility;
 
 namespace AASW08_Lib.Core.K0.Data.Analyzer
 {

@@ -1,5 +1,4 @@
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Communication.MiddleLayerV2;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Report;
 using AASW08_Lib.Core.Report;
@@ -8,6 +7,7 @@ using System;
 using System.Linq;
 using MITEVEX.Lang.Core;
 using MITEVEX.VCom;
+using static AASW08_Lib.Core.LibSessionManager;
 
 namespace AASW08_Lib.Core.K0.Data.Analyzer
 {

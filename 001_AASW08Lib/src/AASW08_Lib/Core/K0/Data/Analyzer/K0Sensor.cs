@@ -1,11 +1,10 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.K0.Data.Analyzer.IO;
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using MITEVEX.Lang;
-using K0DataStructs;
+using static AASW08_Lib.Core.K0.Data.Analyzer.K0DataStructs;
 
 namespace AASW08_Lib.Core.K0.Data.Analyzer
 {

@@ -1,6 +1,6 @@
 using AASW08_Lib.Core.Data.Analyzer;
 using System;
-using K0DataStructs;
+using static AASW08_Lib.Core.K0.Data.Analyzer.K0DataStructs;
 
 namespace AASW08_Lib.Core.K0.Data.Analyzer
 {

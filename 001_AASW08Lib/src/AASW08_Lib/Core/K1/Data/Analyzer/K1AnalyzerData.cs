@@ -4,14 +4,13 @@ using System.Linq;
 using System.Runtime.Serialization;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Utils;
-using JetBrains.Annotations;
 
 namespace AASW08_Lib.Core.K1.Data.Analyzer
 {
 	[Serializable]
 	public class K1AnalyzerData: AnalyzerData, ISerializable
 	{
-		[CanBeNull] EEpConfiguration configuration;
+		EEpConfiguration configuration;
 
 		public static Int32 SENSORS_COUNT = 3;
 		public override Int32 SensorsCount =>  SENSORS_COUNT;

@@ -1,7 +1,7 @@
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Utils;
 using System;
-using static AASW08_Lib.Core.K1.Data.Analyzer.K1DataStructs;
+using static AASW08_Lib.Core.K1.K1DataStructs;
 
 namespace AASW08_Lib.Core.K1.Data.Analyzer
 {

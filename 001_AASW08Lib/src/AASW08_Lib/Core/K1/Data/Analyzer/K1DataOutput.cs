@@ -2,7 +2,7 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Utils;
 using System;
 using System.Collections.Generic;
-using static AASW08_Lib.Core.K1.Data.Analyzer.K1DataStructs;
+using static AASW08_Lib.Core.K1.K1DataStructs;
 
 namespace AASW08_Lib.Core.K1.Data.Analyzer
 {
@@ -41,7 +41,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 
         internal override DataStructs.ANALYSIS_AVG_RANGE AvgRange { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
 
-        internal override DataStructs.DATA_LOGGER_SAMPLE DataLoggerSample
+        internal override DataStructs.DATA_LOGGER_SAMPLE DataloggerSample
         {
             get => _dataLoggerSample;
             set => _dataLoggerSample = value;
@@ -49,7 +49,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 
         public K1DataOutput(byte[] rawData)
         {
-            DataLoggerSample = new DataStructs.DATA_LOGGER_SAMPLE();
+            DataloggerSample = new DataStructs.DATA_LOGGER_SAMPLE();
             AnalysisMeasures = new List<EERep>();
             AuxiliaryMeasures = new List<EERep>();
             AuxMeasures = new EEREP[17];

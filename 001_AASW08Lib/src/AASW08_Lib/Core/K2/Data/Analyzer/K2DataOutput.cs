@@ -1,7 +1,5 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.K2.Data.Analyzer.DataStructConv;
 using static AASW08_Lib.Core.K2.Data.Analyzer.K2DataStructs;
-using static AASW08_Lib.Core.K2.Data.Analyzer.K2DataOutputExt;
 using DataStructs = AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using System;
 

@@ -4,7 +4,7 @@ using System.Threading;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using MITEVEX.VCom;
 
 namespace AASW08_Lib.Core.K2.Data.Analyzer

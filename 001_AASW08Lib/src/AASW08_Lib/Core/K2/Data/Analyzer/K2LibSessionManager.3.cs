@@ -1,21 +1,15 @@
 using AASW08_Lib.Core.Data.Analyzer;
 using System;
-using AASW08_Lib.Core.Utilities;
 using System.Linq;
 using AASW08_Lib.Core.Communication;
 using System.Collections.Generic;
 using static AASW08_Lib.Core.Communication.CommunicationEnums;
-using AASW08_Lib.Core.Communication.SessionManager;
 using static AASW08_Lib.Core.Utilities.LoggingTools;
 using MITEVEX.Lang;
-using MITEVEX.Lang.JSON;
 using System.Threading;
 using static AASW08_Lib.Core.Communication.CommandConstants;
 using System.Diagnostics;
-using AASW08_Lib.Core.Communication.Enums;
-using AASW08_Lib.Core.Communication.Collections;
-using AASW08_Lib.Core.Communication.Interfaces;
-using AASW08_Lib.Core.V;
+using static AASW08_Lib.Core.LibSessionManager;
 
 namespace AASW08_Lib.Core.K2.Data.Analyzer
 {

@@ -3,6 +3,7 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.Data.Utils;
 using System;
+using static AASW08_Lib.Core.LibSessionManager;
 
 namespace AASW08_Lib.Core.K2.Data.Analyzer
 {

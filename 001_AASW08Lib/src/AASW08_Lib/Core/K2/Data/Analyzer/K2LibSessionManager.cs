@@ -2,14 +2,13 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Communication.local;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.K2.Report;
 using AASW08_Lib.Core.Utils;
 using MITEVEX.Lang.Core;
-using MITEVEX.Utility.Enums;
+using static AASW08_Lib.Core.LibSessionManager;
 
 namespace AASW08_Lib.Core.K2.Data.Analyzer
 {

@@ -1,6 +1,6 @@
 using AASW08_Lib.Core.Data.Analyzer;
 using System;
-using K2DataStructs;
+using static AASW08_Lib.Core.K2.Data.Analyzer.K2DataStructs;
 
 namespace AASW08_Lib.Core.K2.Data.Analyzer
 {

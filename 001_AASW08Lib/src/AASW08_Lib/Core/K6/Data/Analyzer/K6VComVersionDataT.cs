@@ -1,7 +1,7 @@
 using System;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Utils;
 

@@ -1,9 +1,9 @@
 using System;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.Data.Utils;
-using static EllaLio.Core.Data.Analyzer.DataStructs;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Utils;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 
-namespace EllaLio.Core.K0.Data.Analyzer
+namespace AASW08_Lib.Core.K0.Data.Analyzer
 {
     public class K0Record : Record
     {

@@ -1,8 +1,8 @@
 using System;
-using EllaLio.Core.Data.Analyzer;
-using static EllaLio.Core.Data.Analyzer.DataStructs;
+using AASW08_Lib.Core.Data.Analyzer;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 
-namespace EllaLio.Core.K0.Data.Analyzer
+namespace AASW08_Lib.Core.K0.Data.Analyzer
 {
     public class K0Sample : Sample
     {

@@ -1,8 +1,8 @@
-using EllaLio.Core.Communication;
-using EllaLio.Core.Data.Analyzer;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Data.Analyzer;
 using System;
 
-namespace EllaLio.Core.K0.Data.Analyzer
+namespace AASW08_Lib.Core.K0.Data.Analyzer
 {
     public class K0VComVersionDataT : VComVersionDataT
     {

@@ -1,11 +1,12 @@
 using System;
 using System.Linq;
-using EllaLio.Core.Communication;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.Data.Models;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Models;
 using MITEVEX.Lang.Core;
+using static AASW08_Lib.Core.LibSessionManager;
 
-namespace EllaLio.Core.K1.Data.Analyzer
+namespace AASW08_Lib.Core.K1.Data.Analyzer
 {
     /// <summary>
     /// Concrete library session manager.
@@ -30,7 +31,7 @@ namespace EllaLio.Core.K1.Data.Analyzer
         }
 
         /// <inheritdoc/>
-        protected override void versionRequest(EllaLio.Core.Communication.CommunicationEnums.e_AnalyzerSessionPath sessionPath)
+        protected override void versionRequest(AASW08_Lib.Core.Communication.CommunicationEnums.e_AnalyzerSessionPath sessionPath)
         {
             Request r = null;
             try
@@ -38,7 +39,7 @@ namespace EllaLio.Core.K1.Data.Analyzer
                 if (_CancelTokenBootstrap.IsCancellationRequested)
                     return;
 
-                if (sessionPath == EllaLio.Core.Communication.CommunicationEnums.e_AnalyzerSessionPath.SerialNumber)
+                if (sessionPath == AASW08_Lib.Core.Communication.CommunicationEnums.e_AnalyzerSessionPath.SerialNumber)
                     ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.Bootstrap, 50, LanguageManager.Instance[3115], LanguageManager.Instance[3115]);
 
                 r = Request.New(CommandConstants.VERSION, "", sessionPath)
@@ -395,7 +396,7 @@ namespace EllaLio.Core.K1.Data.Analyzer
                                 _DownloadRecordsFramesTotal = remainingFrames / 6; break;
                             default:
                                 {
-                                    EllaLio.Core.Data.Analyzer.AnalyzerDataProvider.AnalyzerData.MemorySlots.Clear();
+                                    AASW08_Lib.Core.Data.Analyzer.AnalyzerDataProvider.AnalyzerData.MemorySlots.Clear();
                                     _DownloadRecordsFramesTotal = remainingFrames / 6;
                                     break;
                                 }
@@ -549,7 +550,7 @@ namespace EllaLio.Core.K1.Data.Analyzer
                                     checkFile(funct, callerRequest);
                                     break;
                                 case CommunicationEnums.e_AnalyzerSessionPath.Snap:
-                                    EllaLio.Core.Data.Analyzer.MemorySlotLib mem = _ReportManager.ConvertSnapToMemory(data, DateTime.Now, null, AnalyzerDataProvider.AnalyzerData);
+                                    AASW08_Lib.Core.Data.Analyzer.MemorySlotLib mem = _ReportManager.ConvertSnapToMemory(data, DateTime.Now, null, AnalyzerDataProvider.AnalyzerData);
 
                                     ANALYSIS_AVAIL_ENUM descent = ANALYSIS_AVAIL_ENUM.ANALYSIS_NOT_AVAILABLE;
                                     if ((b_.K1Configuration.Instance.manuf.CfgEnable.enMenu & EEpEnableMenu.bEnaMenu10389) != 0)

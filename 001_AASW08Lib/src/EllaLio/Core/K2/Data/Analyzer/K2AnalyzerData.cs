@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 
-namespace EllaLio.Core.K2.Data.Analyzer
+namespace AASW08_Lib.Core.K2.Data.Analyzer
 {
     [Serializable]
     public class K2AnalyzerData : Core.Data.Analyzer.AnalyzerData, ISerializable

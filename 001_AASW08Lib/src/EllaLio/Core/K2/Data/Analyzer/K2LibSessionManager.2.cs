@@ -1,15 +1,15 @@
 using System;
-using EllaLio.Core.Communication;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.Data.Models;
-using EllaLio.Core.K2.Report;
-using EllaLio.Core.Report;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Models;
+using AASW08_Lib.Core.K2.Report;
+using AASW08_Lib.Core.Report;
 using MITEVEX.VCom;
-using static EllaLio.Core.Communication.CommunicationEnums;
+using static AASW08_Lib.Core.Communication.CommunicationEnums;
 
 #pragma warning disable 8618, 8625
 
-namespace EllaLio.Core.K2.Data.Analyzer
+namespace AASW08_Lib.Core.K2.Data.Analyzer
 {
     /// <summary>
     /// Class that handles all communication with the K2 for Lib Session

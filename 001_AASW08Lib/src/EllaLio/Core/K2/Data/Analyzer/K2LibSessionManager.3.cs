@@ -1,20 +1,13 @@
-using EllaLio.Core.Communication;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.Data.Communication;
-using EllaLio.Core.Data.Models;
-using EllaLio.Core.Data.Purge;
-using EllaLio.Core.Data.Readback;
-using EllaLio.Core.K2.Data.Readback;
-using EllaLio.Core.Serializer;
-using EllaLio.Core.Utils;
-using MITEVEX.Lang.SampleSerializer;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Models;
+using AASW08_Lib.Core.Utils;
 using System;
-using static EllaLio.Core.K2.Data.Communication.K2LibProtocol;
-using static EllaLio.Core.K2.Data.Readback.K2LibFillLevel;
-using static EllaLio.Core.Utils.LogUtils;
+using static AASW08_Lib.Core.K2.Data.Communication.K2LibProtocol;
+using static AASW08_Lib.Core.Utils.LogUtils;
 using static System.DateTime;
 
-namespace EllaLio.Core.K2.Data.Analyzer
+namespace AASW08_Lib.Core.K2.Data.Analyzer
 {
     public partial class K2LibSessionManager : KxSessionManager
     {

@@ -1,12 +1,12 @@
-using EllaLio.Core.Communication;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.Data.Analyzer.DataStructs;
-using EllaLio.Core.Data.Models;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Data.Analyzer;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using AASW08_Lib.Core.Data.Models;
 using Newtonsoft.Json;
 using System;
 using System.Threading;
 
-namespace EllaLio.Core.K2.Data.Analyzer
+namespace AASW08_Lib.Core.K2.Data.Analyzer
 {
     /// <summary>
     /// K2 Lib high level session manager
@@ -90,7 +90,7 @@ namespace EllaLio.Core.K2.Data.Analyzer
         /// <summary>
         /// Periodic high level H2 sequence
         /// </summary>
-        protected void H2PeriodicFinalSwitchOffResponse(byte[] rawData, EllaLio.Core.Communication.Request callerRequest)
+        protected void H2PeriodicFinalSwitchOffResponse(byte[] rawData, AASW08_Lib.Core.Communication.Request callerRequest)
         {
             try
             {
@@ -143,7 +143,7 @@ namespace EllaLio.Core.K2.Data.Analyzer
             }
         }
 
-        private void VerifyResponse(byte[] rawData, EllaLio.Core.Communication.Request callerRequest)
+        private void VerifyResponse(byte[] rawData, AASW08_Lib.Core.Communication.Request callerRequest)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace EllaLio.Core.K2.Data.Analyzer
         }
 
 
-        private void ApplyCleanTimeConfig(K2DataOutput rawData, EllaLio.Core.Communication.Request callerRequest)
+        private void ApplyCleanTimeConfig(K2DataOutput rawData, AASW08_Lib.Core.Communication.Request callerRequest)
         {
             try
             {
@@ -202,7 +202,7 @@ namespace EllaLio.Core.K2.Data.Analyzer
         }
 
 
-        protected void H2PeriodicSwitchBeforeAZResponse(byte[] rawData, EllaLio.Core.Communication.Request callerRequest)
+        protected void H2PeriodicSwitchBeforeAZResponse(byte[] rawData, AASW08_Lib.Core.Communication.Request callerRequest)
         {
             try
             {

@@ -1,13 +1,14 @@
-using EllaLio.Core.Communication;
-using EllaLio.Core.Communication.CommunicationEnums;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.Data.Models;
-using EllaLio.Core.K2.Report;
+using AASW08_Lib.Core.Communication;
+using static AASW08_Lib.Core.Communication.CommunicationEnums;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Models;
+using AASW08_Lib.Core.K2.Report;
 using System;
 using System.Diagnostics;
 using System.Threading;
+using static AASW08_Lib.Core.LibSessionManager;
 
-namespace EllaLio.Core.K2.Data.Analyzer
+namespace AASW08_Lib.Core.K2.Data.Analyzer
 {
     public partial class K2LibSessionManager : KxSessionManager
     {

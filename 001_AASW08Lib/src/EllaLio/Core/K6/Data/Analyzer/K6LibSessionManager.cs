@@ -1,17 +1,16 @@
 using System;
 using System.Linq;
-using EllaLio.Core.Communication;
-using EllaLio.Core.Communication.Status;
-using EllaLio.Core.Data.Analyzer;
-using EllaLio.Core.K6.Report;
-using EllaLio.Core.Report;
-using EllaLio.Core.Utils;
+using AASW08_Lib.Core.Communication;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.K6.Report;
+using AASW08_Lib.Core.Report;
+using AASW08_Lib.Core.Utils;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using static g;
-using m64 = EllaLio.Core.Data.Analyzer.m64;
+using m64 = AASW08_Lib.Core.Data.Analyzer.m64;
 
-namespace EllaLio.Core.K6.Data.Analyzer
+namespace AASW08_Lib.Core.K6.Data.Analyzer
 {
     public class K6LibSessionManager : KxSessionManager
     {
