@@ -47,7 +47,9 @@ namespace AASW08_Lib.Core
             DataStructsManufacturerMismatch,
             DataStructsDealerMismatch,
             ProtocolFailure,
-            OperationCancelled
+            OperationCancelled,
+            Running,
+            AnalyzerPrivilegeError
         }
 
         #endregion
@@ -536,12 +538,12 @@ namespace AASW08_Lib.Core
         }
         private void LogInfo(string v, [System.Runtime.CompilerServices.CallerMemberName] string caller = "LSM|")
         {
-            Logger.D(caller + " " + v, Logger.TagType.Generic);
+            Logger.D(caller + " " + v, "Generic");
         }
 
         private void LogErr(string v, Exception ex = null, [System.Runtime.CompilerServices.CallerMemberName] string caller = "LSM_ERR|")
         {
-            Logger.E(caller + " SE: " + v, ex, Logger.TagType.System);
+            Logger.E(caller + " SE: " + v, ex, "System");
         }
         #endregion
     }

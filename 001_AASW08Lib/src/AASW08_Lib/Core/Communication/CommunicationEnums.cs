@@ -1,11 +1,3 @@
-using static AASW08_Lib.Core.Communication.CommunicationEnums;
-using static AASW08_Lib.Core.Communication.CommandConstants;
-using AASW08_Lib.Core.Communication.PM;
-using static AASW08_Lib.Core.Communication.CommandExtensions;
-using MITEVEX.Utility.Core;
-using MITEVEX.Lang;
-using MITEVEX.VCom;
-
 namespace AASW08_Lib.Core.Communication
 {
     public class CommunicationEnums

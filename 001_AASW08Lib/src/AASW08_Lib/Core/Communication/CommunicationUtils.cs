@@ -94,7 +94,7 @@ namespace AASW08_Lib.Core.Communication
             List<byte[]> result = new List<byte[]>();
             foreach (byte[] frame in frames)
             {
-                byte[] withCrc = frame.Clona();
+                byte[] withCrc = (byte[])frame.Clone();
                 CalcCRC(addon, ref withCrc, true);
                 result.Add(withCrc);
             }

@@ -125,7 +125,7 @@ namespace AASW08_Lib.Core.Communication
         /// <param name="vcomService">IVComService service from SW.VCOM reference package or any IVCOM service to setup the communication for the class</param>
         /// <param name="deviceFamily">Protocol family</param>
         /// <param name="intraCommandSendDelayMs">Delay time in ms for intra command sending</param>
-        public LibCommunicationManager(IVCom vcomService, CommunicationEnums.e_DeviceFamily deviceFamily, int intraCommandSendDelayMs)
+        public LibCommunicationManager(IVCom vcomService, CommunicationEnums.e_DeviceFamily deviceFamily, int intraCommandSendDelayMs = 0)
         {
             _vcom = vcomService;
             _vcom.ReceivedData = OnReceivedData;
@@ -170,7 +170,7 @@ namespace AASW08_Lib.Core.Communication
         /// <param name="cancellationToken">This is used to cancel this connection attempt.</param>
         /// <param name="xamarin">Tell the lib to use xamarin functionality</param>
         /// <param name="lsm">LibSessionManger option, necessary only for CORe Platform session context</param>
-        public async Task<int> Connect(string portName, int scanTimeoutMs, int connectTimeoutMs, int serialPortRWTiemoutMs, int vcomCommansdWriteRetriesDefault, int vcomCommandsWriteReplayDefaultTimeoutMs, CancellationToken cancellationToken, bool xamarin, LibSessionManager lsm = null)
+        public async Task<int> Connect(string portName, int scanTimeoutMs, int connectTimeoutMs, int serialPortRWTiemoutMs, int vcomCommansdWriteRetriesDefault, int vcomCommandsWriteReplayDefaultTimeoutMs, CancellationToken cancellationToken = default, bool xamarin = false, LibSessionManager lsm = null)
         {
             try
             {

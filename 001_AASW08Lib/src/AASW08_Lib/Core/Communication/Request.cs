@@ -53,7 +53,7 @@ namespace AASW08_Lib.Core.Communication
         #endregion
 
         public Request()
-            : this((byte[])null, "", CommunicationEnums.e_DeviceFamily.Analyzer)
+            : this((List<byte[]>)null, "", CommunicationEnums.e_DeviceFamily.Analyzer)
         { }
 
         #region Constructor + Static Contructors

@@ -45,5 +45,22 @@ namespace AASW08_Lib.Core.K1
         internal static byte USE_I18_440 = 0x00;
 
         internal static byte SDK_MRI0031 = 0x01;
+
+        //! Versions of the blocks the K1 version data names (compared with VERSIONDATA)
+        public static readonly byte CALIB_SEN_ID_VERSION = 1;
+        public static readonly byte CALIB_SEN_CAL_ON_SITE_VERSION = 1;
+        public static readonly byte CALIB_SEN_CALIB_VERSION = 1;
+        public static readonly byte CFG_MANUF_VERSION = 1;
+        public static readonly byte CFG_DEALER_VERSION = 1;
+        public static readonly byte CFG_INSTRUMENT_VERSION = 1;
+        public static readonly byte CFG_ANALYSIS_VERSION = 1;
+        public static readonly byte CFG_MEMORY_VERSION = 1;
+        public static readonly byte CFG_PRINTER_VERSION = 1;
+        public static readonly byte CFG_PITOT_VERSION = 1;
+        public static readonly byte CFG_TIGHTNESS_VERSION = 1;
+        public static readonly byte CFG_BURNER_PWR_VERSION = 1;
+        public static readonly byte CFG_MAINTENANCE_VERSION = 1;
+        public static readonly byte CFG_INFO_SERVICE_VERSION = 1;
+        public static readonly byte CFG_ALARM_VERSION = 1;
     }
 }

@@ -1,5 +1,4 @@
 using mitevex.j1grpc;
-using MITEVEX.VCom.J1Remote;
 using MITEVEX.Lang;
 
 namespace AASW08_Lib.Core.Report

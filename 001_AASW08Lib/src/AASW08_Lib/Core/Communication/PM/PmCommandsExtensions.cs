@@ -27,7 +27,7 @@ namespace AASW08_Lib.Core.Communication.PM
             }
             catch (Exception Ex)
             {
-                Logger.ES($"{PmCommands.MODULE_TAG} >> id=" + id.ToString(), data: lv_Header, Ex, tag: nameof(PmCommandsExtensions));
+                Logger.ES($"{PmCommands.MODULE_TAG} >> id=" + id.ToString(), comm: lv_Header, Ex, caller: nameof(PmCommandsExtensions));
                 return new byte[] { };
             }
             finally
@@ -57,7 +57,7 @@ namespace AASW08_Lib.Core.Communication.PM
             }
             catch (Exception Ex)
             {
-                Logger.ES($"{PmCommands.MODULE_TAG}", tag: nameof(PmCommandsExtensions), ex: Ex);
+                Logger.ES($"{PmCommands.MODULE_TAG}", null, ex: Ex, caller: nameof(PmCommandsExtensions));
                 return new byte[] { };
             }
             finally
@@ -165,7 +165,7 @@ namespace AASW08_Lib.Core.Communication.PM
                     if (lv_Index != UInt16.MaxValue)
                     {
                         var lv_Data = responses[i].GetPayload(PmCommands.HEADER_LEN, 2);
-                        Logger.IS($"Index=" + lv_Index + $", payload.Length=" + lv_Data.Length);
+                        Logger.IS($"Index=" + lv_Index + $", payload.Length=" + lv_Data.Length, null);
                         // 很多需要加载数据的命令响应，比如抓取图像，读取fpga等需要跨过前2字节的参数
                         if (hasData)
                         {
@@ -186,7 +186,7 @@ namespace AASW08_Lib.Core.Communication.PM
             }
             catch (Exception Ex)
             {
-                Logger.ES($"{PmCommands.MODULE_TAG} >> 响应列表数目=" + responses?.Count, ex: Ex);
+                Logger.ES($"{PmCommands.MODULE_TAG} >> 响应列表数目=" + responses?.Count, null, ex: Ex);
                 return new byte[] { };
             }
             finally
@@ -235,7 +235,7 @@ namespace AASW08_Lib.Core.Communication.PM
             }
             catch (Exception Ex)
             {
-                Logger.ES($"{ PmCommands.MODULE_TAG} >> ", ex: Ex, tag: nameof(PmCommandsExtensions));
+                Logger.ES($"{ PmCommands.MODULE_TAG} >> ", null, ex: Ex, caller: nameof(PmCommandsExtensions));
                 return new byte[] { };
             }
             finally
@@ -259,7 +259,7 @@ namespace AASW08_Lib.Core.Communication.PM
             }
             catch (Exception Ex)
             {
-                Logger.ES($"{ PmCommands.MODULE_TAG} >> error=" + error.ToString(), ex: Ex, tag: nameof(PmCommandsExtensions));
+                Logger.ES($"{ PmCommands.MODULE_TAG} >> error=" + error.ToString(), null, ex: Ex, caller: nameof(PmCommandsExtensions));
                 return new byte[] { };
             }
             finally
@@ -335,7 +335,7 @@ namespace AASW08_Lib.Core.Communication.PM
             }
             catch (Exception Ex)
             {
-                Logger.ES($"{PmCommands.MODULE_TAG} >> header.len=" + header.Length + $", payload.length=" + payload?.Length, data: header, Ex, tag: nameof(PmCommandsExtensions));
+                Logger.ES($"{PmCommands.MODULE_TAG} >> header.len=" + header.Length + $", payload.length=" + payload?.Length, comm: header, Ex, caller: nameof(PmCommandsExtensions));
                 return new byte[] { };
             }
             finally

@@ -21,6 +21,11 @@ namespace AASW08_Lib.Core.Data.Analyzer
         {
         }
 
+        public Configuration1 Copy()
+        {
+            return new Configuration1(ToRawByte());
+        }
+
         public byte[] ToRawByte()
         {
             return (byte[])data.Clone();

@@ -21,6 +21,11 @@ namespace AASW08_Lib.Core.Data.Analyzer
         {
         }
 
+        public Configuration3 Copy()
+        {
+            return new Configuration3(ToRawByte());
+        }
+
         public byte[] ToRawByte()
         {
             return (byte[])data.Clone();

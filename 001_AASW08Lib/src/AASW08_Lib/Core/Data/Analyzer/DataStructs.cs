@@ -31,7 +31,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 
         // Per measure: the units offered (..._U, enums) and their texts (same order).
 
-        public static readonly string[] MU_EMPTY = new string[] { "" };
+        public static readonly string MU_EMPTY = "";
 
         /// <summary>
         /// Text of each UNIT_GAS_ENUM.

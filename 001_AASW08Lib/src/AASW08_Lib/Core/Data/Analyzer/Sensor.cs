@@ -337,7 +337,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 				{
 					return LangConsts.DEFAULT_VALUE;
 				}
-				return DataStructsFunctions.MeasTypeToString(Type, shortString: true, _volatilePosition1Based);
+				return DataStructsFunctions.MeasTypeToString(Type, addInfoRange: false, _volatilePosition1Based);
 			}
 		}
 

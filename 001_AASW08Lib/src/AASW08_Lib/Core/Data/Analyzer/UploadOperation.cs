@@ -21,7 +21,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 
         private CommunicationEnums.e_CommandPrivilege? privilegeLevel;
 
-        public UploadOperation(Upload uploadType, byte[] rawData, byte writeFunctionCode, byte arg1, byte arg2, CommunicationEnums.e_CommandPrivilege? privilege = null)
+        public UploadOperation(Upload uploadType, byte[] rawData, byte writeFunctionCode, byte arg1 = 0, byte arg2 = 0, CommunicationEnums.e_CommandPrivilege? privilege = null)
         {
             Type = uploadType;
             if (rawData != null)

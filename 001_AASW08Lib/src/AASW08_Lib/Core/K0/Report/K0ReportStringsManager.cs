@@ -5,7 +5,6 @@ using MITEVEX.Lang.Core;
 using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.K1.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
-using MITEVEX.Utility.Core.Core;
 using System.Globalization;
 using AASW08_Lib.Core.Data.Analyzer;
 using static MITEVEX.Lang.Core.LangConsts;

@@ -14,6 +14,16 @@ namespace AASW08_Lib.Core.K1.Report
         {
         }
 
+        // The K1 keeps its auxiliary measures in EEREP records (K1MemorySample.Measures), not in the
+        // analysis parts the other families bind here.
+        protected override void bindDraft(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, List<J1MeasLabel> j1Meas) { }
+        protected override void bindTemperature(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, List<J1MeasLabel> j1Meas) { }
+        protected override void bindPressure(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, List<J1MeasLabel> j1Meas) { }
+        protected override void bindVelocity(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, byte altitudeMu, List<J1MeasLabel> j1Meas) { }
+        protected override void bindTightness(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, List<J1MeasLabel> j1Meas) { }
+        protected override void bindVentilation(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, List<J1MeasLabel> j1Meas) { }
+        protected override void bindPGas(MemorySlotSampleLib sample, ReportData rd, Configuration5 cfg5, List<J1MeasLabel> j1Meas) { }
+
         public override string GetLabel(byte analysisIndexEnum, Configuration5 cfg5, List<SensorLib> sensors,
             K1AnalyzerData k1AData = null, J1MeasLabel j1Meas = null)
         {

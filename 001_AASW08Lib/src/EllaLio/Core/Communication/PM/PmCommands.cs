@@ -9,6 +9,11 @@ namespace AASW08_Lib.Core.Communication.PM
     /// </summary>
     public class PmCommands
     {
+        /// <summary>
+        /// Log tag of the PM frames.
+        /// </summary>
+        public const string MODULE_TAG = "PM";
+
         public enum e_PmCommandId : byte
         {
             PING = 0x01,

@@ -218,7 +218,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
 
 				_Alarms = (Alarms)this._Alarms.Copy(),
 				headers = (Headers)this.headers.Copy(),
-				operators = (Operators)this.operators.Copy(),
+				operators = ((Operators)this.operators).Copy(),
 				infoService = (InfoService)this.infoService.Copy(),
 
 				maintenance = this.maintenance.Copy()

@@ -18,6 +18,12 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         public static readonly byte GASNOx_INDEX = 12;
 
         /// <summary>
+        /// Units of the NDIR CO and HC gases.
+        /// </summary>
+        public UNIT_GAS_ENUM UnitCOIR { get => _conf5.unit_coir; set => _conf5.unit_coir = value; }
+        public UNIT_GAS_ENUM UnitHCIR { get => _conf5.unit_hcir; set => _conf5.unit_hcir = value; }
+
+        /// <summary>
         /// Engine efficiency for the g/bhp-hr unit, thousandths on the device.
         /// </summary>
         public override decimal EngineEfficiency

@@ -3,7 +3,7 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.Utils;
 using System;
-using static AASW08_Lib.Core.K2.Data.Communication.K2LibProtocol;
+using static AASW08_Lib.Core.K2.K2LibProtocol;
 using static AASW08_Lib.Core.Utils.LogUtils;
 using static System.DateTime;
 
