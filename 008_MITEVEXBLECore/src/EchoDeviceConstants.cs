@@ -78,7 +78,9 @@ namespace MITEVEX.BLE.Core
     /// </summary>
     public enum e_BLEStatus
     {
-        PowerOff = 0, Idle, Scanning, Connecting, Connected, Error
+        PowerOff = 0, Idle, Scanning, Connecting, Connected, Error,
+        // names of the older W10 managers; Service (TIO ready for data) is the connected state
+        IDDLE = Idle, SCANNING = Scanning, CONNECTING = Connecting, CONNECTED = Connected, Service = Connected, ERROR = Error
     }
     /// <summary>
     /// Module type connected
@@ -92,7 +94,11 @@ namespace MITEVEX.BLE.Core
         ESP32_Chemist = 4,              // ESP32 - reserved for future Chemist
         ESP32_J1 = 5,                   // J1 analyzer 
         ESP32_Gas = 6,                  // Gas analyzer      
-        ESP32_Printer = 7               // Printer
+        ESP32_Printer = 7,              // Printer
+        // names of the older W10 managers
+        UNSUPPORTED = Unknown, TerminalIO = BlueModS50, BM77 = BlueModSR,
+        BM78 = 8,                       // module with upstream and downstream characteristics
+        Standard = 9                    // TIO service without MTU characteristics
     }
     /// <summary>
     /// Error state
@@ -107,6 +113,8 @@ namespace MITEVEX.BLE.Core
         Read_op, // error during reading
         BondDevice, //failed to use device bondmanager
         MissingCharacteristic, // failed to get characteristic
+        // names of the older W10 managers
+        NO_ERROR = None, ScanError = Scan, ConnectError = Connect,
     }
     /// <summary>
     /// enable TIO to enter command mode due to special character on DTX exchange
@@ -116,7 +124,9 @@ namespace MITEVEX.BLE.Core
         Disabled = 0,
         Enabled_DTX = 1 << 0,
         Received_MTX = 1 << 1,
-        Received_CTX = 1 << 2
+        Received_CTX = 1 << 2,
+        // names of the older W10 managers
+        DataNotification = Enabled_DTX, MtuNotification = Received_MTX, CreditsNotification = Received_CTX
     }
     /// <summary>
     /// Signal Strength approximation on a BLE connection used for advertisement

@@ -12,6 +12,7 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Devices.Enumeration;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using MITEVEX.BLE.Core.Utility;
+using Constants = MITEVEX.BLE.Core.Utility.Constants;
 
 namespace MITEVEX.BLE.W10
 {
@@ -290,9 +291,9 @@ namespace MITEVEX.BLE.W10
         public Action<e_BLEStatus> StatusChanged { get => _OnStatusChanged; set => _OnStatusChanged = value; }
 
         Action<byte[]> _DataReceived;
-        public Action<byte[]> DataReceived { get => _DataReceived; set => _DataReceived = value; }
+        public Action<byte[]> ReceivedData { get => _DataReceived; set => _DataReceived = value; }
 
-        public async Task<int> WriteData(byte[] data)
+        public async Task<int> WriteData(byte[] data, int timeout = 500)
         {
             try
             {
@@ -378,7 +379,7 @@ namespace MITEVEX.BLE.W10
         protected virtual async Task<bool> ConnectStart(DeviceInformation device)
         {
             var isCached = _CachedDevice != null;
-            if (isCached == false) _DevicesCache.Add(device.Id, new DeviceCache(device));
+            if (isCached == false) _DevicesCache.Add(device.Id, new DeviceCache(device) { DataReceivedCD = DataReceivedW10 });
             
             LogDebug("\n Devs=" + _DevicesCache.Count.ToString()
                 
@@ -613,7 +614,7 @@ namespace MITEVEX.BLE.W10
 
                 LogData(LogMess.BTSerial_Data + sender?.ToString(), data);
 
-                DataReceived?.Invoke(data);
+                ReceivedData?.Invoke(data);
             }
             catch (Exception ex)
             {

@@ -6,8 +6,7 @@ using MITEVEX.BLE.Core;
 using MITEVEX.BLE.Core.Utility;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Devices.Enumeration;
-using e_BLEModule = MITEVEX.BLE.Core.Utility.e_BLEModule;
-using e_BLEStatus = MITEVEX.BLE.Core.Utility.e_BLEStatus;
+using Constants = MITEVEX.BLE.Core.Utility.Constants;
 
 namespace MITEVEX.BLE.W10
 {
@@ -119,7 +118,7 @@ namespace MITEVEX.BLE.W10
             #region Save Created BleDevice
             var exists = _CachedTIODevice != null;
             if (!exists)
-                _DevicesCache.Add(device.Id, new TIODeviceCache(device));
+                _DevicesCache.Add(device.Id, new TIODeviceCache(device) { DataReceivedCD = DataReceivedW10 });
 
             LogDebug($"Device.Count: {_DevicesCache.Count}, exist: {exists}, " +
                      $"IsEnabled: {device.IsEnabled},Kind: {device.Kind}," +
@@ -448,7 +447,7 @@ namespace MITEVEX.BLE.W10
         protected override void LogDebug(string message, [CallerMemberName]string caller = "BW10_TIO_D") => MITEVEX.Utility.Core.Logger.D($"{caller} Status: {Status.ToString()} => " + message);
         protected override void LogWarning(string message, [CallerMemberName]string caller = "BW10_TIO_W") => MITEVEX.Utility.Core.Logger.W($"{caller} Status: {Status.ToString()} << " + message);
         protected override void LogError(string message, Exception ex = null, [CallerMemberName]string caller = "BW10_TIO_E") => MITEVEX.Utility.Core.Logger.E($"{caller} Status: {Status.ToString()} <= " + message, ex);
-        protected override void LogDataSample(string message, byte[] data, [CallerMemberName]string caller = "BW10_TIO_D") => MITEVEX.Utility.Core.Logger.DS($"{caller} Status: {Status.ToString()} -> " + message, data);
+        protected override void LogData(string message, byte[] data, [CallerMemberName]string caller = "BW10_TIO_D") => MITEVEX.Utility.Core.Logger.DS($"{caller} Status: {Status.ToString()} -> " + message, data);
         #endregion
     }
 }

@@ -22,6 +22,10 @@ namespace MITEVEX.BLE.W10
         public GattCharacteristicsResult ChDtx { get => _ChDtx; set => _ChDtx = value; }
         GattCharacteristicsResult _ChDrx;
         public GattCharacteristicsResult ChDrx { get => _ChDrx; set => _ChDrx = value; }
+        /// <summary>
+        /// Handler of the data characteristic's notifications: the manager that made this cache.
+        /// </summary>
+        public Windows.Foundation.TypedEventHandler<GattCharacteristic, GattValueChangedEventArgs> DataReceivedCD { get; set; }
 
         public virtual string Dispose()
         {
