@@ -18,19 +18,18 @@ namespace MITEVEX.Utility.Core
 
 		// LOG ---------------------------------------------------------------------------------
 		/// <summary>
-		/// Hex dump of a frame: "LLL " (the length, when <paramref name="length"/>) then the bytes as
-		/// upper-case hex; with <paramref name="cut"/> only the first bytes are shown, followed by "..".
+		/// Hex dump of a frame: its length in three digits and a space, then the bytes in hex
+		/// (upper case unless <paramref name="upper"/> is false); with <paramref name="cut"/> only the
+		/// first bytes are shown, followed by "..".
 		/// </summary>
-		public static string Stringify(byte[] raw, int? cut = null, bool length = true)
+		public static string Stringify(byte[] raw, int? cut = null, bool upper = true)
 		{
 			if (raw == null)
 				return "null";
 			var shown = cut.HasValue && cut.Value < raw.Length ? raw.Take(cut.Value).ToArray() : raw;
-			var sb = new StringBuilder();
-			if (length)
-				sb.Append(raw.Length.ToString("D3")).Append(' ');
+			var sb = new StringBuilder(raw.Length.ToString("D3")).Append(' ');
 			foreach (var b in shown)
-				sb.Append(b.ToString("X2"));
+				sb.Append(b.ToString(upper ? "X2" : "x2"));
 			if (shown.Length < raw.Length)
 				sb.Append("..");
 			return sb.ToString();
