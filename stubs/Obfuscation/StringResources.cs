@@ -9,3 +9,12 @@ public static class StringResources
 {
     public static string LookupString(string key, int id) => string.Empty;
 }
+
+/// <summary>
+/// Stand-in for the extension that turns the hidden credential arrays (ulong[]) into text:
+/// nothing is decoded, the text is empty.
+/// </summary>
+public static class HiddenStrings
+{
+    public static string Log(this ulong[] hidden) => string.Empty;
+}
