@@ -2,16 +2,13 @@ using ApiService.Models;
 using ApiService.Services;
 using ApiService.Utility;
 using Newtonsoft.Json;
-using SW.HttpProxy;
-using SW.Logger;
-using SW.OpenApi;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         #region ThermoStatus
         public async Task<ApiGatewayList> GetThermoStatusListAsync(string provider, string userToken)

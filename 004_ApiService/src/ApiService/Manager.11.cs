@@ -6,7 +6,7 @@ using ApiService.Utility;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         #region History
 

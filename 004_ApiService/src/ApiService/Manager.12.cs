@@ -8,11 +8,11 @@ using System.Threading.Tasks;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         
                 #region REFRESH TOKEN
-        public async  Task<ApiAnalyzerStatistics> PostAnalyzerStatistics(string jwt, string id_token, ApiAnalyzerStatistics ApiPsz)
+        public async Task<ApiAnalyzerStatistics> UploadStatsAsyncV2(ApiAnalyzerStatistics ApiPsz, string jwt, string id_token)
         {
             string token;
             // An invalid or expired jwt is renewed with id_token before the request is sent.
@@ -32,11 +32,11 @@ namespace ApiService
             var apiDeviceResponse = await hi.PostAsync<ApiAnalyzerStatistics>(fixEndpoint, ApiPsz,token);
 
             // Reference comparison on strings in C# is value equality, so this is true only when a
-            // refresh produced a different token; the caller stores valid_token in that case.
+            // refresh produced a different token; the caller stores IdToken in that case.
             if (token != jwt)
             {
                 
-                apiDeviceResponse.valid_token = token;
+                apiDeviceResponse.IdToken = token;
                 
             }
             

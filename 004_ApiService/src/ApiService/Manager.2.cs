@@ -8,18 +8,13 @@ using Newtonsoft.Json;
 using ApiService.Models;
 using MITEVEX.Utility.Core;
 using ApiService.Utility;
-using ApiService.Properties;
 using System.Threading.Tasks;
-using MITEVEX.Utility.Core.Responsibilities;
 using ApiService.Services;
-using static ApiService.Services.ApiIot.v1.DeviceManageV1;
-using App.Entities;
-using static ApiService.Services.ApiIot.v2.DeviceManageV2;
 using Microsoft.Extensions.Logging;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         /// <summary>
         /// Dispatches on the gateway subtype: isPost true edits the gateway, false deletes it.

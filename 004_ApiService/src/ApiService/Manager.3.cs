@@ -4,15 +4,11 @@ using JWT;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using MITEVEX.Lang.JSON;
-using MITEVEX.Lang.Strings;
-using MITEVEX.Utility;
-using MITEVEX.Utility.Exceptions;
 using System.Threading.Tasks;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         /// <summary>
         /// share Melnonex iot device

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         #region API IoT Interface V1
 
@@ -18,7 +18,7 @@ namespace ApiService
         /// Uses the caller's token when it is still a valid JWT and otherwise refreshes it with the
         /// api key first, so the update never goes out with an expired token.
         /// </summary>
-        async Task<ApiAccount> IApiIotV1.UserUpdateAsync(string idToken, string apiKey, ApiAccount userData)
+        public async Task<ApiAccount> UserUpdateAsync(string idToken, string apiKey, ApiAccount userData)
         {
             string refreshToken;
             if (JwtUtility.Instance.JwtIsValid(idToken))
@@ -36,7 +36,7 @@ namespace ApiService
             return ret;
         }
 
-        async Task<ApiAccount> IApiIotV1.UserDeleteAsync(string idToken, string apiKey, bool isGalreliaApi)
+        public async Task<ApiAccount> UserDeleteAsync(string idToken, string apiKey, bool isGalreliaApi)
         {
             string refreshToken;
             if (JwtUtility.Instance.JwtIsValid(idToken))
@@ -58,7 +58,7 @@ namespace ApiService
         /// V1 recovery always uses the Galrelia customer and passes false, so the request goes to
         /// API_ROOT. V2 passes true and goes to API_ROOT_GALRELIA.
         /// </summary>
-        async Task<ApiAccount> IApiIotV1.UserPwdRecoveryAsync(ApiAccount user)
+        public async Task<ApiAccount> UserPwdRecoveryAsync(ApiAccount user)
         {
             var ret = await VerifyUserWithPwdAsync(CustomersConstants.Galrelia, false, user);
             return ret;
@@ -75,7 +75,7 @@ namespace ApiService
             UriBuilder uri = new UriBuilder(ApiConstants.API_ROOT_GALRELIA);
             uri.Path = ApiConstants.API_USER_EXCHANGE_TOKEN(ApiConstants.API_V1);
 
-            ret = await http.PostAsync<string, FireAccount>(uri.ToString(), new FireAccount()
+            ret = await hi.PostAsync<string, FireAccount>(uri.ToString(), new FireAccount()
             {
                 refreshToken = token
             }, apiKey, true, false);
@@ -92,7 +92,7 @@ namespace ApiService
 
             // Sent without an id token or api key, because the user recovering a password is not
             // logged in.
-            ret = await http.PostAsync<ApiAccount>(uri.ToString(), user, "", true, false);
+            ret = await hi.PostAsync<ApiAccount>(uri.ToString(), user, "", true, false);
 
             return ret;
         }
@@ -115,7 +115,7 @@ namespace ApiService
             UriBuilder uri = new UriBuilder(ApiConstants.API_ROOT_GALRELIA);
             uri.Path = ApiConstants.API_USER_SET_FCM_TOKEN(ApiConstants.API_V1);
 
-            var response = await http.PostAsync<PhoneInfo>(uri.ToString(), phone, refreshToken, true, false);
+            var response = await hi.PostAsync<PhoneInfo>(uri.ToString(), phone, refreshToken, true, false);
             // As with the user calls, the token that was used is returned so the caller can store
             // a refreshed one.
             response.IdToken = refreshToken;
@@ -139,7 +139,7 @@ namespace ApiService
             UriBuilder uri = new UriBuilder(baseUri);
             uri.Path = ApiConstants.API_THERMO_LIST(ApiConstants.API_V1);
 
-            ret = await http.GetAsync<ApiGatewayList>(uri.ToString(), token, true, false);
+            ret = await hi.GetAsync<ApiGatewayList>(uri.ToString(), token, true, false);
 
             return ret;
         }
@@ -165,9 +165,22 @@ namespace ApiService
             }
             uri.Path = ApiConstants.API_USER_EDIT(ApiConstants.API_V1);
 
-            ret = await http.PostAsync<ApiAccount>(uri.ToString(), user, userToken, true, false);
+            ret = await hi.PostAsync<ApiAccount>(uri.ToString(), user, userToken, true, false);
 
             return ret;
+        }
+
+        /// <summary>
+        /// Deletes the signed-in user; like the edit, the Galrelia root authenticates with the id
+        /// token and the other root with the uid.
+        /// </summary>
+        private async Task<ApiAccount> DeleteUserAsync(bool isGalreliaApi, bool toApiException, string uid, string idToken)
+        {
+            UriBuilder uri = new UriBuilder(isGalreliaApi ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT);
+            string userToken = isGalreliaApi ? idToken : uid;
+            uri.Path = ApiConstants.API_USER_DELETE(ApiConstants.API_V1);
+
+            return await hi.PostAsync<ApiAccount>(uri.ToString(), new ApiAccount() { localid = uid }, userToken, toApiException, false);
         }
         #endregion
         #endregion
@@ -180,13 +193,13 @@ namespace ApiService
         #region API IoT Interface V2
 
         #region API IoT Interface V2 - "Users"
-        async Task<ApiAccount> IApiIotV2.UserUpdateAsync(string uid, ApiAccount userData)
+        public async Task<ApiAccount> UserUpdateAsync(string uid, ApiAccount userData)
         {
             var ret = await PutUserUpdateAsync(false, userData, uid, null);
             return ret;
         }
 
-        async Task<ApiAccount> IApiIotV2.UserPwdRecoveryAsync(string customer, ApiAccount user)
+        public async Task<ApiAccount> UserPwdRecoveryAsync(string customer, ApiAccount user)
         {
             var ret = await VerifyUserWithPwdAsync(customer, true, user);
             return ret;
@@ -194,7 +207,7 @@ namespace ApiService
         #endregion
 
         #region API IoT Interface V2 - "Gateways"
-        async Task<ApiGatewayList> IApiIotV2.GetThermoGatewaysAsync(string idToken)
+        public async Task<ApiGatewayList> GetThermoGatewaysAsync(string idToken)
         {
             var ret = await GetThermoGatewaysAsync(false, idToken, null);
             return ret;

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         #region 魔方抓取
         /// <summary>
@@ -20,7 +20,7 @@ namespace ApiService
             var token = JwtUtility.Instance.JwtIsValid(galreliaSession, null)
                 ? galreliaSession
                 : await RefreshTokenAsyncV1(refreshToken, galreliaSession);
-            var response = await f(true, null, token);
+            var response = await GetThermoGatewaysAsync(true, null, token);
             response.IdToken = token;
             return response;
         }

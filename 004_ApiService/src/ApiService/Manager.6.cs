@@ -2,7 +2,7 @@ using System;
 
 namespace ApiService
 { 	
-	public partial class Manager : ApiService.Services.IApiIotV1, ApiService.Services.IApiIotV2
+	public partial class Manager
 	{
 		private async System.Threading.Tasks.Task<Models.ApiGateway> Delete(bool isGalreliaAccount, Models.ApiGateway apiGateway, string idToken, string accessTokenGalreliaOrVelrevex) /* GLOBAL */
 		{

@@ -9,14 +9,13 @@ using MITEVEX.Utility.Core;
 using Newtonsoft.Json;
 using ApiService.Utility;
 using ApiService.Models;
-using ApiService.Models.Containers;
 using System.Net.Http;
 
 using ApiService.Services;
 
 namespace ApiService
 {
-	public partial class Manager : IApiIotV1, IApiIotV2
+	public partial class Manager
 	{
 		public async Task<ApiGatewayHistoryStatus> GetHistory(string ProductId, byte devid, byte period, string jwt = null)
 		{

@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         public static async Task<bool> SetOnOffAsync(bool on, e_DevId devId, byte address, string macAddress, string token)
         {

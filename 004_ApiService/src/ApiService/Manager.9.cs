@@ -1,19 +1,16 @@
 using ApiService.Models;
-using ApiService.Native;
 using ApiService.Services;
 using ApiService.Utility;
-using SW.Core.Utility;
 using MITEVEX.Lang.Core;
 using System;
 using System.IO;
 using System.Threading.Tasks;
 using ApiService.Customers;
-using SW.Services.Core.External.Time;
 using Microsoft.Extensions.Logging;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         #region #V2, #ANA, #THERMO
 
@@ -54,7 +51,7 @@ namespace ApiService
             {
                 Path = ApiConstants.API_USER_CREATE(
                     apiVersion: ApiConstants.API_V2,
-                    key: appKey
+                    customer: appKey
                     )
 
             }.ToString();
@@ -82,24 +79,24 @@ namespace ApiService
             {
                 resource.Path = ApiConstants.API_USER_LOGIN_THERMO(
                 apiVersion: ApiConstants.API_V2,
-                key: key);
+                customer: key);
             }
             return await hi.PostAsync<ApiAccount>(
                 resource.ToString(),
-                bodyContent: login);
+                data: login);
         }
 
         public async Task<ApiAccount> LoginAnonymousAsync(string key, ApiAccount login = null)
         {
             // false selects the anonymous login and uses the caller's key; login may be null.
-            return await r(key, false, login);
+            return await LoginAsync(key, false, false, login);
         }
 
         public async Task<ApiAccount> LoginV2ShoulderAsync(ApiAccount login)
         {
             // The social login always uses the Galrelia customer key, whatever product the caller
             // is.
-            return await r(CustomersConstants.Galrelia, true, login);
+            return await LoginAsync(CustomersConstants.Galrelia, true, false, login);
         }
 
         public async Task<ApiAccount> AccountLoadV1ShoulderAsync(ApiAccount account, bool isAna, bool useUserFire, string key, string refreshToken = null)
@@ -131,8 +128,8 @@ namespace ApiService
             // account and useUserFire are not used when building this request; the profile is
             // selected only by the bearer token and the isAna route.
             var result = await hi.GetAsync<ApiAccount>(
-                url: resource.ToString(),
-                authBearer: idToken);
+                uri: resource.ToString(),
+                token: idToken);
 
             // The token is set on the deserialized result, so a null response body fails here with
             // a NullReferenceException rather than returning null.
@@ -162,10 +159,10 @@ namespace ApiService
 
             // resource is already a string, so the extra ToString returns it unchanged.
             var result = await hi.PostAsync<ApiAccount>(
-                url: resource.ToString(),
-                bodyContent: account,
+                uri: resource.ToString(),
+                data: account,
 
-                authBearer: idToken
+                token: idToken
                 );
 
             result.idToken = idToken;
@@ -180,7 +177,7 @@ namespace ApiService
             {
                 Path = ApiConstants.API_USER_PWD_RECOVERY(
                     apiVersion: ApiConstants.API_V2,
-                    key: key
+                    customer: key
                     )
 
             }.ToString();
@@ -208,7 +205,7 @@ namespace ApiService
 
             }.ToString();
 
-            var result = await hi.PostAsync<PhoneInfo>(resource, info, authBearer: idToken);
+            var result = await hi.PostAsync<PhoneInfo>(resource, info, token: idToken);
 
             result.IdToken = idToken;
 

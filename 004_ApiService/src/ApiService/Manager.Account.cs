@@ -1,20 +1,9 @@
-using ApiService.Exceptions;
-using ApiService.Logger;
 using ApiService.Models;
 using ApiService.Utility;
-using ApiService.Utility.Exceptions.Impl;
-using ApiService.Validators;
-using ApiService.Utility.Exceptions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ApiService.Interface;
-using User.Models;
-using ApiService.Notify;
-using ApiService.Translator;
-using ApiService.Logger.Impl;
 using System.IO;
-using ApiService.Utility.Exceptions.Attributes;
 
 namespace ApiService
 {
@@ -33,7 +22,7 @@ namespace ApiService
             string url = builder.ToString();
 
             //Do request:
-            return await _httpClient.PostAsync<ApiAccount>(url, account, "", true, false);
+            return await hi.PostAsync<ApiAccount>(url, account, "", true, false);
         }
         private async Task<ApiAccount> LoginAsync(string customerName, bool galrelia, bool ana, ApiAccount account)
         {
@@ -53,7 +42,7 @@ namespace ApiService
             string url = builder.ToString();
 
             // Request server:
-            return await _httpClient.PostAsync<ApiAccount>(url, account, "", true, false);
+            return await hi.PostAsync<ApiAccount>(url, account, "", true, false);
         }
 
         /*
@@ -90,7 +79,7 @@ namespace ApiService
 
             var url = builder.ToString();
 
-            return await _httpClient.GetAsync<ApiAccount>(url, id, true, false);
+            return await hi.GetAsync<ApiAccount>(url, id, true, false);
             #endregion
         }
 

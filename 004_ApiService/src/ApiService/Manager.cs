@@ -1,10 +1,11 @@
 using System.Threading.Tasks;
 using ApiService.Models;
 using ApiService.Services;
+using ApiService.Utility;
 
 namespace ApiService
 {
-    public partial class Manager : IApiIotV1, IApiIotV2
+    public partial class Manager
     {
         private static Manager hh;
 
@@ -60,14 +61,14 @@ namespace ApiService
             // Query arguments come in name, value pairs, here the KEY name followed by the key.
             string url = this.hi.AppendOptionalQuery(ApiConstants.CreateAccountUrl(),
                 ApiConstants.KEY, key);
-            return this.hi.PostAsync<ApiAccount>(url: url, content: account);
+            return this.hi.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> CreateGalreliaAccountAsyncV1(string customer, ApiAccount account, string key)
         {
             string url = this.hi.AppendOptionalQuery(ApiConstants.CreateGalreliaAccountUrl(customer, ProjectId),
                 ApiConstants.KEY, key);
-            return this.hi.PostAsync<ApiAccount>(url: url, content: account);
+            return this.hi.PostAsync<ApiAccount>(url, account);
         }
         #endregion
 
@@ -78,7 +79,7 @@ namespace ApiService
 
             // Only this login sends the Melnonex client key and secret; the other logins rely on
             // the provider's defaults.
-            return hi.PostAsync<ApiAccount>(url: url, content: account,
+            return hi.PostAsync<ApiAccount>(url, account,
                 clientKey: ApiConstants.MELNONEX_CLIENT_KEY, clientSecret: ApiConstants.MELNONEX_SECRET_KEY);
         }
 
@@ -86,21 +87,21 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexAnalyzersLoginUrl(ProjectId));
 
-            return hi.PostAsync<ApiAccount>(url: url, content: account);
+            return hi.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> LoginGalreliaIotAsyncV1(string customer, ApiAccount account)
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaLoginUrl(customer));
 
-            return hi.PostAsync<ApiAccount>(url: url, content: account);
+            return hi.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> LoginGalreliaAnalyzersAsyncV1(ApiAccount account)
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaAnalyzersLoginUrl());
 
-            return hi.PostAsync<ApiAccount>(url: url, content: account);
+            return hi.PostAsync<ApiAccount>(url, account);
         }
         #endregion
 
@@ -113,7 +114,7 @@ namespace ApiService
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexLoadUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
 
-            return hi.GetAsync<ApiAccount>(url: url);
+            return hi.GetAsync<ApiAccount>(url);
         }
 
         public Task<ApiAccount> LoadGalreliaAccountAsyncV1(bool analyzers, string idToken, string refreshToken)
@@ -123,7 +124,7 @@ namespace ApiService
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaLoadUrl(analyzers, ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
 
-            return hi.GetAsync<ApiAccount>(url: url);
+            return hi.GetAsync<ApiAccount>(url);
         }
 
         /// <summary>
@@ -133,7 +134,7 @@ namespace ApiService
         /// </summary>
         Task<ApiAccount> LoadGatewayAccountAsyncV1(bool r, ApiAccount s, string t = null, string u = null)
         {
-            if (s.Server == ServerType.GALRELIA)
+            if (s.Server == e_UserServer.GalreliaIot)
                 return LoadGalreliaAccountAsyncV1(r, idToken: t, refreshToken: u);
 
             return LoadMelnonexAccountAsyncV1(iToken: t);
@@ -148,14 +149,14 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexEditUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.PutAsync<ApiAccount>(url: url, content: account);
+            return hi.PutAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> EditGalreliaAccountAsyncV1(ApiAccount account, string idToken, string refreshToken)
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaEditUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.PutAsync<ApiAccount>(url: url, content: account);
+            return hi.PutAsync<ApiAccount>(url, account);
         }
         #endregion
 
@@ -164,14 +165,14 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexRecoverPasswordUrl(ProjectId));
 
-            return hi.PostAsync<ApiAccount>(url: url, content: account);
+            return hi.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> RecoverGalreliaPasswordAsyncV1(string customer, ApiAccount account)
         {
             // The URL is used exactly as built, with no query string appended.
             var uri = ApiConstants.GetGalreliaRecoverPasswordUrl(customer);
-            return hi.PostAsync<ApiAccount>(url: uri, content: account);
+            return hi.PostAsync<ApiAccount>(uri, account);
         }
         #endregion
 
@@ -183,7 +184,7 @@ namespace ApiService
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaRefreshTokenUrl(),
                 ApiConstants.REFRESH_TOKEN, refreshToken, "expiredTokenId", expiredTokenId);
 
-            return hi.GetAsync<string>(url: url);
+            return hi.GetAsync<string>(url);
         }
         #endregion
         #endregion
@@ -197,7 +198,7 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaSetFcmUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.PutAsync<PhoneInfo>(url: url, content: account);
+            return hi.PutAsync<PhoneInfo>(url, account);
         }
         #endregion
         #endregion
@@ -219,14 +220,14 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexGatewayListUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.GetAsync<ApiGatewayList>(url: url);
+            return hi.GetAsync<ApiGatewayList>(url);
         }
 
         public Task<ApiGatewayList> GetGalreliaIotDeviceListAsyncV1(string idToken, string refreshToken)
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaGatewayListUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.GetAsync<ApiGatewayList>(url: url);
+            return hi.GetAsync<ApiGatewayList>(url);
         }
         #endregion
 
@@ -246,14 +247,14 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexCreateGatewayUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.PostAsync<ApiGateway>(url: url, content: gateway);
+            return hi.PostAsync<ApiGateway>(url, gateway);
         }
 
         public Task<ApiGateway> CreateGalreliaGatewayAsyncV1(ApiGateway gateway, string idToken, string refreshToken)
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaCreateGatewayUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.PostAsync<ApiGateway>(url: url, content: gateway);
+            return hi.PostAsync<ApiGateway>(url, gateway);
         }
         #endregion
 
@@ -276,7 +277,14 @@ namespace ApiService
         {
             string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexGatewayUrl(ProjectId, macAddress, type, number),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.GetAsync<ApiGateway>(url: url);
+            return hi.GetAsync<ApiGateway>(url);
+        }
+
+        public Task<ApiGateway> GetGalreliaIotDeviceAsyncV1(string macAddress, byte type, byte number, string idToken, string refreshToken)
+        {
+            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaGatewayUrl(ProjectId, macAddress, type, number),
+                ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
+            return hi.GetAsync<ApiGateway>(url);
         }
         #endregion
         #endregion

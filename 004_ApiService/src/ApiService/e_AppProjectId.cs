@@ -4,6 +4,7 @@ namespace ApiService
     {
         NONE = 0,
         GALRELIA_SMART = 1,
-        GALRELIA_SMART_ANALYSIS = 2
+        GALRELIA_SMART_ANALYSIS = 2,
+        SYBENO = 3
     }
 }

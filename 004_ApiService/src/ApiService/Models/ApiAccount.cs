@@ -50,7 +50,7 @@ namespace ApiService.Models
 
         public bool IsAnalyzersAccount()
         {
-            return type == (int)e_AccountType.AnalyzersAccount;
+            return type == (int)e_UserType.ANALYZER;
         }
 
         public string company_name { get => _company_name; set => _company_name = value; }
@@ -66,12 +66,18 @@ namespace ApiService.Models
         public string settings { get => _settings; set => _settings = value; }
         public string key { get => _key; set => _key = value; }
         public string localid { get => _localid; set => _localid = value; }
+        /// <summary>
+        /// Backend the account belongs to; kept on this side only.
+        /// </summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        [Newtonsoft.Json.JsonIgnore]
+        public e_UserServer Server { get; set; }
 
         #endregion
 
         #region Public methods
 
-        public string keygen(string audience)
+        public string keygen(string audience = "")
         {
             return ApiUtility.GenerateAccountKey(this.email, this.password, this.name, audience);
         }
@@ -120,6 +126,16 @@ namespace ApiService.Models
             byte[] setts = this.SettingsPull();
             setts[0] &= (byte)~(byte)(integration);
             this.SettingsPush(setts);
+        }
+
+        public bool AcceptanceIsActive(e_Acceptance acceptance)
+        {
+            return (this.acceptances & (int)acceptance) == (int)acceptance;
+        }
+
+        public void AcceptanceUp(e_Acceptance acceptance)
+        {
+            this.acceptances |= (int)acceptance;
         }
 
         #endregion

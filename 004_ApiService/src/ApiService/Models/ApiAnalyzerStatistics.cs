@@ -22,7 +22,7 @@ namespace ApiService.Models
         public string result { get => _result; set => _result = value; }
         [JsonIgnore]
         [Newtonsoft.Json.JsonIgnore]
-        public string valid_token { get => _valid_token; internal set => _valid_token = value; }
+        public string IdToken { get => _valid_token; internal set => _valid_token = value; }
 
         #endregion
     }

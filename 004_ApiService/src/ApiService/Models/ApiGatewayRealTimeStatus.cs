@@ -1,6 +1,6 @@
 using ApiService.estensions;
 using ApiService.Utility;
-using DataStructs;
+using static ApiService.Models.DataStructs;
 using MITEVEX.Utility.Core;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace ApiService.Models
     ///<summary>
     ///'FireCM token'
     ///</summary>
-    public class FireCMToken
+    public class PhoneInfo
     {
         #region 'Private fields declaration'
 

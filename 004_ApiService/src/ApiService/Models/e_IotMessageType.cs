@@ -1,5 +1,5 @@
 using ApiService.Models;
-using ApiService.Models.DataStructs;
+using static ApiService.Models.DataStructs;
 
 namespace ApiService.Models
 {

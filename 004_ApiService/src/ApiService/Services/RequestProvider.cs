@@ -17,13 +17,13 @@ namespace ApiService.Services
     {
         Stopwatch sw = new Stopwatch();
 
-        public async Task<TResult> PostAsync<TResult>(string uri, TResult data, string token = "", bool toApiException = true, bool log = false)
+        public async Task<TResult> PostAsync<TResult>(string uri, TResult data, string token = "", bool toApiException = true, bool log = false, string clientKey = null, string clientSecret = null)
         {
             try
             {
                 sw.Restart();
                 string responseDump = "";
-                using (HttpClient httpClient = CreateHttpClient(token))
+                using (HttpClient httpClient = CreateHttpClient(token, clientKey, clientSecret))
                 {
                     HttpContent content = new StringContent(data is string ? data as string : MITEVEX.Utility.Core.Utility.SerializeObject(data));
                     if (data is string) content.Headers.ContentType = new MediaTypeHeaderValue("text/xml");
@@ -189,13 +189,69 @@ namespace ApiService.Services
             }
         }
 
-        HttpClient CreateHttpClient(string token = "")
+        public async Task<TResult> PutAsync<TResult>(string url, TResult content, string token = "", bool toApiException = true, bool log = false)
+        {
+            try
+            {
+                sw.Restart();
+                string responseDump = "";
+                using (HttpClient httpClient = CreateHttpClient(token))
+                {
+                    HttpContent body = new StringContent(MITEVEX.Utility.Core.Utility.SerializeObject(content));
+                    body.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+
+                    var response = await httpClient.PutAsync(url, body);
+
+                    responseDump = await response.Content.ReadAsStringAsync();
+
+                    if (log) Log(responseDump, content, "PUT");
+
+                    if (!response.IsSuccessStatusCode && toApiException)
+                    {
+                        if (SessionException.ToThrowSessionException(response.StatusCode, responseDump))
+                            throw new SessionException(response.StatusCode, responseDump);
+                        else
+                            throw new ApiException(response.StatusCode, responseDump);
+                    }
+                }
+                return MITEVEX.Utility.Core.Utility.DeserializeObject<TResult>(responseDump);
+            }
+            catch (SessionException)
+            {
+                throw;
+            }
+            catch (ApiException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                throw new ApiException(HttpStatusCode.RequestTimeout, ex.Message);
+            }
+        }
+
+        public string AppendOptionalQuery(string url, params string[] nameValuePairs)
+        {
+            UriBuilder builder = new UriBuilder(url);
+            for (int i = 0; i + 1 < nameValuePairs.Length; i += 2)
+            {
+                if (string.IsNullOrEmpty(nameValuePairs[i + 1]))
+                    continue;
+                ApiUtility.BuildQuery(builder, nameValuePairs[i] + "=" + Uri.EscapeDataString(nameValuePairs[i + 1]));
+            }
+            return builder.ToString();
+        }
+
+        HttpClient CreateHttpClient(string token = "", string clientKey = null, string clientSecret = null)
         {
             var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             if (!string.IsNullOrEmpty(token))
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            else if (!string.IsNullOrEmpty(clientKey))
+                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic",
+                    Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(clientKey + ":" + clientSecret)));
 
             return httpClient;
         }

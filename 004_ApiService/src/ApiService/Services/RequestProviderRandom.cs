@@ -9,7 +9,6 @@ using static ApiService.Models.DataStructs;
 using ApiService.Utility;
 using ApiService.estensions;
 
-using MITEVEX.Utility;
 using MITEVEX.Utility.Core;
 using Microsoft.Extensions.Logging;
 

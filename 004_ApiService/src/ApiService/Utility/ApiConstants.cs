@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace ApiService.Utility
@@ -9,15 +10,17 @@ namespace ApiService.Utility
         internal const ushort VALUE_DIVISOR_2                     = 32;
         internal const ushort VALUE_DIVISOR_3                     = 64;
 
+        // The environment variable APISERVICE_API_ROOT points the backend roots at another host
+        // (e.g. the sign-in stand-in on 127.0.0.1); both roots are settable at run time as well.
         public static readonly string API_ROOT_GALRELIA_OFFICIAL   = "https://backend.example";
-        public static string API_ROOT_GALRELIA = "https://backend.example";
+        public static string API_ROOT_GALRELIA = Environment.GetEnvironmentVariable("APISERVICE_API_ROOT") ?? "https://backend.example";
 
         public static readonly uint FIRE_IDTOKEN_SAFE_MARGIN_TIME = 300; // Time interval during which the exchange takes place proactively (5 min)
 
         public static readonly string APP_PLATFORM_ANDROID        = "android";
         public static readonly string APP_PLATFORM_IOS            = "ios";
 
-        public static readonly string API_ROOT                    = "https://backend.example";
+        public static string API_ROOT                             = Environment.GetEnvironmentVariable("APISERVICE_API_ROOT") ?? "https://backend.example";
         public static readonly string SR_HUB_PATH_GALRELIA         = "/hub";
                            
         public static readonly string API_V1                      = "v1/";
@@ -26,6 +29,18 @@ namespace ApiService.Utility
         public static readonly string API_RES_SUCCESS             = "Ok";
         public static readonly string API_RES_DELETED             = "Deleted";
         public static readonly string API_RES_ERROR               = "ERROR!";
+
+        // Query argument names
+        public static readonly string KEY                         = "key";
+        public static readonly string I_TOKEN                     = "iToken";
+        public static readonly string ID_TOKEN                    = "idToken";
+        public static readonly string REFRESH_TOKEN               = "refreshToken";
+        public static readonly string PAGE                        = "page=";
+        public static readonly string PAGE_SIZE                   = "pageSize=";
+
+        // Melnonex client credentials: not shipped
+        public static readonly string MELNONEX_CLIENT_KEY         = "";
+        public static readonly string MELNONEX_SECRET_KEY         = "";
 
         public static readonly string API_DEFAULT_TIMEZONE        = "Europe/Rome";
 
@@ -72,6 +87,10 @@ namespace ApiService.Utility
         public static readonly string EX_FIRE_INVALID_ID_TOKEN                 = "INVALID_ID_TOKEN"; // The user's credential is no longer valid. The user must sign in again.
         public static readonly string EX_FIRE_TOKEN_EXPIRED                    = "TOKEN_EXPIRED"; // The user's credential is no longer valid. The user must sign in again.
         public static readonly string EX_FIRE_CREDENTIAL_TOO_OLD_LOGIN_AGAIN   = "CREDENTIAL_TOO_OLD_LOGIN_AGAIN"; // The user's credential is no longer valid. The user must sign in again.
+
+        // Results of an account delete: done, or refused because the id token must be renewed first
+        public static readonly string DELETE_OK                                = API_RES_DELETED;
+        public static readonly string DELETE_TOKEN                             = EX_FIRE_TOKEN_EXPIRED;
                                                                                   
         public static readonly string ERR_INVITE_USER_NOT_VALID                = "USER_INVITE_NOT_VALID";
         public static readonly string ERR_INVITE_DEVICE_ALREADY_SHARED         = "DEVICE_ALREADY_SHARED";
@@ -79,7 +98,8 @@ namespace ApiService.Utility
         public static readonly string ERR_ACCEPT_DEVICE_ALREADY_SHARED         = "DEVICE_ALREADY_SHARED";
         public static readonly string ERR_ACCEPT_NOT_VALID                     = "NOT_VALID";
                                                                                   
-        public static readonly string API_PUBLIC_IP                            = "https://api.ipify.org";
+        // The environment variable APISERVICE_PUBLIC_IP points it at another host; the answer is read as JSON ({"ip":...}).
+        public static string API_PUBLIC_IP                                     = Environment.GetEnvironmentVariable("APISERVICE_PUBLIC_IP") ?? "https://api.ipify.org?format=json";
                                                                                   
         public static readonly Dictionary<string, string> TIMEZONES = new Dictionary<string, string>()
         {
@@ -156,6 +176,11 @@ namespace ApiService.Utility
         public static string API_USER_EDIT(string apiVersion)
         {
             return "/api/" + apiVersion + "user/edit";
+        }
+
+        public static string API_USER_DELETE(string apiVersion)
+        {
+            return "/api/" + apiVersion + "user/delete";
         }
 
         public static string API_USER_LOAD_THERMO(string apiVersion)
@@ -266,6 +291,40 @@ namespace ApiService.Utility
         public static string API_NOTIFICATION_ALARM(string apiVersion)
         {
             return "/api/" + apiVersion + "notifications/alarm";
+        }
+
+        // V1 request URLs: the Melnonex backend (API_ROOT) takes the project id as its customer,
+        // the Galrelia backend (API_ROOT_GALRELIA) the customer given.
+        static string Url(string root, string path)
+        {
+            return new UriBuilder(root) { Path = path }.ToString();
+        }
+
+        public static string CreateAccountUrl() { return Url(API_ROOT, API_USER_CREATE(API_V1, Manager.Instance.ProjectId)); }
+        public static string CreateGalreliaAccountUrl(string customer, string projectId) { return Url(API_ROOT_GALRELIA, API_USER_CREATE(API_V1, customer)); }
+        public static string GetMelnonexLoginUrl(string projectId) { return Url(API_ROOT, API_USER_LOGIN_THERMO(API_V1, projectId)); }
+        public static string GetMelnonexAnalyzersLoginUrl(string projectId) { return Url(API_ROOT, API_USER_LOGIN_ANA(API_V1)); }
+        public static string GetGalreliaLoginUrl(string customer) { return Url(API_ROOT_GALRELIA, API_USER_LOGIN_THERMO(API_V1, customer)); }
+        public static string GetGalreliaAnalyzersLoginUrl() { return Url(API_ROOT_GALRELIA, API_USER_LOGIN_ANA(API_V1)); }
+        public static string GetMelnonexLoadUrl(string projectId) { return Url(API_ROOT, API_USER_LOAD_THERMO(API_V1)); }
+        public static string GetGalreliaLoadUrl(bool analyzers, string projectId) { return Url(API_ROOT_GALRELIA, analyzers ? API_USER_LOAD_ANA(API_V1) : API_USER_LOAD_THERMO(API_V1)); }
+        public static string GetMelnonexEditUrl(string projectId) { return Url(API_ROOT, API_USER_EDIT(API_V1)); }
+        public static string GetGalreliaEditUrl(string projectId) { return Url(API_ROOT_GALRELIA, API_USER_EDIT(API_V1)); }
+        public static string GetMelnonexRecoverPasswordUrl(string projectId) { return Url(API_ROOT, API_USER_PWD_RECOVERY(API_V1, projectId)); }
+        public static string GetGalreliaRecoverPasswordUrl(string customer) { return Url(API_ROOT_GALRELIA, API_USER_PWD_RECOVERY(API_V1, customer)); }
+        public static string GetGalreliaRefreshTokenUrl() { return Url(API_ROOT_GALRELIA, API_USER_EXCHANGE_TOKEN(API_V1)); }
+        public static string GetGalreliaSetFcmUrl(string projectId) { return Url(API_ROOT_GALRELIA, API_USER_SET_FCM_TOKEN(API_V1)); }
+        public static string GetMelnonexGatewayListUrl(string projectId) { return Url(API_ROOT, API_THERMO_LIST(API_V1)); }
+        public static string GetGalreliaGatewayListUrl(string projectId) { return Url(API_ROOT_GALRELIA, API_THERMO_LIST(API_V1)); }
+        public static string GetMelnonexCreateGatewayUrl(string projectId) { return Url(API_ROOT, API_THERMO_ADD(API_V1)); }
+        public static string GetGalreliaCreateGatewayUrl(string projectId) { return Url(API_ROOT_GALRELIA, API_THERMO_ADD(API_V1)); }
+        public static string GetMelnonexGatewayUrl(string projectId, string macAddress, byte type, byte number) { return GatewayUrl(API_ROOT, macAddress, type, number); }
+        public static string GetGalreliaGatewayUrl(string projectId, string macAddress, byte type, byte number) { return GatewayUrl(API_ROOT_GALRELIA, macAddress, type, number); }
+
+        static string GatewayUrl(string root, string macAddress, byte type, byte number)
+        {
+            return ApiUtility.BuildQuery(ApiUtility.BuildQuery(new UriBuilder(root) { Path = API_THERMO_GET(API_V1) + macAddress },
+                nameof(type) + "=" + type), nameof(number) + "=" + number).ToString();
         }
     }
 }

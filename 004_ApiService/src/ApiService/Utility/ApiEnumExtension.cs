@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using ApiService.Customers;
 using ApiService.Models;
-using ApiService.Models.DataStructs;
+using static ApiService.Models.DataStructs;
 using MITEVEX.Lang.Core;
 
 namespace ApiService.Utility

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ApiService.Customers;
-using ApiService.Models.DataStructs;
+using static ApiService.Models.DataStructs;
 using MITEVEX.Lang.Core;
 
 namespace ApiService.Utility

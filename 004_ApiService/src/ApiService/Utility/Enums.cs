@@ -447,6 +447,11 @@ namespace ApiService.Utility
         Marketing = 2,
         ThermoTermsAndConditions = 4,
         Thermo4568911 = 8,
+        // Names the analyzer program uses
+        MandatoryLOPD = Privacy,
+        OptionalCommercial = Marketing,
+        MandatoryTerms = ThermoTermsAndConditions,
+        MandatoryConditions = Thermo4568911,
     }
 
     public enum e_ApiExceptionType : int

@@ -1,4 +1,3 @@
-using MITEVEX.Utility.Constant;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 using ApiService.Models;
-using ApiService.Models.DataStructs;
+using static ApiService.Models.DataStructs;
 using ApiService.Utility;
 using Newtonsoft.Json;
 using MITEVEX.Utility.Core;
