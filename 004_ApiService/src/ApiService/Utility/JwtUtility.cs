@@ -188,7 +188,7 @@ namespace ApiService.Utility
             try
             {
                 var escapedToke = new JwtBuilder();
-                var decodedPayload = escapedToke.Decode<FireCx509>(jwt);
+                var decodedPayload = escapedToke.DoNotVerifySignature().Decode<FireCx509>(jwt);
                 
                 localId = decodedPayload?.user_id;
                 email = decodedPayload?.email;
