@@ -147,6 +147,16 @@ namespace Tests
         }
 
         [Fact]
+        public async Task PublicIp_IsReadFromTheConfiguredService()
+        {
+            ApiConstants.API_PUBLIC_IP = server.Root + "/public-ip";
+
+            ApiPublicIP ip = await Manager.Instance.GetPublicIp();
+
+            Assert.Equal("127.0.0.1", ip.ip);
+        }
+
+        [Fact]
         public async Task ServerDown_GivesApiExceptionRequestTimeout()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
