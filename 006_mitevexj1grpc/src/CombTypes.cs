@@ -31,48 +31,6 @@ namespace mitevex.j1grpc
     [pbr::OriginalName("COMB_PHASE_INVALID")] CombPhaseInvalid = 255,
   }
 
-  /// <summary>
-  /// Datalog type groups
-  /// </summary>
-  public enum DatalogTypeGroups {
-    [pbr::OriginalName("StandardDL")] StandardDl = 0,
-    [pbr::OriginalName("Uni10389DL")] Uni10389Dl = 1,
-  }
-
-  /// <summary>
-  /// Datalog types
-  /// </summary>
-  public enum DataloggerMode {
-    /// <summary>
-    /// OriginalName keeps the protobuf spelling, which differs from the C# member names.
-    /// </summary>
-    [pbr::OriginalName("AUTO")] Auto = 0,
-    [pbr::OriginalName("SNAPSHOT")] Snapshot = 1,
-    [pbr::OriginalName("MANUAL")] Manual = 2,
-    [pbr::OriginalName("UNI10389")] Uni10389 = 3,
-    [pbr::OriginalName("ADE")] Ade = 4,
-    [pbr::OriginalName("UNI103892")] Uni103892 = 5,
-  }
-
-  /// <summary>
-  /// Draft mode 
-  /// </summary>
-  public enum DraftMode {
-    [pbr::OriginalName("StandardDM")] StandardDm = 0,
-    [pbr::OriginalName("Uni10845DM")] Uni10845Dm = 1,
-  }
-
-  /// <summary>
-  /// Datetime mode 
-  /// </summary>
-  public enum DatetimeMode {
-    /// <summary>
-    /// Zero is the default, so an unset value reads as Manual.
-    /// </summary>
-    [pbr::OriginalName("Manual")] Manual = 0,
-    [pbr::OriginalName("Auto")] Auto = 1,
-  }
-
   #endregion
 
 }
