@@ -22,6 +22,11 @@ namespace Sw.VComGrpc
 		private const int CONNECT_TIMEOUT_IN_SECONDS = 3;
 		private const string GRPC_NETWORK_ADAPTER_NAME = "NDIS";
 
+		/// <summary>
+		/// Port of the J1 gRPC server (the J1's own port; a test points it at a stand-in).
+		/// </summary>
+		public static int Port { get; set; } = mitevex.j1grpc.Core.Constants.J1_PORT;
+
 		private Task _FindDevicesTask;
 		private Timer m_Timer;
 
@@ -93,7 +98,7 @@ namespace Sw.VComGrpc
 		public bool IsAlive { get => true; }
 		public bool IsPingable { get => true; }
 
-		public int FindDevicesStart(int timeoutMs)
+		public int ScanStart(int timeoutMs)
 		{
 			var self = this;
 			void timerCallback(object state)
@@ -101,7 +106,7 @@ namespace Sw.VComGrpc
 				if (self.Status == e_VComStatus.FINDING_DEVICES)
 				{
 					LogV(true, $"Stopped finding devices after {timeoutMs} ms timeout");
-					FindDevicesStop();
+					ScanStop();
 				}
 			}
 			if (timeoutMs <= 0)
@@ -119,7 +124,7 @@ namespace Sw.VComGrpc
 			return 0;
 		}
 
-		public void FindDevicesStop()
+		public void ScanStop()
 		{
 			Status = e_VComStatus.IDLE;
 			m_Timer?.Change(Timeout.Infinite, Timeout.Infinite);
@@ -136,7 +141,7 @@ namespace Sw.VComGrpc
 
 			CurrentDevice = ip;
 
-			Channel = new Channel(ip, 50051, ChannelCredentials.Insecure);
+			Channel = new Channel(ip, Port, ChannelCredentials.Insecure);
 			SdkClient = new SdkClient(Channel);
 			AnaClient = new AnalyzerClient(Channel);
 			DbClient = new DBClient(Channel);
@@ -147,7 +152,7 @@ namespace Sw.VComGrpc
 			return 0;
 		}
 
-		public void Disconnect()
+		public void ConnectStop()
 		{
 			try
 			{
@@ -165,12 +170,12 @@ namespace Sw.VComGrpc
 			}
 		}
 
-		public Task<int> Write(byte[] cmd)
+		public Task<int> WriteData(byte[] cmd)
 		{
 			return Task.FromResult(0);
 		}
 
-		public Action<byte[]> DataReceived
+		public Action<byte[]> ReceivedData
 		{
 			get;
 			set;
@@ -213,7 +218,7 @@ namespace Sw.VComGrpc
 			bool success = false;
 			try
 			{
-				var channel = new Channel(ip, 50051, ChannelCredentials.Insecure);
+				var channel = new Channel(ip, Port, ChannelCredentials.Insecure);
 
 				await channel.ConnectAsync(deadline: DateTime.UtcNow.AddSeconds(CONNECT_TIMEOUT_IN_SECONDS));
 
@@ -245,8 +250,8 @@ namespace Sw.VComGrpc
 			bool success = false;
 			try
 			{
-				Logger.I(string.Format("vcomgrpc: software update for {0}:{1}", ip, 50051), "vComGrpc");
-				var channel = new Channel(ip, 50051, ChannelCredentials.Insecure);
+				Logger.I(string.Format("vcomgrpc: software update for {0}:{1}", ip, Port), "vComGrpc");
+				var channel = new Channel(ip, Port, ChannelCredentials.Insecure);
 
 				var waitUntil = DateTime.UtcNow.AddSeconds(CONNECT_TIMEOUT_IN_SECONDS);
 				await channel.ConnectAsync(deadline: waitUntil);
@@ -272,7 +277,7 @@ namespace Sw.VComGrpc
 					}
 					
 					await Task.Delay(2000);
-					Logger.I(string.Format("vcomgrpc: UPDATE WAITING OVER {0}:{1} {2}", ip, 50051, channel.State), "vComGrpc");
+					Logger.I(string.Format("vcomgrpc: UPDATE WAITING OVER {0}:{1} {2}", ip, Port, channel.State), "vComGrpc");
 					analyzerClient.RebootSet(request);
 				}
 

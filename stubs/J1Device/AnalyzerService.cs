@@ -1,0 +1,47 @@
+// Stand-in for a J1 analyzer: the Analyzer service rpcs that the program calls, answered from J1State.
+using System;
+using System.Threading.Tasks;
+using Google.Protobuf.WellKnownTypes;
+using Grpc.Core;
+using mitevex.j1grpc;
+
+namespace J1Device
+{
+	internal class AnalyzerService : Analyzer.AnalyzerBase
+	{
+		private static readonly TimeSpan HEADER_PERIOD = TimeSpan.FromSeconds(1);
+
+		private readonly J1State _state;
+
+		public AnalyzerService(J1State state)
+		{
+			_state = state;
+		}
+
+		/// <summary>
+		/// The header (battery, charge, diluter...) streamed while the caller listens.
+		/// </summary>
+		public override async Task HeaderStateGet(Empty request, IServerStreamWriter<HeaderState> responseStream, ServerCallContext context)
+		{
+			var ct = context.CancellationToken;
+			while (!ct.IsCancellationRequested)
+			{
+				await responseStream.WriteAsync(new HeaderState
+				{
+					Battery = _state.Battery,
+					BatteryString = $"{_state.Battery}%",
+					Charge = _state.Charging,
+					Diluter = _state.Diluter,
+				});
+				try { await Task.Delay(HEADER_PERIOD, ct); }
+				catch (OperationCanceledException) { break; }
+			}
+		}
+
+		public override Task<Empty> RebootSet(RebootRequest request, ServerCallContext context)
+		{
+			_state.Reboot(request.Update, request.Timeout);
+			return Task.FromResult(new Empty());
+		}
+	}
+}
