@@ -1,0 +1,32 @@
+// Stand-in for the obfuscators' string runtimes (their tables and decoders were not shipped).
+// Hidden strings stay hidden: every lookup returns string.Empty. Nothing is decoded here and there is no decoder.
+// Callers: 002 AnalysisViewModel.2.cs (aytn.f.a), 002 SessionService.10.cs / AnalysisViewModel.2.cs (f.a),
+// 016 (StringResources.LookupString), 004 JwtUtility.cs (BaseCryptStrUtils), 001 J1CommandsExtensions.cs (PublicStrings).
+
+namespace aytn
+{
+    public static class f
+    {
+        public static string a(string s, int i, int j) => string.Empty;
+    }
+}
+
+public static class f
+{
+    public static string a(string s, int i) => string.Empty;
+}
+
+public static class StringResources
+{
+    public static string LookupString(string s, int i) => string.Empty;
+}
+
+public static class BaseCryptStrUtils
+{
+    public static string CryptStrToString(string cryptStr) => string.Empty;
+}
+
+public static class PublicStrings
+{
+    public static string ReadString(int i) => string.Empty;
+}
