@@ -1,5 +1,6 @@
 // Stand-in for MvvmCross 8 (not served here): navigation between view models, in the forms 002/003 call.
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using MvvmCross.ViewModels;
 
@@ -17,9 +18,12 @@ namespace MvvmCross.Navigation
         Task<bool> Navigate(IMvxViewModel viewModel);
         Task<bool> Navigate<TParameter>(IMvxViewModel<TParameter> viewModel, TParameter param);
 
-        Task<bool> Close(IMvxViewModel viewModel);
+        Task<bool> Close(IMvxViewModel viewModel, CancellationToken cancellationToken = default);
         Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result);
 
         Task<bool> ChangePresentation(MvxPresentationHint hint);
+
+        /// <summary>Asks the view presenter to forget the views shown before the current one (MvxClearHistoryPresentationHint).</summary>
+        Task<bool> ClearHistory();
     }
 }

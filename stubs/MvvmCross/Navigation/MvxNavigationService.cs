@@ -4,6 +4,7 @@
 // when the view model is closed.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using MvvmCross.Base;
 using MvvmCross.IoC;
@@ -60,7 +61,7 @@ namespace MvvmCross.Navigation
         public Task<bool> Navigate<TParameter>(IMvxViewModel<TParameter> viewModel, TParameter param)
             => Show(viewModel, () => viewModel.Prepare(param));
 
-        public async Task<bool> Close(IMvxViewModel viewModel)
+        public async Task<bool> Close(IMvxViewModel viewModel, CancellationToken cancellationToken = default)
         {
             await MvxMainThread.Run(() => Presenter.Close(viewModel));
             EndPending(viewModel, null);
@@ -79,6 +80,9 @@ namespace MvvmCross.Navigation
             await MvxMainThread.Run(() => Presenter.ChangePresentation(hint));
             return true;
         }
+
+        public Task<bool> ClearHistory()
+            => ChangePresentation(new MvxClearHistoryPresentationHint());
 
         private IMvxViewPresenter Presenter => _iocProvider.Resolve<IMvxViewPresenter>();
 

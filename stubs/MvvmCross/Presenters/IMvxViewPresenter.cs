@@ -12,3 +12,11 @@ namespace MvvmCross.Presenters
         Task<bool> Close(IMvxViewModel viewModel);
     }
 }
+
+namespace MvvmCross.Presenters
+{
+    /// <summary>Sent by IMvxNavigationService.ClearHistory: the presenter keeps only the view shown now.</summary>
+    public class MvxClearHistoryPresentationHint : MvxPresentationHint
+    {
+    }
+}
