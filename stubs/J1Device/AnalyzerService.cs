@@ -38,6 +38,30 @@ namespace J1Device
 			}
 		}
 
+		public override Task<InternalConfig> InternalConfigGet(Empty request, ServerCallContext context) => Task.FromResult(_state.Internal);
+
+		public override Task<ExternalConfig> ExternalConfigGet(Empty request, ServerCallContext context) => Task.FromResult(_state.External);
+
+		public override Task<CountriesSettings> CountriesSettingsGet(Empty request, ServerCallContext context) => Task.FromResult(_state.Countries);
+
+		/// <summary>
+		/// Model, serial number and the versions of firmware and configuration pages.
+		/// </summary>
+		public override Task<ModelDetails> InfoServiceModelGet(Empty request, ServerCallContext context)
+		{
+			ModelDetail Detail(TipoSystemInfo kind, string value) => new ModelDetail { Text = kind.ToString(), Value = value, TipoSystemInfo = (uint)kind };
+			return Task.FromResult(new ModelDetails
+			{
+				List =
+				{
+					Detail(TipoSystemInfo.Model, _state.External.Model),
+					Detail(TipoSystemInfo.Serial, _state.External.Serialnumber),
+					Detail(TipoSystemInfo.FwVersion, _state.FirmwareVersion),
+					Detail(TipoSystemInfo.CountryVersion, _state.Countries.Version.ToString()),
+				}
+			});
+		}
+
 		public override Task<Empty> RebootSet(RebootRequest request, ServerCallContext context)
 		{
 			_state.Reboot(request.Update, request.Timeout);

@@ -10,6 +10,19 @@ namespace J1Device
 		public bool Diluter { get; set; }
 
 		/// <summary>
+		/// Configuration pages, kept as the J1 stores them (read by InternalConfigGet, ExternalConfigGet,
+		/// CountriesSettingsGet; the model details list their versions).
+		/// </summary>
+		internal mitevex.j1grpc.ExternalConfig External { get; set; } = new mitevex.j1grpc.ExternalConfig { Model = "J1", Serialnumber = "J1000001", Altitude = 0, RHair = 50 };
+		internal mitevex.j1grpc.InternalConfig Internal { get; set; } = new mitevex.j1grpc.InternalConfig
+		{
+			Serialnumberboard = "B000001",
+			Calib = new mitevex.j1grpc.CalibPressure { SP1 = { new mitevex.j1grpc.PointPressure { V = 0.5f, P = 0f } } },
+		};
+		internal mitevex.j1grpc.CountriesSettings Countries { get; set; } = new mitevex.j1grpc.CountriesSettings { Version = 1, MacroFamily = { new mitevex.j1grpc.countrySettings { CountryId = 0 } } };
+		public string FirmwareVersion { get; set; } = "v1.0";
+
+		/// <summary>
 		/// Set by RebootSet: the J1 restarts, into firmware update mode when the request asks for it.
 		/// </summary>
 		public int Reboots { get; private set; }

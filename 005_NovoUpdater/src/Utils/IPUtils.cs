@@ -1,3 +1,4 @@
+using Google.Protobuf;
 using Grpc.Core;
 using Newtonsoft.Json.Linq;
 using Serilog;
@@ -393,23 +394,23 @@ namespace NovoUpdater.Utils
             mitevex.j1grpc.SdkSysInfo skdInfoVersions = new mitevex.j1grpc.SdkSysInfo();
             foreach (var item in details.List)
             {
-                switch (item.TipoSystemInfo)
+                switch ((mitevex.j1grpc.TipoSystemInfo)item.TipoSystemInfo)
                 {
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOMODELLONUMBER:
+                    case mitevex.j1grpc.TipoSystemInfo.Model:
                         skdInfoVersions.Model = item.Value ?? "";
                         MITEVEX.Utility.Core.Logger.I("SdkInfo Model=" + skdInfoVersions.Model);
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOSERIALNUMBER:
+                    case mitevex.j1grpc.TipoSystemInfo.Serial:
                         skdInfoVersions.SerialNumber = item.Value ?? "";
                         MITEVEX.Utility.Core.Logger.I("SdkInfo S/N=" + skdInfoVersions.SerialNumber);
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONFW:
+                    case mitevex.j1grpc.TipoSystemInfo.FwVersion:
                         // Drops leading "v" characters and turns "rc" into a dot, e.g. "v1.2rc3"
                         // becomes "1.2.3".
                         skdInfoVersions.VersionFw = item.Value?.TrimStart('v').Replace("rc", ".") ?? "";
                         MITEVEX.Utility.Core.Logger.I("SdkInfo FW=" + skdInfoVersions.VersionFw);
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONDB:
+                    case mitevex.j1grpc.TipoSystemInfo.DbVersion:
                         if (uint.TryParse(item.Value ?? "", out var db))
                         {
                             skdInfoVersions.VersionDb = db;
@@ -417,42 +418,42 @@ namespace NovoUpdater.Utils
                         }
                         break;
 
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONLCDHARDWARE:
+                    case mitevex.j1grpc.TipoSystemInfo.ScreenHwRevision:
                         if (uint.TryParse(item.Value ?? "", out var lcd))
                         {
                             skdInfoVersions.HwRevisionLcd = lcd;
                             MITEVEX.Utility.Core.Logger.I($"SdkInfo version LCD={skdInfoVersions.HwRevisionLcd}");
                         }
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONBATTERYHARDWARE:
+                    case mitevex.j1grpc.TipoSystemInfo.BatteryHwRevision:
                         if (uint.TryParse(item.Value ?? "", out var batt))
                         {
                             skdInfoVersions.HwRevisionBattery = batt;
                             MITEVEX.Utility.Core.Logger.I($"SdkInfo version batt={skdInfoVersions.HwRevisionBattery}");
                         }
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONINTERNALSETTINGS:
+                    case mitevex.j1grpc.TipoSystemInfo.InternalConfigVersion:
                         if (uint.TryParse(item.Value ?? "", out var cfgInternal))
                         {
                             skdInfoVersions.VersionInternalCfg = cfgInternal;
                             MITEVEX.Utility.Core.Logger.I($"SdkInfo version intCfg={skdInfoVersions.VersionInternalCfg}");
                         }
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOCOUNTRY:
+                    case mitevex.j1grpc.TipoSystemInfo.CountryVersion:
                         if (uint.TryParse(item.Value ?? "", out var countryVer))
                         {
                             skdInfoVersions.VersionCountry = countryVer;
                             MITEVEX.Utility.Core.Logger.I($"SdkInfo version country={skdInfoVersions.VersionCountry}");
                         }
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONEXTERNALSETTINGS:
+                    case mitevex.j1grpc.TipoSystemInfo.ExternalConfigVersion:
                         if (uint.TryParse(item.Value ?? "", out var cfgExternal))
                         {
                             skdInfoVersions.VersionExternalCfg = cfgExternal;
                             MITEVEX.Utility.Core.Logger.I($"SdkInfo version extCfg={skdInfoVersions.VersionExternalCfg}");
                         }
                         break;
-                    case mitevex.j1grpc.TipoSystemInfo.SYSINFOVERSIONSDK:
+                    case mitevex.j1grpc.TipoSystemInfo.SdkVersion:
                         if (uint.TryParse(item.Value ?? "", out var sdk))
                         {
                             skdInfoVersions.VersionSdk = sdk;
