@@ -171,6 +171,13 @@ namespace AASW08_Lib.Core.K1
         DATALOGGER_MODE_UNI10389,
     }
 
+    /// <summary>
+    /// Fuel of a K1 memory (its number in the K1 fuel list).
+    /// </summary>
+    public enum CombustibleEnum : byte
+    {
+    }
+
     [Flags]
     public enum EEpEnableMenu : ushort
     {
@@ -320,7 +327,7 @@ namespace AASW08_Lib.Core.K1
         public struct CONDITIONS
         {
             public TIMEDATE timeDate;
-            public mitevex.j1grpc.CombustibleEnum combustible;
+            public CombustibleEnum combustible;
             public ushort Altitude;
             public byte RHair;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 132)]
