@@ -1,5 +1,4 @@
 using System;
-using EVVARIO.Framework;
 using System.Threading.Tasks;
 using EVVARIO.Functions;
 using EVVARIO.ViewModels;

@@ -1,4 +1,3 @@
-using EVVARIO.Framework;
 using EVVARIO.Functions;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
@@ -36,6 +35,11 @@ namespace EVVARIO
 
                 base.CreatableTypes()
                     .EndingWith("Manager")
+                    .AsInterfaces()
+                    .RegisterAsLazySingleton();
+
+                base.CreatableTypes()
+                    .EndingWith("Repository")
                     .AsInterfaces()
                     .RegisterAsLazySingleton();
 

@@ -2,7 +2,8 @@
 // Hidden strings stay hidden: every lookup returns string.Empty. Nothing is decoded here and there is no decoder.
 // Callers: 002 AnalysisViewModel.2.cs (aytn.f.a), 002 SessionService.10.cs / AnalysisViewModel.2.cs (f.a),
 // 016 (StringResources.LookupString), 004 JwtUtility.cs (BaseCryptStrUtils), 004 models (d.a), 001 J1CommandsExtensions.cs (PublicStrings),
-// 005 MainViewModel.cs (the hidden credential arrays, ulong[].Log()).
+// 005 MainViewModel.cs (the hidden credential arrays, ulong[].Log()), 002 AppStart.cs (ResourceStrings, whose decoder
+// 002 WC1.cs is left out of the build).
 
 namespace aytn
 {
@@ -35,6 +36,11 @@ public static class PublicStrings
 public static class d
 {
     public static string a(string s, int i) => string.Empty;
+}
+
+public static class ResourceStrings
+{
+    public static string LS_APP_SETUP_ERROR => string.Empty;
 }
 
 public static class HiddenStringExtensions

@@ -1,17 +1,14 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using EVVARIO.Interfaces.Services;
 using EVVARIO.Models;
 using EVVARIO.ViewModels;
 using Google.Protobuf.WellKnownTypes;
 using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.Commands;
-using MvvmCross.Converters;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using Newtonsoft.Json;
 using MITEVEX.Utility.Core;
-using sw.j1.grpc.modules;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -19,7 +19,15 @@ namespace EVVARIO.Functions
     {
         public static readonly ushort MEMORY_SLOT_BUFFER = 1;
 
+        // Log message and codes of the app start (CoreApp, AppStart)
+        public static readonly string CODETABLE = "EVVARIO start";
+        public static readonly string CODE000 = "CODE000";
+        public static readonly string CODE009 = "CODE009";
+
         public static readonly string DB_FILE = "AASW15db.sqlite";
+
+        // The database of the versions before the encryption: copied into DB_FILE, then kept with another extension.
+        public static readonly string DB_FILE_BAK = "AASW15db_plain.sqlite";
 
         public static readonly string SVN_NUMBER = "1.2.1";
         public static readonly int VERSION_DB_SCHEMA = 8;
@@ -380,7 +388,7 @@ namespace EVVARIO.Functions
                     case e_AnalyzerType.AS86:
                         return PrefProvider.Instance.DealerLast == DEALER_ENUM.G_DRARITRA;
                     case e_AnalyzerType.J1:
-                        return PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Italia;
+                        return PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Italy;
                     default:
                         return false;
                 }
@@ -391,7 +399,7 @@ namespace EVVARIO.Functions
             get
             {
                 return PrefProvider.Instance.FamilyLastRemember == e_AnalyzerType.J1 &&
-                    PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Italia;
+                    PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Italy;
             }
         }
 
@@ -412,7 +420,7 @@ namespace EVVARIO.Functions
                             PrefProvider.Instance.DealerLast == DEALER_ENUM.ZALVIFEN ||
                             PrefProvider.Instance.DealerLast == DEALER_ENUM.G_IXDALIN;
                     case e_AnalyzerType.J1:
-                        return PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Brasil;
+                        return PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Brazil;
                     default:
                         return false;
                 }
@@ -535,13 +543,53 @@ namespace EVVARIO.Functions
             {
                 if (
                   PrefProvider.Instance.FamilyLastRemember == e_AnalyzerType.J1 &&
-                  PrefProvider.Instance.J1CountryLastRemember >= mitevex.j1grpc.J1Country.DominicanRepublic &&
-                  PrefProvider.Instance.J1CountryLastRemember < mitevex.j1grpc.J1Country.Italia
+                  PrefProvider.Instance.J1CountryLastRemember >= mitevex.j1grpc.J1Country.USA &&
+                  PrefProvider.Instance.J1CountryLastRemember < mitevex.j1grpc.J1Country.Italy
                 )
                     return true;
                 else
                     return false;
             }
+        }
+
+        /// <summary>
+        /// Default separator of the CSV reports: comma for the American dealers, semicolon elsewhere.
+        /// </summary>
+        public static string CsvSeparator(DEALER_ENUM? dealerNull)
+        {
+            switch (dealerNull)
+            {
+                case DEALER_ENUM.G_DRARITRA_USA:
+                case DEALER_ENUM.G_DRARITRA_CANADA:
+                    return ",";
+                default:
+                    return ";";
+            }
+        }
+
+        /// <summary>
+        /// Icon (model code) of an analyzer found by its scan name; name is the model shown.
+        /// </summary>
+        public static string GetIconFromScanName(string scanName, out string name, bool is26)
+        {
+            name = ModelFromSerial(scanName, out _, is26) ?? (is26 ? KxSquare : Kx);
+            return name;
+        }
+
+        /// <summary>
+        /// Icon (model code) of a paired analyzer of the family.
+        /// </summary>
+        public static string GetIconFromFamily(e_AnalyzerType family, bool beGreen, bool hasGPS, bool is26)
+        {
+            return ModelCode(family, false, false, is26);
+        }
+
+        /// <summary>
+        /// Short icon: the model code, or the generic one.
+        /// </summary>
+        public static string GetCutIcon(string icon)
+        {
+            return string.IsNullOrWhiteSpace(icon) ? Kx : icon;
         }
 
         internal static string ModelCode(e_AnalyzerType analyzerType, bool dual, bool am86, bool rr)

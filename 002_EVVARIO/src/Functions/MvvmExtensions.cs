@@ -1,6 +1,5 @@
 using System;
 using AASW08_Lib.Core.Data.Analyzer;
-using EVVARIO.Functions.Data;
 using EVVARIO.ViewModels;
 using MvvmCross;
 using MvvmCross.ViewModels;
@@ -178,7 +177,7 @@ namespace EVVARIO.Functions
 			string? path = Constants.BannerPdf;
 
 			// On xamarin, the storage is app related: not user, so must replace banner path ..
-			if (uinfo.RuntimePlatform == EVVARIO.Interfaces.e_RuntimePlatform.Xamarin)
+			if (uinfo.RuntimePlatform != EVVARIO.Interfaces.e_RuntimePlatform.Windows)
 			{
 				// ..in such cases, let's take what core gives us as default).
 				path = AASW08_Lib.Core.LibConstants.BannerPdfPath;

@@ -1,6 +1,5 @@
 using EVVARIO.Models;
 using EVVARIO.Models.Charts;
-using EVVARIO.Utility;
 using EVVARIO.ViewModels;
 using MvvmCross;
 using MvvmCross.ViewModels;
@@ -141,9 +140,8 @@ namespace EVVARIO.Functions
         {
             public static string SeriesToString(ObservableCollection<ChartSeriesConfig> seriesConfigs)
             {
-                // Both flags are passed as false; the exact output form is set by SerializeObject
-                // in SW.Utility.Core.
-                string serialized = seriesConfigs.SerializeObject(false, false);
+                // The plain form of SerializeObject in MITEVEX.Utility.Core.
+                string serialized = Utility.SerializeObject(seriesConfigs);
                 return serialized;
             }
             /// <summary>
@@ -152,7 +150,7 @@ namespace EVVARIO.Functions
             /// </summary>
             public static ObservableCollection<ChartSeriesConfig> SeriesFromString(string serialized)
             {
-                var series = serialized.DeserializeObject<ObservableCollection<ChartSeriesConfig>>();
+                var series = Utility.DeserializeObject<ObservableCollection<ChartSeriesConfig>>(serialized);
                 if (series != null)
                 {
                     // The automatic fore colour is cleared after loading so a stale saved colour

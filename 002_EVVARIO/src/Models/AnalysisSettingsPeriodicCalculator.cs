@@ -1,5 +1,4 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Conversions;
 using System;
 
 namespace EVVARIO.Models

@@ -1,6 +1,4 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Attributes;
-using AASW08_Lib.Core.Data.Helper;
 using AASW08_Lib.Core.Data.Models;
 using EVVARIO.Models.Charts;
 using MITEVEX.Lang.Core;

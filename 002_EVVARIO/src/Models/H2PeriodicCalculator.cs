@@ -1,3 +1,4 @@
+using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using EVVARIO.Functions;
 using EVVARIO.Services;
@@ -436,7 +437,7 @@ namespace EVVARIO.Models
         /// <param name="prefs">The service to push to</param>
         public void Save(IPrefService prefs)
         {
-            prefs.Set(Prefs.APP_H2_PERIODIC, Utility.SerializeObject(this, false));
+            prefs.Set<Prefs.APP_H2_PERIODIC>(Utility.SerializeObject(this));
             IsChanged = false;
         }
 

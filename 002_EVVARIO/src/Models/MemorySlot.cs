@@ -14,7 +14,6 @@ using System.ComponentModel;
 using Google.Protobuf;
 using MITEVEX.Utility.Core;
 using MITEVEX.Lang.Core;
-using sw.j1comm.Data;
 using mitevex.j1grpc;
 using Report = AASW08_Lib.Core.Report;
 using Fuel = AASW08_Lib.Core.Data.Analyzer.Fuel;

@@ -8,7 +8,6 @@ using AASW08_Lib.Core.K0.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using AASW08_Lib.Core.K6.Data.Analyzer;
 using EVVARIO.Functions;
-using sw.j1comm.Data;
 using SQLite;
 using MITEVEX.Lang;
 using MITEVEX.Lang.Core;

@@ -1,6 +1,5 @@
 namespace EVVARIO.Models
 {
-    using EVVARIO.Utility;
     using AASW08_Lib.Core.Data.Analyzer;
     using SQLite;
     using mitevex.j1grpc;

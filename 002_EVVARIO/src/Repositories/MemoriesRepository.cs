@@ -162,7 +162,7 @@ namespace EVVARIO.Repositories
                     // "Convert measure list into J1AnalysisElementList object in Customer table(internal ETL process)."
                     {
                         List<TabCustomer> customerList = _connection.GetConnection().Table<TabCustomer>()
-                            .Where(x => x.Family == 7).ToList();
+                            .Where(x => x.Family == (AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType)7).ToList();
 
                         Logger.I($"Founded {customerList?.Count} memory to migrate measures to J1AnalysesList.");
                         foreach (TabCustomer customer in customerList)
@@ -263,7 +263,7 @@ namespace EVVARIO.Repositories
             }
             catch (SQLiteException ex)
             {
-                if (ex.Result == SQLite3.Result.NotADatabase)
+                if (ex.Result == SQLite3.Result.NonDBFile)
                 {
                     try
                     {

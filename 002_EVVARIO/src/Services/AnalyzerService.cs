@@ -1,9 +1,7 @@
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Communication.CommandConstants;
+using static AASW08_Lib.Core.Communication.CommandConstants;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Exceptions;
 using AASW08_Lib.Core.Data.Models;
-using AASW08_Lib.Core.Data.Types;
 using AASW08_Lib.Core.Utils;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
@@ -15,7 +13,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using AASW08_Lib.Core.Data.CommandReturns;
 
 namespace EVVARIO.Services
 {

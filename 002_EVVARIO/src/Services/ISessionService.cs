@@ -1,6 +1,6 @@
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using AASW08_Lib.Core.Data.Models;
 using EVVARIO.Models;
 using mitevex.j1grpc.Core;

@@ -8,8 +8,7 @@ using EVVARIO.Repositories;
 using EVVARIO.ViewModels;
 using MITEVEX.Utility.Core;
 using AASW08_Lib.Core.Data;
-using AASW08_Lib.Forms.ViewModel;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using Microsoft.AppCenter.Analytics;
 using AASW08_Lib.Core.Data.Analyzer;
 

@@ -1,8 +1,4 @@
-using AASW08_Lib.Core.Database;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Session;
-using AASW08_Lib.Core.Data.SW;
-using AASW08_Lib.Core.Files;
 using EVVARIO.Functions;
 using EVVARIO.Models;
 using EVVARIO.ViewModels;

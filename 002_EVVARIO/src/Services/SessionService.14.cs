@@ -4,20 +4,14 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Timers;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.CSV;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.K2.Communication;
 using AASW08_Lib.Core.K2.Data.Analyzer;
-using AASW08_Lib.Core.K2.LibSessionManager;
-using AASW08_Lib.Core.LibSessionManager;
-using AASW08_Lib.Core.LibSessionManager.Sessions;
+using static AASW08_Lib.Core.LibSessionManager;
 using EVVARIO.Functions;
 using MvvmCross.Plugin.Messenger;
 using Newtonsoft.Json;
 using MITEVEX.Lang.Core;
 using MITEVEX.VCom;
-using MITEVEX.VCom.BLE;
-using SW.VComOverBLE;
 
 namespace EVVARIO.Services
 {

@@ -2,13 +2,13 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.Messenger;
-using AASW08_Lib.Core.Communication.CommandConstants;
+using static AASW08_Lib.Core.Communication.CommandConstants;
 using AASW08_Lib.Core.K2.Data.Analyzer;
-using AASW08_Lib.Core.LibSessionManager;
+using static AASW08_Lib.Core.LibSessionManager;
 using MITEVEX.VCom;
 using MITEVEX.VComOverBle;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Messages;
 using Microsoft.Extensions.Logging;
 using mitevex.j1grpc.Core;
@@ -17,7 +17,6 @@ using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using static EVVARIO.Functions.MessageErrors;
 using static EVVARIO.Functions.MessagePrefsChanged;
-using static MITEVEX.VCom.VComLinker;
 
 namespace EVVARIO.Services
 {

@@ -5,13 +5,10 @@ using AASW08_Lib.Core.Communication;
 using ApiService;
 using EVVARIO.Functions;
 using EVVARIO.Models;
-using EVVARIO.Services.Tabs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility;
-using MITEVEX.Utility.Extensions;
-using mitevex.j1grpc.Helpers.Extensions;
 using MITEVEX.VCom;
 
 namespace EVVARIO.Services

@@ -1,6 +1,5 @@
 using EVVARIO.Functions;
 using EVVARIO.Models;
-using MvvmCross.Logging;
 using MvvmCross.Plugin.Messenger;
 using SW.ACL;
 using MITEVEX.J1Comm;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using static AASW08_Lib.Core.Communication.CommandConstants;
 using static AASW08_Lib.Core.Data.Analyzer;
-using static AASW08_Lib.Static.SwNumbers;
 
 namespace EVVARIO.Services
 {

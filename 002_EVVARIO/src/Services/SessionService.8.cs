@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using EVVARIO.Models;
 
 using AASW08_Lib.Core.Data.Analyzer;
-using EVVARIO.Services.ANA;
 
 using SW.ACL;
 using Newtonsoft.Json;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using EVVARIO.ViewModels;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Models;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;

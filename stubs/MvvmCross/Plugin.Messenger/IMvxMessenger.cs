@@ -52,5 +52,7 @@ namespace MvvmCross.Plugin.Messenger
 
         void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
         void Publish(MvxMessage message);
+        /// <summary>As Publish(message); the flag is taken as the callers pass it (false) and changes nothing.</summary>
+        void Publish<TMessage>(TMessage message, bool unusedFlag) where TMessage : MvxMessage;
     }
 }

@@ -49,6 +49,9 @@ namespace MvvmCross.Plugin.Messenger
         public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage
             => Publish((MvxMessage)message);
 
+        public void Publish<TMessage>(TMessage message, bool unusedFlag) where TMessage : MvxMessage
+            => Publish((MvxMessage)message);
+
         public void Publish(MvxMessage message)
         {
             var messageType = message.GetType();

@@ -49,6 +49,18 @@ namespace EVVARIO.Models.Charts
             }
         }
 
+        /// <summary>
+        /// Colour shown on the legend: the user's one, else the configured one, as #RRGGBB (empty when none).
+        /// </summary>
+        public string ForeColorHex
+        {
+            get
+            {
+                Color? color = ForeColorUser ?? ForeColorAuto;
+                return color.HasValue ? $"#{color.Value.R:X2}{color.Value.G:X2}{color.Value.B:X2}" : string.Empty;
+            }
+        }
+
         public bool Enabled { get; set; }
 
         public bool Min { get; set; }

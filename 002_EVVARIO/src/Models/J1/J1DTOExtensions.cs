@@ -3,7 +3,6 @@ namespace EVVARIO.Models.J1
     using AASW08_Lib.Core.Data.Analyzer;
     using Google.Protobuf;
     using MITEVEX.J1Comm.Data;
-    using MITEVEX.J1Comm.Data.DTO;
     using mitevex.j1grpc;
     using MITEVEX.Utility.Core;
     using System;
