@@ -1,3 +1,4 @@
+using System;
 using EVVARIO.Models;
 using MITEVEX.Lang.Core;
 using MvvmCross.Plugin.Messenger;
@@ -33,11 +34,17 @@ namespace EVVARIO.Functions
 
         public string ErrorTranslated { get; private set; }
 
-        public MessageErrors(object sender, e_ErrorStage errorStage, e_ErrorLevel errorLevel, string errorTranslated) : base(sender)
+        /// <summary>
+        /// The exception behind the error, when there is one.
+        /// </summary>
+        public Exception Exception { get; private set; }
+
+        public MessageErrors(object sender, e_ErrorStage errorStage, e_ErrorLevel errorLevel, string errorTranslated, Exception exception = null) : base(sender)
         {
             ErrorStage = errorStage;
             ErrorLevel = errorLevel;
             ErrorTranslated = errorTranslated;
+            Exception = exception;
         }
 
         public MessageErrors(object sender, e_ErrorStage errorStage, e_ErrorLevel errorLevel, int errorTextId)

@@ -28,6 +28,7 @@ namespace EVVARIO.Services {
   public enum e_SessionStage {
     PowerOff,
     Idle,
+    Connecting,
     SerialNumber,
     BootStrap,
     Pinging,

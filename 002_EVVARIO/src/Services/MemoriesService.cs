@@ -260,7 +260,7 @@ namespace EVVARIO.Services
         async public Task DeleteCustomer(TabCustomer customer)
         {
             // Delete intervento if exists
-            if (customer.Family == e_AnalyzerType.tectScanner)
+            if (customer.Family == e_AnalyzerType.J1)
             {
                 customer.Sites = await repo.GetSitesFor(customer);
 
@@ -290,7 +290,7 @@ namespace EVVARIO.Services
         {
             var mem = await repo.GetMemory(memoryId);
 
-            if (mem.Family == e_AnalyzerType.tectScanner)
+            if (mem.Family == e_AnalyzerType.J1)
             {
                 mem.Sites = await repo.GetSitesFor(mem);
                 foreach (var sito in mem.Sites)
@@ -319,7 +319,7 @@ namespace EVVARIO.Services
 
         async public Task SaveCustomer(TabCustomer customer)
         {
-            customer.a(customer.Record, prefs.Get<APP_SURNAME_FIRST>(true));
+            customer.SetCustomerInfo(customer.Record, prefs.Get<APP_SURNAME_FIRST>(true));
             await repo.Save(customer);
 
             Logger.I("save current memory data=" + 
@@ -419,7 +419,7 @@ namespace EVVARIO.Services
                 Logger.I($"sample deleted {sample.Id} from intervento {inter.Id}", "Analysis");
                 for (int i = 0; i < inter.Samples.Count; i++)
                 {
-                    if (inter.Samples[i].Type == mitevex.j1grpc.AnalysisType.Manual)
+                    if (inter.Samples[i].Type == mitevex.j1grpc.AnalysisType.AnalysisAverage)
                     {
                         await repo.Delete(inter.Samples[i]);
                         Logger.I($"sample (manual) deleted {inter.Samples[i].Id} from intervento {inter.Id}", "Analysis");
@@ -437,7 +437,7 @@ namespace EVVARIO.Services
                 Logger.I($"sample deleted {sample.Id} from slot {customer?.Id}", "Chimico");
                 for (int i = 0; i < customer.Samples.Count; i++)
                 {
-                    if (customer.Samples[i].Type == mitevex.j1grpc.AnalysisType.Manual)
+                    if (customer.Samples[i].Type == mitevex.j1grpc.AnalysisType.AnalysisAverage)
                     {
                         await repo.Delete(customer.Samples[i]);
                         Logger.I($"sample (manual) deleted {customer.Samples[i].Id} from slot {customer?.Id}", "Chimico");

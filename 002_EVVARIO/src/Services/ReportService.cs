@@ -49,7 +49,7 @@ namespace EVVARIO.Services
                     using (var rm = ReportManager.QrFactory(Functions.PrefProvider.Instance.DealerLastRemember))
                         data.AddRange(memory.PrintGenerationChemist(rm));
                 }
-                else if (memory.Family == e_AnalyzerType.Series_400)
+                else if (memory.Family == e_AnalyzerType.J1)
                 {
                     data.AddRange(memory.PrintGenerationJ1(memory.Sites.First(), memory.Sites.First().Interventi.First(),
                         memory.Sites.First().Interventi.First().Samples));

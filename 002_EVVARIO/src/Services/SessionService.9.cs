@@ -43,7 +43,7 @@ namespace EVVARIO.Services
         }
     
 
-        public async Task<ulong> Start(AnalysisViewModelParameter param, string ridType, bool resume)
+        public async Task<ulong> AnalysisStart(string ridType, bool resume, AnalysisViewModelParameter param)
         {
             LastState = param;
             try

@@ -321,6 +321,14 @@ namespace EVVARIO.Services
             }
         }
 
+        private void LogTrace(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
+
+        private void LogDebug(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
+
+        private void LogInfo(string message, string caller) => Logger.I($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
+
+        private void LogError(string message, Exception ex, string caller) => Logger.E($"{caller}:{_instanceId}_{Stage}: {message}", ex, nameof(SessionService));
+
         private void StopRealTimeReport()
         {
             _realTimeReport?.StopCsv();
@@ -345,7 +353,7 @@ namespace EVVARIO.Services
                 }
 
                 LogInfo("" + step.ToString(), "");
-                K2LibSessionManager sessionManager = (K2LibSessionManager)(object)AnaSrv.SessionManager;
+                K2LibSessionManager sessionManager = (K2LibSessionManager)(object)AnaSrv.KxSession;
                 if (sessionManager != null)
                     sessionManager.StartH2DataloggerPCAutoZeroWaiting(OnH2DataloggerPCAutoZeroWaiting);
             }
