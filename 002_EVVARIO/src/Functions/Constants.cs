@@ -543,7 +543,7 @@ namespace EVVARIO.Functions
             {
                 if (
                   PrefProvider.Instance.FamilyLastRemember == e_AnalyzerType.J1 &&
-                  PrefProvider.Instance.J1CountryLastRemember >= mitevex.j1grpc.J1Country.USA &&
+                  PrefProvider.Instance.J1CountryLastRemember >= mitevex.j1grpc.J1Country.Usa &&
                   PrefProvider.Instance.J1CountryLastRemember < mitevex.j1grpc.J1Country.Italy
                 )
                     return true;

@@ -127,7 +127,7 @@ namespace EVVARIO.Services
 			return b2;
 		}
 
-		public async Task<ValueTuple<bool, bool>> MayStart(bool m, Device d, bool skip_wd_task = false)
+		public async Task<ValueTuple<bool, bool>> Bootstrap(Device d, bool m, bool skip_wd_task)
 		{
 			try
 			{

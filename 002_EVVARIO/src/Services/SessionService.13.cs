@@ -16,20 +16,20 @@ namespace EVVARIO.Services
     // Service to handle session
     public sealed partial class SessionService : ISessionService
     {
-        public async Task<bool> End(bool userInteraction)
+        public async Task<bool> Sleep(bool userInteraction)
         {
-            AddInfoLogEntiy(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, userInteraction), nameof(End));
+            AddInfoLogEntiy(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, userInteraction), nameof(Sleep));
             this.Sleeping = userInteraction;
             if (userInteraction)
             {
-                AddInfoLogEntiy("User Interaction, Clearning Cache", nameof(End));
+                AddInfoLogEntiy("User Interaction, Clearning Cache", nameof(Sleep));
                 ClearCache();
-                var R = this.Stop(nameof(End), false);
+                var R = this.Stop(nameof(Sleep), false);
                 return R;
             }
             else
             {
-                AddInfoLogEntiy("Service Call, Starting Bootstrap to LOAD Cache", nameof(End));
+                AddInfoLogEntiy("Service Call, Starting Bootstrap to LOAD Cache", nameof(Sleep));
                 PrepareCacheReload();
                 if (this.currentAasw == null)
                     return true;

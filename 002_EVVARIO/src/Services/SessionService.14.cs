@@ -20,7 +20,7 @@ namespace EVVARIO.Services
     /// </summary>
     public sealed partial class SessionService : ISessionService
     {
-        private async Task<int> ConnectAnalyzerAsync(string startup, string portName)
+        public async Task<int> UpdateConnectionLayer(string startup, string portName)
         {
             Trace.WriteLine(startup + $"Detect layer for port {portName}", "EVVARIO");
 

@@ -191,12 +191,12 @@ namespace EVVARIO.Services
 
         public Task<bool> PumpStart(bool userButton)
         {
-            return PumpStartStop_MustRun_CalledBy_IntervalThread_Lock(true, userButton);
+            return ChangeStrategy(true, userButton);
         }
 
         public Task<bool> PumpStop(bool userButton)
         {
-            return PumpStartStop_MustRun_CalledBy_IntervalThread_Lock(false, userButton);
+            return ChangeStrategy(false, userButton);
         }
 
         public bool PumpStatus => azb;

@@ -292,7 +292,7 @@ namespace EVVARIO.Services
 		#endregion
 
 
-		public async Task<(bool ok, ushort year, byte month, byte day, byte noticeDayBeforeToExpire)> MaintenanceReminderRead()
+		public async Task<(bool success, ushort year, byte month, byte day, byte noticeDayBeforeToExpire)> MaintenanceReminderRead()
 		{
 			if (await AnaSrv.AnaMaintenenceReminderReadGet(_cts.Token))
 			{
