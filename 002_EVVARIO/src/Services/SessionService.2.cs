@@ -116,20 +116,20 @@ namespace EVVARIO.Services
                         break;
                     default:
                         Err($"AutoZero exit code {exitCode}");
-                        ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, SW.Lang.Core.LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
+                        ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
                         break;
                 }
             }
             catch (Exception ex)
             {
                 Err($"Error Datalogger autozeroing waiting", ex);
-                ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, SW.Lang.Core.LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
+                ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
             }
         }
         private void Failure(string arg, Request request, Exception ex, H2PeriodicStats h2PeriodicStats)
         {
             Err($"Session Not OK", ex);
-            ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, SW.Lang.Core.LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
+            ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
         }
 
         private void Test2(byte[] status, Request request)

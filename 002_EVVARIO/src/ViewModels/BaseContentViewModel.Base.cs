@@ -39,6 +39,11 @@ namespace EVVARIO.ViewModels
         protected readonly IUIDialog _Dialog;
         protected readonly IVComService _VComService;
 
+        /// <summary>
+        /// The report settings of the pages that print or export (they load them from the preferences).
+        /// </summary>
+        protected AASW08_Lib.Core.Report.ReportSettings _ReportSettings;
+
         private readonly List<MvxMessageSubscriber> _subscribers = new List<MvxMessageSubscriber>();
 
         private bool _busy, _footerVisibled, _isChanged, _qrMode, _logoVisible, _multiPurposeHeaderIconVisible;

@@ -32,7 +32,7 @@ namespace EVVARIO.ViewModels
         #region Construction **************************************************
 
         public MainDetailViewModel(ILoggerFactory logP, IMvxNavigationService navigation, IUtilInfo util, IMvxMessenger messenger, IPrefService prefs, IUIDialog dialog, IVComService vcomService)
-            : base(logP, navigation, util, messenger, prefs, dialog, vcomService, standalone: true)
+            : base(logP, navigation, util, messenger, prefs, dialog, vcomService, true)
         {
             HeaderText = LanguageManager.Instance[3102];
 

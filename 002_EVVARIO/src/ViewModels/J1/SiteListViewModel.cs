@@ -55,7 +55,7 @@ namespace EVVARIO.ViewModels.J1
             IUIDialog dialog,
             IVComService vcomService,
             IMemoriesService memoriesService)
-            : base(logP, navigation, util, messenger, prefs, dialog, vcomService, needLogin: true)
+            : base(logP, navigation, util, messenger, prefs, dialog, vcomService, true)
         {
             _memoriesService = memoriesService;
             HeaderText = string.Format(LanguageManager.Instance[3714], LanguageManager.Instance[263]);
