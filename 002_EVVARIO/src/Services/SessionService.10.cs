@@ -1,8 +1,4 @@
-using AASW08_Lib.Core.Database;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Session;
-using AASW08_Lib.Core.Data.SW;
-using AASW08_Lib.Core.Files;
 using EVVARIO.Functions;
 using EVVARIO.Models;
 using EVVARIO.ViewModels;
@@ -131,7 +127,7 @@ namespace EVVARIO.Services
 			return b2;
 		}
 
-		public async Task<ValueTuple<bool, bool>> MayStart(bool m, Device d, bool skip_wd_task = false)
+		public async Task<ValueTuple<bool, bool>> Bootstrap(Device d, bool m, bool skip_wd_task)
 		{
 			try
 			{

@@ -13,9 +13,7 @@ using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using AASW08_Lib.Core.Data.Analyzer;
 using static AASW08_Lib.Core.Communication.CommandConstants;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
-using MITEVEX.J1Comm.Grpc.InterconnectWsNetCore;
-using static MITEVEX.J1Comm.Grpc.InterconnectWsNetCore.InterconnectWs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using Google.Protobuf.WellKnownTypes;
 using MITEVEX.J1Comm;
 using MITEVEX.Lang.Core;
@@ -193,12 +191,12 @@ namespace EVVARIO.Services
 
         public Task<bool> PumpStart(bool userButton)
         {
-            return PumpStartStop_MustRun_CalledBy_IntervalThread_Lock(true, userButton);
+            return ChangeStrategy(true, userButton);
         }
 
         public Task<bool> PumpStop(bool userButton)
         {
-            return PumpStartStop_MustRun_CalledBy_IntervalThread_Lock(false, userButton);
+            return ChangeStrategy(false, userButton);
         }
 
         public bool PumpStatus => azb;

@@ -5,17 +5,15 @@ using Microsoft.Extensions.Logging;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using MvvmCross.Base;
-using MvvmCross.Localization;
 using MvvmCross.Navigation;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using MvvmCross.Commands;
-using AASW08_Lib.Core.LibSessionManager;
+using static AASW08_Lib.Core.LibSessionManager;
 using mitevex.j1grpc;
 using mitevex.j1grpc.Core;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.K2.Communication.Command;
 using AASW08_Lib.Core.Data.Models;
 using MITEVEX.Utility.Core;
 using AASW08_Lib.Core.Communication;
@@ -323,6 +321,14 @@ namespace EVVARIO.Services
             }
         }
 
+        private void LogTrace(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
+
+        private void LogDebug(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
+
+        private void LogInfo(string message, string caller) => Logger.I($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
+
+        private void LogError(string message, Exception ex, string caller) => Logger.E($"{caller}:{_instanceId}_{Stage}: {message}", ex, nameof(SessionService));
+
         private void StopRealTimeReport()
         {
             _realTimeReport?.StopCsv();
@@ -347,7 +353,7 @@ namespace EVVARIO.Services
                 }
 
                 LogInfo("" + step.ToString(), "");
-                K2LibSessionManager sessionManager = (K2LibSessionManager)(object)AnaSrv.SessionManager;
+                K2LibSessionManager sessionManager = (K2LibSessionManager)(object)AnaSrv.KxSession;
                 if (sessionManager != null)
                     sessionManager.StartH2DataloggerPCAutoZeroWaiting(OnH2DataloggerPCAutoZeroWaiting);
             }
