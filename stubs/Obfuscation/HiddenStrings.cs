@@ -46,4 +46,6 @@ public static class ResourceStrings
 public static class HiddenStringExtensions
 {
     public static string Log(this ulong[] hidden) => string.Empty;
+
+    public static string Log(this ulong hidden) => string.Empty;
 }

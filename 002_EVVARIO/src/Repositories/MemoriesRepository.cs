@@ -199,7 +199,7 @@ namespace EVVARIO.Repositories
         private SQLiteConnectionString ConnStringWithKey(string dbPath) =>
             new SQLiteConnectionString(dbPath, storeDateTimeAsTicks: true, key: DataBasePwd);
 
-        private string DataBasePwd => Utility.Log(_keySeed);
+        private string DataBasePwd => _keySeed.Log();
 
         private void BackUpDataBaseCrypt(string curPath,string encryptPath)
         {

@@ -146,8 +146,8 @@ namespace EVVARIO.Services
             return false;           
         }
 
-        private String Log() { return AnaSrv?.Family != e_AnalyzerType.GMRU ? Utility.Log(new ulong[] { ayx, ayz }) : ""; }
-        private String Warn() { return AnaSrv?.Family != e_AnalyzerType.GMRU ? Utility.Log(new ulong[] { ayy, aza }) : ""; }
+        private String Log() { return AnaSrv?.Family != e_AnalyzerType.GMRU ? new ulong[] { ayx, ayz }.Log() : ""; }
+        private String Warn() { return AnaSrv?.Family != e_AnalyzerType.GMRU ? new ulong[] { ayy, aza }.Log() : ""; }
         #endregion Internal members for session service
 
         public void AnalysisMemoriesAllResponse(LibSessionManager.ExitCode exitCode, Request request, bool registryOnly)
