@@ -36,6 +36,7 @@ namespace MITEVEX.VCom
         GRPC_BLE = GrpcOverBle, edgeGprc = GrpcOverBle, eVC_J1BLE_Impl = GrpcOverBle,
         BLE_SPP = BleSPP, edgeBt = BleSPP, eVC_Over_Ble = BleSPP,
         SERIAL = Usb, VComLayerCobs = Usb, Protocol = Usb, Driver = Usb, NetworkNoPing = BleSPP,
+        Serial = Usb, WINHID = Usb, MiddleLayerV2 = Usb, LAYER_TIMEOUT_NORMAL = Usb, J1939_CONN = Usb,
     }
 
     /// <summary>

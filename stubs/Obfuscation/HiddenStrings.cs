@@ -2,7 +2,7 @@
 // Hidden strings stay hidden: every lookup returns string.Empty. Nothing is decoded here and there is no decoder.
 // Callers: 002 AnalysisViewModel.2.cs (aytn.f.a), 002 SessionService.10.cs / AnalysisViewModel.2.cs (f.a),
 // 016 (StringResources.LookupString), 004 JwtUtility.cs (BaseCryptStrUtils), 004 models (d.a), 001 J1CommandsExtensions.cs (PublicStrings),
-// 005 MainViewModel.cs (the hidden credential arrays, ulong[].Log()).
+// 005 MainViewModel.cs (the hidden credential arrays, ulong[].Log()), 001 EllaLio K6LibSessionManager.cs (g.param8).
 
 namespace aytn
 {
@@ -40,4 +40,11 @@ public static class d
 public static class HiddenStringExtensions
 {
     public static string Log(this ulong[] hidden) => string.Empty;
+}
+
+// 001 EllaLio K6LibSessionManager.cs (`using static g;` then param8(n) / param8(n, m)).
+public static class g
+{
+    public static string param8(int i) => string.Empty;
+    public static string param8(int i, int j) => string.Empty;
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MITEVEX.Lang.Core
 {
-    public class LangConsts
+    public partial class LangConsts
     {
 
 

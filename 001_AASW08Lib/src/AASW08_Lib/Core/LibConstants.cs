@@ -10,6 +10,26 @@ namespace AASW08_Lib.Core
         /// </summary>
         public static readonly DataStructs.CONFIGURATION_TYPE[] ACCEPTED_CONFS = BuildAcceptedConfs();
 
+        /// <summary>
+        /// Version of the XML files the library writes (console/SDK export); a beta build marks it.
+        /// </summary>
+        public const string VERSION = "1.0";
+        public const bool BETA_VERSION = false;
+        public const string BETA_VERSION_MARKER = " BETA";
+
+        /// <summary>
+        /// K1 analyzers are served only for the dealers of <see cref="ACCEPTED_CONFS"/>; an unknown dealer passes only when not <paramref name="required"/>.
+        /// </summary>
+        public static bool K1WhiteList(DEALER_ENUM? dealer, bool required)
+        {
+            if (dealer == null)
+                return !required;
+            foreach (var conf in ACCEPTED_CONFS)
+                if (conf.dealer == (byte)dealer.Value)
+                    return true;
+            return false;
+        }
+
         private static DataStructs.CONFIGURATION_TYPE[] BuildAcceptedConfs()
         {
             PRODUCT_FAMILY_ENUM[] families = new[] { PRODUCT_FAMILY_ENUM.ANALYZER, PRODUCT_FAMILY_ENUM.PRODUCT_FAMILY_ROOT_H20010, PRODUCT_FAMILY_ENUM.PRODUCT_FAMILY_ROOT_H20020, PRODUCT_FAMILY_ENUM.PRODUCT_FAMILY_ROOT_H20021 };

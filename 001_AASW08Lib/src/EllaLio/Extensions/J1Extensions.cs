@@ -12,39 +12,39 @@ namespace AASW08_Lib.Extensions
             switch (chemistMode)
             {
                 case e_DataLoggerModesU.DATA_LOGGER_MANUAL:
-                    return DataloggerMode.DmManual;
+                    return DataloggerMode.Manual;
                 case e_DataLoggerModesU.DATA_LOGGER_UNI10389:
-                    return DataloggerMode.DmUni10389;
+                    return DataloggerMode.Uni10389;
                 case e_DataLoggerModesU.DATA_LOGGER_DATALOGGER:
-                    return DataloggerMode.DmDatalogging;
+                    return DataloggerMode.Auto;
                 case e_DataLoggerModesU.DATA_LOGGER_ATESTATION:
-                    return DataloggerMode.DmUsMtt;
+                    return DataloggerMode.Ade;
                 case e_DataLoggerModesU.DATA_LOGGER_SNAPSHOT:
-                    return DataloggerMode.DmSnapshot;
+                    return DataloggerMode.Snapshot;
                 case e_DataLoggerModesU.DATA_LOGGER_UNI10389_2:
-                    return DataloggerMode.DmUni10389Attended;
+                    return DataloggerMode.Uni103892;
             }
 
             err?.Invoke(string.Format("Chemist mode {0} not covered by universal mode", chemistMode));
 
-            return DataloggerMode.DmDatalogging;
+            return DataloggerMode.Auto;
         }
 
         public static e_DataLoggerModesU ToUniversalDlModeEnum(this DataloggerMode j1Mode, Action<string> err)
         {
             switch (j1Mode)
             {
-                case DataloggerMode.DmDatalogging:
+                case DataloggerMode.Auto:
                     return e_DataLoggerModesU.DATA_LOGGER_DATALOGGER;
-                case DataloggerMode.DmUni10389:
+                case DataloggerMode.Uni10389:
                     return e_DataLoggerModesU.DATA_LOGGER_UNI10389;
-                case DataloggerMode.DmSnapshot:
+                case DataloggerMode.Snapshot:
                     return e_DataLoggerModesU.DATA_LOGGER_SNAPSHOT;
-                case DataloggerMode.DmManual:
+                case DataloggerMode.Manual:
                     return e_DataLoggerModesU.DATA_LOGGER_MANUAL;
-                case DataloggerMode.DmUsMtt:
+                case DataloggerMode.Ade:
                     return e_DataLoggerModesU.DATA_LOGGER_ATESTATION;
-                case DataloggerMode.DmUni10389Attended:
+                case DataloggerMode.Uni103892:
                     return e_DataLoggerModesU.DATA_LOGGER_UNI10389_2;
             }
             err?.Invoke(string.Format("Universal mode {0} not covered by j1 mode (grpc)", j1Mode));
@@ -57,13 +57,13 @@ namespace AASW08_Lib.Extensions
             switch (chemistMode)
             {
                 case DATA_LOGGER_MODE_ENUM.DATA_LOGGER_UNI10389:
-                    return AnalysisType.TypeUni10389;
+                    return AnalysisType.AnalysisUni10389;
                 case DATA_LOGGER_MODE_ENUM.DATA_LOGGER_BImSchV:
-                    return AnalysisType.TypeBimschv;
+                    return AnalysisType.AnalysisBimschv;
                 case DATA_LOGGER_MODE_ENUM.DATA_LOGGER_ATESTATION:
-                    return AnalysisType.TypeUsMtt;
+                    return AnalysisType.CombustionAde;
                 default:
-                    return AnalysisType.TypeUnspecified;
+                    return AnalysisType.Analysis;
             }
         }
 

@@ -195,6 +195,12 @@ namespace AASW08_Lib.Core.Communication
 
         public static byte[] CLEAN_SET() => Frame(CLEAN_FUNCTION);
 
+        /// <summary>
+        /// K2 gas line switch (argument 1): no argument switches both lines off (background air), true line 1, false line 2.
+        /// </summary>
+        public static byte[] SWITCH_LINE() => Frame(SWITCH_FUNCTION, 0);
+        public static byte[] SWITCH_LINE(bool line1) => Frame(SWITCH_FUNCTION, (byte)(line1 ? 1 : 2));
+
         #endregion
     }
 }

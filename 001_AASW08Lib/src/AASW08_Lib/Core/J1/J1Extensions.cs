@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using sw = mitevex.j1grpc;
-using sg = mitevex.j1grpc.Extensions;
 using AASW08_Lib.Core.Report;
 using MITEVEX.Lang;
 using MITEVEX.Lang.Core;
@@ -90,7 +89,7 @@ namespace AASW08_Lib.Core.J1
                 Measure = m.Type,
                 MU = m.DestUnit,
                 Suffix = m.Suffix,
-                IncrementalCounter = anaType == sw.AnalysisType.Binned ? index : null
+                IncrementalCounter = null // the J1 schema has no binned analysis type (AnalysisType.Binned), the only one counted
             };
         }
     }

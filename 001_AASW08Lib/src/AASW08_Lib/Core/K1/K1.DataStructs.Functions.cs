@@ -70,7 +70,7 @@ namespace AASW08_Lib.Core.K1 {
 			return SensorModel.MODEL_MAX;
 		}
 
-		public static string MU(MeasUnitType mu) {
+		public static string MU(this MeasUnitType mu) {
 			switch (mu) {
 				case MeasUnitType.Min:
 					return "MIN";

@@ -133,6 +133,22 @@ namespace AASW08_Lib.Core.K1
     }
 
     /// <summary>
+    /// Position of a measure in the unit table of the K1 analysis configuration (CFG_ANALYSIS.unit).
+    /// </summary>
+    public enum K1AnalysisUnit : byte
+    {
+        T,
+        DT,
+        CO,
+        NO,
+        CO2,
+        CO2Formula,
+        Draft,
+        H2O,
+        Altitude = 13,
+    }
+
+    /// <summary>
     /// Position of an auxiliary measure of a K1 memory (0-16).
     /// </summary>
     public enum AuxiliaryIndex : byte
@@ -278,6 +294,11 @@ namespace AASW08_Lib.Core.K1
             public MeasUnitType[] unit;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
             public byte[] analysis_list;
+            /// <summary>
+            /// O2 reference (%) of the referred concentrations: [1] CO, [2] NO / NOx.
+            /// </summary>
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
+            public float[] refO2;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -307,7 +328,7 @@ namespace AASW08_Lib.Core.K1
             public CFG_ANALYSIS analysisUser;
             public CFG_MEMORY memory;
             public CFG_PRINTER printerUser;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 280)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 268)]
             public byte[] free;
             public ushort crc16;
         }

@@ -216,7 +216,7 @@ namespace AASW08_Lib.Core.Report
                 var respectiveRow = 0;
                 for (int i = 0; i < node.Item2.PrintReportData.DataMatrix.GetLength(0); i++)
                 {
-                    if (node.Item2.PrintReportData.DataMatrix[i, ReportData.TAG_COLUMN_INDEX] == ReportStringsAH.TAG_NOTES)
+                    if (node.Item2.PrintReportData.DataMatrix[i, ReportData.TAG_COLUMN_INDEX] == ReportStringsManager.TAG_NOTE)
                     {
                         respectiveRow = i;
                         break;

@@ -18,7 +18,8 @@ namespace AASW08_Lib.Core.Report
         public static readonly int TAG_COLUMN_INDEX = 0;
         public static readonly int LABEL_COLUMN_INDEX = 1;
         public static readonly int MU_COLUMN_INDEX = 2;
-        public static readonly int VALUE_COLUMN_INDEX = 3;
+        public static readonly int DESCRIPTION_COLUMN_INDEX = 1;
+        public static readonly int VALUE_COLUMN_INDEX = 2;
         public static readonly int DATA_DATE_ROW_INDEX = 1;
         public static readonly int DATA_TIME_ROW_INDEX = 2;
         public static readonly int HEADER_MODEL_ROW_INDEX = 1;

@@ -109,9 +109,9 @@ namespace AASW08_Lib.Core.Report
             MemorySlotLib record, byte[] analysesList, string model, string serialNum,
             List<SensorLib> sensors, Configuration5 cfg5, FuelLib fuel,
             byte altitudeMu, ANALYSIS_AVAIL_ENUM fraAnalysisAvailable,
-            bool H2, K1AnalyzerData k1Adata, string recordNotes,
-            Dictionary<uint, string> notes1based,
-            IEnumerable<AnalysisDataElement> j1MeasList
+            bool H2 = false, K1AnalyzerData k1Adata = null, string recordNotes = null,
+            Dictionary<uint, string> notes1based = null,
+            IEnumerable<AnalysisDataElement> j1MeasList = null
             )
         {
             ReportData data = BindReportData(
@@ -164,7 +164,7 @@ namespace AASW08_Lib.Core.Report
         /// <param name="analysesForJ1">The analyses for J1.</param>
         protected void initMatrixValues(string[,] headerMatrix, string[,] dataMatrix, byte[] reportList,
             int reportListCount, List<SensorLib> sensors, Configuration5 cfg5, string altitudeUnitS, bool H2, K1AnalyzerData k1Adata,
-            List<J1MeasLabel> analysesForJ1)
+            List<J1MeasLabel> analysesForJ1 = null)
         {
             if (headerMatrix == null || dataMatrix == null || reportList == null)
                 return;
@@ -281,7 +281,7 @@ namespace AASW08_Lib.Core.Report
         /// <param name="caller">The caller.</param>
         protected void RPTMAN_I(string message, [CallerMemberName] string caller = "RPTMAN_I")
         {
-            Logger.I($"{caller}: {message}", Tags.REPO_ANLS);
+            Logger.I($"{caller}: {message}", "REPO_ANLS");
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace AASW08_Lib.Core.Report
         /// <param name="caller">The caller.</param>
         protected void RPTMAN_E(string message, [CallerMemberName] string caller = "RPTMAN_E")
         {
-            Logger.E($"{caller}; {message}", null, Tags.REPO_ANLS);
+            Logger.E($"{caller}; {message}", null, "REPO_ANLS");
         }
 
 

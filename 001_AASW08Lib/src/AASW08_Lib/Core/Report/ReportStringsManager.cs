@@ -286,7 +286,7 @@ namespace AASW08_Lib.Core.Report
 		/// <summary>
 		/// converte i gas in base al fuel selezionato
 		/// </summary>
-		public m64 GetGasValue(Analysis analysis, Calculation calculation, FuelLib fuel, byte gasIndexZeroBased, Configuration5 cfg5)
+		public m64 GetGasValue(Data.Analyzer.Analysis analysis, Calculation calculation, FuelLib fuel, byte gasIndexZeroBased, Configuration5 cfg5)
 		{
 			var m = new m64(analysis.GetGasValue(gasIndexZeroBased));
 
@@ -297,7 +297,7 @@ namespace AASW08_Lib.Core.Report
 					m = calculation.GetM64GasRef0(gasIndexZeroBased);
 				}
 
-				m = DataStructsFunctions.UnitConvGas(m, (Fuel)fuel, cfg5);
+				m = DataStructsFunctions.UnitConvGas(m, (Data.Analyzer.Fuel)fuel, cfg5);
 				break;
 			}
 
@@ -314,7 +314,7 @@ namespace AASW08_Lib.Core.Report
 				m.Alarm = false;
 
 				// conversione unità di misura
-				m = DataStructsFunctions.UnitConvGas(m, (Fuel)fuel, cfg5);
+				m = DataStructsFunctions.UnitConvGas(m, (Data.Analyzer.Fuel)fuel, cfg5);
 				break;
 			}
 
@@ -355,63 +355,63 @@ namespace AASW08_Lib.Core.Report
 		/// <summary>
 		/// Bind all analysis data threated as auxiliary measure
 		/// </summary>
-		public void BindAuxiliaryMeasures(MemorySlotLib memSlot, ReportData rd, Configuration5 cfg5, ANALYSIS_AVAIL_ENUM fraAnalysisAvail, byte altitudeMu, List<J1MeasLabel> j1Meas)
+		public void BindAuxiliaryMeasures(MemorySlotLib memSlot, ReportData rd, Configuration5 cfg5, ANALYSIS_AVAIL_ENUM fraAnalysisAvail, byte altitudeMu, List<J1MeasLabel> j1Meas = null)
 		{
 			if (rd == null) return;
 
-			var s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_DRAFT);
+			var s = memSlot.GetSampleByType(AnalysisType.Draft);
 
 			while (true)
 			{
 				if (s != null)
 					bindDraft(s, rd, cfg5, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_DRAFT_SIMPLE);
+				s = memSlot.GetSampleByType(AnalysisType.DraftUni10845);
 				if (s != null)
 					bindDraft(s, rd, cfg5, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_SMOKE);
+				s = memSlot.GetSampleByType(AnalysisType.Blacksmoke);
 				if (s != null)
 					bindSmoke(s, rd, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_AMBIENT);
+				s = memSlot.GetSampleByType(AnalysisType.AmbientCo);
 				if (s != null)
 					bindAmbientCO(s, rd, memSlot, fraAnalysisAvail, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_TEMPERATURE);
+				s = memSlot.GetSampleByType(AnalysisType.Temperature);
 				if (s != null)
 					bindTemperature(s, rd, cfg5, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_PRESSURE);
+				s = memSlot.GetSampleByType(AnalysisType.Pdiff);
 				if (s != null)
 					bindPressure(s, rd, cfg5, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_IONIZATION);
+				s = memSlot.GetSampleByType(AnalysisType.Ionization);
 				if (s != null)
 					bindIonization(s, rd, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_TIRAGE);
+				s = memSlot.GetSampleByType(AnalysisType.Pitot);
 				if (s != null)
 					bindVelocity(s, rd, cfg5, altitudeMu, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_TIGHTNESS);
-				if (s == null) s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_TIGHTNESS1);
-				if (s == null) s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_TIGHTNESS2);
+				s = memSlot.GetSampleByType(AnalysisType.Tightness);
+				if (s == null) s = memSlot.GetSampleByType(AnalysisType.TightnessUni7129);
+				if (s == null) s = memSlot.GetSampleByType(AnalysisType.TightnessUni11137);
 				if (s != null)
 					bindTightness(s, rd, cfg5, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_POWER);
+				s = memSlot.GetSampleByType(AnalysisType.ThermalPower);
 				if (s != null)
 					bindBurnerPower(s, rd, j1Meas);
 
-				s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_VENTILATION);
+				s = memSlot.GetSampleByType(AnalysisType.Ventilation);
 				if (s != null)
 					bindVentilation(s, rd, cfg5, j1Meas);
 
 				break;
 			}
 
-			s = memSlot.GetSampleByType(AnalysisType.ANALYSIS_P_GAS);
+			s = memSlot.GetSampleByType(AnalysisType.Pgas);
 			if (s != null)
 				bindPGas(s, rd, cfg5, j1Meas);
 		}
@@ -443,7 +443,7 @@ namespace AASW08_Lib.Core.Report
 
 		#region Abstract Methods
 
-		public abstract string GetTag(byte rpt, J1MeasLabel j1Meas);
+		public abstract string GetTag(byte rpt, J1MeasLabel j1Meas = null);
 		public abstract string GetLabel(byte reportListEnum,  Configuration5 cfg5, List<SensorLib> sensors, K1AnalyzerData  k1AData = null, J1MeasLabel j1Meas = null);
 		public abstract string GetMU(byte rpt,  Configuration5 cfg5, byte? analysesMUForJ1 = null, K1AnalyzerData k1AData = null);
 

@@ -620,6 +620,15 @@ namespace AASW08_Lib.Core.Data.Analyzer
     {
     }
 
+    /// <summary>
+    /// Tightness test types (TIGHTNESS.type) that measure a gas leak: their reports show the leak rows.
+    /// </summary>
+    public enum TIGHTNESS_TYPE_ENUM : byte
+    {
+        TIGHTNESS_TYPE_GAS_LP = 0,
+        TIGHTNESS_TYPE_GAS_LP_EXC_AIR = 1,
+    }
+
     public enum TIGHTNESS_PLANT_ENUM : byte
     {
         TIGHTNESS_PLANT_INT,

@@ -82,6 +82,14 @@ namespace AASW08_Lib.Core.Data.Analyzer
         public static readonly string[] MU_FLOW = new string[] { "l/min" };
         public static readonly string[] MU_VELOCITY = new string[] { "m/s", "ft/min" };
         public static readonly string[] MU_I_ION = new string[] { "µA" };
+        public static readonly string[] MU_DENSITY = new string[] { "kg/m3" };
+        public static readonly string[] MU_VOLUME = new string[] { "l", "m3" };
+        public static readonly string[] MU_TIGHTNESS = new string[] { "l/h" };
+
+        /// <summary>
+        /// Index of "ppm" in MU_NO_CONCENTRATION.
+        /// </summary>
+        public const int MU_NO_CONCENTRATION_PPM_INDEX = 0;
         public static readonly string[] MU_ALTITUDE = new string[] { "m", "ft" };
 
         private static string[] Texts(UNIT_GAS_ENUM[] units)

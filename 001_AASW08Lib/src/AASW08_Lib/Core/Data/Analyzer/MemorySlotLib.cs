@@ -38,7 +38,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             {
                 foreach (MemorySlotSampleLib sample in Samples)
                 {
-                    if (sample.Type == AnalysisType.AdE)
+                    if (sample.Type == AnalysisType.CombustionAde)
                     {
                         return true;
                     }

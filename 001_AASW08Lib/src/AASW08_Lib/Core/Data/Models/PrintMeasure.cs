@@ -9,5 +9,7 @@ namespace AASW08_Lib.Core.Data.Models
         public string Description { get; set; }
         public string Unit { get; set; }
         public string Value { get; set; }
+        public bool Alarmed { get; set; }
+        public bool HideOnScreen { get; set; }
     }
 }

@@ -18,7 +18,7 @@ namespace AASW08_Lib.Core.K0.Report
         {
         }
 
-        public override string GetTag(byte measType, J1MeasLabel j1Meas)
+        public override string GetTag(byte measType, J1MeasLabel j1Meas = null)
         {
             switch ((REPORT_LIST_ENUM)measType)
             {
@@ -305,7 +305,7 @@ namespace AASW08_Lib.Core.K0.Report
                     case REPORT_LIST_ENUM.REPORT_LIST_ThermalPower:
                         return LanguageManager.Instance.GetTranslation("kW");
                     case REPORT_LIST_ENUM.REPORT_LIST_I_ion:
-                        return K0DataStructsFunctions.F24GetMUGas(AASW08_Lib.Core.Data.Analyzer.MEAS_TYPE_ENUM.TYPE_Iion, cfg5, false);
+                        return K0DataStructsFunctions.F24GetMUGas(AASW08_Lib.Core.Data.Analyzer.MEAS_TYPE_ENUM.TYPE_I_ION, cfg5, false);
                     case REPORT_LIST_ENUM.REPORT_LIST_PI:
                         return LanguageManager.Instance.GetTranslation("Vol%");
                     case REPORT_LIST_ENUM.REPORT_LIST_COAUTO:
@@ -357,10 +357,10 @@ namespace AASW08_Lib.Core.K0.Report
                 switch ((REPORT_LIST_ENUM)measType)
                 {
                     case REPORT_LIST_ENUM.REPORT_LIST_GasO2:
-                        alarmed = calculation.a.gasO2.Alarmed;
+                        alarmed = calculation.data.gasO2.Alarmed;
                         return calculation.GasO2;
                     case REPORT_LIST_ENUM.REPORT_LIST_GasCO2:
-                        alarmed = calculation.a.gasCO2.Alarmed;
+                        alarmed = calculation.data.gasCO2.Alarmed;
                         return calculation.GasCO2;
                     case REPORT_LIST_ENUM.REPORT_LIST_Lambda:
                         return calculation.Lambda;
@@ -601,10 +601,10 @@ namespace AASW08_Lib.Core.K0.Report
                             return DEFAULT_VALUE;
                         }
                     case REPORT_LIST_ENUM.REPORT_LIST_NOx_ppm:
-                        alarmed = calculation.a.gasNOx.Alarmed;
+                        alarmed = calculation.data.gasNOx.Alarmed;
                         return calculation.M64GasNOx.ToString();
                     case REPORT_LIST_ENUM.REPORT_LIST_NOxRefO2_ppm:
-                        alarmed = calculation.a.gasNOx_refO2.Alarmed;
+                        alarmed = calculation.data.gasNOx_refO2.Alarmed;
                         return calculation.M64GasNOxRefO2.ToString();
                     case REPORT_LIST_ENUM.REPORT_LIST_CO_EXT:
                         v = DEFAULT_VALUE;

@@ -31,7 +31,7 @@ namespace AASW08_Lib.Core.K0.Report
 
             if (MemorySlots != null)
                 if (MemorySlots.Count > 0)
-                    foreach (MemorySlotLib ml in MemorySlots)
+                    foreach (Record ml in MemorySlots)
                     {
                         XmlNode recordNode = CreateMemoryNode(xmlDoc, nodeEtds, ml, analyzerData);
                         nodeEtds.AppendChild(recordNode);
@@ -201,7 +201,7 @@ namespace AASW08_Lib.Core.K0.Report
             #endregion
 
             #region STORE AUXILIARY MEASURES IN RECORD
-            var rData = new ReportData(LanguageManager.Instance.Culture.Name, memoryslot.Datetime, memoryslot.Number, e_AnalyzerType.K0__, memoryslot.IsAdE);
+            var rData = new ReportData(LanguageManager.Instance.Culture.Name, memoryslot.Datetime, memoryslot.Number, e_AnalyzerType.K0, memoryslot.IsAdE);
             reportStrings.BindAuxiliaryMeasures(memoryslot, rData, analyzerData.Configuration5, analyzerData.Configuration2.Analysis, analyzerData.AltitudeUnit);
 
             XMLReport.Instance.AddPlantMeasures(rData, xmlDoc, recordNode);
@@ -241,11 +241,11 @@ namespace AASW08_Lib.Core.K0.Report
             nodeTime.Attributes.SetNamedItem(nodeAttrTime);
             dataNode.AppendChild(nodeTime);
 
-            for (byte i = (byte)EnumMeasure.O2; i < (byte)EnumMeasure.InceVComErrorA; i++)
+            for (byte i = (byte)REPORT_LIST_ENUM.REPORT_LIST_Gas1; i < (byte)REPORT_LIST_ENUM.REPORT_LIST_MAX; i++)
             {
                 XmlNode combustionNode = xmlDoc.CreateElement(reportStrings.GetTag(i));
                 bool isValid;
-                combustionNode.AppendChild(xmlDoc.CreateTextNode(reportStrings.GetValue(i, memoryslot, fuel, analyzerData.Configuration5, default(byte?), out isValid)));
+                combustionNode.AppendChild(xmlDoc.CreateTextNode(reportStrings.GetValue(i, memoryslot, fuel, analyzerData.Configuration5, null, out isValid)));
                 XmlAttribute combustionNodeAtt = xmlDoc.CreateAttribute("label");
                 combustionNodeAtt.Value = reportStrings.GetLabel(i, analyzerData.Configuration5, analyzerData.Sensors);
                 combustionNode.Attributes.SetNamedItem(combustionNodeAtt);

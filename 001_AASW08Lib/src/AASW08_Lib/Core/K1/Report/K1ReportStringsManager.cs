@@ -213,7 +213,7 @@ namespace AASW08_Lib.Core.K1.Report
             }
         }
 
-        public override string GetTag(byte analysisIndexEnum, J1MeasLabel j1Meas)
+        public override string GetTag(byte analysisIndexEnum, J1MeasLabel j1Meas = null)
         {
             var analysisIndex = (AnalysisIndex) analysisIndexEnum;
 

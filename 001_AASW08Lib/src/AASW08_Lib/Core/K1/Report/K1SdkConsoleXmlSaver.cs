@@ -150,12 +150,12 @@ namespace AASW08_Lib.Core.K1.Report
 					case MeasureType.NN:
 						continue;
 					default:
-						var tag = reportStrings.GetTagAux((AuxiliaryIndex)(byte)measureIndex);
+						var tag = reportStrings.getTag((AuxiliaryIndex)(byte)measureIndex);
 						if(string.IsNullOrEmpty(tag)) {
 							continue;
 						}
-						var descr = reportStrings.GetLabelAux((AuxiliaryIndex)(byte)measureIndex);
-						var mu = reportStrings.GetMUAux((AuxiliaryIndex)(byte)measureIndex, analyzerData);
+						var descr = reportStrings.getLabel((AuxiliaryIndex)(byte)measureIndex);
+						var mu = reportStrings.getMU((AuxiliaryIndex)(byte)measureIndex, analyzerData);
 						var xml = new System.Xml.Linq.XElement(tag, measure.ToString(),
 							new System.Xml.Linq.XAttribute("description", descr),
 							new System.Xml.Linq.XAttribute("mu", mu)

@@ -13,12 +13,14 @@ namespace AASW08_Lib.Core.K2.Report
     public class K2ReportStringsManager : ReportStringsManager
     {
 
+        private const string RefO2Suffix = "RefO2";
+
         public K2ReportStringsManager(DEALER_ENUM? dealer)
             : base(dealer)
         {
         }
 
-        public override string GetTag(byte measType, J1MeasLabel j1Meas)
+        public override string GetTag(byte measType, J1MeasLabel j1Meas = null)
         {
             string str = "";
             switch ((REPORT_LIST_ENUM)measType)
@@ -757,7 +759,7 @@ namespace AASW08_Lib.Core.K2.Report
                         str = LanguageManager.Instance.GetTranslation("kW");
                         break;
                     case REPORT_LIST_ENUM.REPORT_LIST_I_ion:
-                        str = K2DataStructsFunctions.F24GetMUGas(MEAS_TYPE_ENUM.TYPE_Iion, cfg5);
+                        str = K2DataStructsFunctions.F24GetMUGas(MEAS_TYPE_ENUM.TYPE_I_ION, cfg5);
                         break;
                     case REPORT_LIST_ENUM.REPORT_LIST_Tsen:
                         str = K2DataStructsFunctions.F24GetMUGas(MEAS_TYPE_ENUM.TYPE_T_TcK, cfg5);
@@ -890,11 +892,11 @@ namespace AASW08_Lib.Core.K2.Report
 
                         #region Percent and Lambda
                         case REPORT_LIST_ENUM.REPORT_LIST_GasO2:
-                            alarmed = calc.a.gasO2.Alarmed;
+                            alarmed = calc._calc.gasO2.Alarmed;
                             valueStr = calc.GasO2;
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_GasCO2:
-                            alarmed = calc.a.gasCO2.Alarmed;
+                            alarmed = calc._calc.gasCO2.Alarmed;
                             valueStr = calc.GasCO2;
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_Lambda:
@@ -1356,16 +1358,16 @@ namespace AASW08_Lib.Core.K2.Report
                             break;
 
                         case REPORT_LIST_ENUM.REPORT_LIST_NOx_ppm:
-                            alarmed = calc.a.gasNOx.Alarmed;
+                            alarmed = calc._calc.gasNOx.Alarmed;
                             valueStr = calc.M64GasNOx.ToString();
                             break;
 
                         case REPORT_LIST_ENUM.REPORT_LIST_NOxRefO2_ppm:
-                            alarmed = calc.a.gasNOx_refO2.Alarmed;
+                            alarmed = calc._calc.gasNOx_refO2.Alarmed;
                             valueStr = calc.M64GasNOxRefO2.ToString();
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_Carbon_Content:
-                            alarmed = calc.a.CarbonContent.Alarmed;
+                            alarmed = calc._calc.CarbonContent.Alarmed;
                             valueStr = calc.M64CarbonTenor.ToString();
                             break;
                         default:
@@ -1388,8 +1390,8 @@ namespace AASW08_Lib.Core.K2.Report
             if (sampleNumber is ushort)
                 memSlotSampleLib.Number = (ushort)sampleNumber;
 
-            (memSlotSampleLib as K2Sample).ProbeSwitchLine1 = (dt.c.statuses & DL_STATUSES_ENUM.L1_STATUS) == DL_STATUSES_ENUM.L1_STATUS;
-            (memSlotSampleLib as K2Sample).ProbeSwitchLine2 = (dt.c.statuses & DL_STATUSES_ENUM.L2_STATUS) == DL_STATUSES_ENUM.L2_STATUS;
+            (memSlotSampleLib as K2Sample).ProbeSwitchLine1 = (dt.DataloggerSample.statuses & DL_STATUSES_ENUM.L1_STATUS) == DL_STATUSES_ENUM.L1_STATUS;
+            (memSlotSampleLib as K2Sample).ProbeSwitchLine2 = (dt.DataloggerSample.statuses & DL_STATUSES_ENUM.L2_STATUS) == DL_STATUSES_ENUM.L2_STATUS;
 
             memSlotSampleLib.Notes = notes;
 

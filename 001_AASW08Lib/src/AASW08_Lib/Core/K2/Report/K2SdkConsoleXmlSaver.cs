@@ -31,7 +31,7 @@ namespace AASW08_Lib.Core.K2.Report
                 nodeRoot.Attributes.SetNamedItem(attributeVersion);
                 xmlDoc.AppendChild(nodeRoot);
 
-                foreach (var item in slots)
+                foreach (Record item in slots)
                 {
                     XmlNode node = CreateMnemonicNode(xmlDoc, nodeRoot, item, analyzerData);
                     nodeRoot.AppendChild(node);

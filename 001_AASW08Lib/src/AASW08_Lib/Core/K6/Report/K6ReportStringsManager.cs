@@ -16,7 +16,7 @@ namespace AASW08_Lib.Core.K6.Report
 
         // ======== Overrides Methods ================
 
-        public override string GetTag(byte measType, AASW08_Lib.Core.Report.J1MeasLabel j1Meas)
+        public override string GetTag(byte measType, AASW08_Lib.Core.Report.J1MeasLabel j1Meas = null)
         {
             string res = "";
             switch ((REPORT_LIST_ENUM)measType)
@@ -31,7 +31,7 @@ namespace AASW08_Lib.Core.K6.Report
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_LAMBDA;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_ExcAir:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_EXCESS_AIR;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_AIRXS;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Tflue:
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_T_FLUE;
@@ -40,7 +40,7 @@ namespace AASW08_Lib.Core.K6.Report
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_T_AIR;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_dT:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_dT;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_T_DT;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Qs:
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_QS;
@@ -55,19 +55,19 @@ namespace AASW08_Lib.Core.K6.Report
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ET;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Qs_HHV:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_QS_HHV;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_QSHHV;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Qt_HHV:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_QT_HHV;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_QTHHV;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Es_HHV:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ES_HHV;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ESHHV;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Ec_HHV:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_EC_HHV;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ECHHV;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Et_HHV:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ET_HHV;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ETHHV;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Gas1:
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_GAS_1;
@@ -106,7 +106,7 @@ namespace AASW08_Lib.Core.K6.Report
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_GAS_6_PPM;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_NOx:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_NOX;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_GASNOX;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Gas1RefO2:
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_GAS_1_REF;
@@ -145,7 +145,7 @@ namespace AASW08_Lib.Core.K6.Report
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_GAS_6_REF_PPM;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_NOxRefO2:
-                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_NOX_REF_PPM;
+                    res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_GASNOXREFO2;
                     break;
                 case REPORT_LIST_ENUM.REPORT_LIST_Draft:
                     res = AASW08_Lib.Core.Report.ReportStringsManager.TAG_DRAFT;
@@ -232,7 +232,7 @@ namespace AASW08_Lib.Core.K6.Report
                     case REPORT_LIST_ENUM.REPORT_LIST_Et:
                         if (Dealer == DEALER_ENUM.DEALER_GALRELIA_AMERICAS)
                         {
-                            res = LanguageManager.Instance.GetTranslation(((K6.Data.Analyzer.REPORT_LIST_ENUM)(2812 + reportListEnum - 8)).ToString());
+                            res = LanguageManager.Instance.GetTranslation(((Core.Data.Analyzer.REPORT_LIST_ENUM)(2812 + reportListEnum - 8)).ToString());
                             res += " " + LanguageManager.Instance.GetTranslation("7127") + ")";
                         }
                         else
@@ -247,7 +247,7 @@ namespace AASW08_Lib.Core.K6.Report
                     case REPORT_LIST_ENUM.REPORT_LIST_Ec_HHV:
                     case REPORT_LIST_ENUM.REPORT_LIST_Et_HHV:
                         if (Dealer == DEALER_ENUM.DEALER_GALRELIA_AMERICAS)
-                            res = LanguageManager.Instance.GetTranslation(((K6.Data.Analyzer.REPORT_LIST_ENUM)(2812 + reportListEnum - 8)).ToString());
+                            res = LanguageManager.Instance.GetTranslation(((Core.Data.Analyzer.REPORT_LIST_ENUM)(2812 + reportListEnum - 8)).ToString());
                         else
                         {
                             res = LanguageManager.Instance.GetTranslation((1800 + reportListEnum).ToString());
@@ -487,7 +487,7 @@ namespace AASW08_Lib.Core.K6.Report
                         res = LanguageManager.Instance.GetTranslation("1951");
                         break;
                     case REPORT_LIST_ENUM.REPORT_LIST_I_ion:
-                        res = K6DataStructsFunctions.F24GetMUGas(MEAS_TYPE_ENUM.TYPE_Iion, cfg5);
+                        res = K6DataStructsFunctions.F24GetMUGas(MEAS_TYPE_ENUM.TYPE_I_ION, cfg5);
                         break;
                     case REPORT_LIST_ENUM.REPORT_LIST_PI:
                         res = LanguageManager.Instance.GetTranslation("550");
@@ -563,11 +563,11 @@ namespace AASW08_Lib.Core.K6.Report
                     switch ((REPORT_LIST_ENUM)measType)
                     {
                         case REPORT_LIST_ENUM.REPORT_LIST_GasO2:
-                            alarmedA = k6Calc.a.gasO2.Alarmed;
+                            alarmedA = k6Calc._rawData.gasO2.Alarmed;
                             res = k6Calc.GasO2;
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_GasCO2:
-                            alarmedA = k6Calc.a.gasCO2.Alarmed;
+                            alarmedA = k6Calc._rawData.gasCO2.Alarmed;
                             res = k6Calc.GasCO2;
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_Lambda:
@@ -847,11 +847,11 @@ namespace AASW08_Lib.Core.K6.Report
                             }
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_NOx_ppm:
-                            alarmedA = k6Calc.a.gasNOx.Alarmed;
+                            alarmedA = k6Calc._rawData.gasNOx.Alarmed;
                             res = k6Calc.M64GasNOx.ToString();
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_NOxRefO2_ppm:
-                            alarmedA = k6Calc.a.gasNOx_refO2.Alarmed;
+                            alarmedA = k6Calc._rawData.gasNOx_refO2.Alarmed;
                             res = k6Calc.M64GasNOxRefO2.ToString();
                             break;
                         case REPORT_LIST_ENUM.REPORT_LIST_CO_EXT:

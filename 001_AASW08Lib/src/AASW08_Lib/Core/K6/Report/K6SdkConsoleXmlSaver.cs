@@ -44,7 +44,7 @@ namespace AASW08_Lib.Core.K6.Report
                 listMemory.Attributes.SetNamedItem(versionAttrib);
                 doc.AppendChild(listMemory);
 
-                foreach (var slot in memorySlots)
+                foreach (Record slot in memorySlots)
                 {
                     XmlNode mActual = SaveMemory(doc, listMemory, slot, analyzerData);
                     listMemory.AppendChild(mActual);
@@ -298,7 +298,7 @@ namespace AASW08_Lib.Core.K6.Report
                     var historyNode = doc.CreateElement("history");
                     mNode.AppendChild(historyNode);
 
-                    foreach (var sample in memory.Samples)
+                    foreach (Sample sample in memory.Samples)
                     {
                         if (fuel != null)
                         {
@@ -312,7 +312,7 @@ namespace AASW08_Lib.Core.K6.Report
                 }
 
                 // Plant auxiliary measures
-                var reportData = new ReportData(LanguageManager.Instance.Culture.Name, memory.Datetime, memory.Number, e_AnalyzerType.Kmuk6, memory.IsAdE);
+                var reportData = new ReportData(LanguageManager.Instance.Culture.Name, memory.Datetime, memory.Number, e_AnalyzerType.K6, memory.IsAdE);
                 s_stringsManager.BindAuxiliaryMeasures(memory, reportData, analyzerData.Configuration5, analyzerData.Configuration2.Analysis, analyzerData.AltitudeUnit);
                 XMLReport.Instance.AddPlantMeasures(reportData, doc, mNode);
                 return mNode;

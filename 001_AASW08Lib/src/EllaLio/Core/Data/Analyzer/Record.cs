@@ -128,16 +128,16 @@ namespace AASW08_Lib.Core.Data.Analyzer
 
 		public static bool IsAverage(AnalysisType? anType)
         {
-            return anType == AnalysisType.Average;
+            return anType == AnalysisType.AnalysisAverage;
         }
 
         public static bool IsSample(AnalysisType? anType)
         {
             return (anType == AnalysisType.None
-                || anType == AnalysisType.AdEvalidSample
-                || anType == AnalysisType.GasSample
-                || anType == AnalysisType.Sample
-                || anType == AnalysisType.WhobbeSample);
+                || anType == AnalysisType.CombustionAde
+                || anType == AnalysisType.AnalysisUni10389
+                || anType == AnalysisType.Analysis
+                || anType == AnalysisType.AnalysisBimschv);
         }
 
         public static bool IsCombustion(AnalysisType? anType)

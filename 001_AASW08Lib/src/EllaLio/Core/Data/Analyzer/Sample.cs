@@ -119,7 +119,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             {
                 if (this.Number == 65535)
                 {
-                    return AnalysisType.Average;
+                    return AnalysisType.AnalysisAverage;
                 }
                 else
                 {

@@ -237,7 +237,9 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
             public DataStructs.PITOT pitot;
             public DataStructs.TIGHTNESS tightness;
             public DataStructs.THERMAL_POWER thermal_power;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 680)]
+            public DataStructs.M64RAW gas_co_ext;
+            public DataStructs.VENTILATION ventilation;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 642)]
             public byte[] free;
         }
 

@@ -321,7 +321,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                     /// This is only the first time we receive the total amount of frames
                     if (previousRemainingFrames == 0)
                     {
-                        this.SSDMiddlelayer("Download records, session path {0}, total frames {1}", callerRequest.SessionPath, remainingFrames);
+                        this.V("Download records, session path {0}, total frames {1}", callerRequest.SessionPath, remainingFrames);
 
                         if (callerRequest.SessionPath != CommunicationEnums.e_AnalyzerSessionPath.DownloadSingleRecord)
                         {
@@ -615,7 +615,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                 }
                 
 
-                var saveReportFunc = AASW08_Lib.Core.K0.Report.K0SdkConsoleXmlSaver.SaveReport(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
+                var saveReportFunc = AASW08_Lib.Core.K0.Report.K0SdkConsoleXmlSaver.Export(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
                 this.checkFile(saveReportFunc, callerRequest);
             }
             catch (Exception ex)
@@ -674,7 +674,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                             switch (callerRequest.SessionPath)
                             {
                                 case CommunicationEnums.e_AnalyzerSessionPath.Xml:
-                                    var exportReportFunc = AASW08_Lib.Core.K0.Report.K0SdkConsoleXmlSaver.ExportReportToXml(AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer, dataOutput);
+                                    var exportReportFunc = AASW08_Lib.Core.K0.Report.K0SdkConsoleXmlSaver.Export(AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer, dataOutput);
                                     this.checkFile(exportReportFunc, callerRequest);
 
                                     break;
@@ -685,7 +685,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                                                                                          null,
                                                                                          AnalyzerDataProvider.AnalyzerData);
 
-                                    PrintReportData reportData = this._ReportManager.GetReportData(memory, 
+                                    ReportData reportData = this._ReportManager.GetReportData(memory, 
                                                                                                   AnalyzerDataProvider.AnalyzerData.Configuration6.AnalysisList, 
                                                                                                   AnalyzerDataProvider.AnalyzerData.Model, 
                                                                                                   AnalyzerDataProvider.AnalyzerData.SerialNumber.ToString(), 

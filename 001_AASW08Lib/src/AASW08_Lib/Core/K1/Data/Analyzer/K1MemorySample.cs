@@ -39,7 +39,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
             {
                 if (this.Number != 65535u)
                 {
-                    return AnalysisType.AnalysisPartial;
+                    return AnalysisType.Analysis;
                 }
                 return AnalysisType.AnalysisAverage;
             }

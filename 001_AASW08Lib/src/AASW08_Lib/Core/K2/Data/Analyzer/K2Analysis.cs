@@ -44,6 +44,10 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         /// Heated probe and Peltier temperatures (H2).
         /// </summary>
         public K2DataStructs.HEATED_PROBE HeatedProbe { get => data.heated_probe; set => data.heated_probe = value; }
+        public DataStructs.M64RAW Taux { get => data.Taux; set => data.Taux = value; }
+        public DataStructs.M64RAW Tsen { get => data.Tsen; set => data.Tsen = value; }
+        public DataStructs.M64RAW FlowRate { get => data.flow_rate; set => data.flow_rate = value; }
+        public DataStructs.M64RAW VPitot { get => data.v_pitot; set => data.v_pitot = value; }
         /// <summary>
         /// Smoke numbers, "s1 s2 s3 (avg)"; empty when none was measured.
         /// </summary>

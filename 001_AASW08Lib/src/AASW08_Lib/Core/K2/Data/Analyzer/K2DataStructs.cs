@@ -300,7 +300,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             public DataStructs.TIGHTNESS tightness;
             public DataStructs.THERMAL_POWER thermal_power;
             public HEATED_PROBE heated_probe;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 656)]
+            public DataStructs.M64RAW Taux;
+            public DataStructs.M64RAW Tsen;
+            public DataStructs.M64RAW flow_rate;
+            public DataStructs.M64RAW v_pitot;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 624)]
             public byte[] free;
         }
 

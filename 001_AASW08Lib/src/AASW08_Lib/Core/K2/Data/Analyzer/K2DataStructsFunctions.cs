@@ -14,7 +14,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         /// <summary>
         /// 코드로부터 단위값을 표현하는 문자열을 얻어온다.
         /// </summary>
-        public static string F24GetMUGas(MEAS_TYPE_ENUM type, Configuration5 cfg5, bool ppm)
+        public static string F24GetMUGas(MEAS_TYPE_ENUM type, Configuration5 cfg5, bool ppm = false)
         {
             string str = LanguageManager.Instance.GetTranslation(DataStructs.MU_EMPTY);
             try

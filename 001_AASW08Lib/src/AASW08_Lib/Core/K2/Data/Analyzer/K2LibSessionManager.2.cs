@@ -20,7 +20,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             get
             {
-                return vh != null;
+                return autozeroStopwatch != null;
             }
         }
 
@@ -39,7 +39,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 V("H2PeriodicDataloggerPCResponse: {0}", Stringify(rawData));
 
-                if (vw)
+                if (dlDataloggerStopRequest)
                 {
                     throw new Exception("H2Periodic datalogger response not accepted.");
                 }
@@ -48,22 +48,22 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     && rawData.Length > 1
                     && rawData[1] == 0x37)
                 {
-                    ushort autozeroTime = vt.AutozeroTimeSec;
-                    vv = Stopwatch.StartNew();
+                    ushort autozeroTime = pendingConfig.AutozeroTimeSec;
+                    dlSwAllsteps = Stopwatch.StartNew();
                     V("H2Periodic datalogger started.");
-                    _H2DataloggerPCResponse.Invoke(vy, autozeroTime, LibSessionManager.ExitCode.Success, callerRequest);
+                    _H2DataloggerPCResponse.Invoke(AZFilenameBacktick, autozeroTime, LibSessionManager.ExitCode.Success, callerRequest);
                 }
                 else
                 {
                     // Invalid packet received.
                     protocolActionFailed("Invalid packet received for H2Periodic datalogger.",
-                        callerRequest, null, vi);
+                        callerRequest, null, periodicStats);
                 }
             }
             catch (Exception ex)
             {
                 protocolActionFailed("Exception processing H2Periodic datalogger response: " + ex.Message,
-                    callerRequest, ex, vi);
+                    callerRequest, ex, periodicStats);
             }
         }
 
@@ -79,26 +79,26 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 V("H2PeriodicCleanOutputResponse: {0}", output);
 
-                if (vw)
+                if (dlDataloggerStopRequest)
                 {
                     throw new Exception("H2Periodic clean output not accepted.");
                 }
 
                 if (output != null)
                 {
-                    DATA_LOGGER_SAMPLE sample = output.c;
+                    DATA_LOGGER_SAMPLE sample = output.DataloggerSample;
                     if (sample.CleanDone())
                     {
-                        V("Restoring datalogger autoclean interval: {0}", vt.DataloggerAutocleanTime);
-                        AnalyzerDataProvider.AnalyzerData.Configuration4K2.DataloggerAutocleanTime = vt.DataloggerAutocleanTime;
-                        if (vt.GasLineSwitchMode == GAS_LINE_ENUM.GAS_LINE_AUTO)
+                        V("Restoring datalogger autoclean interval: {0}", pendingConfig.DataloggerAutocleanTime);
+                        AnalyzerDataProvider.AnalyzerData.Configuration4K2.DataloggerAutocleanTime = pendingConfig.DataloggerAutocleanTime;
+                        if (pendingConfig.GasLineSwitchMode == GAS_LINE_ENUM.GAS_LINE_AUTO)
                         {
                             V("Restoring automatic gas line switch mode.");
                             AnalyzerDataProvider.AnalyzerData.Configuration4K2.GasLineSwitchMode = GAS_LINE_ENUM.GAS_LINE_AUTO;
                         }
 
                         Request cfgRequest = Request.New(CommandConstants.H2WriteConfigurationRAM(CommunicationEnums.e_CommandPrivilege.OPERATOR, AnalyzerDataProvider.AnalyzerData.Configuration4K2.ToRawByte(), 5), "", callerRequest.SessionPath);
-                        cfgRequest.Action = new Request.Callback(m);
+                        cfgRequest.Action = new Request.Callback(H2PeriodicPresetCfg4WriteResponse);
                         cfgRequest.ActionFail = new Request.CallbackFail(protocolActionFailed);
                         V("H2Periodic restored Datalogger Autoclean Interval: {0}, gasline {1}",
                             AnalyzerDataProvider.AnalyzerData.Configuration4K2.DataloggerAutocleanTime,
@@ -115,7 +115,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             catch (Exception ex)
             {
                 protocolActionFailed("Exception processing H2Periodic clean output: " + ex.Message,
-                    null, ex, vi);
+                    null, ex, periodicStats);
             }
         }
 
@@ -154,29 +154,29 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     // Correct packet, store saved configuration.
                     Array.Copy(rawData, CommandConstants.HEADER_LENGTH, buffer, 0, buffer.Length);
 
-                    vs = new K2Configuration4(buffer);
-                    vt = new K2Configuration4(buffer);
+                    workingConfig = new K2Configuration4(buffer);
+                    pendingConfig = new K2Configuration4(buffer);
 
-                    vs.AutozeroTimeSec = (ushort)(vj * 60);
-                    vs.AutozeroAuto = false;
-                    vs.DataloggerAutocleanTime = 3;
-                    vs.GasLineSwitchMode = GAS_LINE_ENUM.GAS_LINE_DATALOGGER;
+                    workingConfig.AutozeroTimeSec = (ushort)(autozeroTimeSec * 60);
+                    workingConfig.AutozeroAuto = false;
+                    workingConfig.DataloggerAutocleanTime = 3;
+                    workingConfig.GasLineSwitchMode = GAS_LINE_ENUM.GAS_LINE_DATALOGGER;
 
-                    Request cfgRequest = Request.New(CommandConstants.H2WriteConfigurationRAM(CommunicationEnums.e_CommandPrivilege.OPERATOR, vs.ToRawByte(), 5), "", callerRequest.SessionPath);
+                    Request cfgRequest = Request.New(CommandConstants.H2WriteConfigurationRAM(CommunicationEnums.e_CommandPrivilege.OPERATOR, workingConfig.ToRawByte(), 5), "", callerRequest.SessionPath);
                     cfgRequest.Action = new Request.Callback(H2PeriodicPresetCfg4WriteResponse0Clean);
                     cfgRequest.ActionFail = new Request.CallbackFail(protocolActionFailed);
-                    V("H2Periodic New AUTOZERO time: {0}, enabled: {1}, Datalogger Autoclean Interval: {2}, gasline {3}", vs.AutozeroTimeSec, vs.AutozeroAuto, vs.DataloggerAutocleanTime, vs.GasLineSwitchMode);
+                    V("H2Periodic New AUTOZERO time: {0}, enabled: {1}, Datalogger Autoclean Interval: {2}, gasline {3}", workingConfig.AutozeroTimeSec, workingConfig.AutozeroAuto, workingConfig.DataloggerAutocleanTime, workingConfig.GasLineSwitchMode);
                     AddRequest(cfgRequest, false);
                 }
                 else
                 {
                     // Invalid packet received.
-                    protocolActionFailed("Invalid packet received for H2Periodic configuration.", callerRequest, null, vi);
+                    protocolActionFailed("Invalid packet received for H2Periodic configuration.", callerRequest, null, periodicStats);
                 }
             }
             catch (Exception ex)
             {
-                protocolActionFailed("Exception processing H2Periodic Stop Configuration response: " + ex.Message, callerRequest, ex, vi);
+                protocolActionFailed("Exception processing H2Periodic Stop Configuration response: " + ex.Message, callerRequest, ex, periodicStats);
             }
         }
 
@@ -193,7 +193,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
                 if (rawData != null && rawData.Length > 1 && rawData[1] == 0x29)
                 {
-                    AnalyzerDataProvider.AnalyzerData.Configuration4 = vs;  // Update configuration with shadow variables.
+                    AnalyzerDataProvider.AnalyzerData.Configuration4 = workingConfig;  // Update configuration with shadow variables.
 
                     Request cfgRequest = Request.New(CommandConstants.CLEAN_SET(), "", callerRequest.SessionPath);
                     cfgRequest.Action = new Request.Callback(H2Periodic0CleanResponse);
@@ -204,13 +204,13 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 {
                     // Invalid packet received.
                     protocolActionFailed("Invalid packet received for H2Periodic configuration.",
-                        callerRequest, null, vi);
+                        callerRequest, null, periodicStats);
                 }
             }
             catch (Exception ex)
             {
                 protocolActionFailed("Exception processing H2Periodic preset configuration response: " + ex.Message,
-                    callerRequest, ex, vi);
+                    callerRequest, ex, periodicStats);
             }
         }
 
@@ -238,13 +238,13 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 {
                     // Invalid packet received.
                     protocolActionFailed("Invalid packet received for H2Periodic configuration.",
-                        callerRequest, null, vi);
+                        callerRequest, null, periodicStats);
                 }
             }
             catch (Exception ex)
             {
                 protocolActionFailed("Exception processing H2Periodic preset configuration response: " + ex.Message,
-                    callerRequest, ex, vi);
+                    callerRequest, ex, periodicStats);
             }
         }
 

@@ -9,6 +9,7 @@ using MITEVEX.Lang;
 using System.Threading;
 using static AASW08_Lib.Core.Communication.CommandConstants;
 using System.Diagnostics;
+using MITEVEX.VCom;
 using static AASW08_Lib.Core.LibSessionManager;
 
 namespace AASW08_Lib.Core.K2.Data.Analyzer
@@ -24,11 +25,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 string azStr = "";
                 string cleanStr = "";
                 if (callerRequest?.UserState is K2DataOutput lastDataOutput) {
-                    localRestartAz = lastDataOutput.c.AutozeroDone();
-                    periodicStats.AutoZeroDone = lastDataOutput.c.AutozeroDone();
-                    periodicStats.CleanDone = lastDataOutput.c.CleanDone();
-                    periodicStats.L1 = (lastDataOutput.c.statuses & DL_STATUSES_ENUM.L1_STATUS) == DL_STATUSES_ENUM.L1_STATUS;
-                    periodicStats.L2 = (lastDataOutput.c.statuses & DL_STATUSES_ENUM.L2_STATUS) == DL_STATUSES_ENUM.L2_STATUS;
+                    localRestartAz = lastDataOutput.DataloggerSample.AutozeroDone();
+                    periodicStats.AutoZeroDone = lastDataOutput.DataloggerSample.AutozeroDone();
+                    periodicStats.CleanDone = lastDataOutput.DataloggerSample.CleanDone();
+                    periodicStats.L1 = (lastDataOutput.DataloggerSample.statuses & DL_STATUSES_ENUM.L1_STATUS) == DL_STATUSES_ENUM.L1_STATUS;
+                    periodicStats.L2 = (lastDataOutput.DataloggerSample.statuses & DL_STATUSES_ENUM.L2_STATUS) == DL_STATUSES_ENUM.L2_STATUS;
                     azStr = periodicStats.AutoZeroDone
                         ? "AZ=√"
                         : "AZ=X";

@@ -13,10 +13,10 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             try
             {
-                logDebug("H2PeriodicPumpOffResponse", Stringify(rawData));
+                V("H2PeriodicPumpOffResponse", Stringify(rawData));
 
                 if (rawData == null || rawData.Length < 2 || rawData[1] != 53)
-                    logCritical(null, "END_AUTOMATIC_ACQUISITION", Stringify(rawData));
+                    E(null, "END_AUTOMATIC_ACQUISITION", Stringify(rawData));
 
                 H2PeriodicNextStep(callerRequest);
             }
@@ -24,7 +24,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 protocolActionFailed(
                     "H2PeriodicPumpOffResponse : " + ex.Message,
-                    callerRequest, ex, vi);
+                    callerRequest, ex, periodicStats);
             }
         }
 
@@ -35,7 +35,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
             while (rawData != null)
             {
-                logInfo("SERIAL_PROTOCOL_ANSWER", rawData, "serialNumberResponse");
+                SSM("SERIAL_PROTOCOL_ANSWER", rawData, "serialNumberResponse");
 
                 byte[] serialNumberRaw = new byte[256];
                 if (rawData.Length < CommandConstants.HEADER_LENGTH + serialNumberRaw.Length)

@@ -18,9 +18,9 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
         private int saveNodeIndex;
         private Sample _lastNodeSaved;
-        private Stopwatch _analysisTime;
+        private Stopwatch autozeroStopwatch;
 
-        private H2PeriodicStats _stats = null;
+        private H2PeriodicStats periodicStats = null;
 
         private ushort _configPart;
         private GAS_LINE_ENUM _lastFuelRequested;
@@ -41,9 +41,9 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         }
 
         private int _nodeLen = 1;
-        private K2Configuration4 _configuration4 = null;
+        private K2Configuration4 workingConfig = null;
 
-        private K2Configuration4 _configuration42 = null;
+        private K2Configuration4 pendingConfig = null;
 
         private Stopwatch _smokeLinearitySoundTimeElapsed,
                           _calTestSoundTimeElapsed;
@@ -90,7 +90,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     break;
             }
 
-            Request versionReq = Request.New(CommandConstants.VERSION, MITEVEX.Utility.Constants.STR_EMPTY, sessionPath).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR, CommunicationEnums.e_DeviceFamily.Analyzer, MITEVEX.VCom.e_VComLayer.SERIAL);
+            Request versionReq = Request.New(CommandConstants.VERSION, string.Empty, sessionPath).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR, CommunicationEnums.e_DeviceFamily.Analyzer, MITEVEX.VCom.e_VComLayer.SERIAL);
 
             versionReq.Action = (b, req) =>
             {
@@ -172,7 +172,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             if (_CancelTokenBootstrap.IsCancellationRequested)
                 return;
 
-            Request configReq = Request.New(CommandConstants.CONFIG_ALL_REQ, MITEVEX.Utility.Constants.STR_EMPTY, sessionPath).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR, CommunicationEnums.e_DeviceFamily.Analyzer, MITEVEX.VCom.e_VComLayer.SERIAL);
+            Request configReq = Request.New(CommandConstants.CONFIG_ALL_REQ, string.Empty, sessionPath).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR, CommunicationEnums.e_DeviceFamily.Analyzer, MITEVEX.VCom.e_VComLayer.SERIAL);
             configReq.Action = (b, req) =>
                 {
                     if (_CancelTokenBootstrap.IsCancellationRequested)
@@ -458,7 +458,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 if (saveNodeIndex >= AnalyzerDataProvider.AnalyzerData.MemorySlots.Count)
                 {
-                    canMoveToNext(AnalyzerDataProvider.AnalyzerData.MemorySlots.Count, callerRequest);
+                    StatusChangedGenerator(AnalyzerDataProvider.AnalyzerData.MemorySlots.Count, callerRequest);
                     return;
                 }
 
@@ -488,7 +488,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 return;
             }
 
-            canMoveToNext(AnalyzerDataProvider.AnalyzerData.MemorySlots.Count, callerRequest);
+            StatusChangedGenerator(AnalyzerDataProvider.AnalyzerData.MemorySlots.Count, callerRequest);
         }
 
 
@@ -521,7 +521,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             byte[] newBuffer = new byte[512];
             Array.Copy(buffer, 0, newBuffer, 0, 512);
 
-            Request saveToNode = Request.New(new GetCalculationOperation(AnalyzerDataProvider.AnalyzerData.MemorySlots[saveNodeIndex].Number, 0, newBuffer).GetWriteCommand(), MITEVEX.Utility.Constants.STR_EMPTY, CommunicationEnums.e_AnalyzerSessionPath.Xml).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR, _Comm.Family, _Comm.Layer);
+            Request saveToNode = Request.New(new GetCalculationOperation(AnalyzerDataProvider.AnalyzerData.MemorySlots[saveNodeIndex].Number, 0, newBuffer).GetWriteCommand(), string.Empty, CommunicationEnums.e_AnalyzerSessionPath.Xml).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR, _Comm.Family, _Comm.Layer);
             saveToNode.Action = storeNodeResponse;
 
             AddRequest(saveToNode);
@@ -537,7 +537,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             if (_lastNodeSaved != null)
             {
-                storeNodeAnalysisCompleted(req);
+                StartAutozero(req);
                 return;
             }
 

@@ -39,6 +39,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
         public override DataStructs.PITOT Pitot { get => data.pitot; set => data.pitot = value; }
         public override DataStructs.TIGHTNESS Tightness { get => data.tightness; set => data.tightness = value; }
         public override DataStructs.THERMAL_POWER ThermalPower { get => data.thermal_power; set => data.thermal_power = value; }
+        public DataStructs.M64RAW GasCOExt { get => data.gas_co_ext; set => data.gas_co_ext = value; }
         /// <summary>
         /// Smoke numbers, "s1 s2 s3 (avg)"; empty when none was measured.
         /// </summary>

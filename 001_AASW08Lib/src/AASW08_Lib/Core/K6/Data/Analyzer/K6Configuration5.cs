@@ -43,6 +43,8 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
         public override UNIT_GAS_ENUM UnitCO2IR { get => _conf5.unit_co2ir; set => _conf5.unit_co2ir = value; }
         public override UNIT_GAS_ENUM UnitNH3 { get => _conf5.unit_nh3; set => _conf5.unit_nh3 = value; }
         public override UNIT_GAS_ENUM UnitH2 { get => _conf5.unit_h2; set => _conf5.unit_h2 = value; }
+        public UNIT_GAS_ENUM UnitCOIR { get => _conf5.unit_coir; set => _conf5.unit_coir = value; }
+        public UNIT_GAS_ENUM UnitCH4IR { get => _conf5.unit_ch4ir; set => _conf5.unit_ch4ir = value; }
         public override UNIT_TEMP_ENUM UnitT { get => _conf5.unit_t; set => _conf5.unit_t = value; }
         public override UNIT_PRESS_ENUM UnitP { get => _conf5.unit_p; set => _conf5.unit_p = value; }
         public override UNIT_PRESS_ENUM UnitPDraft { get => _conf5.unit_p_draft; set => _conf5.unit_p_draft = value; }

@@ -143,7 +143,9 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             public byte pitot_gas;
             public byte pitot_tck;
             public byte pitot_unit;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 217)]
+            public UNIT_GAS_ENUM unit_coir;
+            public UNIT_GAS_ENUM unit_ch4ir;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 215)]
             public byte[] free;
             public ushort crc16;
         }
@@ -237,7 +239,8 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             public DataStructs.PITOT pitot;
             public DataStructs.TIGHTNESS tightness;
             public DataStructs.THERMAL_POWER thermal_power;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 680)]
+            public DataStructs.M64RAW gas_co_ext;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 672)]
             public byte[] free;
         }
 

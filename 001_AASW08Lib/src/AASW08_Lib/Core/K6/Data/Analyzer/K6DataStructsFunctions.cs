@@ -19,7 +19,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
         /// <param name="cfg5">Konfigurace plynoveho analyzatoru.</param>
         /// <param name="ppm">Vrati hodnotu v ppm</param>
         /// <returns>Retezec popisujici merenou velicinu.</returns>
-        public static string F24GetMUGas(MEAS_TYPE_ENUM type, Configuration5 cfg5, Boolean ppm)
+        public static string F24GetMUGas(MEAS_TYPE_ENUM type, Configuration5 cfg5, Boolean ppm = false)
         {
             string MUGS = LanguageManager.Instance.GetTranslation("6B57C0D4-82F5-49EC-93C2-316E66B7E825");
             try
@@ -89,13 +89,13 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                     case MEAS_TYPE_ENUM.TYPE_CH4IR_PEL:
                         tab = DataStructs.MU_CxHy_CONCENTRATION;
                         if (!ppm)
-                            iTab = Configuration5.GetNormalizedIndex(29, (int)cfg5.UnitCxHy);
+                            iTab = Configuration5.GetNormalizedIndex(29, (byte)cfg5.UnitCxHy);
                         break;
                     case MEAS_TYPE_ENUM.TYPE_CO2IR_20:
                     case MEAS_TYPE_ENUM.TYPE_CO2IR_50:
                         tab = DataStructs.MU_CO2IR_CONCENTRATION;
                         if (!ppm)
-                            iTab = Configuration5.GetNormalizedIndex(30, (int)cfg5.UnitCO2IR);
+                            iTab = Configuration5.GetNormalizedIndex(30, (byte)cfg5.UnitCO2IR);
                         break;
                     case MEAS_TYPE_ENUM.TYPE_H2S_LOW:
                     case MEAS_TYPE_ENUM.TYPE_H2S:
@@ -111,7 +111,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                     case MEAS_TYPE_ENUM.TYPE_CH4IR_OGP:
                         tab = DataStructs.MU_HCIR_CONCENTRATION;
                         if (!ppm)
-                            iTab = Configuration5.GetNormalizedIndex(37, (int)((K6Configuration5)cfg5).UnitCH4IR);
+                            iTab = Configuration5.GetNormalizedIndex(37, (byte)((K6Configuration5)cfg5).UnitCH4IR);
                         break;
                     case MEAS_TYPE_ENUM.TYPE_NH3:
                     case MEAS_TYPE_ENUM.TYPE_NH3_LOW:

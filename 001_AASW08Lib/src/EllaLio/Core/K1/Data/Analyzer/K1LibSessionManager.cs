@@ -283,7 +283,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                     return;
 
                 r = Request.New(CommandConstants.FUEL_REQ(Communication.CommunicationEnums.e_CommandPrivilege.OPERATOR, false, 0), "", sessionPath);
-                r.Set(CommandConstants.PAYLOAD_LENGTH_INDEX, (ushort)2, CommunicationEnums.e_DeviceFamily.Analyzer);
+                r.Set(CommandConstants.PAYLOAD_LENGTH_INDEX, (byte)2, CommunicationEnums.e_DeviceFamily.Analyzer);
                 r.Action = new Request.Callback(fuelResponse);
                 r.ActionFail = new Request.CallbackFail(protocolActionFailed);
                 lastCopiedBytes = 0;
@@ -434,7 +434,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                     StatusChanged(ExitCode.NoAnalysisFound, callerRequest, callerRequest.SessionPath, null, null);
                     return;
                 }
-                Func<string, string> funct = Report.K1SdkConsoleXmlSaver.GetXmlMemiriesUploaded(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
+                Func<string, string> funct = Report.K1SdkConsoleXmlSaver.GetBodyFun(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
                 checkFile(funct, callerRequest);
             }
             catch (Exception e)
@@ -546,7 +546,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                             switch (callerRequest.SessionPath)
                             {
                                 case CommunicationEnums.e_AnalyzerSessionPath.Xml:
-                                    Func<string, string> funct = Report.K1SdkConsoleXmlSaver.SnapXmlFileName(b_.VComVersionDataT.Dealer, data);
+                                    Func<string, string> funct = Report.K1SdkConsoleXmlSaver.GetBodyFun(b_.VComVersionDataT.Dealer, data);
                                     checkFile(funct, callerRequest);
                                     break;
                                 case CommunicationEnums.e_AnalyzerSessionPath.Snap:

@@ -52,11 +52,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
         public override bool AlarmIsOfKindOnOff(byte measure)
         {
-            switch ((ALARM_TYPE_ENUM)measure)
+            switch ((Core.Data.Analyzer.ALARM_TYPE_ENUM)measure)
             {
-                case ALARM_TYPE_ENUM.ALARM_H2_ON_OFF:
-                case ALARM_TYPE_ENUM.ALARM_FUEL_ON_OFF:
-                case ALARM_TYPE_ENUM.ALARM_O2_ON_OFF:
+                case Core.Data.Analyzer.ALARM_TYPE_ENUM.ALARM_H2_ON_OFF:
+                case Core.Data.Analyzer.ALARM_TYPE_ENUM.ALARM_FUEL_ON_OFF:
+                case Core.Data.Analyzer.ALARM_TYPE_ENUM.ALARM_O2_ON_OFF:
                     return true;
                 default:
                     return false;
@@ -128,7 +128,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
                 _Alarms = this._Alarms.Copy(),
                 headers = this.headers.Copy(),
-                operators = this.operators.Copy(),
+                operators = ((Core.Data.Analyzer.Operators)this.operators).Copy(),
                 infoService = this.infoService.Copy(),
 
                 maintenance = this.maintenance.Copy()

@@ -22,21 +22,21 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             try
             {
-                Trd($"{Stringify(rawData)}");
-                if (!rawData.IsNullOrEmpty() && rawData.Length > 1 && rawData[1] == 0x29)
+                V($"{Stringify(rawData)}");
+                if (rawData != null && rawData.Length > 1 && rawData[1] == 0x29)
                 {
-                    AnalyzerDataProvider.AnalyzerData.Configuration4 = vs;
+                    AnalyzerDataProvider.AnalyzerData.Configuration4 = workingConfig;
                     // send next message
                     H2PeriodicNextStep(callerRequest);
                 }
                 else
                 {
-                    protocolActionFailed($"H2Periodic Failed. Did not Receive a Write Response", callerRequest, null, vi);
+                    protocolActionFailed($"H2Periodic Failed. Did not Receive a Write Response", callerRequest, null, periodicStats);
                 }
             }
             catch (Exception e)
             {
-                protocolActionFailed($"H2Periodic Failed. Exception occured - {e.Message}", callerRequest, e, vi);
+                protocolActionFailed($"H2Periodic Failed. Exception occured - {e.Message}", callerRequest, e, periodicStats);
             }
         }
 
@@ -85,7 +85,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     switch (callerRequest.SessionPath)
                     {
                         case e_AnalyzerSessionPath.Xml:
-                            Func<string, string> fileName = K2SdkConsoleXmlSaver.GetFileNameFormat(AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer, snap);
+                            Func<string, string> fileName = K2SdkConsoleXmlSaver.Export(AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer, snap);
 
                             checkFile(fileName, callerRequest);
                             break;
@@ -111,7 +111,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
                             if (callerRequest.SessionPath == e_AnalyzerSessionPath.H2PeriodicCleanWaiting)
                             {
-                                checkH2PeriodicCleanWaitingStart(snap, callerRequest);
+                                H2PeriodicCleanOutputResponse(snap, callerRequest);
                             }
                             else
                             {
@@ -125,7 +125,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                                 }
                                 else if (callerRequest.SessionPath == e_AnalyzerSessionPath.H2DataLoggerPCAZWaiting)
                                 {
-                                    _H2DataloggerPCAZWaitingResponse(vt!.AutozeroTimeSec, vv.ElapsedMilliseconds / 1000, LibSessionManager.ExitCode.Success, callerRequest);
+                                    _H2DataloggerPCAZWaitingResponse(pendingConfig.AutozeroTimeSec, dlSwAllsteps.ElapsedMilliseconds / 1000, LibSessionManager.ExitCode.Success, callerRequest);
                                 }
                                 else
                                 {
@@ -139,13 +139,13 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 {
                     if (callerRequest.SessionPath == e_AnalyzerSessionPath.H2Periodic || callerRequest.SessionPath == e_AnalyzerSessionPath.H2PeriodicCleanWaiting)
                     {
-                        Lib1(null, $"H2Periodic: Overflow happenning for memory snapshot. Go to next step");
+                        E(null, $"H2Periodic: Overflow happenning for memory snapshot. Go to next step");
                         H2PeriodicNextStep(callerRequest);
                     }
                     else
                     {
                         // protocol fail for overflow happening
-                        protocolActionFailed($"K2DataLogger: Overflow happenning for memory snapshot. Trying again.", callerRequest, null, vi);
+                        protocolActionFailed($"K2DataLogger: Overflow happenning for memory snapshot. Trying again.", callerRequest, null, periodicStats);
                     }
                 }
             }
@@ -153,13 +153,13 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 if (callerRequest.SessionPath == e_AnalyzerSessionPath.H2Periodic || callerRequest.SessionPath == e_AnalyzerSessionPath.H2PeriodicCleanWaiting)
                 {
-                    Lib1(null, $"H2Periodic: SnapResponse --> Went to else. Go to next step");
+                    E(null, $"H2Periodic: SnapResponse --> Went to else. Go to next step");
                     H2PeriodicNextStep(callerRequest);
                     return;
                 }
                 else
                 {
-                    protocolActionFailed($"H2Periodic: SnapResponse --> Went to else. Try again.", callerRequest, null, vi);
+                    protocolActionFailed($"H2Periodic: SnapResponse --> Went to else. Try again.", callerRequest, null, periodicStats);
                     return;
                 }
             }

@@ -171,7 +171,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 V("Rawdata = {0}", new object[] { rawData });
 
-                if (rawData != null && rawData.c.CleanDone())
+                if (rawData != null && rawData.DataloggerSample.CleanDone())
                 {
                     workingConfig.DataloggerAutocleanTime = (ushort)(cleanMinutes * 60);
                     var request = Request.New(CommandConstants.H2WriteConfigurationRAM(CommunicationEnums.e_CommandPrivilege.OPERATOR, workingConfig.ToRawByte(), 5), "", CommunicationEnums.e_AnalyzerSessionPath.H2Periodic);

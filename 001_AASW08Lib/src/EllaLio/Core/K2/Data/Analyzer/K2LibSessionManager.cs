@@ -15,11 +15,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         #region Autozero
         private void StartAutozero(Request request)
         {
-            byte[] toSend = currentSample.Analysis.ToRawByte();
+            byte[] toSend = _lastNodeSaved.Analysis.ToRawByte();
             if (toSend == null)
             {
-                sampleNumber++;
-                StartAutozeroWaiting(request);
+                saveNodeIndex++;
+                analizeRecords(request);
                 return;
             }
             if (toSend.Length < 512)
@@ -29,7 +29,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             }
             byte[] canData = new byte[toSend.Length - 512];
             Array.Copy(toSend, 512, canData, 0, toSend.Length - 512);
-            Request setCalculation = Request.New(new GetCalculationOperation(AnalyzerDataProvider.AnalyzerData.MemorySlots[sampleNumber].Number, 1, canData).GetWriteCommand(), "", e_AnalyzerSessionPath.Xml).SetPrivilege(e_CommandPrivilege.OPERATOR, _Comm.Family, _Comm.Layer);
+            Request setCalculation = Request.New(new GetCalculationOperation(AnalyzerDataProvider.AnalyzerData.MemorySlots[saveNodeIndex].Number, 1, canData).GetWriteCommand(), "", e_AnalyzerSessionPath.Xml).SetPrivilege(e_CommandPrivilege.OPERATOR, _Comm.Family, _Comm.Layer);
             setCalculation.Action = AsynchRepetitionCbk;
             setCalculation.ActionFail = protocolActionFailed;
             AddRequest(setCalculation);
@@ -39,11 +39,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             if (data == null
                 || AnalyzerDataProvider.AnalyzerData.MemorySlots == null
-                || currentSample == null
-                || AnalyzerDataProvider.AnalyzerData.MemorySlots[sampleNumber].Samples == null)
+                || _lastNodeSaved == null
+                || AnalyzerDataProvider.AnalyzerData.MemorySlots[saveNodeIndex].Samples == null)
             {
-                sampleNumber++;
-                StartAutozeroWaiting(request);
+                saveNodeIndex++;
+                analizeRecords(request);
                 return;
             }
 
@@ -76,11 +76,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 }
                 Array.Copy(data, CommandConstants.HEADER_LENGTH, tmpNode, peakCount, peakCount);
                 Calculation calculation = new K2Calculation(tmpNode);
-                currentSample.Calculation = calculation;
+                _lastNodeSaved.Calculation = calculation;
             }
-            AnalyzerDataProvider.AnalyzerData.MemorySlots[sampleNumber].Samples.Add((MemorySlotSampleLib)currentSample);
-            sampleNumber++;
-            StartAutozeroWaiting(request);
+            AnalyzerDataProvider.AnalyzerData.MemorySlots[saveNodeIndex].Samples.Add((MemorySlotSampleLib)_lastNodeSaved);
+            saveNodeIndex++;
+            analizeRecords(request);
             tmpNode = null;
         }
 
@@ -90,7 +90,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 if (analysisCount > 0)
                 {
-                    Func<string, string> pathFilename = K2SdkConsoleXmlSaver.SaveMemorySlotsToXml(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
+                    Func<string, string> pathFilename = K2SdkConsoleXmlSaver.ExportMultiple(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
                     checkFile(pathFilename, request);
                 }
                 else
@@ -106,38 +106,38 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         #region H2Periodic
 
         public void StartH2Periodic(Action<ExitCode, H2PeriodicStats, Request> H2PeriodicResponse,
-                                                      ushort az, GAS_LINE_ENUM im, ushort fq,
-                                                      ushort l1tl, ushort l1l2c, ushort l2tl, ushort cl, ushort p,
-                                                        ushort c, string csvPath)
+                                                      ushort autoZeroMinutes, GAS_LINE_ENUM inputMode, ushort autoZeroIntervalSec,
+                                                      ushort l1Duration, ushort l1LeakDuration, ushort l2Duration, ushort l2LeakDuration, ushort inactivityTimeoutMin,
+                                                        ushort cycleNumber, string csvFilePath)
         {
             Status = ExitCode.Running;
-            stopwatch = new Stopwatch();
-            kxPeriodicStats = new H2PeriodicStats(H2Steps.Idle, 0, c, 
+            sampleStopwatch = new Stopwatch();
+            periodicStats = new H2PeriodicStats(H2Steps.Idle, 0, cycleNumber, 
                 "",
                 "",
-                0, false, false, false, false, csvPath);
+                0, false, false, false, false, csvFilePath);
             _H2PeriodicResponse = H2PeriodicResponse;
-            azWaitingTime = az;
-            azWaitingIM = im;
-            azWaitingConcFrom = fq;
-            azWaitingChangeL1toL2Conc = l1tl;
-            azWaitingTimeLous2 = l1l2c;
-            azWaitingCleanT1 = l2tl;
-            azWaitingCleanT1Conc = cl;
-            azWaitingChangeL2toL1Conc = p;
-            configuration = null;
-            configurationBackup = null;
-            dlSwAutozeroPeriodic = new Stopwatch();
-            LogDebug("AutozeroTimeSec-AutozeroIntermediateLine-AutozeroConcentrationFrom1to2: {0}-{1}-{2}", azWaitingTime, azWaitingIM, azWaitingConcFrom);
-            StartH2PeriodicAutoZero(e_AnalyzerSessionPath.H2Periodic);
+            autozeroTimeSec = aut0_zero_manual = autoZeroMinutes;
+            gasLineMode = inputMode;
+            m_h2PeriodicSensoryElapsedTime = autoZeroIntervalSec;
+            idleTimeSec = l1Duration;
+            gasLineOneTime = l1LeakDuration;
+            gasLineTwoTime = l2Duration;
+            cleanMinutes = l2LeakDuration;
+            pauseMinutes = inactivityTimeoutMin;
+            workingConfig = null;
+            pendingConfig = null;
+            autozeroStopwatch = new Stopwatch();
+            V("AutozeroTimeSec-AutozeroIntermediateLine-AutozeroConcentrationFrom1to2: {0}-{1}-{2}", autozeroTimeSec, gasLineMode, m_h2PeriodicSensoryElapsedTime);
+            H2PeriodicStopRequest(e_AnalyzerSessionPath.H2Periodic);
         }
 
 
         public void StopH2Periodic()
         {
-            LogDebug("StopH2Periodic");
-            if (kxPeriodicStats != null)
-                kxPeriodicStats.StopRequest = true;
+            V("StopH2Periodic");
+            if (periodicStats != null)
+                periodicStats.StopRequest = true;
         }
 
         #endregion H2Periodic
@@ -149,17 +149,17 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             Status = ExitCode.Running;
             AZFilenameBacktick = skipAz;
             _H2DataloggerPCResponse = H2DlPcResponse;
-            configuration = null;
-            configurationBackup = null;
+            workingConfig = null;
+            pendingConfig = null;
             dlDataloggerStopRequest = false;
-            stopSessionServiceCsvAction = stopSessionServiceCsv;
-            LogDebug("StartH2DataloggerPC");
+            _pendingAction = stopSessionServiceCsv;
+            V("StartH2DataloggerPC");
             StartAutoZero(e_AnalyzerSessionPath.H2DataLoggerPC);
         }
 
         public void StopH2DataloggerPC()
         {
-            LogDebug("StopH2DataloggerPC");
+            V("StopH2DataloggerPC");
             dlDataloggerStopRequest = true;
         }
 
@@ -168,7 +168,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             Status = ExitCode.Running;
             _H2DataloggerPCAZWaitingResponse = snapAZWaitingResponse;
             dlDataloggerStopRequest = false;
-            LogDebug("StartH2DataloggerPCAutoZeroWaiting");
+            V("StartH2DataloggerPCAutoZeroWaiting");
             DownloadSnap(e_AnalyzerSessionPath.H2DataLoggerPCAZWaiting);
         }
 
@@ -180,23 +180,23 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             try
             {
                 ushort autocleanTime = 3;
-                LogDebug("Start AutoZero for configuration " + autocleanTime.ToString());
-                configurationBackup = AnalyzerDataProvider.AnalyzerData.Configuration4K2.Copy() as K2Configuration4;
+                V("Start AutoZero for configuration " + autocleanTime.ToString());
+                pendingConfig = AnalyzerDataProvider.AnalyzerData.Configuration4K2.Copy() as K2Configuration4;
                 AnalyzerDataProvider.AnalyzerData.Configuration4K2.DataloggerAutocleanTime = autocleanTime;
                 if (AnalyzerDataProvider.AnalyzerData.Configuration4K2.GasLineSwitchMode == GAS_LINE_ENUM.GAS_LINE_AUTO)
                 {
-                    LogDebug("GasLineSwitchMode is Auto, we need to set it Off before to save");
+                    V("GasLineSwitchMode is Auto, we need to set it Off before to save");
                     AnalyzerDataProvider.AnalyzerData.Configuration4K2.GasLineSwitchMode = GAS_LINE_ENUM.GAS_LINE_OFF;
                 }
                 Request cfgWrite = Request.New(CommandConstants.H2WriteConfigurationRAM(e_CommandPrivilege.OPERATOR, AnalyzerDataProvider.AnalyzerData.Configuration4K2.ToRawByte(), 5), "", sessionPath);
                 cfgWrite.Action = k2H2CSHandlerResp;
                 cfgWrite.ActionFail = protocolActionFailed;
-                LogDebug("Autoclean - Configuration.DataloggerAutocleanTime:{0} Configuration.GasLineSwitchMode:{1}", AnalyzerDataProvider.AnalyzerData.Configuration4K2.DataloggerAutocleanTime, AnalyzerDataProvider.AnalyzerData.Configuration4K2.GasLineSwitchMode);
+                V("Autoclean - Configuration.DataloggerAutocleanTime:{0} Configuration.GasLineSwitchMode:{1}", AnalyzerDataProvider.AnalyzerData.Configuration4K2.DataloggerAutocleanTime, AnalyzerDataProvider.AnalyzerData.Configuration4K2.GasLineSwitchMode);
                 AddRequest(cfgWrite);
             }
             catch (Exception ex)
             {
-                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, null, exception : ex, data : kxPeriodicStats);
+                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, null, ex: ex, h2Stats: periodicStats);
             }
         }
 
@@ -204,7 +204,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             try
             {
-                LogDebug("k2H2CSHandlerResp: {0}", Stringify(data));
+                V("k2H2CSHandlerResp: {0}", Stringify(data));
                 if (dlDataloggerStopRequest)
                     throw new Exception(Literal.STOP_REQUESTED_BY_USER);
                 if (data != null && data.Length > 1 && data[1] == (byte)e_AnswerCommand.H2_CS)
@@ -215,11 +215,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     AddRequest(r);
                 }
                 else
-                    protocolActionFailed(Literal.INTERNAL_ERROR_CLEAN_SET_FAIL, request, data: kxPeriodicStats);
+                    protocolActionFailed(Literal.INTERNAL_ERROR_CLEAN_SET_FAIL, request, h2Stats: periodicStats);
             }
             catch (Exception ex)
             {
-                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, request, ex, kxPeriodicStats);
+                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, request, ex, periodicStats);
             }
         }
 
@@ -227,20 +227,20 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             try
             {
-                LogDebug("k2H2CFHandlerResp: {0}", data);
+                V("k2H2CFHandlerResp: {0}", data);
                 if (dlDataloggerStopRequest)
                     throw new Exception(Literal.STOP_REQUESTED_BY_USER);
                 if (data != null && data.Length > 1 && data[1] == (byte)e_AnswerCommand.H2_CF)
                 {
-                    LogDebug("AUTOZERO -SUCCESS CLEAN");
+                    V("AUTOZERO -SUCCESS CLEAN");
                     DownloadSnap(request.SessionPath);
                 }
                 else
-                    protocolActionFailed(Literal.INTERNAL_ERROR_CLEAN_SET_FAIL, request, data : kxPeriodicStats);
+                    protocolActionFailed(Literal.INTERNAL_ERROR_CLEAN_SET_FAIL, request, h2Stats: periodicStats);
             }
             catch (Exception ex)
             {
-                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, null, ex, kxPeriodicStats);
+                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, null, ex, periodicStats);
             }
         }
 
@@ -248,32 +248,32 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             try
             {
-                LogDebug("k2H2AZSHandlerResp: {0}", Stringify(data));
+                V("k2H2AZSHandlerResp: {0}", Stringify(data));
                 if (dlDataloggerStopRequest)
                     throw new Exception(Literal.STOP_REQUESTED_BY_USER);
                 if (data != null && data.Length > 1 && data[1] == (byte)e_AnswerCommand.H2_AZ_SET)
                 {
                     if (AZFilenameBacktick)
                     {
-                        ushort autoZeroTime = configurationBackup.AutozeroTimeSec;
+                        ushort autoZeroTime = pendingConfig.AutozeroTimeSec;
                         dlSwAllsteps = Stopwatch.StartNew();
-                        LogDebug($"k2H2AZSHandlerResp: {Literal.indicates_autozero_success}");
+                        V($"k2H2AZSHandlerResp: {Literal.indicates_autozero_success}");
                         _H2DataloggerPCResponse(AZFilenameBacktick, autoZeroTime, ExitCode.Success, request);
                         return;
                     }
-                    LogDebug("k2H2AZSHandlerResp: retry AUTOZERO_SET");
+                    V("k2H2AZSHandlerResp: retry AUTOZERO_SET");
                     Thread.Sleep(1000);
                     Request r = Request.New(CommandConstants.AUTOZERO_SET(false), "", request.SessionPath);
-                    r.Action = k2H2AZHandlerResp;
+                    r.Action = H2PeriodicDataloggerPCResponse;
                     r.ActionFail = protocolActionFailed;
                     AddRequest(r);
                 }
                 else
-                    protocolActionFailed("Internal error: autozero set fail", request, data: kxPeriodicStats);
+                    protocolActionFailed("Internal error: autozero set fail", request, h2Stats: periodicStats);
             }
             catch (Exception ex)
             {
-                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, request, ex, kxPeriodicStats);
+                protocolActionFailed(Literal.REQUEST_FAILED + ex.Message, request, ex, periodicStats);
             }
 
         }

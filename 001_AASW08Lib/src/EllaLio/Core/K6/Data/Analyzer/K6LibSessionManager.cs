@@ -645,7 +645,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             {
                 if (memorySlotsCount > 0)
                 {
-                    Func<string, string> xmlData = K6SdkConsoleXmlSaver.MemorySlotsToXml(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
+                    Func<string, string> xmlData = K6SdkConsoleXmlSaver.SaveXml(AnalyzerDataProvider.AnalyzerData, AnalyzerDataProvider.AnalyzerData.MemorySlots);
 
                     this.checkFile(xmlData, request);
                 }
@@ -706,7 +706,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             switch (callerRequest.SessionPath)
             {
                 case CommunicationEnums.e_AnalyzerSessionPath.Xml:
-                    Func<string, string> xmlData = K6SdkConsoleXmlSaver.SnapToXml(AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer, output);
+                    Func<string, string> xmlData = K6SdkConsoleXmlSaver.SaveXml(AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer, output);
 
                     this.checkFile( xmlData , callerRequest );
 
