@@ -1,9 +1,18 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Runtime.InteropServices;
+using System.Xml;
+using AASW08_Lib.Core;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
+using AASW08_Lib.Core.Report;
+using MITEVEX.VCom;
 using Xunit;
 
 namespace Tests
@@ -141,7 +150,7 @@ namespace Tests
                 mode = DATA_LOGGER_MODE_ENUM.DATA_LOGGER_UNI10389,
                 gas = new DataStructs.M64RAW[12],
                 smoke = new DataStructs.SMOKE { smoke1 = 1, smoke2 = 2, smoke3 = 3, smokeAVG = 2 },
-                free = new byte[656],
+                free = new byte[624],
             };
             // 1234.5 ppm of CO: value 12345, resolution -1, status OK, type TYPE_CO.
             data.gas[1] = new m64(12345, -1, false, MEAS_STATUS_ENUM.MEAS_OK, MEAS_TYPE_ENUM.TYPE_CO).ToM64RAW();
@@ -191,6 +200,269 @@ namespace Tests
 
             Assert.Equal(e_VersionDataValidation.PROTOCOL_VERSION, new K2VComVersionDataT(Version(1, DEALER_ENUM.DEALER_GALRELIA)).Validation);
             Assert.Equal(e_VersionDataValidation.DEALER, new K2VComVersionDataT(Version(CommandConstants.PROTOCOL_MAJOR, DEALER_ENUM.GENERIC_RETAILER)).Validation);
+        }
+            /// <summary>
+        /// Plays the analyzer on the other side of the link: each written frame is COBS decoded and CRC checked,
+        /// and the frames the answer function returns for it go back framed (CRC + COBS) through ReceivedData.
+        /// </summary>
+        private sealed class DeviceVCom : IVCom
+        {
+            private readonly Func<byte[], List<byte[]>> answer;
+            public int FramesWritten;
+
+            public DeviceVCom(Func<byte[], List<byte[]>> answer) { this.answer = answer; }
+
+            public string Version => "test";
+            public e_VComLayer Layer => e_VComLayer.Usb;
+            public e_VComStatus Status { get; private set; } = e_VComStatus.Idle;
+            public e_VComErrors Errors => e_VComErrors.None;
+            public Action<e_VComStatus> StatusChanged { get; set; }
+            public Action<string> DeviceFound { get; set; }
+            public Action<byte[]> ReceivedData { get; set; }
+            public string CurrentDevice { get; private set; } = "";
+            public bool IsOpen => Status == e_VComStatus.Open;
+            public bool IsAlive => IsOpen;
+            public bool IsPingable => IsOpen;
+            public void DisposeDelegate() { }
+            public int ScanStart(int scanTimeoutMs) => 0;
+            public void ScanStop() { }
+            public void ClearBuffer() { }
+            public void ConnectStop() { Status = e_VComStatus.Idle; }
+
+            public int ConnectStart(string deviceName, int scanTimeoutMs, int connectTimeoutMs)
+            {
+                CurrentDevice = deviceName;
+                Status = e_VComStatus.Open;
+                StatusChanged?.Invoke(Status);
+                return 0;
+            }
+
+            public Task<int> WriteData(byte[] command)
+            {
+                Interlocked.Increment(ref FramesWritten);
+                byte[] buffer = command;
+                byte[] request = Decode(ref buffer, out bool crcOk);
+                if (crcOk)
+                    foreach (byte[] frame in answer(request))
+                    {
+                        byte[] line = Encode(frame);
+                        Task.Run(() => ReceivedData?.Invoke(line));
+                    }
+                return Task.FromResult(command.Length);
+            }
+        }
+
+        private static async Task<LibCommunicationManager> Connected(DeviceVCom device)
+        {
+            var comm = new LibCommunicationManager(device, CommunicationEnums.e_DeviceFamily.Analyzer);
+            Assert.Equal(0, await comm.Connect("/dev/test", 0, 500, 500, 3, 300));
+            return comm;
+        }
+
+        /// <summary>
+        /// Answer frame of <paramref name="function"/> with <paramref name="remaining"/> frames still to come.
+        /// </summary>
+        private static byte[] Answer(byte function, ushort remaining, byte[] payload)
+        {
+            byte[] frame = CommandConstants.Frame(function, payload: payload);
+            frame[CommandConstants.PART_NUMBER_INDEX] = (byte)(remaining & 0xFF);
+            frame[CommandConstants.PART_NUMBER_INDEX + 1] = (byte)(remaining >> 8);
+            return frame;
+        }
+
+        private static readonly DateTime RecordDate = new DateTime(2024, 5, 6, 7, 8, 9);
+
+        /// <summary>
+        /// A K2 memory as the device stores it: the record node, then per sample its sample and calculation nodes (1024 bytes each).
+        /// </summary>
+        private static List<byte[]> K2MemoryNodes()
+        {
+            var record = new K2Record(new byte[1024]) { Number = 3, Client = "ACME", Burner = "Boiler 1", RecordingDate = DataStructs.DATE.FromDateTime(RecordDate) };
+            var nodes = new List<byte[]> { record.ToRawByte() };
+            for (ushort n = 1; n <= 2; n++)
+            {
+                var analysis = new K2DataStructs.ANALYSIS
+                {
+                    number = n,
+                    date = DataStructs.DATE.FromDateTime(RecordDate.AddMinutes(n)),
+                    gas = new DataStructs.M64RAW[12],
+                    free = new byte[624],
+                    Tflue = new m64(1500 + n, -1, false, MEAS_STATUS_ENUM.MEAS_OK, MEAS_TYPE_ENUM.TYPE_DUMMY).ToM64RAW(),
+                };
+                var calculation = new K2DataStructs.CALCULATION
+                {
+                    tag_id = 2,
+                    gasO2 = new m64(30 + n, -1, false, MEAS_STATUS_ENUM.MEAS_OK, MEAS_TYPE_ENUM.TYPE_O2).ToM64RAW(),
+                    gasCO2 = new m64(95, -1, n == 1, MEAS_STATUS_ENUM.MEAS_OK, MEAS_TYPE_ENUM.TYPE_DUMMY).ToM64RAW(),
+                    gas_ref0 = new DataStructs.M64RAW[12],
+                    gas_refO2 = new DataStructs.M64RAW[12],
+                    free = new byte[574],
+                };
+                nodes.Add(new VComBindable().ToRawByte(new K2DataStructs.SAMPLE { tag_id = 1, analysis = analysis, free = new byte[2] }));
+                nodes.Add(new VComBindable().ToRawByte(calculation));
+            }
+            Assert.All(nodes, node => Assert.Equal(1024, node.Length));
+            return nodes;
+        }
+
+        private static K2Record K2Memory()
+        {
+            List<byte[]> nodes = K2MemoryNodes();
+            var record = new K2Record(nodes[0]);
+            for (int i = 1; i < nodes.Count; i += 2)
+                record.Samples.Add(new K2Sample(nodes[i]) { Calculation = new K2Calculation(nodes[i + 1]) });
+            return record;
+        }
+
+        private static ReportData K2Report()
+        {
+            byte[] analysesList = { (byte)ANALYSIS_LIST_ENUM.ANALYSIS_LIST_GasO2, (byte)ANALYSIS_LIST_ENUM.ANALYSIS_LIST_GasCO2, (byte)ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Tflue };
+            var fuel = new Fuel(new byte[Marshal.SizeOf<DataStructs.COMBUSTIBLE>()]);
+            using (ReportManager manager = ReportManager.Factory(e_AnalyzerType.K2, DEALER_ENUM.DEALER_GALRELIA))
+                return manager.GetReportData(K2Memory(), analysesList, "K2 TEST", "1234", new List<SensorLib>(),
+                    new K2Configuration5(new byte[256]), fuel, 0, default(ANALYSIS_AVAIL_ENUM));
+        }
+
+        private static ReportSettings Settings(AnalyzerReportFileCreationType split = AnalyzerReportFileCreationType.MultipleFiles)
+            => new ReportSettings("", 500, 1, ";", null, null, false, "", "", "", "", "", split, false,
+                true, true, true, true, true, CSV_REPORT_TYPE_FORMAT.MODELS_AS_ROWS, false);
+
+        [Fact]
+        public async Task RecordDownload_ThroughCommunicationManager_ParsedIntoRecordWithSamples()
+        {
+            List<byte[]> nodes = K2MemoryNodes();
+            byte[] asked = null;
+            var device = new DeviceVCom(request =>
+            {
+                asked = request;
+                // Each node goes in two 512 byte halves, the remaining frames counting down to 0.
+                var halves = nodes.SelectMany(n => new[] { n.Take(512).ToArray(), n.Skip(512).ToArray() }).ToList();
+                return halves.Select((h, i) => Answer(request[CommandConstants.COMMAND_ID_INDEX], (ushort)(halves.Count - 1 - i), h)).ToList();
+            });
+            LibCommunicationManager comm = await Connected(device);
+            try
+            {
+                var done = new TaskCompletionSource<(LibSessionManager.ExitCode, Request)>();
+                new K2LibSessionManager(comm).StartDownloadRecordSingle(3, (code, req) => done.TrySetResult((code, req)), null);
+                Assert.True(await Task.WhenAny(done.Task, Task.Delay(5000)) == done.Task);
+
+                var (code, req) = done.Task.Result;
+                Assert.Equal(LibSessionManager.ExitCode.Success, code);
+                Assert.Equal(CommandConstants.DOWNLOAD_RECORDS_FUNCTION, asked[CommandConstants.COMMAND_ID_INDEX]);
+                Assert.Equal(3, asked[CommandConstants.WRITE_ARG1_INDEX]);
+
+                var record = Assert.IsType<K2Record>(req.UserState);
+                Assert.Equal(3u, record.Number);
+                Assert.Equal("ACME", record.Client);
+                Assert.Equal(RecordDate, record.Datetime);
+                Assert.Equal(new uint[] { 1, 2 }, record.Samples.Select(s => s.Number));
+                Assert.Equal("3.2", ((Sample)record.Samples[1]).Calculation.GasO2);
+            }
+            finally { comm.Stop(); }
+        }
+
+        [Fact]
+        public async Task RequestToSilentDevice_IsRetriedThenFails()
+        {
+            var device = new DeviceVCom(request => new List<byte[]>());
+            LibCommunicationManager comm = await Connected(device);
+            try
+            {
+                var failed = new TaskCompletionSource<string>();
+                Request request = Request.New(CommandConstants.VERSION);
+                request.TimeoutMs = 150;
+                request.Retries = 3;
+                request.Action = (data, req) => failed.TrySetResult("answered");
+                request.ActionFail = (reason, req, ex, stats) => failed.TrySetResult(reason);
+                comm.AddRequest(request);
+
+                Assert.True(await Task.WhenAny(failed.Task, Task.Delay(5000)) == failed.Task);
+                Assert.StartsWith("End of retries", failed.Task.Result);
+                Assert.Equal(3, device.FramesWritten);
+            }
+            finally { comm.Stop(); }
+        }
+
+        [Fact]
+        public void K2Report_FromMemory_HasHeaderAndOneColumnPerSample()
+        {
+            ReportData report = K2Report();
+
+            Assert.Equal(2, report.GetSamplesCount(true));
+            string[,] data = report.DataMatrix;
+            int col = ReportData.MU_COLUMN_INDEX + 1;
+            Assert.Equal("1", data[ReportData.DATA_NUMBER_ROW_INDEX, col]);
+            Assert.Equal("2", data[ReportData.DATA_NUMBER_ROW_INDEX, col + 1]);
+
+            int o2 = Enumerable.Range(0, data.GetLength(0)).Single(r => data[r, ReportData.TAG_COLUMN_INDEX] == ReportStringsManager.TAG_02_PERC);
+            Assert.Equal("3.1", data[o2, col]);
+            Assert.Equal("3.2", data[o2, col + 1]);
+            Assert.True(report.AlarmsVolatile[ReportStringsManager.TAG_C02_PERC]);
+
+            Assert.Equal("K2 TEST", report.HeaderMatrix[ReportData.HEADER_MODEL_ROW_INDEX, col]);
+            Assert.Equal("1234", report.HeaderMatrix[ReportData.HEADER_SERIAL_NUMBER_ROW_INDEX, col]);
+            Assert.Equal("ACME", report.HeaderMatrix[3, col]);
+        }
+
+        [Fact]
+        public void K2Report_ExportedAsCsvAndXml_ReadsBack()
+        {
+            ReportData report = K2Report();
+            string dir = Directory.CreateTempSubdirectory("aasw08").FullName;
+            try
+            {
+                string csv = Assert.Single(((IReportCreator)CSVReportCreator.Instance).ExportData(new List<ReportData> { report }, Path.Combine(dir, "report.csv"), Settings()));
+                string[] lines = File.ReadAllLines(csv);
+                Assert.Contains(lines, l => l.StartsWith("ToTranslate-487;") && l.Contains("K2 TEST"));
+                string o2Line = lines.Single(l => l.StartsWith(ReportStringsManager.TAG_02_PERC + ";") == false && l.Contains(";3.1;3.2;"));
+                Assert.EndsWith(";3.1;3.2;", o2Line);
+
+                string xml = Assert.Single(((IReportCreator)XMLReportCreator.Instance).ExportData(new List<ReportData> { report }, Path.Combine(dir, "report.xml"), Settings()));
+                var doc = new XmlDocument();
+                doc.Load(xml);
+                XmlNodeList samples = doc.SelectNodes("//AnalyzerData/Sample");
+                Assert.Equal(2, samples.Count);
+                Assert.Equal("3.2", samples[1].SelectSingleNode(ReportStringsManager.TAG_02_PERC).InnerText);
+                Assert.Equal("ACME", doc.SelectSingleNode("//" + ReportStringsManager.TAG_CLIENT).InnerText);
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void RealTimeReport_WritesTheSnapshotLinesToCsv()
+        {
+            string dir = Directory.CreateTempSubdirectory("aasw08rt").FullName;
+            RealTimeReportManager rt = RealTimeReportManager.Factory(e_AnalyzerType.K2, DEALER_ENUM.DEALER_GALRELIA, Settings(), 10, false);
+            try
+            {
+                Assert.True(rt.StartCSVWriting(Path.Combine(dir, "live.csv"), "run 1"));
+                rt.EnqueueRealtimeResponse(new K2DataOutput() { PrintReportData = K2Report() });
+
+                string file = Path.Combine(dir, "live_1.csv");
+                for (int i = 0; i < 40 && !File.Exists(file); i++)
+                    Thread.Sleep(100);
+                rt.StopCsv();
+                Thread.Sleep(200);
+
+                string[] lines = File.ReadAllLines(file);
+                // One line per matrix column: the sample number (set by the writer), date and time, then the measures.
+                Assert.Contains(lines, l => l.Contains(";3.1;") && l.StartsWith("1;"));
+                Assert.Contains(lines, l => l.Contains(";3.2;"));
+            }
+            finally
+            {
+                rt.Dispose();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Report_ForFamilyWithoutStringsManager_IsRefused()
+        {
+            Assert.Null(ReportManager.Factory(e_AnalyzerType.J1, null));
+            Assert.Null(ReportManager.Factory(e_AnalyzerType.UNKNOWN, null));
+            var ex = Assert.Throws<NotImplementedException>(() => RealTimeReportManager.Factory(e_AnalyzerType.J1, null, Settings(), 10, false));
+            Assert.Contains("J1", ex.Message);
         }
     }
 }

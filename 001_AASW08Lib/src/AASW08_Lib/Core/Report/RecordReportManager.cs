@@ -33,7 +33,7 @@ namespace AASW08_Lib.Core.Report
             if (record == null || analysesListAll == null)
                 return null;
 
-            byte[] reportList = ReportsListGet(analysesListAll).Where(r => r != (byte)REPORT_LIST_ENUM.REPORT_LIST_DUMMY).ToArray();
+            byte[] reportList = ReportsListGet(analysesListAll).Where(r => r != (byte)REPORT_LIST_ENUM.REPORT_LIST_DUMMY && r != (byte)REPORT_LIST_ENUM.REPORT_LIST_EMPTY).ToArray();
 
             ReportData data = new ReportData(LanguageManager.Instance.Culture.Name, record.Datetime, record.Number, family, record.IsAdE);
             int rows = 3 + reportList.Length + (H2 ? 1 : 0) + 1;

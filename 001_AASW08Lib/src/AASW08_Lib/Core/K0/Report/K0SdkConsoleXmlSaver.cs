@@ -243,7 +243,7 @@ namespace AASW08_Lib.Core.K0.Report
 
             for (byte i = (byte)REPORT_LIST_ENUM.REPORT_LIST_Gas1; i < (byte)REPORT_LIST_ENUM.REPORT_LIST_MAX; i++)
             {
-                XmlNode combustionNode = xmlDoc.CreateElement(reportStrings.GetTag(i));
+                XmlNode combustionNode = xmlDoc.CreateElement(XmlConvert.EncodeLocalName(reportStrings.GetTag(i)));
                 bool isValid;
                 combustionNode.AppendChild(xmlDoc.CreateTextNode(reportStrings.GetValue(i, memoryslot, fuel, analyzerData.Configuration5, null, out isValid)));
                 XmlAttribute combustionNodeAtt = xmlDoc.CreateAttribute("label");

@@ -294,7 +294,7 @@ namespace AASW08_Lib.Core.K2.Report
             //measures
             for (byte variableId = 1; variableId < 86; variableId++)
             {
-                XmlNode measureNode = xmlDoc.CreateElement(reportStringsManager.GetTag(variableId, null));
+                XmlNode measureNode = xmlDoc.CreateElement(XmlConvert.EncodeLocalName(reportStringsManager.GetTag(variableId, null)));
                 measureNode.AppendChild(xmlDoc.CreateTextNode(reportStringsManager.GetValue(variableId, sample, info, analyzerData.Configuration5, null, out _)));
                 XmlAttribute attributeMeasure = xmlDoc.CreateAttribute("label");
                 attributeMeasure.Value = reportStringsManager.GetLabel(variableId, analyzerData.Configuration5, analyzerData.Sensors, null, null);

@@ -363,7 +363,7 @@ namespace AASW08_Lib.Core.K6.Report
 
                 for (byte i = 1; i < 58; i++)
                 {
-                    XmlNode measNode = doc.CreateElement(s_stringsManager.GetTag(i));
+                    XmlNode measNode = doc.CreateElement(XmlConvert.EncodeLocalName(s_stringsManager.GetTag(i)));
                     measNode.AppendChild(doc.CreateTextNode((s_stringsManager.GetValue(i, sample, fuel, analyzerData.Configuration5, null, out _))));
                     var measLabel = doc.CreateAttribute("label");
                     measLabel.Value = s_stringsManager.GetLabel(i, analyzerData.Configuration5, analyzerData.Sensors);
