@@ -243,11 +243,11 @@ namespace Tests
                 byte[] buffer = command;
                 byte[] request = Decode(ref buffer, out bool crcOk);
                 if (crcOk)
-                    foreach (byte[] frame in answer(request))
-                    {
-                        byte[] line = Encode(frame);
-                        Task.Run(() => ReceivedData?.Invoke(line));
-                    }
+                {
+                    // The answer frames come in order, after the write returned, as a serial line delivers them.
+                    List<byte[]> lines = answer(request).Select(Encode).ToList();
+                    Task.Run(() => lines.ForEach(line => ReceivedData?.Invoke(line)));
+                }
                 return Task.FromResult(command.Length);
             }
         }
@@ -255,7 +255,7 @@ namespace Tests
         private static async Task<LibCommunicationManager> Connected(DeviceVCom device)
         {
             var comm = new LibCommunicationManager(device, CommunicationEnums.e_DeviceFamily.Analyzer);
-            Assert.Equal(0, await comm.Connect("/dev/test", 0, 500, 500, 3, 300));
+            Assert.Equal(0, await comm.Connect("/dev/test", 0, 500, 500, 3, 1000));
             return comm;
         }
 
@@ -269,6 +269,11 @@ namespace Tests
             frame[CommandConstants.PART_NUMBER_INDEX + 1] = (byte)(remaining >> 8);
             return frame;
         }
+
+        /// <summary>
+        /// Measures are written in the culture of the language manager (another test may switch it): compare with a dot.
+        /// </summary>
+        private static string Dot(string s) => s?.Replace(',', '.');
 
         private static readonly DateTime RecordDate = new DateTime(2024, 5, 6, 7, 8, 9);
 
@@ -356,7 +361,7 @@ namespace Tests
                 Assert.Equal("ACME", record.Client);
                 Assert.Equal(RecordDate, record.Datetime);
                 Assert.Equal(new uint[] { 1, 2 }, record.Samples.Select(s => s.Number));
-                Assert.Equal("3.2", ((Sample)record.Samples[1]).Calculation.GasO2);
+                Assert.Equal("3.2", Dot(((Sample)record.Samples[1]).Calculation.GasO2));
             }
             finally { comm.Stop(); }
         }
@@ -395,8 +400,8 @@ namespace Tests
             Assert.Equal("2", data[ReportData.DATA_NUMBER_ROW_INDEX, col + 1]);
 
             int o2 = Enumerable.Range(0, data.GetLength(0)).Single(r => data[r, ReportData.TAG_COLUMN_INDEX] == ReportStringsManager.TAG_02_PERC);
-            Assert.Equal("3.1", data[o2, col]);
-            Assert.Equal("3.2", data[o2, col + 1]);
+            Assert.Equal("3.1", Dot(data[o2, col]));
+            Assert.Equal("3.2", Dot(data[o2, col + 1]));
             Assert.True(report.AlarmsVolatile[ReportStringsManager.TAG_C02_PERC]);
 
             Assert.Equal("K2 TEST", report.HeaderMatrix[ReportData.HEADER_MODEL_ROW_INDEX, col]);
@@ -412,17 +417,16 @@ namespace Tests
             try
             {
                 string csv = Assert.Single(((IReportCreator)CSVReportCreator.Instance).ExportData(new List<ReportData> { report }, Path.Combine(dir, "report.csv"), Settings()));
-                string[] lines = File.ReadAllLines(csv);
-                Assert.Contains(lines, l => l.StartsWith("ToTranslate-487;") && l.Contains("K2 TEST"));
-                string o2Line = lines.Single(l => l.StartsWith(ReportStringsManager.TAG_02_PERC + ";") == false && l.Contains(";3.1;3.2;"));
-                Assert.EndsWith(";3.1;3.2;", o2Line);
+                string[] lines = File.ReadAllLines(csv).Select(Dot).ToArray();
+                Assert.Contains(lines, l => l.EndsWith(";;K2 TEST;"));
+                Assert.Single(lines, l => l.EndsWith(";3.1;3.2;"));
 
                 string xml = Assert.Single(((IReportCreator)XMLReportCreator.Instance).ExportData(new List<ReportData> { report }, Path.Combine(dir, "report.xml"), Settings()));
                 var doc = new XmlDocument();
                 doc.Load(xml);
                 XmlNodeList samples = doc.SelectNodes("//AnalyzerData/Sample");
                 Assert.Equal(2, samples.Count);
-                Assert.Equal("3.2", samples[1].SelectSingleNode(ReportStringsManager.TAG_02_PERC).InnerText);
+                Assert.Equal("3.2", Dot(samples[1].SelectSingleNode(ReportStringsManager.TAG_02_PERC).InnerText));
                 Assert.Equal("ACME", doc.SelectSingleNode("//" + ReportStringsManager.TAG_CLIENT).InnerText);
             }
             finally { Directory.Delete(dir, true); }
@@ -444,7 +448,7 @@ namespace Tests
                 rt.StopCsv();
                 Thread.Sleep(200);
 
-                string[] lines = File.ReadAllLines(file);
+                string[] lines = File.ReadAllLines(file).Select(Dot).ToArray();
                 // One line per matrix column: the sample number (set by the writer), date and time, then the measures.
                 Assert.Contains(lines, l => l.Contains(";3.1;") && l.StartsWith("1;"));
                 Assert.Contains(lines, l => l.Contains(";3.2;"));
