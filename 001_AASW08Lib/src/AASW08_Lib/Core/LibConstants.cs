@@ -18,12 +18,20 @@ namespace AASW08_Lib.Core
         public const string BETA_VERSION_MARKER = " BETA";
 
         /// <summary>
-        /// K1 analyzers are served only for the dealers of <see cref="ACCEPTED_CONFS"/>; an unknown dealer passes only when not <paramref name="required"/>.
+        /// Default banner of the printed reports: beside the program, or (mobile platforms) in the application data.
         /// </summary>
-        public static bool K1WhiteList(DEALER_ENUM? dealer, bool required)
+        public static string BannerPdfMobile => System.IO.Path.Combine(System.AppContext.BaseDirectory, "banner.pdf");
+        public static string BannerPdfPath => System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "banner.pdf");
+
+        /// <summary>
+        /// A K1 analyzer (<paramref name="k1"/>) is served only for the dealers of <see cref="ACCEPTED_CONFS"/>; other families are not restricted here.
+        /// </summary>
+        public static bool K1WhiteList(DEALER_ENUM? dealer, bool k1)
         {
+            if (!k1)
+                return true;
             if (dealer == null)
-                return !required;
+                return false;
             foreach (var conf in ACCEPTED_CONFS)
                 if (conf.dealer == (byte)dealer.Value)
                     return true;
