@@ -1,5 +1,4 @@
 using MITEVEX.Lang;
-using MITEVEX.Localizzazione;
 using mitevex.j1grpc;
 
 namespace MITEVEX.J1Comm.Data

@@ -5,6 +5,8 @@ using mitevex.j1grpc;
 using System;
 using AASW08_Lib.Core.K1.Data.Analyzer;
 using MITEVEX.Lang.Core;
+using Fuel = mitevex.j1grpc.Fuel;
+using COMB_PHASE_ENUM = AASW08_Lib.Core.Data.Analyzer.COMB_PHASE_ENUM;
 
 namespace MITEVEX.J1Comm.Data
 {

@@ -6,7 +6,7 @@ using Google.Protobuf;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Report;
 using static AASW08_Lib.Core.J1.J1Extensions;
-using static mitevex.j1grpc.Extensions.MeasuresExtensions;
+using static AASW08_Lib.Core.J1.MeasureStatusExtensions;
 using static MITEVEX.Utility.Core.Utility;
 using AASW08_Lib.Core.Data;
 using MITEVEX.J1Comm.Report;
@@ -115,9 +115,9 @@ namespace MITEVEX.J1Comm.Data
 
 		public override bool Compatible(e_AnalyzerType family, byte recordVersion, byte plantVersion = 0)
 		{
-			// Matching needs both the K5 family and the same structure version that the record was
+			// Matching needs both the J1 family and the same structure version that the record was
 			// built with.
-			return family == e_AnalyzerType.exp_K5 && recordVersion == _version;
+			return family == e_AnalyzerType.J1 && recordVersion == _version;
 		}
 
 		public override MemorySlotLib Copy()
@@ -158,7 +158,7 @@ namespace MITEVEX.J1Comm.Data
 			{
 				switch (sample.Type)
 				{
-					case AnalysisType.VOC:
+					case AnalysisType.AmbientCo:
 						if (sample.Strct is AnalysisStrct amb) {
 							foreach (var measure in amb.Measures) {
 								if (measure.Type == MeasureType.TCpp) {
@@ -171,7 +171,7 @@ namespace MITEVEX.J1Comm.Data
 							}
 						}
 						break;
-					case AnalysisType.DraftCheck:
+					case AnalysisType.Draft:
 						if (sample.Strct is AnalysisStrct draft) {
 							foreach (var measure in draft.Measures) {
 								// The enum value is cast across to MeasureType, so both enums must
@@ -186,7 +186,7 @@ namespace MITEVEX.J1Comm.Data
 							}
 						}
 						break;
-					case AnalysisType.Combustion:
+					case AnalysisType.CombustionAde:
 						if (sample.Strct is AnalysisStrct comb) {
 							var measure23_co = comb.Measures.FirstOrDefault(m => m.Type == (MeasureType)JAnalysisMeasure.M23_CO);
 							var measure14_o2 = comb.Measures.FirstOrDefault(m => m.Type == (MeasureType)JAnalysisMeasure.M14_O2);
@@ -202,9 +202,7 @@ namespace MITEVEX.J1Comm.Data
 				}
 			}
 
-			// The labels after Comb are crossed: COAmb prints the draft flag and Draft prints the
-			// ambient flag.
-			Logger.I($"J1Record.IsAdeValid: Samples: {Samples?.Count}. Comb:{isSampleCombOk}, COAmb:{isSampleDraftOk}, Draft:{isSampleAmbOk}");
+			Logger.I($"J1Record.IsAdeValid: Samples: {Samples?.Count}. Comb:{isSampleCombOk}, COAmb:{isSampleAmbOk}, Draft:{isSampleDraftOk}");
 			bool AdEok = false;
 			// With three or more samples every check must pass. With one or two, any single
 			// passing check is enough, and none gives false.

@@ -7,7 +7,7 @@ using Google.Protobuf;
 using MITEVEX.J1Comm.Extensions;
 using mitevex.j1grpc;
 using static AASW08_Lib.Core.J1.J1Extensions;
-using static mitevex.j1grpc.Extensions.MeasuresExtensions;
+using static AASW08_Lib.Core.J1.MeasureStatusExtensions;
 using MITEVEX.Lang.Core;
 
 namespace MITEVEX.J1Comm.Data
@@ -75,12 +75,12 @@ namespace MITEVEX.J1Comm.Data
 			// misreads the bytes. Types not listed are parsed as AnalysisStrct.
 			switch (type)
 			{
-				case AnalysisType.CalibrationLinearity:
-				case AnalysisType.VentilationGrid:
-				case AnalysisType.BatteryLifeTimesCheck:
+				case AnalysisType.Tightness:
+				case AnalysisType.TightnessUni7129:
+				case AnalysisType.TightnessUni11137:
 					Strct = TightnessMeasure.Parser.ParseFrom(rawStrct);
 					break;
-				case AnalysisType.OxygenReactivity:
+				case AnalysisType.Ventilation:
 					Strct = VentilationMeasure.Parser.ParseFrom(rawStrct);
 					break;
 				default:
@@ -117,7 +117,7 @@ namespace MITEVEX.J1Comm.Data
 
 				// A missing measure gives the default placeholder text instead of null.
 				if (Measure == null) return LangConsts.DEFAULT_VALUE;
-				return Measure.GetValue(AdE);
+				return Measure.GetValue(AdE, LangConsts.DEFAULT_VALUE);
 			}
 			else
 			{
@@ -192,7 +192,15 @@ namespace MITEVEX.J1Comm.Data
 		{
 			// Returns null when the sample was built from elements and has no parsed structure.
 			return Strct?.ToByteArray();
-		} 
+		}
+
+		public override MemorySlotSampleLib Copy()
+		{
+			// The structure is copied through its bytes, parsed again for the same analysis type.
+			if (Strct != null)
+				return new J1Sample(_number, IdTabAnalysis, _date, _version, _type, Strct.ToByteArray(), J1ReportStringone);
+			return new J1Sample(_number, IdTabAnalysis, _date, _version, _type, _measuresElements, J1ReportStringone);
+		}
 		#endregion Overrides
 	}
 }

@@ -184,7 +184,7 @@ namespace MITEVEX.J1Comm.Report
             //VOC
             for (int i = 0; i < j1MeasList.Count; i++)
             { 
-                if (j1MeasList[i].Measure == MeasureType.MeasCombustionVOC)
+                if (j1MeasList[i].Measure == MeasureType.MeasCombustionVoc)
                 {
                     ADEmeasureTypes.Add(j1MeasList[i]);
                     break;

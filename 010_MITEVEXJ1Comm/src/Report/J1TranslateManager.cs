@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MITEVEX.Localizzazione;
 using mitevex.j1grpc;
 using AASW08_Lib.Core.J1;
 using MITEVEX.J1Comm.Data;
@@ -13,9 +12,7 @@ using static MITEVEX.Utility.Core.Utility;
 using Google.Protobuf;
 using Google.Protobuf.Collections;
 using MITEVEX.Utility.Core;
-using MITEVEX.Lang.Model;
 using LangConsts = MITEVEX.Lang.Core.LangConsts;
-using AASW08_Lib.Core.Types;
 
 namespace MITEVEX.J1Comm.Report
 {

@@ -10,7 +10,7 @@ namespace AASW08_Lib.Extensions
         {
             byte[] buf = new byte[bytesLength];
 
-            buf.AddASCIIBytes(input);
+            input.SetString4Class(buf);
 
             Array.Reverse(buf);
 
@@ -21,7 +21,7 @@ namespace AASW08_Lib.Extensions
         public static string GetASCIIString(this byte[] buf)
         {
             var rev = StructUtils.ReverseClone(buf);
-            return rev.AddStringFromAsciiBytes();
+            return rev.GetString4Class();
         }
 
         public static byte[] GetASCIIBytesForSerial(this string input)

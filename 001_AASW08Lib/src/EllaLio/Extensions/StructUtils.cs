@@ -1,13 +1,14 @@
 using MITEVEX.Utility.Core;
+using AASW08_Lib.Core.Data.Analyzer;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace EllaLio.Extensions
+namespace AASW08_Lib.Extensions
 {
     public static class StructUtils
     {
-        public static bool CompareStructRaw<T>(this T input, T second)
+        public static bool CompareStructRaw<T>(this T input, T second) where T : struct
         {
             FieldInfo[] all = input.GetType().GetFields();
 
@@ -23,7 +24,7 @@ namespace EllaLio.Extensions
 
             var secondRaw = Utility.ToRawByte(second, 0, 0);
 
-            return Utility.ArrayCompare(inputRaw, secondRaw);
+            return DataStructsFunctions.ByteArrayCompare(inputRaw, secondRaw);
         }
 
         public static byte[] ReverseClone(this byte[] original)

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
-namespace EllaLio.Sensors
+namespace AASW08_Lib.Sensors
 {
     public class BarcodeDecoder
     {

@@ -42,7 +42,7 @@ namespace AASW08_Lib.Core.J1
         /// </summary>
         public float Vdrygas { get; set; } // Componenti: Metri cubi di gas secco prodotti per kmol di gas ideale (22.415 m3)
         public float Rho { get; set; }
-        public COMB_PHASE_ENUM Phase { get; set; }
+        public mitevex.j1grpc.COMB_PHASE_ENUM Phase { get; set; }
         /// <summary>
         /// Marks the fuel as fixed; Nomefisso is read alongside it.
         /// </summary>

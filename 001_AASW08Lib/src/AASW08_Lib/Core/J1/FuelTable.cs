@@ -1,12 +1,8 @@
 #region using
 
 using System;
-using System.Windows;
-using AASW08_Lib.Core.Data.DataContext;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.DataContext.J1;
 using System.ComponentModel.DataAnnotations.Schema;
-using AASW08_Lib.Core.Data.J1;
 
 #endregion
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using mitevex.j1grpc;
 using AASW08_Lib.Core.Data.Analyzer;
-using SW;
+using COMB_PHASE_ENUM = mitevex.j1grpc.COMB_PHASE_ENUM;
 
 namespace AASW08_Lib.Core.J1
 {
@@ -15,7 +15,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = "C1",
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.028f,
                 B = 0.009f,
                 Co2t = 11.7f,
@@ -33,7 +33,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("n-C4H10"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0310f,
                 B = 0.00660f,
                 Co2t = 15.7f,
@@ -44,14 +44,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.34f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.n_C4H10,
+                Nomefisso = FuelTrans.NC4H10,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("n-C4H10 (low H24)"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0310f,
                 B = 0.00660f,
                 Co2t = 15.8f,
@@ -62,14 +62,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.06f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.nC4H10_lowH24,
+                Nomefisso = FuelTrans.NC4H10LowH24,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Diesel #2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID ,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid ,
                 A1 = 0.0350f,
                 B = 0.00480f,
                 Co2t = 16.0f,
@@ -87,7 +87,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("n-C4H10 (high H24)"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.031f,
                 B = 0.0066f,
                 Co2t = 15.7f,
@@ -98,14 +98,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.34f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.nC4H10_highH24,
+                Nomefisso = FuelTrans.NC4H10HighH24,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("C (Carbon)"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.0350f,
                 B = 0.0071f,
                 Co2t = 19.01f,
@@ -116,14 +116,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 4.58f,
                 Rho = 600,
                 Fisso = true,
-                Nomefisso = FuelTrans.carbon,
+                Nomefisso = FuelTrans.Carbon,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("H2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.032f,
                 B = 0,
                 Co2t = 18.6f,
@@ -134,14 +134,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 8.14f,
                 Rho = 1300,
                 Fisso = true,
-                Nomefisso = FuelTrans.MH2,
+                Nomefisso = FuelTrans.Mh2,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("iso-Octane"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0310f,
                 B = 0.0066f,
                 Co2t = 15.7f,
@@ -152,14 +152,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.64f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.isooctano,
+                Nomefisso = FuelTrans.Isooctano,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Coke"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.0400f,
                 B = 0.0219f,
                 Co2t = 20.45f,
@@ -170,14 +170,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 1.93f,
                 Rho = 200,
                 Fisso = true,
-                Nomefisso = FuelTrans.COKE,
+                Nomefisso = FuelTrans.Coke,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("C2H6"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.0280f,
                 B = 0.00730f,
                 Co2t = 14.0f,
@@ -195,7 +195,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("C3H8"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.0280f,
                 B = 0.00730f,
                 Co2t = 13.7f,
@@ -213,7 +213,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Gasoline"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.03130f,
                 B = 0.00520f,
                 Co2t = 15.52f,
@@ -231,7 +231,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Natural Gas"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.02980f,
                 B = 0.0076f,
                 Co2t = 10.65f,
@@ -242,14 +242,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 7.02f,
                 Rho = 1.158f,
                 Fisso = true,
-                Nomefisso = FuelTrans.NATURALGAS,
+                Nomefisso = FuelTrans.Naturalgas,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Heptane"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0308f,
                 B = 0.00530f,
                 Co2t = 15.77f,
@@ -267,7 +267,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Heptane#2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0307f,
                 B = 0.00560f,
                 Co2t = 15.76f,
@@ -278,14 +278,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 12.01f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.HEPTANE2,
+                Nomefisso = FuelTrans.Heptane2,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("iC8H18 (low)"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0307f,
                 B = 0.0060f,
                 Co2t = 15.73f,
@@ -296,14 +296,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 11.38f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.iFuel8_low,
+                Nomefisso = FuelTrans.IFuel8Low,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("C2H4"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.0312f,
                 B = 0.00800f,
                 Co2t = 11.0f,
@@ -314,14 +314,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 16.93f,
                 Rho = 0.736f,
                 Fisso = true,
-                Nomefisso = FuelTrans.ETHYLENE,
+                Nomefisso = FuelTrans.Ethylene,
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("C6H6"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0310f,
                 B = 0.00530f,
                 Co2t = 15.25f,
@@ -339,7 +339,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.USA,
                 Nome = ("Gasoline#2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.0313f,
                 B = 0.00520f,
                 Co2t = 15.52f,
@@ -361,7 +361,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 1,
                 Country = e_FuelCountry.EU,
                 Nome = "C1",
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.66f,
                 B = 0.01f,
                 Co2t = 11.7f,
@@ -372,7 +372,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 11.94f,
                 Rho = 0.68f,
                 Fisso = true,
-                Nomefisso = FuelTrans.C1_eu,
+                Nomefisso = FuelTrans.C1Eu,
             };
             yield return new FuelFixed()
             {
@@ -380,7 +380,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 4,
                 Country = e_FuelCountry.EU,
                 Nome = ("C3H8"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.63f,
                 B = 0.0080f,
                 Co2t = 13.9f,
@@ -391,7 +391,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 11.11f,
                 Rho = 1.915f,
                 Fisso = true,
-                Nomefisso = FuelTrans.NATURALGAS_eu,
+                Nomefisso = FuelTrans.NaturalgasEu,
             };
             yield return new FuelFixed()
             {
@@ -399,7 +399,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 2,
                 Country = e_FuelCountry.EU,
                 Nome = ("Reformed Gas"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.63f,
                 B = 0.0080f,
                 Co2t = 13.9f,
@@ -410,7 +410,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 11.03f,
                 Rho = 2.108f,
                 Fisso = true,
-                Nomefisso = FuelTrans.REFORMEDGAS,
+                Nomefisso = FuelTrans.Reformedgas,
             };
             yield return new FuelFixed()
             {
@@ -418,7 +418,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 5,
                 Country = e_FuelCountry.EU,
                 Nome = ("C2H6"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.63f,
                 B = 0.0080f,
                 Co2t = 13.9f,
@@ -429,7 +429,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.99f,
                 Rho = 2.559f,
                 Fisso = true,
-                Nomefisso = FuelTrans.C2H6_eu,
+                Nomefisso = FuelTrans.C2H6Eu,
             };
             yield return new FuelFixed()
             {
@@ -437,7 +437,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 6,
                 Country = e_FuelCountry.EU,
                 Nome = ("iso-Octane"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.68f,
                 B = 0.0070f,
                 Co2t = 15.1f,
@@ -448,7 +448,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.34f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.isooctano_eu,
+                Nomefisso = FuelTrans.IsooctanoEu,
             };
             yield return new FuelFixed()
             {
@@ -456,7 +456,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 7,
                 Country = e_FuelCountry.EU,
                 Nome = ("n-Heptane"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.68f,
                 B = 0.0070f,
                 Co2t = 15.7f,
@@ -467,7 +467,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.06f,
                 Rho = 950,
                 Fisso = true,
-                Nomefisso = FuelTrans.nHeptano_eu,
+                Nomefisso = FuelTrans.NHeptanoEu,
             };
             yield return new FuelFixed()
             {
@@ -475,7 +475,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 8,
                 Country = e_FuelCountry.EU,
                 Nome = ("C3H6"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.682f,
                 B = 0.00690f,
                 Co2t = 13.76f,
@@ -494,7 +494,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 9,
                 Country = e_FuelCountry.EU,
                 Nome = ("C3H8"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.719f,
                 B = 0.00860f,
                 Co2t = 16.81f,
@@ -505,7 +505,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 5.82f,
                 Rho = 1.097f,
                 Fisso = true,
-                Nomefisso = FuelTrans.C3H8_eu,
+                Nomefisso = FuelTrans.C3H8Eu,
             };
             yield return new FuelFixed()
             {
@@ -513,7 +513,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 11,
                 Country = e_FuelCountry.EU,
                 Nome = ("C"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.74f,
                 B = 0.00710f,
                 Co2t = 19.01f,
@@ -524,7 +524,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 4.58f,
                 Rho = 600,
                 Fisso = true,
-                Nomefisso = FuelTrans.C_eu,
+                Nomefisso = FuelTrans.CEu,
             };
             yield return new FuelFixed()
             {
@@ -532,7 +532,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 12,
                 Country = e_FuelCountry.EU,
                 Nome = ("Park Coke"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.761f,
                 B = 0.00890f,
                 Co2t = 18.93f,
@@ -543,7 +543,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 4.01f,
                 Rho = 650,
                 Fisso = true,
-                Nomefisso = FuelTrans.Park_Coke,
+                Nomefisso = FuelTrans.ParkCoke,
             };
             yield return new FuelFixed()
             {
@@ -551,7 +551,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 13,
                 Country = e_FuelCountry.EU,
                 Nome = ("2 wood 60% dry"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.802f,
                 B = 0.0108f,
                 Co2t = 20.56f,
@@ -562,7 +562,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 3.25f,
                 Rho = 300,
                 Fisso = true,
-                Nomefisso = FuelTrans.f2_wood_60_dry_eu,
+                Nomefisso = FuelTrans.F2Wood60DryEu,
             };
             yield return new FuelFixed()
             {
@@ -570,7 +570,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 14,
                 Country = e_FuelCountry.EU,
                 Nome = ("H2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.762f,
                 B = 0.0023f,
                 Co2t = 19.06f,
@@ -581,7 +581,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 8.14f,
                 Rho = 1300,
                 Fisso = true,
-                Nomefisso = FuelTrans.H2_eu,
+                Nomefisso = FuelTrans.H2Eu,
             };
             yield return new FuelFixed()
             {
@@ -589,7 +589,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 16,
                 Country = e_FuelCountry.EU,
                 Nome = ("Charcoal"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.749f,
                 B = 0.0065f,
                 Co2t = 19.33f,
@@ -608,7 +608,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 18,
                 Country = e_FuelCountry.EU,
                 Nome = ("CO"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.775f,
                 B = 0.0012f,
                 Co2t = 31.55f,
@@ -619,14 +619,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 2.14f,
                 Rho = 1.118f,
                 Fisso = true,
-                Nomefisso = FuelTrans.CO
+                Nomefisso = FuelTrans.Co
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.EU,
                 Nome = ("C8H18 (de)"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.777f,
                 B = 0.00680f,
                 Co2t = 20.74f,
@@ -637,7 +637,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 3.15f,
                 Rho = -0.1f,
                 Fisso = true,
-                Nomefisso = FuelTrans.iFuel8,
+                Nomefisso = FuelTrans.IFuel8,
             };
             yield return new FuelFixed()
             {
@@ -645,7 +645,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 21,
                 Country = e_FuelCountry.EU,
                 Nome = ("jet-Fuel"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.692f,
                 B = 0.0058f,
                 Co2t = 15.0f,
@@ -664,7 +664,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 10,
                 Country = e_FuelCountry.EU,
                 Nome = ("Natural Gas"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.695f,
                 B = 0.00850f,
                 Co2t = 10.65f,
@@ -675,7 +675,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 7.02f,
                 Rho = 1.158f,
                 Fisso = true,
-                Nomefisso = FuelTrans.NATURALGAS,
+                Nomefisso = FuelTrans.Naturalgas,
             };
 
 
@@ -686,7 +686,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 19,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Natural Gas"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.55100f,
                 B = 0.0097f,
                 Co2t = 9.51f,
@@ -705,7 +705,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 20,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("NH3"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 1.0f,
                 B = 0.005400f,
                 Co2t = 25.97f,
@@ -724,7 +724,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 3,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Coke"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.82600f,
                 B = 0.02190f,
                 Co2t = 20.45f,
@@ -743,7 +743,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 15,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Carbon"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.88600f,
                 B = 0.00390f,
                 Co2t = 18.92f,
@@ -762,7 +762,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 22,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Diesel #2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.692f,
                 B = 0.0086f,
                 Co2t = 15.02f,
@@ -781,7 +781,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 23,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Gasoline#2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.68f,
                 B = 0.00700f,
                 Co2t = 14.6f,
@@ -800,7 +800,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 17,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Charcoal"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_SOLID,
+                Phase = COMB_PHASE_ENUM.CombPhaseSolid,
                 A1 = 0.719f,
                 B = 0.00860f,
                 Co2t = 16.81f,
@@ -819,7 +819,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 25,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Heptane"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID ,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid ,
                 A1 = 0.6924f,
                 B = 0.00570f,
                 Co2t = 15.77f,
@@ -838,7 +838,7 @@ namespace AASW08_Lib.Core.J1
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Heptane#2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.6893f,
                 B = 0.00600f,
                 Co2t = 15.76f,
@@ -849,14 +849,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 12.01f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.HEPTANE2
+                Nomefisso = FuelTrans.Heptane2
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("iC8H18 (low)"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.6872f,
                 B = 0.00640f,
                 Co2t = 15.73f,
@@ -867,14 +867,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 11.38f,
                 Rho = 880,
                 Fisso = true,
-                Nomefisso = FuelTrans.iFuel8_low
+                Nomefisso = FuelTrans.IFuel8Low
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("C2H4"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_GAS,
+                Phase = COMB_PHASE_ENUM.CombPhaseGas,
                 A1 = 0.7268f,
                 B = 0.00890f,
                 Co2t = 11.0f,
@@ -885,14 +885,14 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 16.93f,
                 Rho = 0.736f,
                 Fisso = true,
-                Nomefisso = FuelTrans.ETHYLENE
+                Nomefisso = FuelTrans.Ethylene
             };
             yield return new FuelFixed()
             {
                 Ordering = ordering += 10,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("C6H6"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID ,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid ,
                 A1 = 0.6959f,
                 B = 0.00570f,
                 Co2t = 15.25f,
@@ -911,7 +911,7 @@ namespace AASW08_Lib.Core.J1
                 OrderingBrazil = 24,
                 Country = e_FuelCountry.BRAZIL,
                 Nome = ("Gasoline#2"),
-                Phase = COMB_PHASE_ENUM.COMB_PHASE_LIQUID,
+                Phase = COMB_PHASE_ENUM.CombPhaseLiquid,
                 A1 = 0.7015f,
                 B = 0.00560f,
                 Co2t = 15.52f,

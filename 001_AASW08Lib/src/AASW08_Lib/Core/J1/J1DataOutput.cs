@@ -1,9 +1,8 @@
 using System;
 
 using sw = mitevex.j1grpc;
-using sg = mitevex.j1grpc.Extensions;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 
 namespace AASW08_Lib.Core.J1
 {
@@ -45,14 +44,14 @@ namespace AASW08_Lib.Core.J1
             => dlSampleCountdown;
         public override uint DataLoggerPeriodSeconds 
             => dlSamplePeriodSeconds;
-        internal override ANALYSIS_AVG_RANGE BINAVG 
+        internal override ANALYSIS_AVG_RANGE AvgRange 
         { 
             get { throw new NotImplementedException(); }
             set { throw new NotImplementedException(); }
         }
 
         private DATA_LOGGER_SAMPLE dataLoggerSample;
-        internal override DATA_LOGGER_SAMPLE DATA_LOGGER_SAMPLE
+        internal override DATA_LOGGER_SAMPLE DataloggerSample
         {
             get { return dataLoggerSample; }
             set { dataLoggerSample = value; }

@@ -103,7 +103,7 @@ namespace AASW08_Lib.Core.J1
                 }
             }
             public string UISerialGalrelia { get { return snGalrelia?.GetASCIIStringForSerial(); } }
-            public string UICodeGalrelia { get { return ((mitevex.j1grpc.e_CODEf)codeGalrelia).ToString(); } }
+            public string UICodeGalrelia { get { return ((e_CODEf)codeGalrelia).ToString(); } }
             public string UIManufName { get { return (nameBrandManuf == null) ? "" : ASCIIUtils.GetASCIIString(nameBrandManuf); } }
             public string UIManufModel { get { return (nameModelManuf == null) ? "" : ASCIIUtils.GetASCIIString(nameModelManuf); } }
             public string UIModel { get { return (nameCodeGalrelia == null) ? "" : ASCIIUtils.GetASCIIString(nameCodeGalrelia); } }

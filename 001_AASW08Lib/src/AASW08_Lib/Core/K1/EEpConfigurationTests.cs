@@ -163,8 +163,8 @@ namespace AASW08_Lib.Core.K1
 
                 BUGARRAY printArray = FromRawByte<BUGARRAY>(hz);
 
-                EEPCFGANALYSIS a = new EEPCFGANALYSIS();
-                var s119 = Utility.Stringify(ToRawByte<EEPCFGANALYSIS>(a));
+                CFG_ANALYSIS a = new CFG_ANALYSIS();
+                var s119 = Utility.Stringify(ToRawByte<CFG_ANALYSIS>(a));
             }
             catch (Exception ee) {
                 Logger.E("ptfff" + ee, null, "TEST");
