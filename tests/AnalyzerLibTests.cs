@@ -461,6 +461,34 @@ namespace Tests
         }
 
         [Fact]
+        public void QrReport_FromTheMemoryQrText_ExportedAsXml()
+        {
+            // The QR text of a memory (MemorySlotSample.QrRaw): description, value, unit triplets; an empty description
+            // is no row, an incomplete last triplet is dropped.
+            const string qr = "O2,3.1,%,CO,12,ppm,,7,x,Tflue,150";
+            ReportData report;
+            using (var manager = (QrReportManager)ReportManager.QrFactory(DEALER_ENUM.DEALER_GALRELIA))
+                report = manager.GetReportData("Site A", "Ann", "Lee", "Main St 1", null, null, "Boiler 1", null, null, "Bob", null, null, null, qr);
+
+            Assert.True(report.Qr);
+            Assert.Equal(2, report.DataMatrix.GetLength(0));
+            Assert.Equal("-", report.HeaderMatrix[ReportData.QR_HEADER_CLIENT_START_INDEX + 4, ReportData.VALUE_COLUMN_INDEX]);
+
+            string dir = Directory.CreateTempSubdirectory("aasw08qr").FullName;
+            try
+            {
+                string xml = Assert.Single(((IReportCreator)XMLReportCreator.Instance).ExportDataQr(new List<ReportData> { report }, Path.Combine(dir, "qr.xml"), Settings()));
+                var doc = new XmlDocument();
+                doc.Load(xml);
+                Assert.Equal("3.1/%", doc.SelectSingleNode("//AnalyzerData/O2").InnerText);
+                Assert.Equal("12/ppm", doc.SelectSingleNode("//AnalyzerData/CO").InnerText);
+                Assert.EndsWith("/Ann", doc.SelectSingleNode("//entryHeaderClient/" + ReportStringsManager.TAG_NAME).InnerText);
+                Assert.EndsWith("/Bob", doc.SelectSingleNode("//entryHeaderOperator/" + ReportStringsManager.TAG_OPERATOR).InnerText);
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
         public void Report_ForFamilyWithoutStringsManager_IsRefused()
         {
             Assert.Null(ReportManager.Factory(e_AnalyzerType.J1, null));

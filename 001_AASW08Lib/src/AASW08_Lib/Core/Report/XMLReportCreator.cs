@@ -367,21 +367,21 @@ namespace AASW08_Lib.Core.Report
 
                 for (int i = ReportData.QR_HEADER_CLIENT_START_INDEX; i < ReportData.QR_HEADER_BURNER_START_INDEX; i++)
                 {
-                    XmlNode oXnodeInfo = daXmlDoc.CreateElement(daRep.HeaderMatrix[i, 0]);
+                    XmlNode oXnodeInfo = daXmlDoc.CreateElement(WipeXmlTag(daRep.HeaderMatrix[i, 0]));
                     oXnodeInfo.AppendChild(daXmlDoc.CreateTextNode(daRep.HeaderMatrix[i, 1] + "/" + daRep.HeaderMatrix[i, 2]));
                     oXnodeHeaderClient.AppendChild(oXnodeInfo);
                 }
 
                 for (int i = ReportData.QR_HEADER_BURNER_START_INDEX; i < ReportData.QR_HEADER_OPERATOR_START_INDEX; i++)
                 {
-                    XmlNode oXnodeInfo = daXmlDoc.CreateElement(daRep.HeaderMatrix[i, 0]);
+                    XmlNode oXnodeInfo = daXmlDoc.CreateElement(WipeXmlTag(daRep.HeaderMatrix[i, 0]));
                     oXnodeInfo.AppendChild(daXmlDoc.CreateTextNode(daRep.HeaderMatrix[i, 1] + "/" + daRep.HeaderMatrix[i, 2]));
                     oXnodeHeaderBurner.AppendChild(oXnodeInfo);
                 }
 
                 for (int i = ReportData.QR_HEADER_OPERATOR_START_INDEX; i < ReportData.QR_HEADER_ROWS_LENGTH; i++)
                 {
-                    XmlNode oXnodeInfo = daXmlDoc.CreateElement(daRep.HeaderMatrix[i, 0]);
+                    XmlNode oXnodeInfo = daXmlDoc.CreateElement(WipeXmlTag(daRep.HeaderMatrix[i, 0]));
                     oXnodeInfo.AppendChild(daXmlDoc.CreateTextNode(daRep.HeaderMatrix[i, 1] + "/" + daRep.HeaderMatrix[i, 2]));
                     oXnodeHeaderOperator.AppendChild(oXnodeInfo);
                 }
