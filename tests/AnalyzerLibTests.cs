@@ -12,6 +12,7 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using AASW08_Lib.Core.Report;
+using AASW08_Lib.Core.Data.Utils;
 using MITEVEX.VCom;
 using Xunit;
 
@@ -484,6 +485,77 @@ namespace Tests
                 Assert.Equal("12/ppm", doc.SelectSingleNode("//AnalyzerData/CO").InnerText);
                 Assert.EndsWith("/Ann", doc.SelectSingleNode("//entryHeaderClient/" + ReportStringsManager.TAG_NAME).InnerText);
                 Assert.EndsWith("/Bob", doc.SelectSingleNode("//entryHeaderOperator/" + ReportStringsManager.TAG_OPERATOR).InnerText);
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        /// <summary>
+        /// Version data of a K2 of this protocol (VERSION answer, 140 bytes).
+        /// </summary>
+        private static byte[] K2VersionData()
+        {
+            var v = new DataStructs.VCOM_VERSION_DATA_T
+            {
+                vcom_protocol_version_major = CommandConstants.PROTOCOL_MAJOR,
+                vcom_protocol_version_minor = CommandConstants.PROTOCOL_MINOR,
+                cfg_manuf_pattern = K2Constants.PATTERN,
+                cfg_type_manuf = new DataStructs.CONFIGURATION_TYPE(PRODUCT_FAMILY_ENUM.ANALYZER, (byte)TRADEMARK_ENUM.SWITZERLAND, (byte)DEALER_ENUM.DEALER_GALRELIA),
+                cfg_deal_pattern = K2Constants.PATTERN,
+                cfg_type_deal = new DataStructs.CONFIGURATION_TYPE(PRODUCT_FAMILY_ENUM.ANALYZER, (byte)TRADEMARK_ENUM.SWITZERLAND, (byte)DEALER_ENUM.DEALER_GALRELIA),
+                cfg_manuf_sernum = new byte[9], cfg_manuf_model = new byte[49], cfg_deal_sernum = new byte[9], cfg_deal_model = new byte[49],
+                cfg_user_version = K2Constants.USER_CFG_VERSION, alarm_version = K2Constants.ALARM_VERSION,
+                maintenance_version = K2Constants.MAINTENANCE_VERSION, combustible_version = K2Constants.COMB_VERSION,
+                calibration_version = K2Constants.CALIB_VERSION, plant_version = K2Constants.PLANT_VERSION,
+                analysis_version = K2Constants.ANALYSIS_VERSION, calculation_version = K2Constants.CALCULATION_VERSION,
+                dataout_version = K2Constants.DATA_OUTPUT_VERSION, record_version = K2Constants.RECORD_VERSION,
+                sample_version = K2Constants.SAMPLE_VERSION,
+            };
+            return new VComBindable().ToRawByte(v);
+        }
+
+        [Fact]
+        public async Task ExportFile_OfAK2_WritesTheXmlOfItsMemory()
+        {
+            // The K2 on the line: system and version data, configuration pages (4 frames of two 256 byte pages),
+            // the current fuel, then memory 3 with one sample.
+            List<byte[]> memory = K2MemoryNodes().Take(3).ToList();
+            var system = new VComVersionSystemT();
+            K2VComVersionDataT.PRODUCT_CODE.SetString4Class(system.ProductCode);
+            var page2 = new K2Configuration2(new byte[256]) { Model = "K2 TEST" };
+            page2.SerNumSet(4321);
+            var device = new DeviceVCom(request =>
+            {
+                byte function = request[CommandConstants.COMMAND_ID_INDEX];
+                switch (function)
+                {
+                    case CommandConstants.SYS_INFO_FUNCTION:
+                        return new List<byte[]> { Answer(function, 0, system.ToRawByte()) };
+                    case CommandConstants.VERSION_FUNCTION:
+                        return new List<byte[]> { Answer(function, 0, K2VersionData()) };
+                    case CommandConstants.READ_CONFIGURATION_FUNCTION:
+                        return Enumerable.Range(0, 4).Select(i => Answer(function, (ushort)(3 - i), i == 1 ? page2.ToRawByte().Concat(new byte[256]).ToArray() : new byte[512])).ToList();
+                    case CommandConstants.FUEL_FUNCTION:
+                        return new List<byte[]> { Answer(function, 0, new byte[256]) };
+                    case CommandConstants.DOWNLOAD_RECORDS_FUNCTION:
+                        var halves = memory.SelectMany(n => new[] { n.Take(512).ToArray(), n.Skip(512).ToArray() }).ToList();
+                        return halves.Select((h, i) => Answer(function, (ushort)(halves.Count - 1 - i), h)).ToList();
+                    default: // stop, remote lock, pump off
+                        return new List<byte[]> { Answer(function, 0, new byte[0]) };
+                }
+            });
+            string dir = Directory.CreateTempSubdirectory("aasw08export").FullName;
+            try
+            {
+                string xml = Path.Combine(dir, "memory.xml");
+                Assert.Equal((int)LibSessionManager.ExitCode.Success, await new LibSessionManager(device).ExportFile("/dev/test", "3", xml));
+
+                var doc = new XmlDocument();
+                doc.Load(xml);
+                XmlNode capture = doc.SelectSingleNode("/ControlDataSlots/CaptureMeasure");
+                Assert.Equal("3", capture.SelectSingleNode(ReportStringsManager.TAG_NUMBER).InnerText);
+                Assert.Equal("K2 TEST", capture.SelectSingleNode("model").InnerText);
+                Assert.Equal("4321", capture.SelectSingleNode("serialnumber").InnerText);
+                Assert.Equal("ACME", capture.SelectSingleNode("mnemonic").InnerText);
             }
             finally { Directory.Delete(dir, true); }
         }

@@ -287,7 +287,6 @@ namespace AASW08_Lib.Core.Data.Analyzer
         REPORT_LIST_NDIR_HCRefO2_ppm,
         REPORT_LIST_COAUTO,
         REPORT_LIST_COAUTORefO2,
-        REPORT_LIST_CO_EXT,
         REPORT_LIST_Tair,
         REPORT_LIST_Tflue,
         REPORT_LIST_dT,
@@ -320,6 +319,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
         REPORT_LIST_Tflow,
         REPORT_LIST_ThermalPower,
         REPORT_LIST_Ventilation,
+        // K0 entries after the K2 ones: the K2 XML saver exports the entries 1..85, each one a K2 measure with its tag.
+        REPORT_LIST_CO_EXT,
         REPORT_LIST_MAX,
         REPORT_LIST_DUMMY = 0xFF,
 
