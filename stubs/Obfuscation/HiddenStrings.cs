@@ -39,7 +39,7 @@ public static class d
     public static string a(string s, int i) => string.Empty;
 }
 
-public static class ResourceStrings
+public static partial class ResourceStrings
 {
     public static string LS_APP_SETUP_ERROR => string.Empty;
 }
@@ -56,4 +56,10 @@ public static class g
 {
     public static string param8(int i) => string.Empty;
     public static string param8(int i, int j) => string.Empty;
+}
+
+// 002 SessionService.2.cs: the hidden number of the "H2 autozero failed" text.
+public static partial class ResourceStrings
+{
+    public static int SessionErr_H2AutozeroFailed => 0;
 }

@@ -91,8 +91,8 @@ namespace EVVARIO.Extensions
 
         public static IEnumerable<TabCustomer> FilterToJ1Items(this List<TabCustomer> customers)
         {
-            // Keeps only customers whose Family is J1000.
-            return customers.Where(c => c.Family == e_AnalyzerType.J1000);
+            // Keeps only customers whose Family is J1.
+            return customers.Where(c => c.Family == e_AnalyzerType.J1);
         }
     }
 }

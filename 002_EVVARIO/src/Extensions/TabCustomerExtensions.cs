@@ -45,7 +45,7 @@ namespace EVVARIO.Extensions
         /// </summary>
         public static IEnumerable<TabCustomer> J1Customers(this List<TabCustomer> customers)
         {
-            return customers.Where(c => c.Family == e_AnalyzerType.J1000);
+            return customers.Where(c => c.Family == e_AnalyzerType.J1);
         }
     }
 }

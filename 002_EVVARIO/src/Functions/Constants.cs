@@ -382,10 +382,10 @@ namespace EVVARIO.Functions
             get
             {
                 switch (PrefProvider.Instance.FamilyLastRemember) {
-                    case e_AnalyzerType.AS88:
-                    case e_AnalyzerType.AS89:
-                    case e_AnalyzerType.AS85:
-                    case e_AnalyzerType.AS86:
+                    case e_AnalyzerType.K2:
+                    case e_AnalyzerType.K6:
+                    case e_AnalyzerType.K0:
+                    case e_AnalyzerType.K1:
                         return PrefProvider.Instance.DealerLast == DEALER_ENUM.G_DRARITRA;
                     case e_AnalyzerType.J1:
                         return PrefProvider.Instance.J1CountryLastRemember == mitevex.j1grpc.J1Country.Italy;
@@ -409,10 +409,10 @@ namespace EVVARIO.Functions
             {
                 switch (PrefProvider.Instance.FamilyLastRemember)
                 {
-                    case e_AnalyzerType.AS88:
-                    case e_AnalyzerType.AS89:
-                    case e_AnalyzerType.AS85:
-                    case e_AnalyzerType.AS86:
+                    case e_AnalyzerType.K2:
+                    case e_AnalyzerType.K6:
+                    case e_AnalyzerType.K0:
+                    case e_AnalyzerType.K1:
                         return
                             PrefProvider.Instance.DealerLast == DEALER_ENUM.I_DRARITRA ||
                             PrefProvider.Instance.DealerLast == DEALER_ENUM.I_ELSATEC ||
@@ -490,7 +490,7 @@ namespace EVVARIO.Functions
             {
                 if (UNI10389_2_Enabled)
                     modes.Add(new AASW08_Lib.Core.Data.Models.EnumTransDL(e_DataLoggerModesU.OA_SYNCED_TIMED_ACQ, "Timed session", false, false));
-                if (family == e_AnalyzerType.AS88)
+                if (family == e_AnalyzerType.K2)
                 {
                     modes.Add(new AASW08_Lib.Core.Data.Models.EnumTransDL(e_DataLoggerModesU.FIND_MAX, LanguageManager.Instance.GetTranslation("Find_Max"), false, true));
                     modes.Add(new AASW08_Lib.Core.Data.Models.EnumTransDL(e_DataLoggerModesU.SNAPSHOT, LanguageManager.Instance[3256], true, true));
@@ -514,7 +514,7 @@ namespace EVVARIO.Functions
         {
 
 
-            if (AASW08_Lib.Core.LibConstants.K1WhiteList(dealerNull, family == e_AnalyzerType.AS86))
+            if (AASW08_Lib.Core.LibConstants.K1WhiteList(dealerNull, family == e_AnalyzerType.K1))
                 return false;
 
             if (!DataLoggerModeOperable(analysisMode, platform == e_RuntimePlatform.Windows, family))
@@ -596,13 +596,13 @@ namespace EVVARIO.Functions
         {
             switch (analyzerType)
             {
-                case e_AnalyzerType.AS85:
+                case e_AnalyzerType.K0:
                     return dual ? K3(PrefProvider.Instance.DealerLast) : K0(PrefProvider.Instance.DealerLast);
-                case e_AnalyzerType.AS88:
+                case e_AnalyzerType.K2:
                     return am86 ? H2(PrefProvider.Instance.DealerLast) : K2(PrefProvider.Instance.DealerLast);
-                case e_AnalyzerType.AS89:
+                case e_AnalyzerType.K6:
                     return dual ? K4(PrefProvider.Instance.DealerLast) : K6(PrefProvider.Instance.DealerLast);
-                case e_AnalyzerType.AS86:
+                case e_AnalyzerType.K1:
                     return K1(PrefProvider.Instance.DealerLast);
                 case e_AnalyzerType.J1:
                     return J1(PrefProvider.Instance.DealerLast);

@@ -19,7 +19,7 @@ namespace EVVARIO.Models
         public BackupItem(string fileName)
         {
             // default values
-            this.Family = e_AnalyzerType.NONE;
+            this.Family = e_AnalyzerType.UNKNOWN;
             this.File = fileName;
             this.SerialNumber = string.Empty;
             this.Date = DateTime.MinValue;
@@ -149,7 +149,7 @@ namespace EVVARIO.Models
             // input list rawList has at least 1 element
             if (rawList != null && rawList.Count() != 0)
             {
-                filteredList.AddRange(rawList.Where(b => b.Date > DateTime.MinValue && b.Family != e_AnalyzerType.NONE && b.SerialNumber == pSerNum));
+                filteredList.AddRange(rawList.Where(b => b.Date > DateTime.MinValue && b.Family != e_AnalyzerType.UNKNOWN && b.SerialNumber == pSerNum));
             }
 
             // return list with backups with valid SN

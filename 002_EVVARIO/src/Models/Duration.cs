@@ -69,6 +69,29 @@ namespace EVVARIO.Models
             return (UInt16)tmp;
         }
 
+        /// <summary>
+        /// The duration in the largest unit (hours, minutes, seconds) that holds it exactly.
+        /// </summary>
+        public void DurationEscalation(out ushort value, out UNIT_TIME_ENUM mu)
+        {
+            int seconds = DurationSeconds;
+            if (seconds % 3600 == 0)
+            {
+                value = (ushort)(seconds / 3600);
+                mu = UNIT_TIME_ENUM.Hours;
+            }
+            else if (seconds % 60 == 0)
+            {
+                value = (ushort)(seconds / 60);
+                mu = UNIT_TIME_ENUM.Minutes;
+            }
+            else
+            {
+                value = (ushort)seconds;
+                mu = UNIT_TIME_ENUM.Seconds;
+            }
+        }
+
         public override string ToString()
         {
             return DurationAdimensional.ToString() + MU.ToString().Replace("UNIT_TIME_ENUM.", "") + " " + DurationSeconds.ToString() + "s " + DurationMinutes.ToString() + "m " + DurationHours.ToString() + "h";

@@ -680,7 +680,7 @@ namespace EVVARIO.Models
             return mRecord;
         }
 
-        public bool IsAde => this.Samples.Any(it => it.Type == mitevex.j1grpc.AnalysisType.AnalysisAde);
+        public bool IsAde => this.Samples.Any(it => it.Type == mitevex.j1grpc.AnalysisType.CombustionAde);
 
         public string ShareTitle =>
             this.Surname?.Trim() + (string.IsNullOrWhiteSpace(this.Surname) ? "" : " ") +

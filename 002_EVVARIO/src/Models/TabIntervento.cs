@@ -176,7 +176,7 @@ namespace EVVARIO.Models
         {
             get
             {
-                return this.Samples.Any(w => w.Type == AnalysisType.Ade);
+                return this.Samples.Any(w => w.Type == AnalysisType.CombustionAde);
             }
         }
 

@@ -207,7 +207,7 @@ namespace EVVARIO.Models
             {
                 switch (Family)
                 {
-                    case e_AnalyzerType.K1_935:
+                    case e_AnalyzerType.J1:
                         return J1Type;
                     default:
                         return SampleLib != null

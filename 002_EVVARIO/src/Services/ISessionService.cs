@@ -34,7 +34,10 @@ namespace EVVARIO.Services {
     Pinging,
     Snap,
     Print,
-    FatalBlockingError
+    FatalBlockingError,
+    FileSnap,
+    SettingLogging,
+    StoppingLogging
   }
 
   /// <summary>

@@ -17,36 +17,36 @@ namespace EVVARIO.Services
         {            
             try
             {
-                Log($@"Try change strategy from {azb} to {strategy}, force {force}");
-                if (LibConstants.K1WhiteList(PrefProvider.Instance.DealerLast, ayw?.Family == e_AnalyzerType.K1))
+                LogI($@"Try change strategy from {_pumpStatus} to {strategy}, force {force}");
+                if (LibConstants.K1WhiteList(PrefProvider.Instance.DealerLast, _pairedDevice?.Family == e_AnalyzerType.K1))
                 {
-                    Warn($@"K1 whitelist {azb} → {PrefProvider.Instance.DealerLast}");
+                    LogW($@"K1 whitelist {_pumpStatus} → {PrefProvider.Instance.DealerLast}");
                     return true;
                 }
 
-                if (!strategy && !force && Constants.f())
+                if (!strategy && !force && Constants.ReservedFlag())
                 {
-                    Warn($@"ChangeStrategy skipped! {azb} → {PrefProvider.Instance.DealerLast}");
+                    LogW($@"ChangeStrategy skipped! {_pumpStatus} → {PrefProvider.Instance.DealerLast}");
                     return true;
                 }
 
-                var result = await AnaSrv.AnaPump(strategy, ayp.Token);
+                var result = await AnaSrv.AnaPump(strategy, _analysisCts.Token);
                 if (result)
                 {
-                    azb=strategy;
-                    Log($@"C-a-s-h {azb}");
-                    ayf.Publish(new MessagePumpResponse(this, azb));  
+                    _pumpStatus=strategy;
+                    LogI($@"C-a-s-h {_pumpStatus}");
+                    _messenger.Publish(new MessagePumpResponse(this, _pumpStatus));  
                 }
                 else
                 {
-                    Error($@"C-R-a-s-h {azb}");  
-                    ayf.Publish(new MessagePumpResponse(this, azb));  
+                    LogE($@"C-R-a-s-h {_pumpStatus}");  
+                    _messenger.Publish(new MessagePumpResponse(this, _pumpStatus));  
                 }
                 return result;
             }
             catch (Exception ex)
             {
-                Error($@"ChangeStrategy", ex);
+                LogE($@"ChangeStrategy", ex);
             }
             return false;
         }
@@ -56,22 +56,22 @@ namespace EVVARIO.Services
         {
             try
             {
-                Log($@"Try");
-                ayf.Publish(new MessageSettingsSaving(this, $@"Sto cancellando le impostazioni..."));
-                var r =Request.NewAsync(REBOOT, "", e_DeviceFamily.K1); 
-                if(await AnaSrv.h.AddRequestAsync(r,ayp.Token))
+                LogI($@"Try");
+                _messenger.Publish(new MessageSettingsSaving(this, $@"Sto cancellando le impostazioni..."));
+                var r =Request.NewAsync(REBOOT, "", e_DeviceFamily.Analyzer); 
+                if(await AnaSrv.LibComm.AddRequestAsync(r,_analysisCts.Token))
                 {
                     Unpair();
                 }
                 else
                 {
-                    Error($@"C-R-a-s-h ");  
-                    ayf.Publish(new MessagePrefsChanged(this, e_PrefStatus.Error,$@"La cancellazione delle impostazioni non è riuscita!"));
+                    LogE($@"C-R-a-s-h ");  
+                    _messenger.Publish(new MessagePrefsChanged(this, e_PrefStatus.Error,$@"La cancellazione delle impostazioni non è riuscita!"));
                 }              
             }
             catch (Exception ex)
             {
-                Error($@"K1ManagedReboot", ex);
+                LogE($@"K1ManagedReboot", ex);
             }
         }
 
@@ -79,44 +79,44 @@ namespace EVVARIO.Services
         {            
             try
             {
-                Log($@"Signal received. Thread {thread}, Stage {Stage}, Token ? {ayp?.IsCancellationRequested}");
+                LogI($@"Signal received. Thread {thread}, Stage {Stage}, Token ? {_analysisCts?.IsCancellationRequested}");
 
-                ayr=true;
-                ayq=0;
+                _watchDogActive=true;
+                _bootstrapAttempts=0;
                 Thread.Sleep(5000);
-                while(ayr && ayp?.IsCancellationRequested==false && Stage != e_SessionStage.FatalBlockingError)
+                while(_watchDogActive && _analysisCts?.IsCancellationRequested==false && Stage != e_SessionStage.FatalBlockingError)
                 {                                                                
-                    await Task.Delay(4000,ayp.Token);
+                    await Task.Delay(4000,_analysisCts.Token);
 
-                    if (ayr && ayp?.IsCancellationRequested==false)
+                    if (_watchDogActive && _analysisCts?.IsCancellationRequested==false)
                     {
-                        if (ayk.VCom!=null && (AnaSrv.IsAlive == false && 
+                        if (_vcomService.VCom!=null && (AnaSrv.IsAlive == false && 
                                   (Stage == e_SessionStage.BootStrap || Stage == e_SessionStage.Print) == false))
                         {
-                            Warn($@"[{Stage}-{ayk.VCom?.Status}-{AnaSrv?.IsAlive}]");
+                            LogW($@"[{Stage}-{_vcomService.VCom?.Status}-{AnaSrv?.IsAlive}]");
 
-                            ayq++;
-                            if (ayq>=50)
+                            _bootstrapAttempts++;
+                            if (_bootstrapAttempts>=50)
                             {
-                                Error($@"[{ayq}] CapriTCP error! Forced bootstrap failed");
+                                LogE($@"[{_bootstrapAttempts}] CapriTCP error! Forced bootstrap failed");
                                 Stage = e_SessionStage.FatalBlockingError;
                                 continue;
                             }
 
-                            Error($@"[{ayq}] CapriTCP error! Forced bootstrap failed→{Stage}");
+                            LogE($@"[{_bootstrapAttempts}] CapriTCP error! Forced bootstrap failed→{Stage}");
 
                             AnaSrv?.Stop($@"{nameof(SessionService)}.{nameof(BootstrapSignal)}");
                             await Task.Delay(500);
 
-                            var (j, k) = await Bootstrap(ayw, false, true).ConfigureAwait(false);
+                            var (j, k) = await Bootstrap(_pairedDevice, false, true).ConfigureAwait(false);
                             if (j && k)
                             {
-                                Log($@"[{ayq}] Forced bootstrap success! Reset counter");
-                                ayq=0;
+                                LogI($@"[{_bootstrapAttempts}] Forced bootstrap success! Reset counter");
+                                _bootstrapAttempts=0;
                             }
                             else
                             {
-                                Warn($@"[{ayq}] Forced bootstrap failed! Counter");
+                                LogW($@"[{_bootstrapAttempts}] Forced bootstrap failed! Counter");
                             }
                         }
                     }
@@ -126,15 +126,15 @@ namespace EVVARIO.Services
                     }
                 }
 
-                Log($@"Signal terminated. Stage {Stage}, Token ? {ayp?.IsCancellationRequested}, Cycle {ayr}");
+                LogI($@"Signal terminated. Stage {Stage}, Token ? {_analysisCts?.IsCancellationRequested}, Cycle {_watchDogActive}");
             }
             catch (Exception ex)
             {
-                Error($@"BootstrapSignal", ex);
+                LogE($@"BootstrapSignal", ex);
             }
             finally
             {
-                if(ayr==true) ayr=false;
+                if(_watchDogActive==true) _watchDogActive=false;
             }
         }
 
@@ -142,12 +142,12 @@ namespace EVVARIO.Services
         { 
             try
             {
-                return await AnaSrv.AnaScontrinoHeadersSet(h,ayp.Token);
+                return await AnaSrv.AnaScontrinoHeadersSet(h,_analysisCts.Token);
 
             }
             catch (Exception ex)
             {
-                Error($@"K1ScontrinoChanged", ex);
+                LogE($@"K1ScontrinoChanged", ex);
             }
 
             return false;

@@ -18,22 +18,22 @@ namespace EVVARIO.Services
     {
         public async Task<bool> Sleep(bool userInteraction)
         {
-            AddInfoLogEntiy(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, userInteraction), nameof(Sleep));
+            LogI(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, userInteraction), nameof(Sleep));
             this.Sleeping = userInteraction;
             if (userInteraction)
             {
-                AddInfoLogEntiy("User Interaction, Clearning Cache", nameof(Sleep));
+                LogI("User Interaction, Clearning Cache", nameof(Sleep));
                 ClearCache();
                 var R = this.Stop(nameof(Sleep), false);
                 return R;
             }
             else
             {
-                AddInfoLogEntiy("Service Call, Starting Bootstrap to LOAD Cache", nameof(Sleep));
+                LogI("Service Call, Starting Bootstrap to LOAD Cache", nameof(Sleep));
                 PrepareCacheReload();
-                if (this.currentAasw == null)
+                if (_pairedDevice == null)
                     return true;
-                var R = await this.Bootstrap(this.currentAasw, false, false);
+                var R = await this.Bootstrap(_pairedDevice, false, false);
                 return R.Item1;
             }
         }
@@ -42,17 +42,17 @@ namespace EVVARIO.Services
         {
             try
             {
-                AddLogEntiy("Updating Analyzer Configuration", nameof(SetConfigurationParamterSets));
+                LogD("Updating Analyzer Configuration", nameof(SetConfigurationParamterSets));
                 bool UpdateSucceded = false;
-                var result = await this.AnaSrv.ConfigSet(config, sessionCancellation.Token);
-                this.messenger.Publish(new MessagePrefsChanged(this,result?MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed,"Configuration Changed"));
+                var result = await this.AnaSrv.ConfigSet(config, _analysisCts.Token);
+                _messenger.Publish(new MessagePrefsChanged(this,result?MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed,"Configuration Changed"));
                 UpdateSucceded = result;
                 return UpdateSucceded;
 
             }
             catch (Exception ex)
             {
-                AddExceptionLogEntiy("", ex, nameof(SetConfigurationParamterSets));
+                LogE("", ex, nameof(SetConfigurationParamterSets));
                 return false;
             }
         }
@@ -61,16 +61,16 @@ namespace EVVARIO.Services
         {
             try
             {
-                AddLogEntiy("Updating Analyzer Configuration Measurements", nameof(SetMeasurements));
+                LogD("Updating Analyzer Configuration Measurements", nameof(SetMeasurements));
                 bool UpdateSucceded = false;
-                var result = await this.AnaSrv.ConfigMeasListSet(config, sessionCancellation.Token);
-                this.messenger.Publish(new MessagePrefsChanged(this,result? MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed, "Measurement Changed"));
+                var result = await this.AnaSrv.ConfigMeasListSet(config, _analysisCts.Token);
+                _messenger.Publish(new MessagePrefsChanged(this,result? MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed, "Measurement Changed"));
                 UpdateSucceded = result;
                 return UpdateSucceded;
             }
             catch (Exception ex)
             {
-                AddExceptionLogEntiy("", ex, nameof(SetMeasurements));
+                LogE("", ex, nameof(SetMeasurements));
                 return false;
             }
         }
@@ -80,65 +80,65 @@ namespace EVVARIO.Services
             try
             {
                 //Create command
-                AddLogEntiy("Preparing Command", nameof(EnableSensorAlarms));
+                LogD("Preparing Command", nameof(EnableSensorAlarms));
                 var command0 = new UploadOperation(Upload.FIRST_SEGMENT,
                                                    CommunicationUtils.SubArray<byte>(alarm.ToRawByte(), 0, 256),
                                                    CommandConstants.WRITE_CONFIGURATION_FUNCTION,
                                                    0x01,
                                                    CommandConstants.WRITE_ALARMS_CODE,
-                                                   CommunicationEnums.e_CommandPrivilege.USER).GetWriteCommand();
+                                                   CommunicationEnums.e_CommandPrivilege.OPERATOR).GetWriteCommand();
                 var request = Request.NewAsync(command0);
 
-                var ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+                var ok = await AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token);
                 if (ok)
                 {
-                    AddLogEntiy("Write_Cfg_Fun Part 0 ok", nameof(EnableSensorAlarms));
+                    LogD("Write_Cfg_Fun Part 0 ok", nameof(EnableSensorAlarms));
                     //Create command  
                     var command1 = new UploadOperation(Upload.LAST_SEGMENT,
                                                        CommunicationUtils.SubArray<byte>(alarm.ToRawByte(), 256, 256),
                                                        CommandConstants.WRITE_CONFIGURATION_FUNCTION,
                                                        0x02,
                                                        CommandConstants.WRITE_ALARMS_CODE,
-                                                       CommunicationEnums.e_CommandPrivilege.USER).GetWriteCommand();
+                                                       CommunicationEnums.e_CommandPrivilege.OPERATOR).GetWriteCommand();
                     request = Request.NewAsync(command1);
 
-                    ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+                    ok = await AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token);
                     if (ok)
                     {
-                        AddLogEntiy("Write_Cfg_Fun Part 1 ok", nameof(EnableSensorAlarms));
+                        LogD("Write_Cfg_Fun Part 1 ok", nameof(EnableSensorAlarms));
                         ok = await AnaSrv.UpdateAlarms(alarm.ToRawByte());
 
-                        AddLogEntiy($"Result:{ok.ToString()}", nameof(EnableSensorAlarms));
+                        LogD($"Result:{ok.ToString()}", nameof(EnableSensorAlarms));
 
-                        this.messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.AlarmsUpdated, "updsate"));
+                        _messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.AlarmsUpdated, "updsate"));
                         return true;
                     }
                 }
-                AddExceptionLogEntiy("Failed to write wrmsts config command part 1 out of two ", null, nameof(EnableSensorAlarms));
+                LogE("Failed to write wrmsts config command part 1 out of two ", null, nameof(EnableSensorAlarms));
                 return ok;
             }
             catch (Exception ex)
             {
-                AddExceptionLogEntiy("Failed to write wrmsts config command", ex, nameof(EnableSensorAlarms));
+                LogE("Failed to write wrmsts config command", ex, nameof(EnableSensorAlarms));
                 return false;
             }
         }
 
         async Task<SENSOR_CORRECTION> GetSensorCorrections(byte sensnr)
         {
-            AddLogEntiy($"Preparing Command, sensor {sensnr}", nameof(GetSensorCorrections));
+            LogD($"Preparing Command, sensor {sensnr}", nameof(GetSensorCorrections));
             var command = CommandConstants.PRODUCTION_K2_FLEX_READ(sensnr, 0, 129);
             var request = Request.NewAsync(command);
-            request.CRCAddon = this.GetWrappertCounter();
-            var ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+            request.CRCAddon = GetAddOnCrcs();
+            var ok = await AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token);
             if (ok)
             {
                 var correctionsRAWDATA = request.Responses[0];
-                return correctionsRAWDATA.FromRawByte<SENSOR_CORRECTION>();
+                return Utility.FromRawByte<SENSOR_CORRECTION>(correctionsRAWDATA, CommandConstants.HEADER_LENGTH);
             }
             else
             {
-                AddExceptionLogEntiy($"Failed to get sensor {sensnr} corrections ", null, nameof(GetSensorCorrections));
+                LogE($"Failed to get sensor {sensnr} corrections ", null, nameof(GetSensorCorrections));
                 throw new Exception("Wrmsts not applied correctly");
             }
         }
@@ -148,21 +148,21 @@ namespace EVVARIO.Services
             try
             {
                 //Create command
-                var raw = newWrmsts.ToRawByte();
-                AddLogEntiy($"raw len:{raw.Length}, snr{sensnr} ", nameof(SetSensorCorrections));
+                var raw = Utility.ToRawByte(newWrmsts);
+                LogD($"raw len:{raw.Length}, snr{sensnr} ", nameof(SetSensorCorrections));
                 if (raw.Length != 129)
                     throw new Exception();
                 var command = CommandConstants.PRODUCTION_K2_FLEX_WRITE(sensnr, 0, raw);
                 var request = Request.NewAsync(command);
-                request.CRCAddon = this.GetWrappertCounter();
-                var ok = await AnaSrv.Communication.AddRequestAsync(request, sessionCancellation.Token);
+                request.CRCAddon = GetAddOnCrcs();
+                var ok = await AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token);
                 if (!ok)
-                    AddExceptionLogEntiy($"Failed to set sensor {sensnr} corrections ", null, nameof(SetSensorCorrections));
+                    LogE($"Failed to set sensor {sensnr} corrections ", null, nameof(SetSensorCorrections));
                 return ok;
             }
             catch (Exception ex)
             {
-                AddExceptionLogEntiy("Failed to set sensor corrections", ex, nameof(SetSensorCorrections));
+                LogE("Failed to set sensor corrections", ex, nameof(SetSensorCorrections));
                 return false;
             }
         }

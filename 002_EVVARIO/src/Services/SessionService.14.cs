@@ -25,12 +25,12 @@ namespace EVVARIO.Services
             Trace.WriteLine(startup + $"Detect layer for port {portName}", "EVVARIO");
 
             var vcomLayer = LayerUtility.Detect(portName);
-            var ret = await AnaSrv?.AnaService?.ConnectAsync(vcomLayer, _cancelAllTaskSource, this);
+            var ret = await _vcomService.AnalyzerServiceFactory(vcomLayer, _vcomFactory, this);
 
-            if(AnaSrv.IsConnected)
-                AnaSrv.AnaService.VCom.OnWilLoseConnection += VCom_OnWilLoseConnection;
+            if(AnaSrv.IsAlive)
+                _vcomService.VCom.StatusChanged += VCom_OnWilLoseConnection;
             
-            Trace.WriteLine(string.Format("{0} Connection result : {1} {2}", startup, AnaSrv?.AnaService?.VCom?.Layer,
+            Trace.WriteLine(string.Format("{0} Connection result : {1} {2}", startup, _vcomService.VCom?.Layer,
                 ret), "EVVARIO");
 
             return ret;
@@ -42,18 +42,18 @@ namespace EVVARIO.Services
             try
             {
                 Trace.WriteLine("Saving configuration0", "EVVARIO");
-                MessageService.Publish(new MessageSettingsSaving(this));
+                _messenger.Publish(new MessageSettingsSaving(this));
                 var request = Request.NewAsync(
                     CommandConstants.K026WriteConfiguration(
-                    CommunicationEnums.e_CommandPrivilege.eK_PRIV_FULL, config00.ToRawByte(), 1));
+                    CommunicationEnums.e_CommandPrivilege.MANUF, config00.ToRawByte(), 1));
                 request.CRCAddon = GetAddOnCrcs();
-                var addResult = await AnaSrv.AddRequestAsync(request, AnaSrv.AnaService.ct.Token);
+                var addResult = await AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token);
                 if (addResult)
                     AnalyzerDataProvider.AnalyzerData.Configuration0 = config00;
                 else
                 {
                     Trace.TraceWarning("Error saving configuration0");
-                    MessageService.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.Error
+                    _messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.Error
                         , "Save configuration0 error"));
                 }
 
@@ -72,28 +72,28 @@ namespace EVVARIO.Services
             try
             {
                 Trace.WriteLine("Saving configuration2", "EVVARIO");
-                MessageService.Publish(new MessageSettingsSaving(this, EVVARIO.Functions.MessageSettingsSaving.e_Page.Configuration));
+                _messenger.Publish(new MessageSettingsSaving(this, EVVARIO.Functions.MessageSettingsSaving.e_Page.Configuration));
                 var request = Request.NewAsync(
                     CommandConstants.K026WriteConfiguration(
-                                                            CommunicationEnums.e_CommandPrivilege.eK_PRIV_USER
+                                                            CommunicationEnums.e_CommandPrivilege.OPERATOR
                                                           , config2x.ToRawByte()
                                                           , 3));
-                request.CRCAddon = GetAddOnConfigCrcs(); 
+                request.CRCAddon = GetAddOnCrcs(); 
 
-                var addResult = await AnaSrv.AddRequestAsync(request, AnaSrv.AnaService.ct.Token);
+                var addResult = await AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token);
                 if (addResult)
                 {
                     AnalyzerDataProvider.AnalyzerData.Configuration2 = config2x;
                     if (infoService != null)
                     {
                         Trace.WriteLine("Restarting InfoService", "EVVARIO");
-                        AnaSrv.StartUpdateInfoService(infoService, OnK2SessionCompleted, GetAddOnCrcs());
+                        AnaSrv.KxSession.StartUpdateInfoService(infoService, UpdatePreferenceCallback1_EXTRA, GetAddOnCrcs());
                     }
                 }
                 else
                 {
                     Trace.TraceWarning("Error saving Configuration2");
-                    MessageService.Publish(new
+                    _messenger.Publish(new
                         MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.Error, "Error saving configuration2"));
                 }
 
@@ -113,10 +113,10 @@ namespace EVVARIO.Services
             {
                 Trace.WriteLine("Saving Operators", "EVVARIO");
 
-                var backup = await AnaSrv.AnaOperatorsSet(operators, AnaSrv.AnaService.ct.Token);
+                var backup = await AnaSrv.AnaOperatorsSet(operators, _analysisCts.Token);
                 if (backup)
                 {
-                    return await AnaSrv.AnaOperators(AnaSrv.AnaService.ct.Token);
+                    return await AnaSrv.AnaOperators(_analysisCts.Token);
                 }
                 else
                     Trace.TraceWarning("Can't save Operators... using local version");
@@ -140,7 +140,7 @@ namespace EVVARIO.Services
             {
                 Trace.WriteLine($"Update Fuel {fuel.Number} - {fuel.Name}", "EVVARIO");
 
-                var result = await AnaSrv.FuelSet(fuel, AnaSrv.AnaService.ct.Token);
+                var result = await AnaSrv.FuelSet(fuel, _analysisCts.Token);
                 if (result != null)
                 {
                     if (pa == 255)
@@ -153,7 +153,7 @@ namespace EVVARIO.Services
                 if (bRet)
                 {
                     Trace.WriteLine($"Update Fuel {fuel.Number} - {fuel.Name}", "EVVARIO");
-                    MessageService.Publish(new MessagePrefsChanged(this
+                    _messenger.Publish(new MessagePrefsChanged(this
                                                                  , MessagePrefsChanged.e_PrefStatus.FuelUpdated
                                                                  , "Confirm fuel changes"));
                 }

@@ -5,6 +5,7 @@ using AASW08_Lib.Core.K2.Data.Analyzer;
 using AASW08_Lib.Core.Report;
 using EVVARIO.Functions;
 using EVVARIO.Models;
+using EVVARIO.Interfaces;
 using MvvmCross.Plugin.Messenger;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
@@ -30,7 +31,7 @@ namespace EVVARIO.Services
             {
                 switch (exitCode)
                 {
-                    case AASW08_Lib.Core.LibSessionManager.ExitCode.LibExitCodeSuccess:
+                    case AASW08_Lib.Core.LibSessionManager.ExitCode.Success:
                         {
                             int i = 0;
                             do
@@ -52,34 +53,34 @@ namespace EVVARIO.Services
                             {
                                 if (output is not null && output.DataLoggerAutoZeroDone)
                                 {
-                                    Log($"{azh} AAutozero Done {output.DataLoggerAutoZeroDone}", CtName.XXX);
-                                    Log($"{azh} K2 Start Datalogger PC", CtName.XXX);
-                                    AnaSrv.AnalysisStart(AnalyzerService.e_StartPauseStopStart.Continue, ayp.Token);
+                                    LogI($"{_autoZeroRetries} AAutozero Done {output.DataLoggerAutoZeroDone}");
+                                    LogI($"{_autoZeroRetries} K2 Start Datalogger PC");
+                                    AnaSrv.AnalysisStart(nameof(K2AutoZeroingLoopWaiting), _analysisCts.Token);
 
                                 }
                                 else
                                 {
-                                    Log($"{azh} Decremented _autoZeroRetries...", CtName.XXX);
+                                    LogI($"{_autoZeroRetries} Decremented _autoZeroRetries...");
 
-                                    if (--azh <= 0)
+                                    if (--_autoZeroRetries <= 0)
                                     {
                                         //Stop waiting for SampleNumber
-                                        ayf.Publish(new MessageAutoZeroing(this, true));
+                                        _messenger.Publish(new MessageAutoZeroing(this, true));
 
-                                        Log($"{azh} ...and Start Datalogger PC", CtName.XXX);
-                                        var request1 = new Request(CommandConstants.AUTOZERO_SET(true), "", communicationLib: CommunicationEnums.e_DeviceFamily.K2)
-                                        .SetPrivilege(CommunicationEnums.e_CommandPrivilege.Admin, communicationLib: CommunicationEnums.e_DeviceFamily.K2);
+                                        LogI($"{_autoZeroRetries} ...and Start Datalogger PC");
+                                        var request1 = Request.NewAsync(CommandConstants.AUTOZERO_SET(true), "")
+                                        .SetPrivilege(CommunicationEnums.e_CommandPrivilege.MANUF);
                                         request1.Action = Test2;
                                         request1.ActionFail = Failure;
-                                        AnaSrv.a_Requests.AddRequest(request1);
+                                        AnaSrv.LibComm.AddRequest(request1);
 
                                     }
                                     else
                                     {
                                         //Stop waiting for SampleNumber
-                                        ayf.Publish(new MessageAutoZeroing(this, true));
+                                        _messenger.Publish(new MessageAutoZeroing(this, true));
 
-                                        Log($"{azh} ...and exiting instead Start Datalogger PC", CtName.XXX);
+                                        LogI($"{_autoZeroRetries} ...and exiting instead Start Datalogger PC");
                                         if (!PrefProvider.Instance.DataLoggerPc)
                                             return;
 
@@ -96,52 +97,52 @@ namespace EVVARIO.Services
                                         else
                                         {
 
-                                            Log($"Can not start logging K2, not all H2 fields in H2 Periodic are selected", CtName.XXX);
+                                            LogI($"Can not start logging K2, not all H2 fields in H2 Periodic are selected");
                                         }
 
 
-                                        ((K2LibSessionManager)AnaSrv.a_LibSessionManager).StartH2DataloggerPC(!azi && aze.H2AutoZeroSkip, K2AutoZeroingStarted, K2LibSessionManager_OnStoppedLogging);
+                                        ((K2LibSessionManager)AnaSrv.KxSession).StartH2DataloggerPC(!_autoZeroH2Forced && _reportSettings.H2AutoZeroSkip, OnH2DataloggerPCReady, StopRealTimeReport);
                                         return;
                                     }
                                 }
                             }
                             else
                             {
-                                Log($"Waiting for SampleNumber at {sampleNumber} :  {statusValue}", CtName.XXX);
-                                ayf.Publish(new MessageAutoZeroing(this, output, sampleNumber));
+                                LogI($"Waiting for SampleNumber at {sampleNumber} :  {statusValue}");
+                                _messenger.Publish(new MessageAutoZeroing(this, output, sampleNumber));
 
-                                ((K2LibSessionManager)AnaSrv.a_LibSessionManager)?.StartH2DataloggerPCAutoZeroWaiting(K2AutoZeroingLoopWaiting);
+                                ((K2LibSessionManager)AnaSrv.KxSession)?.StartH2DataloggerPCAutoZeroWaiting(K2AutoZeroingLoopWaiting);
                             }
                         }
                         break;
                     default:
-                        Err($"AutoZero exit code {exitCode}");
-                        ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
+                        LogE($"AutoZero exit code {exitCode}");
+                        _messenger.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
                         break;
                 }
             }
             catch (Exception ex)
             {
-                Err($"Error Datalogger autozeroing waiting", ex);
-                ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
+                LogE($"Error Datalogger autozeroing waiting", ex);
+                _messenger.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
             }
         }
         private void Failure(string arg, Request request, Exception ex, H2PeriodicStats h2PeriodicStats)
         {
-            Err($"Session Not OK", ex);
-            ayf.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
+            LogE($"Session Not OK", ex);
+            _messenger.Publish(new MessageErrors(this, MessageErrors.e_ErrorStage.SessionService, MessageErrors.e_ErrorLevel.Info, LanguageManager.Instance[(int)ResourceStrings.SessionErr_H2AutozeroFailed, false]));
         }
 
         private void Test2(byte[] status, Request request)
         {
             try
             {
-                Log($"Starting datalogger Firewire after Autozero done...", CtName.NLib);
-                AnaSrv.AnalysisStart(AnalyzerService.e_StartPauseStopStart.Continue, ayp.Token);
+                LogI($"Starting datalogger Firewire after Autozero done...");
+                AnaSrv.AnalysisStart(nameof(Test2), _analysisCts.Token);
             }
             catch (Exception ex)
             {
-                Err($"Error Request later", ex, CtName.NLib);
+                LogE($"Error Request later", ex);
             }
         }
 
@@ -156,10 +157,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task AnalysisStop()
         {
-            await Task.Run(() =>
-            {
-                AnaSrv.AnalysisStop(ayp.Token);
-            });
+            await Stop();
         }
         #endregion
         #region Analysis / SaveManual
@@ -169,12 +167,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> AnalysisSaveManual()
         {
-            bool result = true;
-            await Task.Run(() =>
-            {
-                AnaSrv.AnalysisSave(ayp.Token);
-            });
-            return result;
+            return await AnaSaveAsync();
         }
 
         /// <summary>
@@ -183,12 +176,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd ssp)
         {
-            bool result = true;
-            await Task.Run(() =>
-            {
-                AnaSrv.AnalysisSaveAutomaticStartPauseStop(ayp.Token, ssp);
-            });
-            return result;
+            return await ReinitAnalysisAsync(ssp);
         }
         #endregion
         #region Analysis / j1 Download
@@ -199,11 +187,11 @@ namespace EVVARIO.Services
         {
             try
             {
-                return AnaSrv.AnalysisDownloadSingleRecord(1, sampleNotes1Based, j1CustomerToAttach, j1SiteToAttach, ayp.Token);
+                return AnaSrv.AnalysisDownloadSingleRecord(1, sampleNotes1Based, j1CustomerToAttach, j1SiteToAttach, _analysisCts.Token);
             }
             catch (Exception ex)
             {
-                Err($"JDownloadAnalysis failed", ex, CtName.Services);
+                LogE($"JDownloadAnalysis failed", ex);
                 return Task.FromResult<(TabCustomer, TabIntervento)>((null, null));
             }
         }
@@ -218,18 +206,18 @@ namespace EVVARIO.Services
 
             try
             {
-                Log($"Param: retries {retries}, _downloadLogSecondRetry {aj}, registry {registryOnly}]", CtName.NLib);
+                LogI($"Param: retries {retries}, _downloadLogSecondRetry {_downloadLogSecondRetry}, registry {registryOnly}]");
 
                 if (retries is not null)
-                    aj = (int)retries;
+                    _downloadLogSecondRetry = (int)retries;
                 else
-                    aj = 0;
+                    _downloadLogSecondRetry = 0;
 
-                AnaSrv.AnalysisDownloadAll(registryOnly, ayp.Token);
+                AnaSrv.AnalysisDownloadAll(registryOnly, _analysisCts.Token);
             }
             catch (Exception ex)
             {
-                Err($"Failed Log Download service", ex, CtName.NLib);
+                LogE($"Failed Log Download service", ex);
             }
         }
 
@@ -239,12 +227,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> AnalysisDownloadChemistBySlotId(int retries, ushort memNum)
         {
-            bool result = false;
-            await Task.Run(() =>
-            {
-                AnaSrv.AnalysisDownloadChemistBySlotId(retries, memNum, ayp.Token);
-            });
-            return result;
+            return await TimerSearchNewRecord(memNum, retries);
         }
         #endregion
         #region Analysis / Configuration / Read And Write
@@ -255,12 +238,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> UpdateConfiguration(AnalyzerConfiguration config)
         {
-            bool result = await Task.Run(() =>
-            {
-                AnaSrv.UpdateConfiguration(config);
-                return true;
-            });
-            return result;
+            return await SetConfigurationParamterSets(config);
         }
 
 
@@ -268,45 +246,86 @@ namespace EVVARIO.Services
         {
             try
             {
-                azf = configH2;
-                Log("save direct action", CtName.NLib);
-                AnaSrv.a_LibSessionManager.StartUpdateConfiguration4(configH2, UpdateConfiguration4Done);
+                _h2Configuration = configH2;
+                LogI("save direct action");
+                AnaSrv.KxSession.StartUpdateConfiguration4(configH2, UpdatePreferenceCallback2_EXTRA);
             }
             catch (Exception ex)
             {
-                Err($"Error updating configuration h2 from host", ex, CtName.NLib);
+                LogE($"Error updating configuration h2 from host", ex);
             }
         }
 
         public async Task<bool> UpdateConfigurationMeasList(AnalyzerConfiguration config)
         {
-            bool result = await Task.Run(() =>
-            {
-                AnaSrv.UpdateConfigurationMeasList(config, ayp.Token);
-                return true;
-            });
-            return result;
+            return await SetMeasurements(config);
         }
 
         public void UpdateConfiguration6(AnalyzerConfigurationH2 configH2)
         {
             try
             {
-                Log("FinalizeUpdateFuels update configuration h2 from host", CtName.NLib);
+                LogI("FinalizeUpdateFuels update configuration h2 from host");
 
-                AnaSrv.a_LibSessionManager.StartUpdateConfiguration6(configH2, UpdateConfiguration6Done);
+                AnaSrv.KxSession.StartUpdateConfiguration6(configH2, Configuration6Callback_EXTRA);
             }
             catch (Exception ex)
             {
-                Err($"Error updating configuration h2 from host", ex, CtName.NLib);
+                LogE($"Error updating configuration h2 from host", ex);
             }
         }
         #endregion
         #region SW 0411 Fuels
         public async void DownloadAllFuels(int? retries)
         {
-            var request = AnaSrv.SynoptSrv.CreateH2PeriodicStatsLogAndPersist((AnaSrv.a_LibSessionManager as K2LibSessionManager).K2PeriodicAsDouble.FixDevicePeriodicTimeForStats(), AnaSrv.A2lVariables, out bool stored);
-            AnaSrv.SynoptSrv.SendH2PeriodicStatsLog(request, true, successAction: Finish);
+            try
+            {
+                LogI($"{nameof(DownloadAllFuels)}() - [{_fuelRetries}]->[{retries}]");
+
+                if (retries.HasValue)
+                {
+                    _fuelRetries = retries.Value;
+                }
+
+                _messenger.Publish(new MessageProgress(this, e_ProgressType.Marque, 100, LanguageManager.Instance[42], $""));
+
+                var success = await AnaSrv.AnaDownloadFuelsAll(_analysisCts.Token);
+
+                if (!success)
+                {
+                    if (--_fuelRetries > 0)
+                    {
+                        LogW($"{nameof(DownloadAllFuels)}() - RETRIES left = {_fuelRetries}");
+                        DownloadAllFuels(null);
+                        return;
+                    }
+                }
+
+                if (_utilInfo.RuntimePlatform == e_RuntimePlatform.Windows)
+                {
+                    LogI($"{nameof(DownloadAllFuels)}() - !! {AnaSrv?.FuelsValid.Count} !!");
+
+                    if (success)
+                    {
+                        _messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.Saved, $""));
+
+                        var success2 = await DownloadInfoService();
+
+                        if (success2) { LogI($"Y: Download Info Service!"); }
+                        else          { LogE($"F: Download Info Service"); }
+                    }
+                    else
+                    {
+                        // Try to continue without failing out on start-up
+                        LogE($"F: Download Fuels");
+                    }
+                }
+                else
+                {
+                    _messenger.Publish(new MessagePrefsChanged(this, success ? MessagePrefsChanged.e_PrefStatus.Saved : MessagePrefsChanged.e_PrefStatus.NotSavedNoMemory, $""));
+                }
+            }
+            catch (Exception ex) { LogE($"{nameof(DownloadAllFuels)}()", ex); }
         }
 
         public async Task<bool> DownloadAllSensors()
@@ -314,7 +333,7 @@ namespace EVVARIO.Services
             bool result = false;
             await Task.Run(() =>
             {
-                result = AnaSrv.SwAaHost0512DownloadAllSensors(ayp.Token);
+                result = AnaSrv.AnaSensors(_analysisCts.Token).Result;
             });
             return result;
         }
@@ -328,12 +347,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> UpdateFuel(FuelLib fuelEdited, byte pattern)
         {
-            bool result = await Task.Run(() =>
-            {
-                AnaSrv.UpdateFuel(fuelEdited, pattern);
-                return true;
-            });
-            return result;
+            return await SaveFuel(fuelEdited, pattern);
         }
 
         /// <summary>
@@ -343,12 +357,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> UpdateOperators(ObservableCollection<Operator> ops)
         {
-            bool result = await Task.Run(() =>
-            {
-                AnaSrv.UpdateOperators(ops, ayp.Token);
-                return true;
-            });
-            return result;
+            return await SaveOperators(ops);
         }
 
         /// <summary>
@@ -358,12 +367,7 @@ namespace EVVARIO.Services
         /// <returns></returns>
         public async Task<bool> UpdateAlarms(Alarms alarms)
         {
-            bool result = await Task.Run(() =>
-            {
-                AnaSrv.UpdateAlarms(alarms, ayp.Token);
-                return true;
-            });
-            return result;
+            return await EnableSensorAlarms(alarms);
         }
         #endregion
         #region Analysis / Info Service
@@ -375,12 +379,12 @@ namespace EVVARIO.Services
         {
             try
             {
-                Log($"DownloadInfoService", CtName.NLib);
-                return AnaSrv.AnaInfoservice(ayp.Token);
+                LogI($"DownloadInfoService");
+                return AnaSrv.AnaInfoservice(_analysisCts.Token);
             }
             catch (Exception ex)
             {
-                Err($"Failed EventDownload service", ex, CtName.NLib);
+                LogE($"Failed EventDownload service", ex);
                 return Task.FromResult(false);
             }
         }

@@ -25,59 +25,49 @@ namespace EVVARIO.Services
     {
         public async Task<bool> UpdateManuf(K2Configuration0 config0)
         {
-            return (bool)AnaSrv.i.m(config0);
+            return await SaveConfiguration(config0);
         }
 
         public async Task<bool> UpdateRetailer(Configuration02 config2, InfoService infoservice)
         {
-            return (bool)AnaSrv.i.n(config2, infoservice);
+            return await SaveConfiguration(config2, infoservice);
         }
 
         public async Task Reboot()
         {
-            AnaSrv.i.d(true);
+            await K1ManagedReboot();
         }
 
-        public bool PrintSupportedByAna => AnaSrv?.j ?? false;
+        public bool PrintSupportedByAna => AnaSrv?.CanPrint ?? false;
 
         public async Task<SENSOR_CORRECTION> SensorLinearizationRead(byte sensorPos1Based)
         {
-            return ((SENSOR_CORRECTION)AnaSrv.i.k(sensorPos1Based));
+            return await GetSensorCorrections(sensorPos1Based);
         }
 
         public async Task<bool> SensorLinearizationWrite(byte sensorPos1Based, SENSOR_CORRECTION seneCorr)
         {
-            AnaSrv.i.o(sensorPos1Based, seneCorr);
+            await SetSensorCorrections(seneCorr, sensorPos1Based);
             return true;
-        }
-
-        private async Task<bool> AnaMemoryEraseAsync(uint? allCustomerId_or_reg, uint? j1InterventoId_or_reg, uint? sampleNumberOrNullForAverage_or_reg)
-        {
-            return (bool)AnaSrv.i.u(allCustomerId_or_reg, j1InterventoId_or_reg, sampleNumberOrNullForAverage_or_reg);
-        }
-
-        private async Task AnaMemoryWriteSelectionAsync(uint? allCustomerId_or_reg, uint? j1InterventoId_or_reg, uint? sampleNumberOrNullForAverage_or_reg)
-        {
-            AnaSrv.i.v(allCustomerId_or_reg, j1InterventoId_or_reg, sampleNumberOrNullForAverage_or_reg);
         }
 
         public bool PrintCurrentStart(e_PrintTicket ticket)
         {
             if(Stage == e_SessionStage.Print)
             {
-                ayf.Publish(new MessageTranslation(this, LanguageManager.Instance[3182, false]));
+                _messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3182, false]));
                 return false;
             }
             else if (Stage != e_SessionStage.Pinging && Stage != e_SessionStage.Snap)
             {
-                ayf.Publish(new MessageTranslation(this, LanguageManager.Instance[3115, false]));
+                _messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3115, false]));
                 return false;
             }
             LogI($"{"sessionservice:printcurrent start"}Printer is ble:{AnaSrv?.PrinterIsBle}", nameof(PrintCurrentStart));
-            ayf.Publish<MessageProgressPrinting>(
+            _messenger.Publish<MessageProgressPrinting>(
                 new MessageProgressPrinting(this, 1));
             Stage = e_SessionStage.Print;
-            ayt = Task.Run(async () =>
+            _printTask = Task.Run(async () =>
             {
                 
                 return true;
@@ -92,18 +82,18 @@ namespace EVVARIO.Services
         {
             if (Stage == e_SessionStage.Print)
             {
-                ayf.Publish(new MessageTranslation(this, LanguageManager.Instance[3182, false]));
+                _messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3182, false]));
                 return false;
             }
             else if (Stage != e_SessionStage.Pinging)
             {
-                ayf.Publish(new MessageTranslation(this, LanguageManager.Instance[3115, false]));
+                _messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3115, false]));
                 return false;
             }
             LogI(string.Format("PrintDbStart start:Pinging:{0} LoginfoAccessPoint:cid {1} LoginfoAccessPoint:interv{2} LoginfoAccessPoint:sample{3} LoginfoAccessPoint {4}",
                 new object[] { AnaSrv?.PrinterIsBle, customerId, j1InterventoId, sampleNumberOrNullForAverage, j1SampleIds?.Count }),
                 nameof(PrintDbStart));
-            ayf.Publish<MessageProgressPrinting>(
+            _messenger.Publish<MessageProgressPrinting>(
                 new MessageProgressPrinting(this, 
                     1, 
                     customerId, 
@@ -111,7 +101,7 @@ namespace EVVARIO.Services
                     sampleNumberOrNullForAverage
                 ));
             Stage = e_SessionStage.Print;
-            ayt = Task.Run(async () =>
+            _printTask = Task.Run(async () =>
             {
 
                 return true;
@@ -124,8 +114,7 @@ namespace EVVARIO.Services
             try
             {
                 int customerID = 999999;
-                AnaSrv.i.x(caller, customerID, record);
-                return true;
+                return await DeleteRecords(record, caller);
             }
             catch(Exception ex)
             {
@@ -139,7 +128,7 @@ namespace EVVARIO.Services
         {
             try
             {
-                azc = viewModel;
+                _topStackedViewModel = viewModel;
             }
             catch(Exception ex)
             {
@@ -151,9 +140,9 @@ namespace EVVARIO.Services
         {
             try
             {
-                if (ayi.RuntimePlatform == e_RuntimePlatform.Android)
+                if (_utilInfo.RuntimePlatform == e_RuntimePlatform.Android)
                 {
-                    var vm = azc as BaseContentViewModel;
+                    var vm = _topStackedViewModel as BaseContentViewModel;
                     if (vm != null)
                     {
                         LogD("ViewDisappearing", nameof(DisappearCurrentViewModel));
@@ -172,9 +161,9 @@ namespace EVVARIO.Services
         {
             try
             {
-                if (ayi.RuntimePlatform == e_RuntimePlatform.Android)
+                if (_utilInfo.RuntimePlatform == e_RuntimePlatform.Android)
                 {
-                    var vm = azc as BaseContentViewModel;
+                    var vm = _topStackedViewModel as BaseContentViewModel;
                     if (vm != null)
                     {
                         LogD("ViewAppearing", nameof(AppearCurrentViewModel));
@@ -199,15 +188,15 @@ namespace EVVARIO.Services
             return ChangeStrategy(false, userButton);
         }
 
-        public bool PumpStatus => azb;
+        public bool PumpStatus => _pumpStatus;
 
-        public bool CsvRealTime => azk?.CsvWriting ?? false;
+        public bool CsvRealTime => _realTimeReport?.CsvWriting ?? false;
 
-        public string CsvPath => azk?.CsvReportPath;
+        public string CsvPath => _realTimeReport?.CsvReportPath;
         public bool Sleeping
         {
-            get { return ap; }
-            private set { ap = value; }
+            get { return _sleeping; }
+            private set { _sleeping = value; }
         }
         
         /// <summary>
@@ -217,11 +206,11 @@ namespace EVVARIO.Services
         {
             try
             {
-                if (azk?.CsvWriting == true)
-                    azk.StopCsv();
+                if (_realTimeReport?.CsvWriting == true)
+                    _realTimeReport.StopCsv();
                 else
                 {
-                    if (azk?.StartCSVWriting(path, notes) != true)
+                    if (_realTimeReport?.StartCSVWriting(path, notes) != true)
                         throw new Exception("CSV writing could not be started");
                 }   
             }
@@ -238,16 +227,16 @@ namespace EVVARIO.Services
         {
             try
             {
-                if (azk?.CsvWriting == true)
+                if (_realTimeReport?.CsvWriting == true)
                 {
                     LogW("Stopping the periodic H2 writing", nameof(H2PeriodicToggle));
-                    azk?.StopCsv();
-                    (AnaSrv.i as K2LibSessionManager)?.StopH2Periodic();
+                    _realTimeReport?.StopCsv();
+                    (AnaSrv.KxSession as K2LibSessionManager)?.StopH2Periodic();
                 }
                 else
                 {
                     LogI(string.Concat("Starting the periodic H2 writing to ", completePath, "."), nameof(H2PeriodicToggle));
-                    if (azk?.StartCSVWriting(completePath, notes) != true)
+                    if (_realTimeReport?.StartCSVWriting(completePath, notes) != true)
                         throw new Exception("Periodic H2 writing could not be started");
                 }
             }
@@ -259,7 +248,7 @@ namespace EVVARIO.Services
 
         public async Task<bool> MemoriesExistsJ1(TabCustomer customerToUpload)
         {
-            return (bool)AnaSrv.i.aa(customerToUpload);
+            return await AnaSrv.AnaJ1MemoriesExists(customerToUpload, _analysisCts.Token);
         }
 
         public bool MemoriesUploadAllowed(bool registryOnly)
@@ -278,7 +267,7 @@ namespace EVVARIO.Services
 
         public void AutozeroH2ForcedStart()
         {
-            azi = true;
+            _autoZeroH2Forced = true;
         }
 
         /// <summary>
@@ -286,20 +275,15 @@ namespace EVVARIO.Services
         /// </summary>
         public void AppCenterOneTimeEventTrack()
         {
-            if (!azj)
+            if (!_appCenterOneTimeTracked)
             {
                 var tmpData = new System.Collections.Generic.Dictionary<string, string>();
 
-                tmpData.Add("GooglePlayServicesStatus", ayj.GetGooglePlayServicesStatus().ToString());
+                tmpData.Add("GooglePlayServicesStatus", _uiDialog.GetGooglePlayServicesStatus().ToString());
 
                 EVVARIO.Functions.AppCenterUtils.TrackEvent("Servicio google play", tmpData);
-                azj = true;
+                _appCenterOneTimeTracked = true;
             }
-        }
-
-        internal async Task CycleSleepAsync(int ro)
-        {
-            AnaSrv.i.t(ro);
         }
     }
 }

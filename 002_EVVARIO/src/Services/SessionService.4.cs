@@ -46,10 +46,10 @@ namespace EVVARIO.Services
 
                         AnalyzerDataProvider.AnalyzerData                = new K0AnalyzerData();
                         AnalyzerDataProvider.AnalyzerData.VComVersionSystemT = vcomVersionSystemT;
-                        sessionMgr                                       = new K0LibSessionManager(AnaSrv.BluetoothAdapter);
+                        sessionMgr                                       = new K0LibSessionManager(AnaSrv.LibComm);
                     }
                     else if (vcomVersionSystemT.ProductCodeS.StartsWith(K2VComVersionDataT.PRODUCT_CODE) == true ||
-                             vcomVersionSystemT.ProductCodeS.StartsWith(K2VComVersionDataT.PRODUCT_CODE_SNAM) == true)
+                             vcomVersionSystemT.ProductCodeS.StartsWith(K2VComVersionDataT.PRODUCT_CODE_LORVATOR) == true)
                     {
                         if (CheckSupportedFirmware(e_AnalyzerType.K2, vcomVersionSystemT.FirmwareS) == false)
                         {
@@ -58,7 +58,7 @@ namespace EVVARIO.Services
 
                         AnalyzerDataProvider.AnalyzerData                = new K2AnalyzerData();
                         AnalyzerDataProvider.AnalyzerData.VComVersionSystemT = vcomVersionSystemT;
-                        sessionMgr                                       = new K2LibSessionManager(AnaSrv.BluetoothAdapter);
+                        sessionMgr                                       = new K2LibSessionManager(AnaSrv.LibComm);
                     }
                     else if (vcomVersionSystemT.ProductCodeS.StartsWith(K6VComVersionDataT.PRODUCT_CODE) == true)
                     {
@@ -69,14 +69,14 @@ namespace EVVARIO.Services
 
                         AnalyzerDataProvider.AnalyzerData                = new K6AnalyzerData();
                         AnalyzerDataProvider.AnalyzerData.VComVersionSystemT = vcomVersionSystemT;
-                        sessionMgr                                       = new K6LibSessionManager(AnaSrv.BluetoothAdapter);
+                        sessionMgr                                       = new K6LibSessionManager(AnaSrv.LibComm);
                     } 
                     else if (vcomVersionSystemT.ProductCodeS.StartsWith(K1VComVersionDataT.PRODUCT_CODE) == true)
                     {
-                        if(ayi.RuntimePlatform == e_RuntimePlatform.Windows)
+                        if(_utilInfo.RuntimePlatform == e_RuntimePlatform.Windows)
                         {
                             textId = 3244;
-                            Log("A K1 analyzer cannot be connected to a x86 platform", null, nameof(InitializeSessionManager));
+                            LogError("A K1 analyzer cannot be connected to a x86 platform", null, nameof(InitializeSessionManager));
                             return null;
                         }
 
@@ -87,21 +87,21 @@ namespace EVVARIO.Services
 
                         AnalyzerDataProvider.AnalyzerData                = new K1AnalyzerData();
                         AnalyzerDataProvider.AnalyzerData.VComVersionSystemT = vcomVersionSystemT;
-                        sessionMgr                                       = new K1LibSessionManager(AnaSrv.BluetoothAdapter);
+                        sessionMgr                                       = new K1LibSessionManager(AnaSrv.LibComm);
                     }
                     else
                     {
-                        Log("Troubles to determine product type : " + vcomVersionSystemT.ProductCodeS, null, nameof(InitializeSessionManager));
+                        LogError("Troubles to determine product type : " + vcomVersionSystemT.ProductCodeS, null, nameof(InitializeSessionManager));
                     }
                 }
                 else
                 {
-                    Log("Exception vcomVersionResult cannot be null", null, nameof(InitializeSessionManager));
+                    LogError("Exception vcomVersionResult cannot be null", null, nameof(InitializeSessionManager));
                 }
             }
             catch (System.Exception ex)
             {
-                Log("Can not determine analyzer instance", ex, nameof(InitializeSessionManager));
+                LogError("Can not determine analyzer instance", ex, nameof(InitializeSessionManager));
                 AnalyzerDataProvider.AnalyzerData = null;
                 sessionMgr               = null;
             }
@@ -122,16 +122,16 @@ namespace EVVARIO.Services
                     switch (eFamily)
                     {
                         case e_AnalyzerType.K0:
-                            Warn($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK0=1.28 as {(fwVer > 1.28)}", nameof(CheckSupportedFirmware));
+                            LogW($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK0=1.28 as {(fwVer > 1.28)}", nameof(CheckSupportedFirmware));
                             return fwVer > 1.28;
                         case e_AnalyzerType.K1:
-                            Warn($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK1=1.13 as {(fwVer > 1.13)}", nameof(CheckSupportedFirmware));
+                            LogW($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK1=1.13 as {(fwVer > 1.13)}", nameof(CheckSupportedFirmware));
                             return fwVer > 1.13;
                         case e_AnalyzerType.K2:
-                            Warn($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK2=1.09 as {(fwVer > 1.09)}", nameof(CheckSupportedFirmware));
+                            LogW($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK2=1.09 as {(fwVer > 1.09)}", nameof(CheckSupportedFirmware));
                             return fwVer > 1.09;
                        case e_AnalyzerType.K6:
-                            Warn($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK6=2.14 as {(fwVer > 2.14)}", nameof(CheckSupportedFirmware));
+                            LogW($"vbVersionFloat={fwVer.ToString("N2")} _vbMinSupportedForK6=2.14 as {(fwVer > 2.14)}", nameof(CheckSupportedFirmware));
                             return fwVer > 2.14;
                         default: break;
                     }
@@ -139,45 +139,45 @@ namespace EVVARIO.Services
             }
             catch(System.Exception ex)
             {
-                Log("", ex, nameof(CheckSupportedFirmware));
+                LogError("", ex, nameof(CheckSupportedFirmware));
             }   
 
-            Warn("vbVersionFloat=00.00 _vbMinSupportedForK0=1.28 as False", nameof(CheckSupportedFirmware));
+            LogW("vbVersionFloat=00.00 _vbMinSupportedForK0=1.28 as False", nameof(CheckSupportedFirmware));
             return false;           
         }
 
-        private String Log() { return AnaSrv?.Family != e_AnalyzerType.GMRU ? new ulong[] { ayx, ayz }.Log() : ""; }
-        private String Warn() { return AnaSrv?.Family != e_AnalyzerType.GMRU ? new ulong[] { ayy, aza }.Log() : ""; }
+        private String Log() { return AnaSrv?.Family != e_AnalyzerType.UNKNOWN ? new ulong[] { AnalysisFailed, AnalysisNotReady }.Log() : ""; }
+        private String Warn() { return AnaSrv?.Family != e_AnalyzerType.UNKNOWN ? new ulong[] { AnalysisCancelled, AnalysisTimeout }.Log() : ""; }
         #endregion Internal members for session service
 
         public void AnalysisMemoriesAllResponse(LibSessionManager.ExitCode exitCode, Request request, bool registryOnly)
         {
             int? slotCount = AnaSrv?.MemorySlots?.Count;
-            Warn("" + slotCount.ToString() + "" + exitCode.ToString(), "");
+            LogW("" + slotCount.ToString() + "" + exitCode.ToString(), "");
 
-            if (exitCode != LibSessionManager.ExitCode.Ok)
+            if (exitCode != LibSessionManager.ExitCode.Success)
             {
-                if (aj-- > 1)
+                if (_downloadLogSecondRetry-- > 1)
                 {
-                    Info("" + aj.ToString(), "");
+                    LogI("" + _downloadLogSecondRetry.ToString(), "");
                     AnalysisDownloadAll(registryOnly, null);
                     return;
                 }
 
-                Log("" + exitCode.ToString(), null, "");
-                ayf.Publish(new MessageRecordsDownloaded(this, false, false, registryOnly, null));
+                LogError("" + exitCode.ToString(), null, "");
+                _messenger.Publish(new MessageRecordsDownloaded(this, false, false, registryOnly, null));
                 return;
             }
 
             if (AnaSrv?.MemorySlots != null)
             {
                 AnaSrv.MemorySlotsDownloaded = true;
-                Warn("" + AnaSrv.MemorySlots.Count.ToString(), "");
-                ayf.Publish(new MessageRecordsDownloaded(this, false, AnaSrv.MemorySlotsDownloaded, registryOnly, AnaSrv.MemorySlots));
+                LogW("" + AnaSrv.MemorySlots.Count.ToString(), "");
+                _messenger.Publish(new MessageRecordsDownloaded(this, false, AnaSrv.MemorySlotsDownloaded, registryOnly, AnaSrv.MemorySlots));
                 return;
             }
 
-            Log("", null, "");
+            LogError("", null, "");
         }
 	}
 }

@@ -39,11 +39,11 @@ namespace EVVARIO.Services
 				{
 					try
 					{
-						if (_repSettings?.EndDate is DateTime endDate)
+						if (_reportSettings?.EndDate is DateTime endDate)
 						{
 							if (CsvRealTime && DateTime.Now > endDate)
 							{
-								_h2RealTimeReportManager?.StopCsv();
+								_realTimeReport?.StopCsv();
 								endDateExpired = true;
 								LogW($"(H2Periodic_Report) Deactivate CSV real-time report, DateEnd expired: {endDate}");
 								// Stop Deactivate ReportCsv
@@ -51,7 +51,7 @@ namespace EVVARIO.Services
 															e_ErrorStage      .SessionService,
 															e_ErrorLevel      .Info,
 															LanguageManager.Instance[242]/* Session is completed */ + " " +
-															Environment.NewLine + _h2RealTimeReportManager?.CsvReportPath +
+															Environment.NewLine + _realTimeReport?.CsvReportPath +
 															Environment.NewLine + LanguageManager.Instance[3262] /* H2-Periodic CSV real-time report is paused without restart because 'Stop Periodic' is expired */ + ": " + endDate));
 							}
 						}
@@ -65,14 +65,14 @@ namespace EVVARIO.Services
 				string nextTest = "";
 				if (bH2Periodic)
 				{
-					h2Periodic = EVVARIO.Models.H2PeriodicCalculator.Load(_pref.Get<APP_H2_PERIODIC>(), null);
+					h2Periodic = EVVARIO.Models.H2PeriodicCalculator.Load(_prefs.Get<APP_H2_PERIODIC>(), null);
 
 						if (h2Periodic.StartDateEnabled && h2Periodic.StartDate > DateTime.Now && CsvRealTime)
 							nextTest = LanguageManager.Instance[1663]/* Next Test will start at: */ + ": " + MITEVEX.Lang.DateTimeUtils.TimeSpanMinutesToString((h2Periodic.StartDate.Value - DateTime.Now).TotalMinutes);
 						else nextTest = "";
 				}
 
-				if ( rt == ExitCode.__Success__ )
+				if ( rt == ExitCode.Success )
 				{
 					if (rq?.UserState is AASW08_Lib.Core.Data.Analyzer.DataOutput dataOut)
 					{
@@ -80,27 +80,26 @@ namespace EVVARIO.Services
 
 						if (bH2Periodic && h2Stats != null)
 						{
-							if (_h2Step2 != h2Stats.CurrentStep)
+							if (_h2Step != h2Stats.CurrentStep)
 							{
-								_h2Step2 = h2Stats.CurrentStep;
-								_h2RealTimeReportManager.EnqueueRealtimeResponse(dataOut, _h2Step2.ToString());
+								_h2Step = h2Stats.CurrentStep;
+								_realTimeReport.EnqueueRealtimeResponse(dataOut, _h2Step.ToString());
 							}
 						}
 
 						// If Periodic in CSV Realtime... depending upon Save/NOSave
 						if ( bH2Periodic == false ||
 							 h2Stats?.SaveToCSV == true && h2Stats != null &&
-							 (h2Stats.CurrentStep == K2LibSessionManager.H2Steps.H2_STEP_E__PHASE_END___H2_TEST_COMPLETED_NORTC ||
-							  h2Stats.CurrentStep == K2LibSessionManager.H2Steps.H2_STEP_f__H2_RTC_MISSING))
+							 h2Stats.CurrentStep == K2LibSessionManager.H2Steps.Done)
 						{
 							if (_triggerStart && AnaSrv.H2AnyKind && bH2Periodic == false)
 							{
 								LogI("_triggerStart = false");
-								_h2RealTimeReportManager?.EnqueueRealtimeResponse(dataOut, LanguageManager.Instance[1657]
+								_realTimeReport?.EnqueueRealtimeResponse(dataOut, LanguageManager.Instance[1657]
 																				/* H2-Periodic CSV real-time report is paused without restart because Start Periodic is expired */);
 							}
 							else
-								_h2RealTimeReportManager?.EnqueueRealtimeResponse(dataOut);
+								_realTimeReport?.EnqueueRealtimeResponse(dataOut);
 						}
 					}
 				}
@@ -108,16 +107,16 @@ namespace EVVARIO.Services
 				// ONLY IF Snapping
 				if ( Stage == e_SessionStage.Snap )
 				{
-					if (bH2Periodic == false || ((AnaSrv.i as K2LibSessionManager)?.H2PeriodicRunning) == false)
+					if (bH2Periodic == false || ((AnaSrv.KxSession as K2LibSessionManager)?.H2PeriodicRunning) == false)
 					{
 						if (bH2Periodic && CsvRealTime)
 						{
-							if (((AnaSrv.i as K2LibSessionManager)?.H2PeriodicRunning != true &&
+							if (((AnaSrv.KxSession as K2LibSessionManager)?.H2PeriodicRunning != true &&
 								 (h2Periodic.StartDateEnabled == false || (h2Periodic.StartDate != null && h2Periodic.StartDate < DateTime.Now))))
 							{
-								LogI($"(H2Periodic_Report) Start H2 Periodic with CSV: {_h2RealTimeReportManager?.CsvReportPath}");
+								LogI($"(H2Periodic_Report) Start H2 Periodic with CSV: {_realTimeReport?.CsvReportPath}");
 
-								if (AnaSrv.i is K2LibSessionManager kls)
+								if (AnaSrv.KxSession is K2LibSessionManager kls)
 								{
 									// Start H2 Periodic Phase_1 with Save To CSV file
 									kls.StartH2Periodic(SnapResponseCallback_EXTRA,
@@ -127,7 +126,7 @@ namespace EVVARIO.Services
 														l1Duration: h2Periodic.L1TestLengthMinutes,	l1LeakDuration: (ushort)(h2Periodic.L1L2Clean ? h2Periodic.CleanMinutes : 0), 
 														l2Duration: h2Periodic.L2TestLengthMinutes,	l2LeakDuration: h2Periodic.CleanMinutes,
 														inactivityTimeoutMin: h2Periodic.PauseMinutes,
-														cycleNumber: h2Periodic.Cycles, csvFilePath: _h2RealTimeReportManager.CsvReportPath);
+														cycleNumber: h2Periodic.Cycles, csvFilePath: _realTimeReport.CsvReportPath);
 								}
 								return;
 							}
@@ -187,25 +186,25 @@ namespace EVVARIO.Services
 
 				_beepStatus = 3;
 
-				((K2LibSessionManager)AnaSrv.i).StartH2DataloggerPC(false, BeepCallback_EXTRA_END, BeepCallback_Stop);
+				((K2LibSessionManager)AnaSrv.KxSession).StartH2DataloggerPC(false, OnH2DataloggerPCReady, StopRealTimeReport);
 				return;
 			}
 
-			AnaSrv.AnalysisStart(nameof(BeepCallback_EXTRA), _cts.Token);
+			AnaSrv.AnalysisStart(nameof(BeepCallback_EXTRA), _analysisCts.Token);
 		}
 		///<summary>Process the callback update preferences</summary>
 		private void UpdatePreferenceCallback1_EXTRA(AASW08_Lib.Core.LibSessionManager.ExitCode exitCode, AASW08_Lib.Core.Communication.Request rq)
 		{
 			switch (exitCode)
 			{
-				case ExitCode.__Success__:
+				case ExitCode.Success:
 					AASW08_Lib.Core.Data.Analyzer.AnalyzerDataProvider.AnalyzerData.InfoService = rq.UserState as AASW08_Lib.Core.Data.Analyzer.InfoService;
 					break;
 
 				default:
 					break;
 			}
-			_messenger.Publish(new MessagePrefsChanged(this, exitCode == ExitCode.__Success__
+			_messenger.Publish(new MessagePrefsChanged(this, exitCode == ExitCode.Success
 																	? EVVARIO.Functions.MessagePrefsChanged.e_PrefStatus.Completed
 																	: EVVARIO.Functions.MessagePrefsChanged.e_PrefStatus.OnError, LanguageManager.Instance[1358]/* Preferences updated */));
 		}
@@ -214,13 +213,13 @@ namespace EVVARIO.Services
 		{
 			switch (exitCode)
 			{
-				case ExitCode.__Success__:
+				case ExitCode.Success:
 					AASW08_Lib.Core.Data.Analyzer.AnalyzerDataProvider.AnalyzerData.Configuration4 = rq.UserState as AASW08_Lib.Core.Data.Analyzer.Configuration4;
-					UpdateConfiguration6(_anaConfigurationH2);
+					UpdateConfiguration6(_h2Configuration);
 					break;
 
 				default:
-					_messenger.Publish(new MessagePrefsChanged(this, exitCode == ExitCode.__Success__
+					_messenger.Publish(new MessagePrefsChanged(this, exitCode == ExitCode.Success
 																	? EVVARIO.Functions.MessagePrefsChanged.e_PrefStatus.Completed
 																	: EVVARIO.Functions.MessagePrefsChanged.e_PrefStatus.OnError, LanguageManager.Instance[2169]/* Configuration updated */));
 					break;
@@ -231,7 +230,7 @@ namespace EVVARIO.Services
 		{
 			switch (exitCode)
 			{
-				case ExitCode.__Success__:
+				case ExitCode.Success:
 					AASW08_Lib.Core.Data.Analyzer.AnalyzerDataProvider.AnalyzerData.Configuration6 = rq.UserState as AASW08_Lib.Core.Data.Analyzer.Configuration6;
 					break;
 
@@ -241,7 +240,7 @@ namespace EVVARIO.Services
 			_messenger.Publish(
 				new MessagePrefsChanged(
 					this,
-					exitCode == ExitCode.__Success__
+					exitCode == ExitCode.Success
 						? EVVARIO.Functions.MessagePrefsChanged.e_PrefStatus.Completed
 						: EVVARIO.Functions.MessagePrefsChanged.e_PrefStatus.OnError,
 					LanguageManager.Instance[1356]/* Calibration configuration updated */
@@ -275,8 +274,8 @@ namespace EVVARIO.Services
 			bool analIsInApp = AnaSrv?.Family == AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2;
             
 			// we can proceed only when status is either UpdateAvailable or Ready
-			bool jk = _sw?.Status == e_SwUpdateStatus.Available;
-			bool jr = _sw?.Status != e_SwUpdateStatus.Ready;
+			bool jk = _softwareUpdate?.Status == e_SwUpdateStatus.Available;
+			bool jr = _softwareUpdate?.Status != e_SwUpdateStatus.Ready;
 
 			if(analIsInApp && !jk && !jr)
 			{
@@ -286,7 +285,7 @@ namespace EVVARIO.Services
 
 			return (analIsInApp && 
 					analIsInApp && 
-					(_sw?.Status == e_SwUpdateStatus.Available || _sw?.Status == e_SwUpdateStatus.Ready)
+					(_softwareUpdate?.Status == e_SwUpdateStatus.Available || _softwareUpdate?.Status == e_SwUpdateStatus.Ready)
 					);
 		}
 		#endregion
@@ -294,10 +293,11 @@ namespace EVVARIO.Services
 
 		public async Task<(bool success, ushort year, byte month, byte day, byte noticeDayBeforeToExpire)> MaintenanceReminderRead()
 		{
-			if (await AnaSrv.AnaMaintenenceReminderReadGet(_cts.Token))
+			var reminder = await AnaSrv.MaintenanceReminderRead(_analysisCts.Token);
+			if (reminder.Item1)
 			{
-				return (AnaLibStatic.MaintenanceReminder.Enabled, (ushort)(AnaLibStatic.MaintenanceReminder.Year + 2000), AnaLibStatic.MaintenanceReminder.MonthRemind,
-						AnaLibStatic.MaintenanceReminder.DayRemind,   AnaLibStatic.MaintenanceReminder.NoticeDays);
+				return (reminder.Item1, (ushort)(reminder.Item2 + 2000), reminder.Item3,
+						reminder.Item4,   reminder.Item5);
 			}
 			else return (false, 2000, 0, 0, 0);
 		}
@@ -306,7 +306,7 @@ namespace EVVARIO.Services
 		{
 			try
 			{
-				return AnaSrv.MaintenanceReminderWrite(enable, (byte)(year - 2000), month, day, noticeDayBeforeToExpire, _cts.Token);
+				return AnaSrv.MaintenanceReminderWrite(enable, (byte)(year - 2000), month, day, noticeDayBeforeToExpire, _analysisCts.Token);
 			}
 			catch (Exception ex)
 			{
@@ -319,7 +319,7 @@ namespace EVVARIO.Services
 		{
 			try
 			{
-				return AnaSrv.AnaScontrinoHeadersGet(_cts.Token);
+				return AnaSrv.AnaScontrinoHeadersGet(_analysisCts.Token);
 			}
 			catch (Exception ex)
 			{
@@ -330,7 +330,7 @@ namespace EVVARIO.Services
 
 		public async Task<bool> ScontrinoHeaderWrite(AASW08_Lib.Core.Data.Analyzer.Headers headers)
 		{
-			if(!await AnaSrv.ScontrinoHeaderWrite(headers, _cts.Token))
+			if(!await AnaSrv.AnaScontrinoHeadersSet(headers, _analysisCts.Token))
 			{
 				return false;
 			}
@@ -338,10 +338,10 @@ namespace EVVARIO.Services
 		}
 
 		#region Logging
-		private void LogD(string str, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_D") => Logger.D($"{caller}:{_instID}_{Stage}: {str}", nameof(SessionService));
-		private void LogI(string str, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_I") => Logger.I($"{caller}:{_instID}_{Stage}: {str}", nameof(SessionService));
-		private void LogW(string str, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_W") => Logger.W($"{caller}:{_instID}_{Stage}: {str}", nameof(SessionService));
-		private void LogE(string str, Exception ex = default, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_E") => Logger.E($"{caller}:{_instID}_{Stage}: {str}", ex, nameof(SessionService));
+		private void LogD(string str, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_D") => Logger.D($"{caller}:{_instanceId}_{Stage}: {str}", nameof(SessionService));
+		private void LogI(string str, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_I") => Logger.I($"{caller}:{_instanceId}_{Stage}: {str}", nameof(SessionService));
+		private void LogW(string str, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_W") => Logger.W($"{caller}:{_instanceId}_{Stage}: {str}", nameof(SessionService));
+		private void LogE(string str, Exception ex = default, [System.Runtime.CompilerServices.CallerMemberName] string caller = "SESS_E") => Logger.E($"{caller}:{_instanceId}_{Stage}: {str}", ex, nameof(SessionService));
 		#endregion
 	}
 }

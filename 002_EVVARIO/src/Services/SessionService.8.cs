@@ -20,18 +20,18 @@ namespace EVVARIO.Services
         {
             try
             {
-                log(string.Format(@"🔴 ⏳ SessionService Stage 🔴 🟠 🟡 🟢🟢🟢 🟡 ⏳ FORCED (SLOT:{0}/SSN:{1}/DID:{2})", slot, ssn, did));
+                LogI(string.Format(@"🔴 ⏳ SessionService Stage 🔴 🟠 🟡 🟢🟢🟢 🟡 ⏳ FORCED (SLOT:{0}/SSN:{1}/DID:{2})", slot, ssn, did));
 
                 for (int i = 40; i < 100; i++)
                 {
                     await Task.Delay(200);
 
-                    Publisher.Publish(new MessageProgressPrinting(this, i, slot, ssn, did));
+                    _messenger.Publish(new MessageProgressPrinting(this, i, slot, ssn, did));
                 }
             }
             catch (Exception e)
             {
-                logError(@"TimerBeginnningPrint ⛔ exception 〽️", e);
+                LogE(@"TimerBeginnningPrint ⛔ exception 〽️", e);
             }
         }
 
@@ -39,13 +39,13 @@ namespace EVVARIO.Services
         {
             try
             {
-                log(string.Format(@"🔴 ⏳ SessionService Stage 🔴 🟠 🟡 🟢 Executing STAGE Bootstrap (SLOT:{0}/SSN:{1}/DID:{2})", slot, ssn, did));
+                LogI(string.Format(@"🔴 ⏳ SessionService Stage 🔴 🟠 🟡 🟢 Executing STAGE Bootstrap (SLOT:{0}/SSN:{1}/DID:{2})", slot, ssn, did));
 
-                ayrBootstrapStarted = false;
+                _bootstrapStarted = false;
 
                 for (int i = 40; i < 100; i++)
                 {
-                    if (this.AnaSrv?.Family == e_AnalyzerType.Aye9107)
+                    if (this.AnaSrv?.Family == e_AnalyzerType.UNKNOWN)
                     {
                         await Task.Delay(500);
                     }
@@ -54,32 +54,32 @@ namespace EVVARIO.Services
                         await Task.Delay(1000);
                     }
 
-                    logDebug(string.Format("🔴 ⚠️ SessionService Stage 🔴 Send MessageProgressPrinting At {0}% ⚠️ (SLOT:{1}/SSN:{2}/DID:{3})", i, slot, ssn, did));
+                    LogD(string.Format("🔴 ⚠️ SessionService Stage 🔴 Send MessageProgressPrinting At {0}% ⚠️ (SLOT:{1}/SSN:{2}/DID:{3})", i, slot, ssn, did));
 
-                    Publisher.Publish(new MessageProgressPrinting(this, i, slot, ssn, did));
+                    _messenger.Publish(new MessageProgressPrinting(this, i, slot, ssn, did));
                 }
 
                 bool completed = false;
 
-                while (ayrSToken?.IsCancellationRequested == false && Stage == e_SessionStage.Print)
+                while (_analysisCts?.IsCancellationRequested == false && Stage == e_SessionStage.Print)
                 {
-                    this.AnaSrv?.Stop();
+                    this.AnaSrv?.Stop(nameof(Bootstrap));
 
                     await Task.Delay(500);
 
-                    var allDone = await Bootstrap(currentDevice, false, false).ConfigureAwait(continueOnCapturedContext: false);
+                    var allDone = await Bootstrap(_pairedDevice, false, false).ConfigureAwait(continueOnCapturedContext: false);
 
                     if (allDone.Item1 && allDone.Item2)
-                    { logInfo(@"🔴 ✅ SessionService Stage 🔴 Completed"); completed = true; break; }
+                    { LogI(@"🔴 ✅ SessionService Stage 🔴 Completed"); completed = true; break; }
 
-                    log(@"🔴 ❌ SessionService Stage 🔴 Failed");
+                    LogI(@"🔴 ❌ SessionService Stage 🔴 Failed");
 
-                    await Task.Delay(1000, ayrSToken.Token);
+                    await Task.Delay(1000, _analysisCts.Token);
                 }
 
                 return completed;
             }
-            catch (Exception e) { logError(@"🔴 ⚠️ SessionService Stage 🔴 Exception", e); return false; }
+            catch (Exception e) { LogE(@"🔴 ⚠️ SessionService Stage 🔴 Exception", e); return false; }
         }
 
         async Task<bool> TimerSearchNewRecord(ushort today, int i)
@@ -90,27 +90,27 @@ namespace EVVARIO.Services
 
                 while (customer == null && i-- > 0)
                 {
-                    logInfo(string.Format(@"🔴 ⚠️ SessionService Stage 🔴 🟠 🟡 🟢 AnalysisDownloadSingleRecord (SLOT:{0} LEFT:{1})", today, i));
+                    LogI(string.Format(@"🔴 ⚠️ SessionService Stage 🔴 🟠 🟡 🟢 AnalysisDownloadSingleRecord (SLOT:{0} LEFT:{1})", today, i));
 
-                    customer = (await this.AnaSrv.AnalysisDownloadSingleRecord(today, null, null, null, token: this.ayrSToken.Token)).Item1;
+                    customer = (await this.AnaSrv.AnalysisDownloadSingleRecord(today, null, null, null, _analysisCts.Token)).Item1;
 
-                    logInfo(string.Format(@"🔴 SessionService Stage 🔴 AnalysisDownloadSingleRecord result {0}", customer));
+                    LogI(string.Format(@"🔴 SessionService Stage 🔴 AnalysisDownloadSingleRecord result {0}", customer));
                 }
 
                 if (customer == null)
                 {
-                    logError(string.Format(@"🔴 ⛔ SessionService Stage 🔴 🟠 🟡 🟢 AnalysisDownloadSingleRecord NOT FOUND (SLOT:{0} LEFT:{1})", today, i), null);
+                    LogE(string.Format(@"🔴 ⛔ SessionService Stage 🔴 🟠 🟡 🟢 AnalysisDownloadSingleRecord NOT FOUND (SLOT:{0} LEFT:{1})", today, i), null);
 
-                    Publisher.Publish(new MessageDownloadedChemistBySlot(this, selectedChemist: null, slotFound: false));
+                    _messenger.Publish(new MessageDownloadedChemistBySlot(this, selectedChemist: null, slotFound: false));
                     return false;
                 }
 
-                Publisher.Publish(new MessageDownloadedChemistBySlot(this, selectedChemist: customer, slotFound: true));
+                _messenger.Publish(new MessageDownloadedChemistBySlot(this, selectedChemist: customer, slotFound: true));
                 return true;
             }
             catch (Exception e)
             {
-                logError(@"🔴 ⚠️ SessionService Stage 🔴 TimerSearchNewRecord exception", e);
+                LogE(@"🔴 ⚠️ SessionService Stage 🔴 TimerSearchNewRecord exception", e);
                 return false;
             }
         }

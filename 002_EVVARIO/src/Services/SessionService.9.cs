@@ -19,13 +19,13 @@ namespace EVVARIO.Services
         {
             try
             {
-                Log(f.a("", 63151)+cmd.ToString());
-                if (!await AnaSrv.AnaAnalysisToggle(cmd, sessionCts.Token))
-                { LogError(f.a("", 63099)); return false; }
-                Log(f.a("", 62216));
+                LogI(f.a("", 63151)+cmd.ToString());
+                if (!await AnaSrv.AnaAnalysisToggle(cmd, _analysisCts.Token))
+                { LogE(f.a("", 63099)); return false; }
+                LogI(f.a("", 62216));
                 return true;
             }
-            catch (Exception e) { LogError(f.a("", 59016), e); }
+            catch (Exception e) { LogE(f.a("", 59016), e); }
             return false;
         }
 
@@ -33,12 +33,12 @@ namespace EVVARIO.Services
         {
             try
             {
-                if (!await AnaSrv.AnaAnalysisSaveManual(sessionCts.Token))
-                { LogError(f.a("", 62501)); return false; }
-                Log(f.a("", 60800));
+                if (!await AnaSrv.AnaAnalysisSaveManual(_analysisCts.Token))
+                { LogE(f.a("", 62501)); return false; }
+                LogI(f.a("", 60800));
                 return true;
             }
-            catch (Exception e) { LogError(f.a("", 62468), e); }
+            catch (Exception e) { LogE(f.a("", 62468), e); }
             return false;
         }
     
@@ -48,10 +48,10 @@ namespace EVVARIO.Services
             LastState = param;
             try
             {
-                Log(f.a("", 58943)+ridType + (resume ? f.a("", 62371) : ""));
+                LogI(f.a("", 58943)+ridType + (resume ? f.a("", 62371) : ""));
                 if (Stage != e_SessionStage.Pinging && Stage != e_SessionStage.Print)
                 {
-                    LogError(String.Format(f.a("", 61793), Stage, 1ul)); 
+                    LogE(String.Format(f.a("", 61793), Stage, 1ul)); 
                     return 1;
                 }
                 Stage = e_SessionStage.Snap;
@@ -60,51 +60,51 @@ namespace EVVARIO.Services
 
                 if (PrefProvider.Instance.DataLoggerPc)
                 {
-                    reportSettings = PrefProvider.Instance.ReportSettings(project);
+                    _reportSettings = PrefProvider.Instance.ReportSettings(_utilInfo);
                     bool h2a = PrefProvider.Instance.H2Periodic(AnaSrv.H2AnyKind);
                     if (h2a)
                     {
-                        var hy = H2PeriodicCalculator.Load(settings.Get<APP_H2_PERIODIC>("", true), null);
-                        reportSettings.SamplesPerFile = hy.CSVSamplesPerFile;
-                        reportSettings.ReportDataSeparator = hy.CSVSeparator;
+                        var hy = H2PeriodicCalculator.Load(_prefs.Get<APP_H2_PERIODIC>("", true), null);
+                        _reportSettings.SamplesPerFile = hy.CSVSamplesPerFile;
+                        _reportSettings.ReportDataSeparator = hy.CSVSeparator;
                     }
 
-                    var lrt = realTimeReport?.Family;
+                    var lrt = _realTimeReport?.Family;
                     if (lrt != null && lrt == AnaSrv.Family)
                     {
-                        Log(f.a("", 59347));
-                        realTimeReport.Update(reportSettings, 100, AnaSrv.FuelsValid);
+                        LogI(f.a("", 59347));
+                        _realTimeReport.Update(_reportSettings, 100, AnaSrv.FuelsValid);
                     }
                     else
                     {
-                        realTimeReport?.Dispose();
+                        _realTimeReport?.Dispose();
                         if (AnaSrv.Family == e_AnalyzerType.J1)
-                            realTimeReport = new J1RealTimeReportManager(PrefProvider.Instance.J1CountryLastRemember, reportSettings, 100);
+                            _realTimeReport = new J1RealTimeReportManager(PrefProvider.Instance.J1CountryLastRemember, _reportSettings, 100);
                         else
-                            realTimeReport = RealTimeReportManager.Factory(AnaSrv.Family, PrefProvider.Instance.DealerLastRemember, reportSettings, 100, h2a);
+                            _realTimeReport = RealTimeReportManager.Factory(AnaSrv.Family, PrefProvider.Instance.DealerLastRemember, _reportSettings, 100, h2a);
                     }
 
                     if (AnaSrv.H2AnyKind && !h2a)
                     {
-                        Log(f.a("", 58161));
+                        LogI(f.a("", 58161));
                         force2dScreenReinit = 3;
-                        ((K2LibSessionManager)AnaSrv.i).StartH2DataloggerPC(!nonZeroViz2d && reportSettings.H2AutoZeroSkip, H2Started, H2Started);
+                        ((K2LibSessionManager)AnaSrv.KxSession).StartH2DataloggerPC(!_autoZeroH2Forced && _reportSettings.H2AutoZeroSkip, OnH2DataloggerPCReady, StopRealTimeReport);
                         return 0;
                     }
                 }
 
                 if (AnaSrv.J1 && !resume)
                 {
-                    Log(f.a("", 59010));
-                    Log(String.Format(f.a("", 57889), await AnaSrv.AnaClearUnsavedAnalyses(sessionCts.Token)));
-                    Log(String.Format(f.a("", 59032), await AnaSrv.AnaJ1AnalysisDone(sessionCts.Token)));
+                    LogI(f.a("", 59010));
+                    LogI(String.Format(f.a("", 57889), await AnaSrv.AnaClearUnsavedAnalyses(_analysisCts.Token)));
+                    LogI(String.Format(f.a("", 59032), await AnaSrv.AnaJ1AnalysisDone(_analysisCts.Token)));
                 }
 
-                Log(String.Format(f.a("", 59470), AnaSrv.DataLoggerMode));
-                AnaSrv.AnalysisStart(f.a("", 57975), sessionCts.Token);
+                LogI(String.Format(f.a("", 59470), AnaSrv.DataLoggerMode));
+                AnaSrv.AnalysisStart(f.a("", 57975), _analysisCts.Token);
                 return 0;
             }
-            catch (Exception e) { LogError(f.a("", 59357), e); }
+            catch (Exception e) { LogE(f.a("", 59357), e); }
             return 2;
         }
         
@@ -112,30 +112,30 @@ namespace EVVARIO.Services
         {
             try
             {
-                Log(f.a("", 60914));
+                LogI(f.a("", 60914));
                 LastState = null;
-                if (realTimeReport?.CsvWriting ?? false)
-                    realTimeReport.StopCsv();
+                if (_realTimeReport?.CsvWriting ?? false)
+                    _realTimeReport.StopCsv();
                 if (PrefProvider.Instance.H2Periodic(AnaSrv.H2AnyKind))
                 {
-                    Log(f.a("", 62863));
-                    (AnaSrv.i as K2LibSessionManager)?.StopH2Periodic();
+                    LogI(f.a("", 62863));
+                    (AnaSrv.KxSession as K2LibSessionManager)?.StopH2Periodic();
                 }
                 else if (AnaSrv.H2AnyKind)
                 {
-                    Log(f.a("", 57422));
-                    (AnaSrv.i as K2LibSessionManager)?.StopH2DataloggerPC();
+                    LogI(f.a("", 57422));
+                    (AnaSrv.KxSession as K2LibSessionManager)?.StopH2DataloggerPC();
                 }
                 if (AnaSrv.J1)
-                    J1(f.a("", 63661)); 
+                    LogI(f.a("", 63661)); 
 
                 await PumpStop(false);
             }
-            catch (Exception e) { LogError(f.a("", 60491), e); }
+            catch (Exception e) { LogE(f.a("", 60491), e); }
             finally
             {
-                if (sessionCts?.IsCancellationRequested == false)
-                    Cancel(f.a("", 59150));
+                if (_analysisCts?.IsCancellationRequested == false)
+                    _analysisCts.Cancel();
             }
         }
     }

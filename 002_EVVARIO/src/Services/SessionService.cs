@@ -79,9 +79,25 @@ namespace EVVARIO.Services
         private object _lastState;
         private BackupItem _lastBackup;
         private float _firmwareVersion;
-        private MainDetailViewModel _singletonMain;
         private string _warningMsg;
         private bool _warningShown;
+        private bool _pumpStatus;
+        private bool _sleeping;
+        private object _topStackedViewModel;
+        private bool _appCenterOneTimeTracked;
+        private bool _autoZeroH2Forced;
+        private int _autoZeroRetries;
+        private int _downloadLogSecondRetry;
+        private int _fuelRetries;
+        private bool _watchDogActive;
+        private bool _bootstrapStarted;
+        private bool _triggerStart;
+        private Task _printTask;
+        private int _beepStatus;
+        private int force2dScreenReinit;
+        private const string PrintLog = nameof(PrintLog);
+        private const string PrintNoAddToPrint = nameof(PrintNoAddToPrint);
+        private const string PrintIdMasterCartridgeForDelete = nameof(PrintIdMasterCartridgeForDelete);
 
         public object LastState
         {
@@ -120,13 +136,6 @@ namespace EVVARIO.Services
             }
         }
 
-        ~SessionService()
-        {
-            LogDebug("" + SingletonMain?.ToString(), "");
-            if (SingletonMain != null)
-                SingletonMain.UnsubscribeMessengers(false);
-        }
-
         public e_SessionStage Stage
         {
             get { return _stage; }
@@ -155,28 +164,6 @@ namespace EVVARIO.Services
         public AnalyzerService AnaSrv
         {
             get { return _vcomService.AnalyzerService; }
-        }
-
-        public MainDetailViewModel SingletonMain
-        {
-            get { return _singletonMain; }
-            set { _singletonMain = value; }
-        }
-
-        public Task<bool> Main(IMvxNavigationService navi, Device dev)
-        {
-            if (SingletonMain != null)
-            {
-                LogDebug("", "");
-                if (dev == null)
-                    return navi.Navigate(SingletonMain);
-                return navi.Navigate<Device>(SingletonMain, dev);
-            }
-
-            LogDebug("", "");
-            if (dev == null)
-                return navi.Navigate<MainDetailViewModel>();
-            return navi.Navigate<MainDetailViewModel, Device>(dev);
         }
 
         public string WarningMsg
@@ -321,6 +308,43 @@ namespace EVVARIO.Services
             }
         }
 
+        /// <summary>
+        /// Connects again to the paired analyzer (Restore, when the app comes back).
+        /// </summary>
+        private async Task RestoreConnectionAsync()
+        {
+            await Bootstrap(_pairedDevice, false, false).ConfigureAwait(false);
+        }
+
+        private void SoftwareUpdateLog(string message) => LogInfo(message, nameof(SoftwareUpdate));
+
+        private void SoftwareUpdateChanged(AnalyzerSoftwareUpdate update) => PublishSoftwareUpdate(_messenger, update);
+
+        /// <summary>
+        /// The firmware package to send: the file the user chose (J1SoftwareUpdateViewModel sets FwFile).
+        /// </summary>
+        private Task<string> SoftwareUpdateGetPackageAsync() => Task.FromResult(_softwareUpdate?.FwFile);
+
+        private Task<bool> SoftwareUpdateConfirmAsync(string question) => _uiDialog.PromptDisplayOnMainThread(AlertMessage.YesCancelQuestion(question));
+
+        /// <summary>
+        /// Sleep(true) drops what was read from the analyzer; Sleep(false) bootstraps again, which reads it anew.
+        /// </summary>
+        private void ClearCache() => AnalyzerDataProvider.AnalyzerData = null;
+
+        private void PrepareCacheReload()
+        {
+            if (AnaSrv != null)
+                AnaSrv.MemorySlotsDownloaded = false;
+        }
+
+        /// <summary>
+        /// The add-on a privileged write carries (Request.CRCAddon): the analyzer's credential, which was not shipped.
+        /// </summary>
+        private string GetAddOnCrcs() => string.Empty;
+
+        private void VCom_OnWilLoseConnection(e_VComStatus status) => LogInfo("VCom status " + status, nameof(UpdateConnectionLayer));
+
         private void LogTrace(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
 
         private void LogDebug(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
@@ -355,7 +379,7 @@ namespace EVVARIO.Services
                 LogInfo("" + step.ToString(), "");
                 K2LibSessionManager sessionManager = (K2LibSessionManager)(object)AnaSrv.KxSession;
                 if (sessionManager != null)
-                    sessionManager.StartH2DataloggerPCAutoZeroWaiting(OnH2DataloggerPCAutoZeroWaiting);
+                    sessionManager.StartH2DataloggerPCAutoZeroWaiting(K2AutoZeroingLoopWaiting);
             }
             catch (Exception ex)
             {

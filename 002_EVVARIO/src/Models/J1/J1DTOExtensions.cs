@@ -20,7 +20,7 @@ namespace EVVARIO.Models.J1
         {
             var tc = new TabCustomer(date)
             {
-                Family = e_AnalyzerType.ADA9000,
+                Family = e_AnalyzerType.J1,
                 Date = date,
                 J1IdCliente = customer.ClienteId,
                 Name = customer.Ragionesociale,
@@ -178,7 +178,7 @@ namespace EVVARIO.Models.J1
             {
                 J1IdAnalysis = ana.AnalysisId,
                 J1IdIntervento = ana.InterventoId,
-                Family = e_AnalyzerType.ADA9000,//default solo ada 99
+                Family = e_AnalyzerType.J1,//default solo ada 99
                 Number = ana.Numero,
                 Date = Utility.DateTimeFromJ1(ana.Dataora),
                 RawData = ana.Strct.ToByteArray(),

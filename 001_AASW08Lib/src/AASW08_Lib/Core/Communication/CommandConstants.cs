@@ -17,7 +17,7 @@ namespace AASW08_Lib.Core.Communication
     /// </code>
     /// The getters build a new frame on each call, so a request may change its copy.
     /// </summary>
-    public static class CommandConstants
+    public static partial class CommandConstants
     {
         #region Header
 

@@ -389,6 +389,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         UNIT_TIME_min,
         UNIT_TIME_h,
         UNIT_TIME_MAX,
+        SEC = UNIT_TIME_s, Seconds = UNIT_TIME_s, Minutes = UNIT_TIME_min, Hours = UNIT_TIME_h, None = UNIT_TIME_MAX,
     }
 
     public enum UNIT_FLOW_ENUM : byte
@@ -419,6 +420,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         DATA_LOGGER_SNAPSHOT,
         DATA_LOGGER_UNI10389_2,
         DATA_LOGGER_PERIODIC,
+        SNAPSHOT = DATA_LOGGER_SNAPSHOT, SYNCED_TIMED_ACQ = DATA_LOGGER_DATALOGGER, SYNCED_TIMED_ACQ_STAR_TOOL = DATA_LOGGER_UNI10389, OA_SYNCED_TIMED_ACQ = DATA_LOGGER_UNI10389_2, PERIODIC = DATA_LOGGER_PERIODIC, FIND_MAX = 0x40, ADE_LINE_FINDER,
     }
 
     [Flags]
@@ -443,6 +445,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         PHASE_GASEOUS,
         PHASE_MISC,
         PHASE_SOLID,
+        PHASE_SNG = PHASE_GASEOUS, COMB_MEAS_GAS_CHECK = 3, COMB_MEAS_STABILITY_TEST, COMB_MEAS_LINE_FINDER, NUM,
     }
 
     public enum GAS_LINE_ENUM : byte
@@ -452,6 +455,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         GAS_LINE_ALTERNATE,
         GAS_LINE_AUTO,
         GAS_LINE_DATALOGGER,
+        LINE_1 = GAS_LINE_OFF, LINE_2 = GAS_LINE_L2, NO_SAMPLE = GAS_LINE_ALTERNATE,
     }
 
     public enum RELAY_ENUM : byte

@@ -8,7 +8,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
     /// in the frames (Pack = 1, fixed arrays), with the measure unit tables and constants.
     /// Field order and sizes are those this library reads and writes; the analyzer stand-in uses the same.
     /// </summary>
-    public class DataStructs
+    public partial class DataStructs
     {
         #region Constants
 

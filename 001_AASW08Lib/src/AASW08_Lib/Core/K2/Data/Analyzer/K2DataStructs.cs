@@ -7,7 +7,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
     /// <summary>
     /// Device data structures of the K2, byte for byte as they travel in the frames (Pack = 1, fixed arrays).
     /// </summary>
-    public class K2DataStructs
+    public partial class K2DataStructs
     {
         /// <summary>
         /// Linearisation points of an IR sensor (16 x, y pairs, 0xFFFF when not set).
