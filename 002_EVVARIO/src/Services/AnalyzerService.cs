@@ -348,7 +348,7 @@ namespace EVVARIO.Services
         /// </summary>
         public abstract void Stop(string caller);
 
-        protected abstract void ProgressChanged(e_ProgressType type, int progress, string message, string description);
+        protected abstract void ProgressChanged(EVVARIO.Functions.e_ProgressType type, int progress, string message, string description);
 
         /// <summary>
         /// Va invocata dopo la connessione fabbricato, preconfigurazioni. Non importa se connessione seriale o spp

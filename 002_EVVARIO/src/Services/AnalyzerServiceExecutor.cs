@@ -12,7 +12,7 @@ namespace EVVARIO.Services
       e_AnaServiceStage? reset = null;
       try
       {
-        reset = await service.WaitTargetStageAsync(e_AnaServiceStage.Connected, e_AnaServiceStage.Writing, 5000).ConfigureAwait(false);
+        reset = await service.WaitStage(e_AnaServiceStage.Connected, e_AnaServiceStage.Writing, 5000).ConfigureAwait(false);
         return await executor().ConfigureAwait(false);
       }
       catch(Exception ex)

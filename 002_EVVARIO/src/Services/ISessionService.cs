@@ -37,7 +37,8 @@ namespace EVVARIO.Services {
     FatalBlockingError,
     FileSnap,
     SettingLogging,
-    StoppingLogging
+    StoppingLogging,
+    PrintInterrupted
   }
 
   /// <summary>

@@ -1,14 +1,10 @@
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
-using EVVARIO.Store;
-using EVVARIO.Utils;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Config;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Utils;
-using AASW08_Lib.Core.Data.Slave;
 using Google.Protobuf.Collections;
 using MvvmCross;
 using MvvmCross.Exceptions;
@@ -16,19 +12,16 @@ using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using SQLite;
-using Sw.Lang;
 using MITEVEX.J1Comm;
-using MITEVEX.J1Comm.Sw;
 using mitevex.j1grpc;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Sw.Compression;
 using AASW08_Lib.Core;
-using Sw.Tortoise;
-using SW.ACL.Expressions.AST.Statements;
 using AASW08_Lib.Core.Data.Models;
+
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 namespace EVVARIO.Services
 {
@@ -41,7 +34,7 @@ namespace EVVARIO.Services
         }
 
         /// <param name="backupFolder">not used</param>
-        public override Task<(AnalyzerService.BackupArchiveErrors error, List<BackupItem> items)> BackupArchiveList(string backupFolder, CancellationToken cancelToken)
+        public override Task<(AnalyzerService.BackupArchiveErrors, List<BackupItem>)> BackupArchiveList(string backupFolder, CancellationToken cancelToken)
         {
             return Task.FromResult((AnalyzerService.BackupArchiveErrors.FunctionNotAvailable, new List<BackupItem>()));
         }
@@ -61,9 +54,9 @@ namespace EVVARIO.Services
         {
             try
             {
-                AS_I($"Caller = [{caller}] Status={_res?.Status}", $"{nameof(Stop)}");
+                AS_I($"Caller = [{caller}] Status={LibComm?.Status}", $"{nameof(Stop)}");
                 AnalyzerDataProvider.AnalyzerData = null;
-                _res?.Stop(true);
+                LibComm?.Stop(true);
             }
             catch (Exception ex)
             {
@@ -71,7 +64,7 @@ namespace EVVARIO.Services
             }
         }
 
-        protected override void ProgressChanged(e_ProgressType type, int progress, string message, string internalDescription)
+        protected override void ProgressChanged(EVVARIO.Functions.e_ProgressType type, int progress, string message, string internalDescription)
         {
             try
             {
@@ -83,7 +76,7 @@ namespace EVVARIO.Services
                     {
                         if (type == e_ProgressType.Download)
                         {
-                            if (Family != e_AnalyzerType.K30)
+                            if (Family != e_AnalyzerType.UNKNOWN)
                                 progress /= 2;
                         }
                         else if (type == e_ProgressType.DataElements)  // progress Kx in the range 50-100%
@@ -105,33 +98,33 @@ namespace EVVARIO.Services
         public override void AnalysisStart(string caller, CancellationToken cancelToken)
         {
             AS_I("Caller=" + caller, $"{nameof(AnalysisStart)}");
-            _snapReq?.StartSnap(SessionSrv.CbAnalysisAfter);
+            KxSession?.StartSnap(SessionSrv.SnapResponseCallback_EXTRA);
             AS_I("Done: Caller=" + caller, $"{nameof(AnalysisStart)}");
         }
 
         public override Task<bool> ConfigSet(AnalyzerConfiguration config, CancellationToken cancelToken)
         {
-            axp = config;
+            configuration = config;
             // We need to send all fields until the official release
             return AnaConfigSet(cancelToken);
         }
 
         public override Task<bool> ConfigMeasListSet(AnalyzerConfiguration config, CancellationToken cancelToken)
         {
-            axp = config;
+            configuration = config;
             return AnaConfigMeasListSet(cancelToken);
         }
 
         public override Task<bool> FuelUpdateUser(FuelLib userFuel)
         {
-            _analyzerData?.FuelUpdateUser(userFuel);
+            CurrentData?.FuelUpdateUser(userFuel);
 
             return Task.FromResult(true);
         }
 
         public override Task<bool> UpdateAlarms(byte[] rawAlarmsKx)
         {
-            _analyzerData.UpdateAlarms(rawAlarmsKx);
+            CurrentData.UpdateAlarms(rawAlarmsKx);
 
             return Task.FromResult(true);
         }
@@ -139,21 +132,21 @@ namespace EVVARIO.Services
         #region Callbacks
         void AlarmMessageCb(LibSessionManager.ExitCode exitCode, Request request)
         {
-            axm.Release();
+            commandLock.Release();
         }
 
         void AlarmMessageDataCb(LibSessionManager.ExitCode exitCode, H2PeriodicStats stats, Request request)
         {
-            axn = exitCode;
-            axo = request;
-            axm.Release();
+            exitCode = exitCode;
+            pendingRequest = request;
+            commandLock.Release();
         }
 
         void GenericCb(LibSessionManager.ExitCode exitCode, Request request)
         {
-            axn = exitCode;
-            axo = request;
-            axm.Release();
+            exitCode = exitCode;
+            pendingRequest = request;
+            commandLock.Release();
         }
 
         #endregion

@@ -1,23 +1,15 @@
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.UnitValues;
-using AASW08_Lib.Core.Helper;
-using AASW08_Lib.Core.LibSessionManager;
+using static AASW08_Lib.Core.LibSessionManager;
 using EVVARIO.Models;
-using EVVARIO.ViewModels.Dialogs;
 using ApiService;
 using ApiService.Models;
 using Microsoft.Extensions.Logging.Abstractions;
 using MvvmCross;
-using MITEVEX.J1Comm.Abstraction.Model;
-using MITEVEX.Utility.Core.Helpers;
 using mitevex.j1grpc;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using static AASW08_Lib.Core.Data.Analyzer.AnalyzerTree;
-using static AASW08_Lib.Core.ParameterHandling.CH_Parameter;
-using static AASW08_Lib.Core.ParameterHandling.CH_Parameter_Trigger;
 
 namespace EVVARIO.Services
 {
@@ -28,16 +20,16 @@ namespace EVVARIO.Services
         /// </summary>
         /// <param name="ct"></param>
         /// <returns></returns>
-        public async Task<bool> RequestEnterInCalibrationMode(CancellationToken ct)
+        public override async Task<bool> AnaAnalysisSaveManual(CancellationToken ct)
         {
             try
             {
                 var request = Request.NewAsync(CommandConstants.SAVE_SAMPLE(CommunicationEnums.e_CommandPrivilege.Analysis, 1), "");
-                return await _garviza.AddRequestAsync(request, ct).ConfigureAwait(false);
+                return await LibComm.AddRequestAsync(request, ct).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
-                AS_E(LogTags.CALIBRATION, ex, LogTags.Analysis);
+                AS_E("CALIBRATION", ex, "Analysis");
             }
             return false;
         }
@@ -48,7 +40,7 @@ namespace EVVARIO.Services
         /// <param name="command"></param>
         /// <param name="ct"></param>
         /// <returns></returns>
-        public async Task<bool> RequestStartStopDataLoggerAsync(e_AnalysisDataloggerCmd command, CancellationToken ct)
+        public override async Task<bool> AnaAnalysisToggle(e_AnalysisDataloggerCmd command, CancellationToken ct)
         {
             try
             {
@@ -59,18 +51,18 @@ namespace EVVARIO.Services
                     command = e_AnalysisDataloggerCmd.Pause;
                 }
 
-                AS_W($"RequestStartStopDataLoggerAsync: command: {command.ToString()}", LogTags.Analysis);
+                AS_W($"AnaAnalysisToggle: command: {command.ToString()}", "Analysis");
 
                 var request = Request.NewAsync(CommandConstants.DATA_LOGGER_StartStopPause(command), "")
                     .SetPrivilege(CommunicationEnums.e_CommandPrivilege.Analysis);
-                var res = await _garviza.AddRequestAsync(request, ct).ConfigureAwait(false);
+                var res = await LibComm.AddRequestAsync(request, ct).ConfigureAwait(false);
 
-                AS_W($"RequestStartStopDataLoggerAsync: command: {command.ToString()} returned: {res.ToString()}", LogTags.Analysis);
+                AS_W($"AnaAnalysisToggle: command: {command.ToString()} returned: {res.ToString()}", "Analysis");
                 return res;
             }
             catch (Exception ex)
             {
-                AS_E(nameof(RequestStartStopDataLoggerAsync), ex, LogTags.Analysis);
+                AS_E(nameof(AnaAnalysisToggle), ex, "Analysis");
             }
 
             return false;
@@ -81,7 +73,7 @@ namespace EVVARIO.Services
         /// </summary>
         /// <param name="ct"></param>
         /// <returns></returns>
-        public async Task<bool> RequestEnableAutozeroAnalysisParameterAsync(CancellationToken ct)
+        public override async Task<bool> AnaAutoZeroStart(CancellationToken ct)
         {
             bool bRetVal;
 
@@ -89,12 +81,12 @@ namespace EVVARIO.Services
             {
                 var request = Request.NewAsync(CommandConstants.AUTOZERO_SET(false), "")
                     .SetPrivilege(CommunicationEnums.e_CommandPrivilege.Analysis);
-                bRetVal = await _garviza.AddRequestAsync(request, ct).ConfigureAwait(false);
-                AS_I($"{nameof(RequestEnableAutozeroAnalysisParameterAsync)} result: {bRetVal}", LogTags.DeviceDataHost);
+                bRetVal = await LibComm.AddRequestAsync(request, ct).ConfigureAwait(false);
+                AS_I($"{nameof(AnaAutoZeroStart)} result: {bRetVal}", "DeviceDataHost");
             }
             catch (Exception ex)
             {
-                AS_E(nameof(RequestEnableAutozeroAnalysisParameterAsync), ex, LogTags.DeviceDataHost);
+                AS_E(nameof(AnaAutoZeroStart), ex, "DeviceDataHost");
                 bRetVal = false;
             }
 
@@ -105,35 +97,35 @@ namespace EVVARIO.Services
         ///  read the Configuration as received in the last LiveDataExtended request
         /// </summary>
         /// <param name="ct"></param>
-        /// <returns>True if configuration was read and successfully stored in e_.Configuration6 </returns>
-        public async Task<bool> RequestGetConfiguration6Async(CancellationToken ct)
+        /// <returns>True if configuration was read and successfully stored in CurrentData.Configuration6 </returns>
+        public override async Task<bool> AnaConfigMeasListSet(CancellationToken ct)
         {
             try
             {
-                AS_I($"{nameof(RequestGetConfiguration6Async)}", LogTags.DeviceDataHost);
-                this.exitCodeConfig = ExitCode.Requested;   // just setting a value that is not used for the error case
-                this.requestConfig = null;
-                this._deviceDataHost.StartUpdateConfiguration6(this.liveDataRequestConfig, this.RequestConfigCallback);
+                AS_I($"{nameof(AnaConfigMeasListSet)}", "DeviceDataHost");
+                exitCode = ExitCode.Running;   // just setting a value that is not used for the error case
+                pendingRequest = null;
+                KxSession.StartUpdateConfiguration6(configuration, GenericCb);
 
-                await this.requestConfigCallbackDone.WaitAsync(ct);
-                if (this.exitCodeConfig != ExitCode.Success)
+                await commandLock.WaitAsync(ct);
+                if (exitCode != ExitCode.Success)
                 {
                     return false;
                 }
 
-                if (this.requestConfig?.UserState is Configuration6 retrievedConfig6)
+                if (pendingRequest?.UserState is Configuration6 retrievedConfig6)
                 {
-                    AS_I($"{nameof(RequestGetConfiguration6Async)} retrievedConfig: {retrievedConfig6}", LogTags.DeviceDataHost);
-                    e_.Configuration6 = retrievedConfig6;
+                    AS_I($"{nameof(AnaConfigMeasListSet)} retrievedConfig: {retrievedConfig6}", "DeviceDataHost");
+                    CurrentData.Configuration6 = retrievedConfig6;
                     return true;
                 }
 
-                AS_E($"{nameof(RequestGetConfiguration6Async)} could not retrieve valid configuration 6", null, LogTags.DeviceDataHost);
+                AS_E($"{nameof(AnaConfigMeasListSet)} could not retrieve valid configuration 6", null, "DeviceDataHost");
                 return false;
             }
             catch (Exception ex)
             {
-                AS_E(nameof(RequestGetConfiguration6Async), ex, LogTags.DeviceDataHost);
+                AS_E(nameof(AnaConfigMeasListSet), ex, "DeviceDataHost");
                 return false;
             }
         }
@@ -143,44 +135,44 @@ namespace EVVARIO.Services
         /// </summary>
         /// <param name="ct"></param>
         /// <returns></returns>
-        public async Task<bool> RequestGetConfiguration4Async(CancellationToken ct)
+        public override async Task<bool> AnaConfigSet(CancellationToken ct)
         {
             try
             {
-                AS_I($"{nameof(RequestGetConfiguration4Async)}", LogTags.ANALYSIS_VAULT);
-                this.exitCodeConfig = ExitCode.Requested;   // just setting a value that is not used for the error case
-                this.requestConfig = null;
-                this._deviceDataHost.StartUpdateConfiguration4(this.liveDataRequestConfig, this.RequestConfigCallback);
+                AS_I($"{nameof(AnaConfigSet)}", "ANALYSIS_VAULT");
+                exitCode = ExitCode.Running;   // just setting a value that is not used for the error case
+                pendingRequest = null;
+                KxSession.StartUpdateConfiguration4(configuration, GenericCb);
 
-                await this.requestConfigCallbackDone.WaitAsync(ct);
-                if (this.exitCodeConfig != ExitCode.Success)
+                await commandLock.WaitAsync(ct);
+                if (exitCode != ExitCode.Success)
                 {
                     return false;
                 }
 
-                if (this.requestConfig?.UserState is Configuration4 retrievedConfig)
+                if (pendingRequest?.UserState is Configuration4 retrievedConfig)
                 {
-                    AS_I($"{nameof(RequestGetConfiguration4Async)} retrievedConfig: {retrievedConfig}", LogTags.ANALYSIS_VAULT);
-                    e_.Configuration4 = retrievedConfig;
-                    if (this.liveDataRequestConfig.EngineEfficiency is decimal efficiency)
+                    AS_I($"{nameof(AnaConfigSet)} retrievedConfig: {retrievedConfig}", "ANALYSIS_VAULT");
+                    CurrentData.Configuration4 = retrievedConfig;
+                    if (configuration.EngineEfficiency is decimal efficiency)
                     {
-                        AS_I($"{nameof(Run)} using submodule value {efficiency}", LogTags.ANALYSIS_VAULT);
-                        this.exitCodeConfig = ExitCode.Requested;   // just setting a value that is not used for the error case
-                        this.requestConfig = null;
-                        this._deviceDataHost.StartUpdateConfiguration5(this.liveDataRequestConfig, this.RequestConfigCallback);
-                        await this.requestConfigCallbackDone.WaitAsync(ct);
-                        if (this.exitCodeConfig != ExitCode.Success)
+                        AS_I($"{nameof(AnaConfigSet)} using submodule value {efficiency}", "ANALYSIS_VAULT");
+                        exitCode = ExitCode.Running;   // just setting a value that is not used for the error case
+                        pendingRequest = null;
+                        KxSession.StartUpdateConfiguration5(configuration, GenericCb);
+                        await commandLock.WaitAsync(ct);
+                        if (exitCode != ExitCode.Success)
                         {
                             return false;
                         }
 
-                        if (this.requestConfig?.UserState is Configuration5 retrievedConfig5)
+                        if (pendingRequest?.UserState is Configuration5 retrievedConfig5)
                         {
-                            AS_I($"{nameof(RequestGetConfiguration4Async)} retrievedConfig: {retrievedConfig5}", LogTags.ANALYSIS_VAULT);
-                            e_.Configuration5 = retrievedConfig5;
+                            AS_I($"{nameof(AnaConfigSet)} retrievedConfig: {retrievedConfig5}", "ANALYSIS_VAULT");
+                            CurrentData.Configuration5 = retrievedConfig5;
                             return true;
                         }
-                        AS_E($"{nameof(RequestGetConfiguration4Async)} could not retrieve valid configuration 5", null, LogTags.ANALYSIS_VAULT);
+                        AS_E($"{nameof(AnaConfigSet)} could not retrieve valid configuration 5", null, "ANALYSIS_VAULT");
                         return false;
                     }
                     else
@@ -188,12 +180,12 @@ namespace EVVARIO.Services
                         return true;
                     }
                 }
-                AS_E($"{nameof(RequestGetConfiguration4Async)} could not retrieve valid configuration 4", null, LogTags.ANALYSIS_VAULT);
+                AS_E($"{nameof(AnaConfigSet)} could not retrieve valid configuration 4", null, "ANALYSIS_VAULT");
                 return false;
             }
             catch (Exception ex)
             {
-                AS_E(nameof(RequestGetConfiguration4Async), ex, LogTags.ANALYSIS_VAULT);
+                AS_E(nameof(AnaConfigSet), ex, "ANALYSIS_VAULT");
                 return false;
             }
         }

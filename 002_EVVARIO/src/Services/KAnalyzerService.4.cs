@@ -6,87 +6,71 @@ using static AASW08_Lib.Core.Communication.CommandConstants;
 using static AASW08_Lib.Core.Communication.CommunicationEnums;
 using AASW08_Lib.Core.Communication;
 using MITEVEX.VCom;
-using AASW08_Lib.Core.LibSessionManager;
-using MITEVEX.BLE.Core.Device;
+using static AASW08_Lib.Core.LibSessionManager;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.ErrorManager;
 using MITEVEX.BLE.Core;
 using System.Threading;
 using EVVARIO.Functions;
 using static EVVARIO.Functions.MessagePrefsChanged;
-using static EVVARIO.Functions.MessageFleetUpdated;
-using EVVARIO.Attributes;
-using EVVARIO.Resources.Strings;
 using static MITEVEX.Utility.Core.Utility;
 using Encoding = System.Text.Encoding;
-using EVVARIO.Core.Interfaces;
 using EVVARIO.Extensions;
 using System.Linq;
 using AASW08_Lib.Core;
-using EVVARIO.Core.Architecture.Settings;
-using static Microformats.Enumerations;
-using Microformats;
-using static Microformats.Data.EDD_3_0_3.Export.Inspection;
-using static Microformats.Data.EDD_3_0_3.Export.Message;
-using static Microformats.Data.EDD_3_0_3.Export.Event;
-using Microformats.Data.EDD_3_0_3.Export;
-using static AASW08_Lib.Manager.E_EDDManager;
-using AASW08_Lib.ERd.Erd;
 using MITEVEX.Utility.Core;
-using static EVVARIO.App;
-using AASW08_Lib.Manager;
-using AASW08_Lib.Erd.Erd;
-using AASW08_Lib.Core.Communication.Analyzer.Commands;
 
 namespace EVVARIO.Services
 {
     public sealed partial class KAnalyzerService : AnalyzerService
     {
-        private async Task<bool> GetAnalyzerDataAsync(CancellationToken ct)
+        public override async Task<bool> AnaDownloadFuelsAll(CancellationToken ct)
         {
             try
             {
-                SemaphoreSlim = new SemaphoreSlim(0, 1);
-                Service?.StartDownloadFuels(ExitCallback, ProgressChanged);
-                await SemaphoreSlim.WaitAsync(ct);
+                commandLock = new SemaphoreSlim(0, 1);
+                KxSession?.StartDownloadFuels(GenericCb, LibProgressChanged);
+                await commandLock.WaitAsync(ct);
 
                 return true;
             }
             catch (Exception e)
             {
-                AS_E(L.ExceptionDownloadAnalyzerData, e, L.GroupKAnalyzerService);
+                AS_E("ExceptionDownloadAnalyzerData", e, "GroupKAnalyzerService");
                 return false;
             }
         }
 
-        private async Task<bool> GetLatestFirmwareAsync(CancellationToken ct)
+        public override async Task<bool> AnaInfoservice(CancellationToken ct)
         {
             try
             {
-                AS_I(L.DownloadAnalyzerData, L.GroupKAnalyzerService);
+                AS_I("DownloadAnalyzerData", "GroupKAnalyzerService");
 
-                ExitStatus = ExitCode.ERROR;
-                ExitRequest = null;
-                Service?.StartDownloadInfoService(InfoServiceCallback);
+                exitCode = ExitCode.GenericError;
+                pendingRequest = null;
+                KxSession?.StartDownloadInfoService(GenericCb);
 
-                await SemaphoreSlim.WaitAsync(ct);
+                await commandLock.WaitAsync(ct);
 
-                if (ExitStatus != ExitCode.OK)
+                if (exitCode != ExitCode.Success)
                     return false;
                 else
                     return true;
             }
             catch (Exception e)
             {
-                AS_E(L.ExceptionInfoServiceResponse, e, L.GroupKAnalyzerService);
+                AS_E("ExceptionInfoServiceResponse", e, "GroupKAnalyzerService");
             }
 
             return false;
         }
 
-        public override async Task<bool> UploadOperatorsAsync(CancellationToken ct)
+        public override async Task<bool> AnaOperatorsSet(System.Collections.ObjectModel.ObservableCollection<Operator> operators, CancellationToken ct)
         {
-            var operatorsJson = (e_?.Operators as Operators).ToRawByte();
+            var current = CurrentData?.Operators as Operators;
+            for (int i = 0; i < operators.Count && i < current?.List.Count; i++)
+                current.List[i].Name = operators[i].Name;
+            var operatorsJson = current.ToRawByte();
 
             var request = Request.NewAsync(new UploadOperation(
                 Upload.OPERATORS_001,
@@ -95,11 +79,11 @@ namespace EVVARIO.Services
                 1,
                 WRITE_OPERATORS_CODE,
                 e_CommandPrivilege.MANAGER).GetWriteCommand());
-            bool requestResult = await CommunicationManager.AddRequestAsync(request, ct, askStatus: false).ConfigureAwait(false);
+            bool requestResult = await LibComm.AddRequestAsync(request, ct, false).ConfigureAwait(false);
 
             if (requestResult)
             {
-                AS_I($"{L.UploadOperators} {L.UploadOperatorsSection2}", L.GroupAnalyzerService);
+                AS_I($"{"UploadOperators"} {"UploadOperatorsSection2"}", "GroupAnalyzerService");
                 request = Request.NewAsync(new UploadOperation(
                         Upload.OPERATORS_002,
                         CommunicationUtils.SubArray(operatorsJson, 256, 256),
@@ -107,54 +91,54 @@ namespace EVVARIO.Services
                         2,
                         WRITE_OPERATORS_CODE,
                         e_CommandPrivilege.MANAGER).GetWriteCommand());
-                requestResult = await CommunicationManager.AddRequestAsync(request, ct, askStatus: false).ConfigureAwait(false);
+                requestResult = await LibComm.AddRequestAsync(request, ct, false).ConfigureAwait(false);
 
                 if (requestResult)
                 {
-                    AS_I($"{L.UploadOperators} {L.UploadOperatorsWrite}", L.GroupAnalyzerService);
-                    Messenger.Publish(new MessagePrefsChanged(this, e_PrefStatus.OperatorsUpdated, L.OperatorUodateSuccessfull));
+                    AS_I($"{"UploadOperators"} {"UploadOperatorsWrite"}", "GroupAnalyzerService");
+                    Messenger.Publish(new MessagePrefsChanged(this, e_PrefStatus.OperatorsUpdated, "OperatorUodateSuccessfull"));
                     return true;
                 }
             }
 
-            AS_E($"{L.UploadOperators} {L.UploadOperatorsNotWrite}", null, L.GroupAnalyzerService);
+            AS_E($"{"UploadOperators"} {"UploadOperatorsNotWrite"}", null, "GroupAnalyzerService");
             return requestResult;
         }
 
-        private async Task<(bool, string)> SetAnalyzerDataAsync(CancellationToken ct, string password)
+        public override async Task<(bool, string)> AnaDataStats(string password, CancellationToken ct)
         {
             try
             {
-                var privilege = Family == e_AnalyzerType.KAnalyzer ? e_CommandPrivilege.SERVICE : e_CommandPrivilege.MANAGER;
+                var privilege = Family == e_AnalyzerType.UNKNOWN ? e_CommandPrivilege.SERVICE : e_CommandPrivilege.MANAGER;
                 var request = Request.NewAsync(DATA_STATS, password).SetPrivilege(privilege);
 
-                var bRequestResult = await CommunicationManager.AddRequestAsync(request, ct, askStatus: false);
+                var bRequestResult = await LibComm.AddRequestAsync(request, ct, false);
 
                 if (!bRequestResult)
                 {
-                    AS_E("Statistics request failed", null, L.GroupKAnalyzerService);
+                    AS_E("Statistics request failed", null, "GroupKAnalyzerService");
                     return (false, null);
                 }
 
                 if (!string.IsNullOrEmpty(request.Error))
                 {
-                    AS_E(string.Concat("Statistics request error: ", request.Error), null, L.GroupKAnalyzerService);
+                    AS_E(string.Concat("Statistics request error: ", request.Error), null, "GroupKAnalyzerService");
                     return (false, null);
                 }
 
                 if (request.Responses?.Count == 0)
                 {
-                    AS_E("Statistics request returned no responses", null, L.GroupKAnalyzerService);
+                    AS_E("Statistics request returned no responses", null, "GroupKAnalyzerService");
                     return (false, null);
                 }
 
-                AS_I($"Statistics responses: {request.Responses?.Count}", L.GroupKAnalyzerService);
+                AS_I($"Statistics responses: {request.Responses?.Count}", "GroupKAnalyzerService");
 
                 byte[] psBytes = new byte[1024];
                 int offset = 0;
                 foreach (var response in request.Responses)
                 {
-                    ushort length = CommandExtensions.GetDataLength(response, CommunicationManager.Family, CommunicationManager.Layer);
+                    ushort length = CommandExtensions.GetDataLength(response, LibComm.Family, LibComm.Layer);
                     if (offset + length >= psBytes.Length)
                         throw new Exception("Statistics data exceeds buffer size");
 
@@ -168,7 +152,7 @@ namespace EVVARIO.Services
                 var firmwareVersion = analyzerData.VComVersionSystemT.Firmware.version;
                 Array.Copy(firmwareVersion, 0, psBytes, 1014, firmwareVersion.Length);
 
-                var serialBytes = int.TryParse(analyzerData.SerialNumber, out var serialNumber)
+                var serialBytes = analyzerData.SerialNumber is uint serialNumber
                     ? BitConverter.GetBytes(serialNumber)
                     : new byte[4];
                 Array.Copy(serialBytes, 0, psBytes, 1019, serialBytes.Length);
@@ -176,31 +160,31 @@ namespace EVVARIO.Services
                 psBytes[1023] = (byte)analyzerData.Family;
 
                 var base64 = Convert.ToBase64String(psBytes);
-                AS_I("Statistics read successfully", L.GroupKAnalyzerService);
+                AS_I("Statistics read successfully", "GroupKAnalyzerService");
 
                 return (true, base64);
             }
             catch (Exception e)
             {
-                AS_E(L.ExceptionGetBatteryStatus, e, L.GroupKAnalyzerService);
+                AS_E("ExceptionGetBatteryStatus", e, "GroupKAnalyzerService");
                 return (false, null);
             }
         }
 
-        private async Task<(bool, string, string)> CheckBatteryStatus(CancellationToken ct)
+        public override async Task<(bool, string, string)> AnaPing(CancellationToken ct)
         {
             try
             {
-                var request = Request.NewAsync(BATTERY_INFO(CommunicationManager.BLE_BLAST_INTERPACKET_SLEEP_TIME_MS)).SetPrivilege(e_CommandPrivilege.MANAGER);
+                var request = Request.NewAsync(BATTERY_INFO(LibComm.BLE_BLAST_INTERPACKET_SLEEP_TIME_MS)).SetPrivilege(e_CommandPrivilege.MANAGER);
                 request.TimeoutMs = 1000;
-                var bRequestResult = await CommunicationManager.AddRequestAsync(request, ct, askStatus: false).ConfigureAwait(false);
+                var bRequestResult = await LibComm.AddRequestAsync(request, ct, false).ConfigureAwait(false);
 
                 if (!bRequestResult)
-                    throw new Exception(string.Concat(L.ExceptionGetBatteryStatus, request?.Error, "\nRy payLoad : ", request?.FirstResponse.Stringify()));
+                    throw new Exception(string.Concat("ExceptionGetBatteryStatus", request?.Error, "\nRy payLoad : ", Utility.Stringify(request?.FirstResponse)));
 
-                string result = L.BatteryStatus;
+                string result = "BatteryStatus";
                 if (request.FirstResponse[12] == 1)
-                    result+= L.Charging;
+                    result+= "Charging";
                 else
                 if ((request.FirstResponse[13] >= 0) && (request.FirstResponse[13] <= 5))
                     result += request.FirstResponse[13].ToString();
@@ -209,7 +193,7 @@ namespace EVVARIO.Services
             }
             catch (Exception e)
             {
-                AS_E(L.ExceptionGetBatteryStatus, e, L.GroupAnalyzerService);
+                AS_E("ExceptionGetBatteryStatus", e, "GroupAnalyzerService");
                 return (false, "", e.Message);
             }
         }

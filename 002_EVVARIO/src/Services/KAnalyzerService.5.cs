@@ -2,8 +2,6 @@ using AASW08_Lib.Core;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Extensions;
-using AASW08_Lib.Services;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -12,20 +10,19 @@ using System.Threading.Tasks;
 using MITEVEX.Utility.Core;
 using SW.ACL;
 using MITEVEX.VCom;
-using Logger = AASW08_Lib.Core.Logger;
 
 namespace EVVARIO.Services
 {
 	public sealed partial class KAnalyzerService : AnalyzerService
 	{
-		public async Task<bool> RequestSpecializationTypeAsync(CancellationToken token)
+		public override async Task<bool> AnaScontrinoHeadersGet(CancellationToken token)
 		{
 			try
 			{
-				var req = CommandConstants.SCONTRIONHEADERS_ALL_REQ.NewRequest().SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.ANALYZER);
-				if (!await h.AddRequestAsync(req, token, false))
+				var req = Request.NewAsync(CommandConstants.SCONTRIONHEADERS_ALL_REQ).SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.Analyzer);
+				if (!await LibComm.AddRequestAsync(req, token, false))
 				{
-					AS_E($"SET HEADER SPECIALIZATION - ${req?.FirstResponse.Stringify()}");
+					AS_E($"SET HEADER SPECIALIZATION - ${Utility.Stringify(req?.FirstResponse)}");
 					return false;
 				}
 
@@ -34,7 +31,7 @@ namespace EVVARIO.Services
 					AS_E($"SET HEADER SPECIALIZATION - ${req.Error}");
 					return false;
 				}
-				AS_I($"SET HEADER SPECIALIZATION: {req.FirstResponse.Stringify()}");
+				AS_I($"SET HEADER SPECIALIZATION: {Utility.Stringify(req.FirstResponse)}");
 
 
 				if (req.FirstResponse != null)
@@ -43,7 +40,7 @@ namespace EVVARIO.Services
 					if (req.FirstResponse.Length >= h_t.Length)
 					{
 						Array.Copy(req.FirstResponse, CommandConstants.HEADER_LENGTH, h_t, 0, h_t.Length);
-						Design.Headers = new Headers(h_t);
+						CurrentData.Headers = new Headers(h_t);
 						return true;
 					}
 
@@ -59,14 +56,14 @@ namespace EVVARIO.Services
 
 		}
 
-		public async Task<bool> RequestSetHeaders(Headers headers, CancellationToken token)
+		public override async Task<bool> AnaScontrinoHeadersSet(Headers headers, CancellationToken token)
 		{
 			try
 			{
-				var req1 = CommandConstants.SCONTRINOHEADERS_WRITE(headers.ToRawByte(), true).NewRequest().SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.ANALYZER);
-				if (!await h.AddRequestAsync(req1, token, false))
+				var req1 = Request.NewAsync(CommandConstants.SCONTRINOHEADERS_WRITE(headers.ToRawByte(), true)).SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.Analyzer);
+				if (!await LibComm.AddRequestAsync(req1, token, false))
 				{
-					AS_E($"SET HEADER - ${req1?.FirstResponse.Stringify()}");
+					AS_E($"SET HEADER - ${Utility.Stringify(req1?.FirstResponse)}");
 					return false;
 				}
 
@@ -75,12 +72,12 @@ namespace EVVARIO.Services
 					AS_E($"SET HEADER - ${req1.Error}");
 					return false;
 				}
-				AS_I($"SET HEADER: {req1.FirstResponse.Stringify()}");
+				AS_I($"SET HEADER: {Utility.Stringify(req1.FirstResponse)}");
 
-				var req2 = CommandConstants.SCONTRINOHEADERS_WRITE(headers.ToRawByte(), false).NewRequest().SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.ANALYZER);
-				if (!await h.AddRequestAsync(req2, token, false))
+				var req2 = Request.NewAsync(CommandConstants.SCONTRINOHEADERS_WRITE(headers.ToRawByte(), false)).SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.Analyzer);
+				if (!await LibComm.AddRequestAsync(req2, token, false))
 				{
-					AS_E($"SET HEADER - ${req2?.FirstResponse.Stringify()}");
+					AS_E($"SET HEADER - ${Utility.Stringify(req2?.FirstResponse)}");
 					return false;
 				}
 
@@ -89,11 +86,11 @@ namespace EVVARIO.Services
 					AS_E($"SET HEADER - ${req2.Error}");
 					return false;
 				}
-				AS_I($"SET HEADER: {req2.FirstResponse.Stringify()}");
+				AS_I($"SET HEADER: {Utility.Stringify(req2.FirstResponse)}");
 
-				if (req1.FirstResponse != null && req2.FirstResponse != null && Design != null)
+				if (req1.FirstResponse != null && req2.FirstResponse != null && CurrentData != null)
 				{
-					Design.Headers = new Headers(headers.ToRawByte());
+					CurrentData.Headers = new Headers(headers.ToRawByte());
 					return true;
 				}
 				AS_E("SET HEADER - readed data is null");
@@ -107,12 +104,12 @@ namespace EVVARIO.Services
 			}
 		}
 
-		public async Task<bool> PumpAsync(bool status, CancellationToken token)
+		public override async Task<bool> AnaPump(bool status, CancellationToken token)
 		{
 			try
 			{
-				var req = (status ? CommandConstants.PUMP_ON : CommandConstants.PUMP_OFF).NewRequest().SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.ANALYZER);
-				if (await h.AddRequestAsync(req, token, false))
+				var req = Request.NewAsync((status ? CommandConstants.PUMP_ON : CommandConstants.PUMP_OFF)).SetPrivilege(CommunicationEnums.e_CommandPrivilege.REMOTE_DEVICE, CommunicationEnums.e_DeviceFamily.Analyzer);
+				if (await LibComm.AddRequestAsync(req, token, false))
 				{
 					AS_I($"PUMP_{status}");
 					return true;
@@ -128,14 +125,14 @@ namespace EVVARIO.Services
 			}
 		}
 
-		public async Task<CommandConstants.e_PrintStatus> PrintTicketAsync(CommandConstants.e_PrintTicket command, CancellationToken token)
+		public override async Task<CommandConstants.e_PrintStatus> AnaPrintCurrent(CommandConstants.e_PrintTicket command, CancellationToken token)
 		{
 			try
 			{
-				var req = CommandConstants.PRINT(0x0001, 0x0001, 0xffff, command).NewRequest();
-				if (await h.AddRequestAsync(req, token, false))
+				var req = Request.NewAsync(CommandConstants.PRINT(0x0001, 0x0001, 0xffff, command));
+				if (await LibComm.AddRequestAsync(req, token, false))
 				{
-					var success = req.Success(h.Family, h.Layer);
+					var success = req.Success(LibComm.Family, LibComm.Layer);
 					if (success.Item1 && success.Item2 == CommandConstants.PRINT_FUNCTION)
 					{
 						return (CommandConstants.e_PrintStatus)BitConverter.ToUInt16(new byte[] {
@@ -167,10 +164,10 @@ namespace EVVARIO.Services
 					ticket = CommandConstants.e_PrintTicket.PRINT_UPDATE_LOGO;
 				}
 
-				var req = CommandConstants.PRINT((ushort)step, first, second, ticket).NewRequest();
-				if (await h.AddRequestAsync(req, token, false))
+				var req = Request.NewAsync(CommandConstants.PRINT((ushort)step, first, second, ticket));
+				if (await LibComm.AddRequestAsync(req, token, false))
 				{
-					var success = req.Success(h.Family, h.Layer);
+					var success = req.Success(LibComm.Family, LibComm.Layer);
 					if (success.Item1 && success.Item2 == CommandConstants.PRINT_FUNCTION)
 					{
 						return (CommandConstants.e_PrintStatus)BitConverter.ToUInt16(new byte[] {

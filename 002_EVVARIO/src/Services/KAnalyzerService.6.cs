@@ -1,25 +1,17 @@
-using AASW08_Lib.Core.Bluetooth;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Data.AASW;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.Data.Utils;
-using AASW08_Lib.Core.LibSessionManager;
-using AASW08_Lib.Core.Protocol.Communication;
+using static AASW08_Lib.Core.LibSessionManager;
 using AASW08_Lib.Core.Utils;
-using EVVARIO.EventArgs.Maintenance;
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
-using EVVARIO.Utils;
-using EVVARIO.ViewModels.Calibrations;
 using Newtonsoft.Json.Linq;
-using SW.ACL.Api.Models.Base;
-using SW.ACL.Api.Models.Enums;
-using SW.ACL.Api.Models.Initialization;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using System;
+using MITEVEX.VCom;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,57 +22,33 @@ namespace EVVARIO.Services
 {
 	public sealed partial class KAnalyzerService : AnalyzerService
 	{
-		public async Task<bool> StartAnalyzerAsync(Device device, CancellationToken cancellationToken)
-		{
-			const string logRegion = "EcgTrace";
 
-			try
-			{
-				AS_I(string.Concat(LanguageManager.Instance[ALARM_CAND_FILE_MEMORY, false], device), logRegion);
-
-				if (!await this.SessionSrv.DeviceControllerSrv.CmdStopExecutionAsync(device, cancellationToken, true, 500))
-				{
-					throw new Exception(AASW08_Lib.Data.Uart.Automation.LibUartFunctionsLanguage.CURRENT_DEVICE_NO_STOPPED);
-				}
-
-				bool tReturn = await this.StartRecordDownloadAllAsync(device, true, cancellationToken);
-
-				return tReturn;
-			}
-            catch (Exception e)
-            {
-                this.AS_E(LanguageManager.Instance[ALARM_FILE_IS_CORRUPT], e, logRegion);
-
-                return false;
-            }
-        }
-
-		public async Task<DataOutput> GetDataOutput(CancellationToken cancellationToken)
+		public override async Task<DataOutput> AnaSnap(CancellationToken cancellationToken)
 		{
 			DataOutput dataOutput;
 
 			try
 			{
-				lastExitCode = ExitCode.UNKNOWN;
-				lastRequest = null;
+				exitCode = ExitCode.Undefined;
+				pendingRequest = null;
 
-				resultSemaphore = new SemaphoreSlim(0, 1);
+				commandLock = new SemaphoreSlim(0, 1);
 
-				this.kxSession?.StartSnap(this.SnapCompleted);
+				KxSession?.StartSnap(AlarmMessageDataCb);
 
-				await resultSemaphore.WaitAsync(cancellationToken);
+				await commandLock.WaitAsync(cancellationToken);
 
-				if (this.lastExitCode != ExitCode.SUCCESS) return null;
+				if (exitCode != ExitCode.Success) return null;
 
-				if (this.lastRequest?.UserState is DataOutput output)
+				if (pendingRequest?.UserState is DataOutput output)
 				{
 					return output;
 				}
 				else
 				{
 #pragma warning disable CA2201 // Non sollevare tipi di eccezione riservati
-					throw new Exception(LanguageManager.Instance[GETTING_DATAOUTPUT_OBJECT] +
-					                    this.lastRequest?.UserState?.GetType());
+					throw new Exception("GETTING_DATAOUTPUT_OBJECT " +
+					                    pendingRequest?.UserState?.GetType());
 #pragma warning restore CA2201 // Non sollevare tipi di eccezione riservati
 				}
 			}
@@ -96,35 +64,35 @@ namespace EVVARIO.Services
 			return dataOutput;
 		}
 
-		public async Task<(TabCustomer customer, TabIntervento intervento)> StartGetRecordBySlot(ushort memNum,
-		CancellationToken cancellationToken, Dictionary<uint, string> dictSensors)
+		public override async Task<(TabCustomer, TabIntervento)> AnalysisDownloadSingleRecord(ushort memNum,
+		Dictionary<uint, string> dictSensors, TabCustomer j1CustomerToAttach, TabSito j1SiteToAttach, CancellationToken cancellationToken)
 		{
 			const string logRegion = "EcgTrace";
 
 			try
 			{
 
-				lastExitCode = ExitCode.UNKNOWN;
-				lastRequest = null;
+				exitCode = ExitCode.Undefined;
+				pendingRequest = null;
 
-				resultSemaphore = new SemaphoreSlim(0, 1);
+				commandLock = new SemaphoreSlim(0, 1);
 
-				if (this.kxSession != null)
+				if (KxSession != null)
 				{
-					this.kxSession.StartDownloadRecordSingle(memNum, this.RecordSingleCompleted, this.ProgressChanged);
+					KxSession.StartDownloadRecordSingle(memNum, GenericCb, this.LibProgressChanged);
 				}
 
-				await resultSemaphore.WaitAsync(cancellationToken);
+				await commandLock.WaitAsync(cancellationToken);
 
-				this.AS_I(string.Format(LanguageManager.Instance[739, false], memNum, this.lastExitCode, this.lastRequest?.UserState), logRegion);
+				this.AS_I(string.Format(LanguageManager.Instance[739, false], memNum, exitCode, pendingRequest?.UserState), logRegion);
 
-				if (this.lastExitCode != ExitCode.SUCCESS)
+				if (exitCode != ExitCode.Success)
 				{
 					return (null, null);
 				}
 				else
 				{
-					if (this.lastRequest?.UserState is Record record)
+					if (pendingRequest?.UserState is Record record)
 					{
 						string customer = record.Client;
 
@@ -172,14 +140,14 @@ namespace EVVARIO.Services
 			return (null, null);
 		}
 
-		public async Task<bool> StartGetRecordsAll(CancellationToken cancellationToken, bool retrieveSensors = false)
+		public override async Task<bool> AnalysisDownloadAll(bool retrieveSensors, CancellationToken cancellationToken)
 		{
 			try
 			{
 				this.AS_I("GetMemoriesSlots", "EcgTrace");
-				this.kxSession.StartDownloadRecordsAll(retrieveSensors,
+				KxSession.StartDownloadRecordsAll(retrieveSensors,
 				                               this.SessionSrv.AnalysisMemoriesAllResponse,
-				                               this.ProgressChanged);
+				                               this.LibProgressChanged);
 
 				return await Task.FromResult(true);
 
@@ -193,18 +161,18 @@ namespace EVVARIO.Services
 			return false;
 		}
 
-		public async Task<bool> StopExecution(CancellationToken cancellationToken)
+		public override async Task<bool> AnaStop(CancellationToken cancellationToken)
 		{
 			try
 			{
 				Request cmd = Request.NewAsync(CommandConstants.STOP_EXECUTION,
 				                               "",
-				                               CommunicationEnums.e_DeviceFamily.ANALYZER)
+				                               CommunicationEnums.e_DeviceFamily.Analyzer)
 				                     .SetPrivilege(CommunicationEnums.e_CommandPrivilege.COMMAND_FROM_MACHINE,
-				                                   CommunicationEnums.e_DeviceFamily.ANALYZER,
-				                                   e_VComLayer.BLE);
+				                                   CommunicationEnums.e_DeviceFamily.Analyzer,
+				                                   LibComm.Layer);
 
-				if (!await this.deviceController.AddRequestAsync(cmd, cancellationToken, false, null).ConfigureAwait(false))
+				if (!await LibComm.AddRequestAsync(cmd, cancellationToken, false, null).ConfigureAwait(false))
 				{
 					throw new Exception(LanguageManager.Instance[713] +
 					                    cmd?.Error +
@@ -224,28 +192,6 @@ namespace EVVARIO.Services
 			return false;
 		}
 
-		private async Task<bool> UpdateDateAndTime()
-		{
-			const string logRegion = "EcgTrace";
-
-			try
-			{
-				this.AS_I("SetDatePass", logRegion);
-
-				if (!await this.SessionSrv.DeviceControllerSrv.CmdStopExecutionAsync(this.SessionSrv.PairedDevice, default))
-				{
-					return false;
-				}
-
-				return await this.CmdDateTimeSetAsync();
-			}
-			catch (Exception e)
-			{
-				this.AS_E("UpdateDateAndTime", e, logRegion);
-			}
-
-			return false;
-		}
 
 
         #region Snap
@@ -254,10 +200,10 @@ namespace EVVARIO.Services
 		{
 			this.AS_I("START", "EcgTrace");
 
-			this.resultSemaphore = new SemaphoreSlim(0, 1);
+			commandLock = new SemaphoreSlim(0, 1);
 
-			this.kxSession.StartSnap(this.SnapCompleted);
-			await this.resultSemaphore.WaitAsync(cancellationToken);
+			KxSession.StartSnap(AlarmMessageDataCb);
+			await commandLock.WaitAsync(cancellationToken);
 
 			this.AS_I("STOP", "EcgTrace");
         }
@@ -278,9 +224,9 @@ namespace EVVARIO.Services
 				this.AS_I(device?.ToString(), logRegion);
 				this.AS_I("retrieveSensors: " + getSensors, logRegion);
 
-				this.kxSession.StartDownloadRecordsAll(getSensors,
+				KxSession.StartDownloadRecordsAll(getSensors,
 				                               this.SessionSrv.AnalysisMemoriesAllResponse,
-				                               this.ProgressChanged);
+				                               this.LibProgressChanged);
 
 				return await Task.FromResult(true);
 			}

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using AASW08_Lib.Core;
-using AASW08_Lib.Core.Call;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K1.Data.Analyzer;
@@ -12,14 +11,17 @@ using EVVARIO.Interfaces;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using MITEVEX.VCom;
+using EVVARIO.Models;
 using Utility = MITEVEX.Utility.Core.Utility;
+
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 namespace EVVARIO.Services;
 public sealed partial class KAnalyzerService : AnalyzerService
 {
-    async Task<bool> StartTaskAsync(AnalyzerData analyzer, bool onlyConnect, VComRouter router, CancellationTokenSource cancellationTokenSrc)
+    public override async Task<bool> Bootstrap(Device analyzer, int router, bool onlyConnect, CancellationToken cancellationTokenSrc)
     {
-        _AnalyzerSessionManager = null;
+        KxSession = null;
 
         MessageErrors lc_Error = new MessageErrors(this, MessageErrors.e_ErrorStage.BootstrapFailed, MessageErrors.e_ErrorLevel.Error, 61);
         bool lr_Result = false;
@@ -30,7 +32,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Search the device
 
-            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 5, LM[3115], nameof(KAnalyzerService)));
+            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 5, LanguageManager.Instance[3115], nameof(KAnalyzerService)));
 
             int li_Return = await Connect(analyzer, router, cancellationTokenSrc);
 
@@ -41,7 +43,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Wait for BLE connection
 
-            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 20, LM[3116], nameof(KAnalyzerService)));
+            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 20, LanguageManager.Instance[3116], nameof(KAnalyzerService)));
 
             await Task.Delay(500);
             AS_I($"{NAMESPACE}Router: {analyzer} connected");
@@ -57,11 +59,11 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Get SYS INFO
 
-            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 25, LM[120], nameof(KAnalyzerService)));
+            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 25, LanguageManager.Instance[120], nameof(KAnalyzerService)));
 
-            Request lc_Request = Request.NewAsync(CommandConstants.SYS_INFO).SetPrivilege();
+            Request lc_Request = Request.NewAsync(CommandConstants.SYS_INFO).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR);
 
-            if (await _VCom.AddRequestAsync(lc_Request, cancellationTokenSrc).ConfigureAwait(false) == false)
+            if (await LibComm.AddRequestAsync(lc_Request, cancellationTokenSrc).ConfigureAwait(false) == false)
                 throw new Exception($"Request: {Utility.Stringify(lc_Request?.FirstResponse)}");
 
             if (string.IsNullOrEmpty(lc_Request.Error) == false)
@@ -69,9 +71,9 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             AS_I($"{NAMESPACE}{Utility.Stringify(lc_Request.FirstResponse, 14)}");
 
-            _AnalyzerSessionManager = SessionSrv.SelectSessionManager(lc_Request.FirstResponse, out int li_VComErrorCodeStatus);
+            KxSession = SessionSrv.InitializeSessionManager(lc_Request.FirstResponse, out int li_VComErrorCodeStatus);
 
-            if(_AnalyzerSessionManager == null)
+            if(KxSession == null)
             {
                 lc_Error = new MessageErrors(this, MessageErrors.e_ErrorStage.FirmwareIncompatible, MessageErrors.e_ErrorLevel.Error, li_VComErrorCodeStatus);
                 throw new Exception($"{NAMESPACE}SM_COMPATIBLE_FIRMWARE");
@@ -85,17 +87,17 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Check firmware dealer
 
-            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 30, LM[4168], nameof(KAnalyzerService)));
+            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 30, LanguageManager.Instance[4168], nameof(KAnalyzerService)));
 
-            if (LibConstants.K1WhiteList(PrefProvider.Instance.DealerLast, this._AnalyzerSessionManager is K1LibSessionManager))
+            if (LibConstants.K1WhiteList(PrefProvider.Instance.DealerLast, KxSession is K1LibSessionManager))
             {
                 AS_W($"{NAMESPACE}User logged in in DEMO dealer {PrefProvider.Instance.DealerLast}");
             }
             else
             {
-                lc_Request = Request.NewAsync(CommandConstants.REMOTE_LOCK).SetPrivilege();
+                lc_Request = Request.NewAsync(CommandConstants.REMOTE_LOCK).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR);
 
-                if (await _VCom.AddRequestAsync(lc_Request, cancellationTokenSrc).ConfigureAwait(false) == false)
+                if (await LibComm.AddRequestAsync(lc_Request, cancellationTokenSrc).ConfigureAwait(false) == false)
                     throw new Exception($"Request: {Utility.Stringify(lc_Request?.FirstResponse)}");
 
                 if (string.IsNullOrEmpty(lc_Request.Error) == false)
@@ -110,31 +112,31 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Bootstrap
 
-            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 40, LM[4168], nameof(KAnalyzerService)));
+            Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 40, LanguageManager.Instance[4168], nameof(KAnalyzerService)));
 
-            if(await _AnalyzerSessionManager.StartBootstrap(router, onlyConnect, ProgressChanged, cancellationTokenSrc) == false)
+            if(await KxSession.StartBootstrap(router, onlyConnect, LibProgressChanged, cancellationTokenSrc) == false)
             {
-                AS_E($"{NAMESPACE}Bootstrap: StartBootstrap return false!{(onlyConnect ? "v" : "")} Status: {_AnalyzerSessionManager?.Status}",null);
+                AS_E($"{NAMESPACE}Bootstrap: StartBootstrap return false!{(onlyConnect ? "v" : "")} Status: {KxSession?.Status}",null);
 
-                if (_AnalyzerSessionManager != null)
+                if (KxSession != null)
                 {
-                    switch (_AnalyzerSessionManager.Status)
+                    switch (KxSession.Status)
                     {
-                        case LibSessionManager.ExitCode.SM_INCOMPATIBLE_FIRMWARE:
-                        case LibSessionManager.ExitCode.SM_LICENSE_PROBLEMS:
-                        case LibSessionManager.ExitCode.SM_INCOMPATIBLE_EEPROM:
-                        case LibSessionManager.ExitCode.SM_INCOMPATIBLE_HARDWARE:
+                        case LibSessionManager.ExitCode.DataStructsVersionError:
+                        case LibSessionManager.ExitCode.AnalyzerPrivilegeError:
+                        case LibSessionManager.ExitCode.DataStructsError:
+                        case LibSessionManager.ExitCode.ProtocolVersionError:
                             lc_Error = new MessageErrors(this,
                                                        MessageErrors.e_ErrorStage.DeviceNotCompatible,
                                                        MessageErrors.e_ErrorLevel.Error,
-                                                       $"{LM[3244]}\n\n{LM[664]}{nameof(LibSessionManager.ExitCode)}: ({(int)_AnalyzerSessionManager.Status})");                        
+                                                       $"{LanguageManager.Instance[3244]}\n\n{LanguageManager.Instance[664]}{nameof(LibSessionManager.ExitCode)}: ({(int)KxSession.Status})");                        
                             break;
 
-                        case LibSessionManager.ExitCode.SM_INCOMPATIBLE_FW_DEALER:
+                        case LibSessionManager.ExitCode.DataStructsDealerMismatch:
                             lc_Error = new MessageErrors(this,
                                                        MessageErrors.e_ErrorStage.DeviceNotCompatible,
                                                        MessageErrors.e_ErrorLevel.Error,
-                                                       $"{LM[3199]}\n\n{LM[664]}{nameof(LibSessionManager.ExitCode)}: ({(int)_AnalyzerSessionManager.Status})");  
+                                                       $"{LanguageManager.Instance[3199]}\n\n{LanguageManager.Instance[664]}{nameof(LibSessionManager.ExitCode)}: ({(int)KxSession.Status})");  
 
                             break;
 
@@ -148,7 +150,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             if (RuntimePlatform != e_RuntimePlatform.Windows && H2AnyKind)
             {
-                lc_Error = new MessageErrors(this, MessageErrors.e_ErrorStage.DeviceNotCompatible, MessageErrors.e_ErrorLevel.Error, LM[3244]);
+                lc_Error = new MessageErrors(this, MessageErrors.e_ErrorStage.DeviceNotCompatible, MessageErrors.e_ErrorLevel.Error, LanguageManager.Instance[3244]);
 
                 throw new Exception($"{NAMESPACE}Can't continue with H2 AnyKind with AA Windows");
             }
@@ -159,7 +161,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Store dealer last
 
-            PrefProvider.Instance.DealerLastSet(_AnalyzerData?.Family ?? default(e_AnalyzerType), _AnalyzerData?.VComVersionDataT?.Dealer);
+            PrefProvider.Instance.DealerLastSet(CurrentData?.Family ?? default(e_AnalyzerType), CurrentData?.VComVersionDataT?.Dealer);
 
             AS_I(string.Format("Router: {0} \t DealerLast: {1}\n", (onlyConnect ? "v" : ""), PrefProvider.Instance.DealerLast) +
                  string.Format("Font01: {0} \t Font02: {1} \t Font03: {2}", H20020, H20010, H20021));
@@ -168,13 +170,13 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Check results
 
-            analyzer.FillDataFromPairing(_AnalyzerData.Model, 
-                                         _AnalyzerData.Family, 
-                                         _AnalyzerData.BeGreenEdition, 
+            analyzer.FillDataFromPairing(CurrentData.Model, 
+                                         CurrentData.Family, 
+                                         CurrentData.BeGreenEdition, 
                                          H2AnyKind, 
-                                         _AnalyzerData.SerialNumber, 
-                                         _AnalyzerData.VComVersionSystemT?.FirmwareS, 
-                                         _AnalyzerData.VComVersionSystemT?.ProductCodeS);
+                                         CurrentData.SerialNumber?.ToString(), 
+                                         CurrentData.VComVersionSystemT?.FirmwareS, 
+                                         CurrentData.VComVersionSystemT?.ProductCodeS);
 
             lr_Result = true;
 
@@ -197,23 +199,23 @@ public sealed partial class KAnalyzerService : AnalyzerService
                 {
                     Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 0, string.Empty, nameof(KAnalyzerService)));
 
-                    if (_VCom.Errors == e_VComErrors.CHARACTERISTIC_NOT_FOUND_DOWNLOAD)
+                    if (LibComm.Errors == e_VComErrors.BleBondDevice)
                     {
                         AS_E($"{NAMESPACE}Communicated state: CHARACTERISTIC_NOT_FOUND_DOWNLOAD: {analyzer}", null);
 
                         Messenger.Publish(new MessageErrors(this,
                                                             MessageErrors.e_ErrorStage.BluetoothPairedAndroid,
                                                             MessageErrors.e_ErrorLevel.Error,
-                                                            string.Format(LM[3198], analyzer?.Model)));
+                                                            string.Format(LanguageManager.Instance[3198], analyzer?.Model)));
                     }
-                    else if (_VCom.Errors == e_VComErrors.CHARACTERISTIC_NOT_FOUND_WRITE)
+                    else if (LibComm.Errors == e_VComErrors.BleMissingCharacteristic)
                     {
                         AS_E($"{NAMESPACE}Communicated state: CHARACTERISTIC_NOT_FOUND_WRITE: {analyzer}", null);
 
                         Messenger.Publish(new MessageErrors(this,
                                                            MessageErrors.e_ErrorStage.BluetoothMissingCharacteristic,
                                                            MessageErrors.e_ErrorLevel.Error,
-                                                           LM[3233]));
+                                                           LanguageManager.Instance[3233]));
                     }
                     else
                     {
@@ -230,7 +232,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
                     Stop(nameof(KAnalyzerService));
 
-                    if (_VCom.Status == e_VComStatus.Off)
+                    if (LibComm.Status == e_VComStatus.PowerOff)
                     {
                         SessionSrv.Stage = e_SessionStage.PowerOff;
                     } 

@@ -7,19 +7,15 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Utils;
 using MITEVEX.Lang;
-using EVVARIO.Navigation;
-using EVVARIO.Common;
-using EVVARIO.AppCompat;
 using EVVARIO.Models;
 using Microsoft.Extensions.Logging;
-using AASW08_Lib.Core.Activity;
 using MITEVEX.J1Comm;
 using MITEVEX.BLE.Core;
 using MITEVEX.VCom;
 using MITEVEX.VComOverBle;
 using Newtonsoft.Json;
-using MITEVEX.J1Comm.Core;
-using SW.ACL.Core.Util;
+
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 namespace EVVARIO.Services
 {
@@ -27,8 +23,9 @@ namespace EVVARIO.Services
     {
         #region Systems
         #region Upload
-        public override async Task<AnalyzerService.UploadReturn> Upload(IEnumerable<TabCustomer> customers, bool updateCounter, uint? counter, bool plant, bool skipPositions, CancellationToken ct)
+        public override async Task<AnalyzerService.UploadReturn> MemoriesUpload(IEnumerable<TabCustomer> customers, uint? sampleOrNullForAverage, uint? counter, bool uploadForPrinting, bool plant, uint? j1InterventoId, bool skipPositions, CancellationToken ct)
         {
+            bool updateCounter = false;
             ushort retries = 0;
             ushort successCount = 0;
             uint newCounter = 1;
@@ -40,7 +37,7 @@ namespace EVVARIO.Services
             {
                 if (!updateCounter && !counter.HasValue)
                 {
-                    if (!MemorySlotsDownloaded || Analyzer.MemorySlots == null)
+                    if (!MemorySlotsDownloaded || CurrentData.MemorySlots == null)
                     {
                         retries++;
                         AS_E("Please download memory slots first, download flag: " + MemorySlotsDownloaded.ToString());
@@ -52,8 +49,8 @@ namespace EVVARIO.Services
                     // progressbar
                     int totalRecords = 0;
                     foreach (var customer in customers)
-                        totalRecords += customer.Samples.Count(s => !s.Deleted) * 2 + 2;
-                    AS_I($"Upload records: Customers count: {customers?.Count()} Count: {Analyzer.MemorySlots.Count}");
+                        totalRecords += customer.Samples.Count() * 2 + 2;
+                    AS_I($"Upload records: Customers count: {customers?.Count()} Count: {CurrentData.MemorySlots.Count}");
 
                     var enumerator = customers.GetEnumerator();
                     try
@@ -67,7 +64,7 @@ namespace EVVARIO.Services
                                 if (!counter.HasValue)
                                 {
                                     newCounter++;
-                                    newCounter = GetNextCounter(newCounter, Analyzer.MemorySlots);
+                                    newCounter = HandleSmissionenmory(newCounter, CurrentData.MemorySlots);
                                 }
                                 else
                                     newCounter = counter.Value;
@@ -78,8 +75,8 @@ namespace EVVARIO.Services
                             record = tabCustomer.ToKRecordForUpload(
                                 (ushort)newCounter,
                                 Family,
-                                Analyzer.VComVersionDataT.RecordVersion,
-                                Analyzer.VComVersionDataT.PlantVersion,
+                                CurrentData.VComVersionDataT.RecordVersion,
+                                CurrentData.VComVersionDataT.PlantVersion,
                                 (byte?)FuelCurrent?.Number ?? 0,
                                 plant,
                                 updateCounter);
@@ -98,7 +95,7 @@ namespace EVVARIO.Services
                                 var command = Request.NewAsync(CommandConstants.WRITE_RECORD(CommunicationEnums.e_CommandPrivilege.Operator, (ushort)kRecord.Number, 0, kRecord.ToRawByte()));
                                 command.TimeoutMs = (int)timeoutMs;
                                 command.Retries = retryCount;
-                                var success = await UsbService.AddRequestAsync(command, ct).ConfigureAwait(false);
+                                var success = await LibComm.AddRequestAsync(command, ct).ConfigureAwait(false);
                                 if (success)
                                 {
                                     successCount++;
@@ -109,7 +106,7 @@ namespace EVVARIO.Services
                                     command = Request.NewAsync(CommandConstants.WRITE_RECORD(CommunicationEnums.e_CommandPrivilege.Operator, (ushort)kRecord.Number, 1, kRecord.ToRawByte()));
                                     command.TimeoutMs = (int)timeoutMs;
                                     command.Retries = retryCount;
-                                    success = await UsbService.AddRequestAsync(command, ct).ConfigureAwait(false);
+                                    success = await LibComm.AddRequestAsync(command, ct).ConfigureAwait(false);
                                     ProgressChanged(e_ProgressType.Upload, (100 * successCount / (customers.Count() * 2)), record.ToString(), record.ToString());
                                     if (success)
                                     {
@@ -136,7 +133,7 @@ namespace EVVARIO.Services
                                                 command = Request.NewAsync(CommandConstants.WRITE_SAMPLE(CommunicationEnums.e_CommandPrivilege.Operator, (ushort)kRecord.Number, 0, sample.ToRawByte()));
                                                 command.TimeoutMs = (int)timeoutMs;
                                                 command.Retries = retryCount;
-                                                success = await UsbService.AddRequestAsync(command, ct).ConfigureAwait(false);
+                                                success = await LibComm.AddRequestAsync(command, ct).ConfigureAwait(false);
                                                 if (success)
                                                 {
                                                     successCount++;
@@ -147,7 +144,7 @@ namespace EVVARIO.Services
                                                     command = Request.NewAsync(CommandConstants.WRITE_SAMPLE(CommunicationEnums.e_CommandPrivilege.Operator, (ushort)kRecord.Number, 1, sample.ToRawByte()));
                                                     command.TimeoutMs = (int)timeoutMs;
                                                     command.Retries = retryCount;
-                                                    success = await UsbService.AddRequestAsync(command, ct).ConfigureAwait(false);
+                                                    success = await LibComm.AddRequestAsync(command, ct).ConfigureAwait(false);
                                                 }
 
                                                 if (!success)
@@ -161,18 +158,18 @@ namespace EVVARIO.Services
                                     {
                                         AS_I($"Write was success, update memory slot list with record: {kRecord.Number}, record: {record?.ToString()}");
 
-                                        int index = Analyzer.MemorySlots.Count;
-                                        for (int i = 0; i < Analyzer.MemorySlots.Count; i++)
+                                        int index = CurrentData.MemorySlots.Count;
+                                        for (int i = 0; i < CurrentData.MemorySlots.Count; i++)
                                         {
-                                            if (Analyzer.MemorySlots[i].Number > kRecord.Number)
+                                            if (CurrentData.MemorySlots[i].Number > kRecord.Number)
                                             {
                                                 index = i;
                                                 break;
                                             }
                                         }
-                                        AS_D($"Insert at index: {kRecord.Number} count: {index} Count: {Analyzer.MemorySlots.Count}");
+                                        AS_D($"Insert at index: {kRecord.Number} count: {index} Count: {CurrentData.MemorySlots.Count}");
 
-                                        Analyzer.MemorySlots.Insert(index, kRecord);
+                                        CurrentData.MemorySlots.Insert(index, kRecord);
                                     }
                                 }
 
@@ -197,7 +194,7 @@ namespace EVVARIO.Services
             }
             finally
             {
-                ProgressChanged(e_ProgressType.Upload, 100);
+                ProgressChanged(e_ProgressType.Upload, 100, null, null);
             }
 
             return new UploadReturn(retries == 0, newCounter, null);

@@ -345,6 +345,25 @@ namespace EVVARIO.Services
 
         private void VCom_OnWilLoseConnection(e_VComStatus status) => LogInfo("VCom status " + status, nameof(UpdateConnectionLayer));
 
+        /// <summary>
+        /// Set by the analyzer service's bootstrap: whether the connection can be shared.
+        /// </summary>
+        internal bool IsTetheringSupported { get; set; }
+
+        /// <summary>
+        /// After a bootstrap (KAnalyzerService.Bootstrap): the analyzer is ready, the session pings it from now on.
+        /// </summary>
+        internal Task<bool> Prepare()
+        {
+            Stage = e_SessionStage.Pinging;
+            return Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// On a phone the bootstrap ends by clearing the named preference; no preference of that name is kept here, so this logs it.
+        /// </summary>
+        internal void ClearPreference(string name) => LogInfo(name, nameof(ClearPreference));
+
         private void LogTrace(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));
 
         private void LogDebug(string message, string caller) => Logger.D($"{caller}:{_instanceId}_{Stage}: {message}", nameof(SessionService));

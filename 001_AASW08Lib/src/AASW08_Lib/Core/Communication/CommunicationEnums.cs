@@ -19,6 +19,7 @@ namespace AASW08_Lib.Core.Communication
             // The names other callers give the lowest level.
             Basic = OPERATOR,
             VIEWER = OPERATOR,
+            Operator = OPERATOR, Analysis = OPERATOR, REMOTE_DEVICE = OPERATOR, COMMAND_FROM_MACHINE = OPERATOR, MANAGER = DEALER, Manufacturer = MANUF, SERVICE = MANUF,
         }
 
         public enum e_AnalyzerSessionPath
