@@ -25,7 +25,7 @@ namespace Tests
     /// <summary>
     /// 002's core as CoreApp joins it, with the Windows services of 003 replaced by the small doubles below.
     /// </summary>
-    [Collection("Mvx")]
+    [Collection("AnalyzerDataProvider")]
     public class CoreAppTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "CoreAppTests_" + Guid.NewGuid().ToString("N"));

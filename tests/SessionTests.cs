@@ -20,9 +20,19 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 002's session and memories services as the program joins them, with the Windows services of 003 replaced by the doubles below.
+    /// The tests that work on the static AnalyzerDataProvider.AnalyzerData (001's session managers, 002's session) run apart from all
+    /// others: AnalyzerLibTests' export also fills it.
     /// </summary>
-    [Collection("Mvx")]
+    [CollectionDefinition("AnalyzerDataProvider", DisableParallelization = true)]
+    public class AnalyzerDataProviderCollection
+    {
+    }
+
+    /// <summary>
+    /// 002's session and memories services as the program joins them, with the Windows services of 003 replaced by the doubles below.
+    /// The session works on the static Mvx IoC and AnalyzerDataProvider.AnalyzerData: it shares the collection of the device tests.
+    /// </summary>
+    [Collection("AnalyzerDataProvider")]
     public class SessionTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "SessionTests_" + Guid.NewGuid().ToString("N"));
@@ -72,6 +82,32 @@ namespace Tests
             Assert.Equal(e_SessionStage.PowerOff, published.Stage);
             Assert.Equal(e_SessionStage.Idle, published.PreviousStage);
             Assert.Equal(e_SessionStage.PowerOff, session.Stage);
+        }
+
+        [Fact]
+        public async Task Bootstrap_PairsAK2OverSerial_AndTheSessionDrivesItsPump()
+        {
+            using var pty = new TransportTests.PtyPair();
+            using var device = new AnalyzerDevice.SerialAnalyzer(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2);
+            device.Start(pty.Device);
+            var vcomService = new SessionDoubles.SerialVComService();
+            var session = new SessionService(Mvx.IoCProvider.Resolve<IMvxMessenger>(), null, _prefs, new SessionDoubles.TestUtilInfo(), _dialog, vcomService, vcomService);
+            var analyzer = Device.CreateFromScanInfo(pty.Program);
+
+            var (booted, connected) = await session.Bootstrap(analyzer, false, true);
+
+            Assert.True(booted && connected);
+            Assert.IsType<KAnalyzerService>(session.AnaSrv);
+            Assert.Equal(e_SessionStage.Pinging, session.Stage);
+            Assert.Equal("K2 stand-in", analyzer.Model);
+            Assert.False(device.Analyzer.PumpOn);
+
+            Assert.True(await session.PumpStart(true));
+            Assert.True(device.Analyzer.PumpOn);
+            Assert.True(session.PumpStatus);
+            device.Stop();
+            await Task.Delay(300);
+            session.Stop("test", false);
         }
     }
 
@@ -147,6 +183,35 @@ namespace Tests
             public void DisposeDelegate(bool unpair = false) { }
             public Task<int> AnalyzerServiceFactory(e_VComLayer layer, EVVARIO.Interfaces.IVComFactory vcomFactory, SessionService sessionService) => Task.FromResult(-1);
             public Task AnalyzerServiceStop(int awaitAfterStopTimeMs = 0, bool dispose = false, bool unpair = false) => Task.CompletedTask;
+            public string GetJ1AnalyzerIPFirstOrDefault() => null;
+            public Task<bool> J1AnalyzerIsConnectedViaGrpc(string ipJ1) => Task.FromResult(false);
+            public Task<bool> J1AnalyzerSoftwareUpdate(string ipJ1) => Task.FromResult(false);
+        }
+
+        /// <summary>
+        /// The analyzer on a serial line: 003's VComService as it builds the K service, over 015's serial transport.
+        /// </summary>
+        internal sealed class SerialVComService : IVComService, EVVARIO.Interfaces.IVComFactory
+        {
+            public IVCom VCom { get; private set; }
+            public AnalyzerService AnalyzerService { get; private set; }
+            public IVCom BuildVCom(e_VComLayer layer) => new VComSerial(dtr: false, rts: false);
+            public void DisposeDelegate(bool unpair = false) { AnalyzerService?.Dispose(); AnalyzerService = null; VCom?.DisposeDelegate(); VCom = null; }
+            public Task<int> AnalyzerServiceFactory(e_VComLayer layer, EVVARIO.Interfaces.IVComFactory vcomFactory, SessionService sessionService)
+            {
+                if (VCom == null || AnalyzerService == null)
+                {
+                    VCom = vcomFactory.BuildVCom(layer);
+                    AnalyzerService = new KAnalyzerService(sessionService, VCom);
+                }
+                return Task.FromResult(0);
+            }
+            public Task AnalyzerServiceStop(int awaitAfterStopTimeMs = 0, bool dispose = false, bool unpair = false)
+            {
+                AnalyzerService?.Stop(nameof(AnalyzerServiceStop));
+                if (dispose) DisposeDelegate(unpair);
+                return Task.CompletedTask;
+            }
             public string GetJ1AnalyzerIPFirstOrDefault() => null;
             public Task<bool> J1AnalyzerIsConnectedViaGrpc(string ipJ1) => Task.FromResult(false);
             public Task<bool> J1AnalyzerSoftwareUpdate(string ipJ1) => Task.FromResult(false);

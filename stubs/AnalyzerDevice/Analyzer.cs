@@ -88,7 +88,7 @@ namespace AnalyzerDevice
 					case SYS_INFO_FUNCTION:
 						var system = Utility.FromRawByte<DataStructs.VCOM_VERSION_SYSTEM_T>(null);
 						system.hardware = new DataStructs.VERSION_HW { mother_board = 2, cpu_board = 1 };
-						"1.0.0".SetString4Class(system.firmware.version);
+						"2.20".SetString4Class(system.firmware.version);
 						"1.0.0".SetString4Class(system.bootloader.version);
 						ProductCode.SetString4Class(system.product_code);
 						return One(function, Utility.ToRawByte(system));

@@ -24,12 +24,13 @@ namespace AASW08_Lib.Core
         public static string BannerPdfPath => System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "banner.pdf");
 
         /// <summary>
-        /// A K1 analyzer (<paramref name="k1"/>) is served only for the dealers of <see cref="ACCEPTED_CONFS"/>; other families are not restricted here.
+        /// A K1 analyzer (<paramref name="k1"/>) is served only for the dealers of <see cref="ACCEPTED_CONFS"/> (the program then treats it as a
+        /// demonstration analyzer: no remote lock, pump or memory deletion); other families are never on the list.
         /// </summary>
         public static bool K1WhiteList(DEALER_ENUM? dealer, bool k1)
         {
             if (!k1)
-                return true;
+                return false;
             if (dealer == null)
                 return false;
             foreach (var conf in ACCEPTED_CONFS)
