@@ -9,8 +9,6 @@ using MITEVEX.Lang.Core;
 using mitevex.j1grpc;
 using MITEVEX.Utility.Core;
 using MITEVEX.VCom;
-using MITEVEX.VCom.Win;
-using MITEVEX.VComOverBle.Core;
 using System;
 
 namespace EVVARIO.Services

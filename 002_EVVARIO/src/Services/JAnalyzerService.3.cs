@@ -1,6 +1,6 @@
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.J1;
-using AASW08_Lib.Core.LibSessionManager;
+using static AASW08_Lib.Core.LibSessionManager;
 using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.Utils;
 using EVVARIO.Functions;
@@ -11,7 +11,6 @@ using MvvmCross.Plugin.Messenger;
 using Newtonsoft.Json;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
-using MITEVEX.Utility.Enumerator;
 using mitevex.j1grpc;
 using MITEVEX.J1Comm.Data;
 using System;

@@ -1,4 +1,4 @@
-using AASW08_Lib.Core.LibSessionManager;
+using static AASW08_Lib.Core.LibSessionManager;
 using AASW08_Lib.Core.Communication;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,9 @@
 using AASW08_Lib.Core.Data.Analyzer;
 using EVVARIO.Messages;
 using EVVARIO.Models;
-using AnalysisService.Client.Service;
 using MvvmCross.Plugin.Messenger;
 using mitevex.j1grpc;
 using MITEVEX.J1Comm.Data;
-using MITEVEX.J1Comm.Service;
 using System;
 using System.CodeDom;
 using System.Threading;

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using EVVARIO.Models;
-using EVVARIO.Models.SDK.ApiMessages;
 using EVVARIO.Models.J1;
 using static MITEVEX.Utility.Core.Utility;
-using Models.J1.Constants;
 using mitevex.j1grpc;
 
 namespace EVVARIO.Services

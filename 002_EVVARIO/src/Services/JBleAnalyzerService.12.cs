@@ -12,17 +12,14 @@ using EVVARIO.Resources;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using mitevex.j1grpc;
-using static EVVARIO.Model.Global;
 using JAE = MITEVEX.J1Comm.Data;
 using LCE = AASW08_Lib.Core.Communication.CommunicationEnums.e_LIBCOM;
 using LE = AASW08_Lib.Core.Communication.CommunicationEnums.e_LayerType;
-using LL = MITEVEX.VCom.LongLayer;
-using LSE = MITEVEX.Lang.LangEnums;
 using LU = MITEVEX.VCom.LayerUtility;
 
 namespace EVVARIO.Services
 {
-    public sealed class JBleAnalyzerService : JAnalyzerService
+    public sealed partial class JBleAnalyzerService : JAnalyzerService
     {
         #region Services Methods
 

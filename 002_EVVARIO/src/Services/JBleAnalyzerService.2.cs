@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Communication.Ble;
 using AASW08_Lib.Core.Communication.J1;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.BackupArchive;
-using AASW08_Lib.Core.Data.Va0;
-using AASW08_Lib.Core.Data.Va0.Dto;
-using AASW08_Lib.Core.Db;
-using AASW08_Lib.Core.Infoservice;
-using AASW08_Lib.Core.Tools;
 using EVVARIO.Models;
 using Google.Protobuf;
 using Grpc.Core;
@@ -20,14 +13,14 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using mitevex.j1grpc;
-using sw.vcom;
-using SW.A02.SQLite;
 using MITEVEX.BLE.Core;
 using MITEVEX.J1Comm;
-using MITEVEX.J1Comm.Core;
 using MITEVEX.VCom;
 using MITEVEX.VComOverBle;
 using static System.String;
+
+using Analysis = mitevex.j1grpc.Analysis;
+using Fuel = mitevex.j1grpc.Fuel;
 
 namespace EVVARIO.Services
 {
@@ -369,10 +362,6 @@ namespace EVVARIO.Services
             }
         }
 
-        public override async Task<int> Connect(Device analyzer, int timeoutMs, CancellationToken cancelToken)
-        {
-            return await base.Connect(analyzer, timeoutMs, cancelToken);
-        }
 
         public override async Task<bool> AnaAnalysisToggle(e_AnalysisDataloggerCmd cmd, CancellationToken cancelToken)
         {

@@ -6,11 +6,8 @@ namespace EVVARIO.Services
     using Google.Protobuf;
     using AASW08_Lib.Core.Communication;
     using AASW08_Lib.Core.Communication.J1;
-    using AASW08_Lib.Core.Communication.ExtSig;
-    using Plugin.BluetoothLE.JDX;
-    using AASW08_Lib.Core.Communication.Interface;
 
-    public sealed class JBleAnalyzerService : JAnalyzerService
+    public sealed partial class JBleAnalyzerService : JAnalyzerService
     {
         public async override Task<bool> CancelCommandAsync(System.Threading.CancellationToken ct)
         {            

@@ -15,15 +15,15 @@ using AASW08_Lib.Core.Communication.J1;
 using mitevex.j1grpc;
 using Google.Protobuf.WellKnownTypes;
 using AASW08_Lib.Core.Data.Analyzer;
-using MITEVEX.BLE.Core.Ble;
 using Microsoft.Extensions.Logging;
 using MITEVEX.J1Comm.Data;
-using AASW08_Lib.Core.Model.Settings;
 using MITEVEX.VComOverBle;
-using EVVARIO.Core.Model;
 
 using static AASW08_Lib.Core.Communication.Request;
 using static AASW08_Lib.Core.Communication.J1.J1CommandsExtensions;
+using Analysis = mitevex.j1grpc.Analysis;
+using Fuel = mitevex.j1grpc.Fuel;
+
 namespace EVVARIO.Services {
     public sealed partial class JBleAnalyzerService : JAnalyzerService {
         async Task<bool> PatchFuels(CancellationToken cancellationToken) {

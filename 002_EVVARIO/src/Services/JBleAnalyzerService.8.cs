@@ -1,25 +1,15 @@
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Communication.J1;
-using AASW08_Lib.Core.Services;
-using ZENDADOR.Lib.ACL.ACL.Adapters.U9600;
-using ZENDADOR.Lib.ACL.ACL.BL;
-using ZENDADOR.Lib.ACL.ACL.GIE;
 using Google.Protobuf;
 using MvvmCross;
-using Plugin.BLE.Abstractions.EventArgs;
 using mitevex.j1grpc;
-using sw.J1Comm.enums;
-using sw.J1Comm.modules.Connectivity;
-using sw.vcom;
-using Sw.VCom.Adapters;
-using Sw.VCom.Enums;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace EVVARIO.Services
 {
-	public sealed class JBleAnalyzerService : JAnalyzerService
+	public sealed partial class JBleAnalyzerService : JAnalyzerService
 	{
 		public async Task<Intervento> DownloadIntervento(uint id, CancellationToken token = default)
 		{

@@ -7,28 +7,20 @@ using System.Threading.Tasks;
 using Google.Protobuf;
 using Grpc.Core;
 
-using Acl;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Communication.J1;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Device;
 using AASW08_Lib.Core.Utilities;
 
 using mitevex.j1grpc;
 
-using EVVARIO.Model.Data;
-using EVVARIO.Model.Set;
 
-using EVVARIO.Services.Shared;
 
-using AASW08_Lib.Services;
 
 using Newtonsoft.Json;
 
-using SW.Acl.Grpc4Net;
 
 using MITEVEX.Lang;
-using SW.Logging;
 
 using MITEVEX.Utility.Core;
 

@@ -3,33 +3,18 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
 using AASW08_Lib.Core.Communication;
-using AASW08_Lib.Core.Communication.CommandConstants;
+using static AASW08_Lib.Core.Communication.CommandConstants;
 using AASW08_Lib.Core.Communication.J1;
-using AASW08_Lib.Core.Communication.J1.J1_470.Commands;
-using AASW08_Lib.Core.Comunication.VComService;
 using AASW08_Lib.Core.Data.Analyzer;
-using EVVARIO.Comunication.PBComService;
-using EVVARIO.Comunication.PBComService.J1_470;
-using EVVARIO.Comunication.PBComService.J1_470.CommandsBle;
 using MvvmCross;
-using MITEVEX.Utility.Core.Extensions;
 using MITEVEX.VCom;
-using EVVARIO.Comunication.PBComService.J1_470.Commands;
-using EVVARIO.Model.Stampa;
-using EVVARIO.Model.Stampa.Grafici;
-using EVVARIO.Model.Utility;
 using Newtonsoft.Json;
 using mitevex.j1grpc;
-using SW.ACL.Utility;
-using EVVARIO.DataObject;
 using System.Linq;
-using EVVARIO.XModel;
-using MITEVEX.Lang.Localization;
-using Point = SW.ACL.Point;
 
 namespace EVVARIO.Services
 {
-    public sealed class JBleAnalyzerService : JAnalyzerService
+    public sealed partial class JBleAnalyzerService : JAnalyzerService
     {
         #region Properties and Objects
 
@@ -267,12 +252,6 @@ namespace EVVARIO.Services
             return res;
         }
 
-        public override async Task<bool> AnaAnalysisToggle(e_AnalysisDataloggerCmd desiredStatus, CancellationToken cancelToken)
-        {
-            var res = await CommandsJ1.Analyzer.AnaAnalysisToggleAsync(_sessionService.Analyzer.Handler, desiredStatus, cancelToken);
-            _ = ProcessJ1Log(_sessionService.Analyzer.Handler.RawBuffer);
-            return res;
-        }
 
         public override async Task<bool> AnaAutoZeroStart(CancellationToken cancelToken)
         {
