@@ -84,11 +84,13 @@ namespace Tests
             Assert.Equal(e_SessionStage.PowerOff, session.Stage);
         }
 
-        [Fact]
-        public async Task Bootstrap_PairsAK2OverSerial_AndTheSessionDrivesItsPump()
+        /// <summary>
+        /// A K2 stand-in on a serial pty, paired through the session as the program does (Bootstrap over 003's VComService double).
+        /// </summary>
+        private async Task<(TransportTests.PtyPair pty, AnalyzerDevice.SerialAnalyzer device, SessionService session)> PairedK2()
         {
-            using var pty = new TransportTests.PtyPair();
-            using var device = new AnalyzerDevice.SerialAnalyzer(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2);
+            var pty = new TransportTests.PtyPair();
+            var device = new AnalyzerDevice.SerialAnalyzer(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2);
             device.Start(pty.Device);
             var vcomService = new SessionDoubles.SerialVComService();
             var session = new SessionService(Mvx.IoCProvider.Resolve<IMvxMessenger>(), null, _prefs, new SessionDoubles.TestUtilInfo(), _dialog, vcomService, vcomService);
@@ -100,14 +102,55 @@ namespace Tests
             Assert.IsType<KAnalyzerService>(session.AnaSrv);
             Assert.Equal(e_SessionStage.Pinging, session.Stage);
             Assert.Equal("K2 stand-in", analyzer.Model);
+            return (pty, device, session);
+        }
+
+        /// <summary>
+        /// The device stops answering first, so that no frame reaches the serial port while the session closes it.
+        /// </summary>
+        private static async Task Close(TransportTests.PtyPair pty, AnalyzerDevice.SerialAnalyzer device, SessionService session)
+        {
+            device.Stop();
+            await Task.Delay(300);
+            session.Stop("test", false);
+            device.Dispose();
+            pty.Dispose();
+        }
+
+        [Fact]
+        public async Task Bootstrap_PairsAK2OverSerial_AndTheSessionDrivesItsPump()
+        {
+            var (pty, device, session) = await PairedK2();
             Assert.False(device.Analyzer.PumpOn);
 
             Assert.True(await session.PumpStart(true));
             Assert.True(device.Analyzer.PumpOn);
             Assert.True(session.PumpStatus);
-            device.Stop();
-            await Task.Delay(300);
-            session.Stop("test", false);
+            await Close(pty, device, session);
+        }
+
+        [Fact]
+        public async Task AnalysisStart_SnapsTheLiveMeasuresOverAndOver()
+        {
+            var (pty, device, session) = await PairedK2();
+            lock (device.Analyzer.Lock)
+                device.Analyzer.Live = new AnalyzerDevice.Measures { O2 = 5.5m, CO = 80m, NO = 20m, Tflue = 150m, Tair = 20m };
+            var snaps = new List<MessageSnapResponse>();
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageSnapResponse>(m => { lock (snaps) snaps.Add(m); });
+            // The bootstrap goes on with the fuels and the service information (DownloadAllFuels); 001's session manager runs one flow at a time.
+            for (int i = 0; i < 100 && session.AnaSrv.Infoservice == null; i++)
+                await Task.Delay(100);
+
+            Assert.Equal(0ul, await session.AnalysisStart("test", false, null));
+
+            Assert.Equal(e_SessionStage.Snap, session.Stage);
+            for (int i = 0; i < 100 && snaps.Count < 2; i++)
+                await Task.Delay(100);
+            Assert.True(snaps.Count >= 2, "snaps: " + snaps.Count);
+            var snap = Assert.IsType<AASW08_Lib.Core.K2.Data.Analyzer.K2DataOutput>(snaps[1].Snap);
+            Assert.Equal(5.5m, snap.Analysis.GetM64Gas(0).ToDecimal());
+            Assert.True(device.Analyzer.PumpOn);
+            await Close(pty, device, session);
         }
     }
 

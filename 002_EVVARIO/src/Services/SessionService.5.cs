@@ -131,7 +131,7 @@ namespace EVVARIO.Services
 								return;
 							}
 						}
-						int startNewSnapIn_ms = 500 - AnaSrv.SnapElapsedMs;
+						int startNewSnapIn_ms = Math.Max(0, 500 - AnaSrv.SnapElapsedMs);
 						// START NEW SNAP
 						System.Threading.Tasks.Task.Run(()=>
 						{
@@ -144,9 +144,11 @@ namespace EVVARIO.Services
 								{
 									case e_SessionStage.Snap:
 										LogD(nameof(Stage) + "== e_SessionStage.Snap");
+										AnaSrv?.AnalysisStart(nameof(SnapResponseCallback_EXTRA), _analysisCts.Token);
 										break;
 									case e_SessionStage.FileSnap:
 										LogD(nameof(Stage) + " == e_SessionStage.FileSnap");
+										AnaSrv?.AnalysisStart(nameof(SnapResponseCallback_EXTRA), _analysisCts.Token);
 										break;
 									default:
 										LogD(nameof(Stage) + $" == default ({(uint)Stage})");
