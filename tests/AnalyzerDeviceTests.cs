@@ -6,6 +6,7 @@ using AASW08_Lib.Core;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
+using AASW08_Lib.Core.K0.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using AnalyzerDevice;
 using MITEVEX.VComSerial;
@@ -78,6 +79,28 @@ namespace Tests
             Assert.Equal("Natural gas", data.FuelCurrent.Name);
             Assert.Contains(data.FuelsAll, f => f.Number == 3 && f.Name == "Light oil");
             Assert.False(line.Device.Analyzer.PumpOn);
+        }
+
+        [Fact]
+        public async Task K0Bootstrap_AcceptsTheVersionOfTheDevice()
+        {
+            using var pty = new TransportTests.PtyPair();
+            var device = new SerialAnalyzer(e_AnalyzerType.K0);
+            device.Start(pty.Device);
+            var comm = new LibCommunicationManager(new VComSerial(dtr: false, rts: false), CommunicationEnums.e_DeviceFamily.Analyzer);
+            try
+            {
+                Assert.Equal(0, await comm.Connect(pty.Program, 0, 1000, 1000, 2, 1500));
+                var session = new K0LibSessionManager(comm);
+                AnalyzerDataProvider.AnalyzerData = new K0AnalyzerData();
+                Assert.True(await session.StartBootstrap(BOOTSTRAP_TIMEOUT_MS, false, null, CancellationToken.None), "bootstrap: " + session.Status);
+                Assert.Equal(DEALER_ENUM.DEALER_GALRELIA, AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer);
+            }
+            finally
+            {
+                comm.Stop();
+                device.Stop();
+            }
         }
 
         [Fact]

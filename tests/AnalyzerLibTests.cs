@@ -21,6 +21,7 @@ namespace Tests
     /// <summary>
     /// 001 (AASW08_Lib): analyzer frames and the device data model, through the library's own classes.
     /// </summary>
+    [Collection("AnalyzerDataProvider")]
     public class AnalyzerLibTests
     {
         private static byte[] Encode(byte[] frame)

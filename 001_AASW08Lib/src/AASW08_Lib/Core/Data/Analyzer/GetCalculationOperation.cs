@@ -27,7 +27,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             ret[CommandConstants.EDIT_RECORD_OFFSET_OFFSET] = 0x00;
             ret[CommandConstants.EDIT_RECORD_OFFSET_OFFSET + 1] = 0x00;
 
-            var hex = (Data.Length.ToString("X8"));
+            var hex = (Data.Length.ToString("X4"));
 
             byte lo = 0x00;
             byte hi = 0x00;
@@ -43,7 +43,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             ret[CommandConstants.EDIT_RECORD_LENGTH_OFFSET + 1] = hi;
 
 
-            hex = recordNum.ToString("X8");
+            hex = recordNum.ToString("X4");
 
             lo = hi = 0x00;
 
@@ -58,7 +58,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             ret[CommandConstants.EDIT_RECORD_RECORD_OFFSET+1] = hi;
 
 
-            hex = partNum.ToString("X8");
+            hex = partNum.ToString("X4");
 
             lo = hi = 0x00;
 

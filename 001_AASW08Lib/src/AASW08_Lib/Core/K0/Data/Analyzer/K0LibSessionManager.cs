@@ -73,7 +73,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                     var versionData = new K0VComVersionDataT(data);
                     var versionDataValidationResult = versionData.Validation;
 
-                    if (versionDataValidationResult == e_VersionDataValidation.DATA)
+                    if (versionDataValidationResult == e_VersionDataValidation.OK)
                     {
                         AnalyzerDataProvider.AnalyzerData.VComVersionDataT = versionData;
 
