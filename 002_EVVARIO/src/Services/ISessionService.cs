@@ -34,7 +34,11 @@ namespace EVVARIO.Services {
     Pinging,
     Snap,
     Print,
-    FatalBlockingError
+    FatalBlockingError,
+    FileSnap,
+    SettingLogging,
+    StoppingLogging,
+    PrintInterrupted
   }
 
   /// <summary>
