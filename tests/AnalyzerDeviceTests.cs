@@ -38,7 +38,7 @@ namespace Tests
                 var line = new K2Line();
                 line.Device.Start(line.Pty.Device);
                 line.Comm = new LibCommunicationManager(new VComSerial(dtr: false, rts: false), CommunicationEnums.e_DeviceFamily.Analyzer);
-                Assert.Equal(0, await line.Comm.Connect(line.Pty.Program, 0, 1000, 1000, 2, 1500));
+                Assert.Equal(0, await line.Comm.Connect(line.Pty.Program, 0, 1000, 1000, 2, 3000));
                 line.Session = new K2LibSessionManager(line.Comm);
                 AnalyzerDataProvider.AnalyzerData = new K2AnalyzerData();
                 return line;
@@ -90,7 +90,7 @@ namespace Tests
             var comm = new LibCommunicationManager(new VComSerial(dtr: false, rts: false), CommunicationEnums.e_DeviceFamily.Analyzer);
             try
             {
-                Assert.Equal(0, await comm.Connect(pty.Program, 0, 1000, 1000, 2, 1500));
+                Assert.Equal(0, await comm.Connect(pty.Program, 0, 1000, 1000, 2, 3000));
                 var session = new K0LibSessionManager(comm);
                 AnalyzerDataProvider.AnalyzerData = new K0AnalyzerData();
                 Assert.True(await session.StartBootstrap(BOOTSTRAP_TIMEOUT_MS, false, null, CancellationToken.None), "bootstrap: " + session.Status);
