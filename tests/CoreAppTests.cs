@@ -56,8 +56,10 @@ namespace Tests
         public void Initialize_RegistersTheServices_LanguagesAndLicence_AndTheAppStart()
         {
             _prefs.Set<Prefs.APP_LANGUAGE_OVERRIDE>("it-IT");
+            var app = new CoreApp();
+            Mvx.IoCProvider.RegisterSingleton<IMvxApplication>(app); // as the setup does before Initialize
 
-            new CoreApp().Initialize();
+            app.Initialize();
 
             Assert.IsType<SessionService>(Mvx.IoCProvider.Resolve<ISessionService>());
             Assert.IsType<MemoriesService>(Mvx.IoCProvider.Resolve<IMemoriesService>());

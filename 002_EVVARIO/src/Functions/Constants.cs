@@ -30,6 +30,11 @@ namespace EVVARIO.Functions
         public static readonly string DB_FILE_BAK = "AASW15db_plain.sqlite";
 
         public static readonly string SVN_NUMBER = "1.2.1";
+
+        /// <summary>
+        /// An e-mail address: something, @, a domain with a dot.
+        /// </summary>
+        public static readonly string EMAIL_PATTERN = @"[^@]+@[^\.]+\..+";
         public static readonly int VERSION_DB_SCHEMA = 8;
 
         public static string J1_MIN_FW_VER = "1.3.0";

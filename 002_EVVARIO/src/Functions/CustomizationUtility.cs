@@ -16,5 +16,38 @@ namespace EVVARIO.Functions
         {
             return LanguageManager.Instance[3265];
         }
+
+        /// <summary>
+        /// The pair entry: the title of the pair page.
+        /// </summary>
+        public static string GetPairAnalyzerTranslation(bool nortadex)
+        {
+            return LanguageManager.Instance[3100];
+        }
+
+        /// <summary>
+        /// The find-us entry, as the menus name it.
+        /// </summary>
+        public static string GetFindUsTranslation(bool nortadex)
+        {
+            return LanguageManager.Instance[3239];
+        }
+
+        /// <summary>
+        /// The QR scan entry. No shipped caller names its text id: the number is new (ToTranslate-N until a table has it).
+        /// </summary>
+        public static string GetQRScanTranslation(bool nortadex)
+        {
+            return LanguageManager.Instance[70010];
+        }
+
+        /// <summary>
+        /// The archive entry (upper: in capitals, as the buttons show it). No shipped caller names its text id: the number is new
+        /// (ToTranslate-N until a table has it).
+        /// </summary>
+        public static string GetArchiveTranslation(bool nortadex, bool upper = false)
+        {
+            return LanguageManager.Instance[70011, upper];
+        }
     }
 }

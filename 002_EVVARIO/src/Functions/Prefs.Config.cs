@@ -31,6 +31,7 @@ namespace EVVARIO.Functions
             {
                 OverwriteMessage = 1,
                 ShowQuickGuide,
+                LOGIN = 4,
             }
         }
         public class APP_GUIDED_TOUR

@@ -254,7 +254,7 @@ namespace EVVARIO.Models
                     {
                         errorMessageId = 3346;  // Si è verificato un problema di importazione dati. Impossibile aprire il file.
                         errorDetails = ex.Message;
-                        Logger.E(ex);
+                        Logger.E(ex.Message, ex);
                         return DateTime.Now;
                     }
                 default:
@@ -275,7 +275,7 @@ namespace EVVARIO.Models
                     {
                         errorMessageId = 3348; // Il dato non può essere importato
                         errorDetails = ex.Message;
-                        Logger.E(ex);
+                        Logger.E(ex.Message, ex);
                         return eval;
                     }
 
@@ -309,9 +309,9 @@ namespace EVVARIO.Models
                 case e_DatabaseMappableFields.CusQuestionPhone:
                     return LanguageManager.Instance[3188];
                 case e_DatabaseMappableFields.CusQuestionBurner1:
-                    return LangConsts.Burner(dealer, 1);
+                    return LangConsts.Burner((byte?)dealer) + " 1";
                 case e_DatabaseMappableFields.CusQuestionBurner2:
-                    return LangConsts.Burner(dealer, 2);
+                    return LangConsts.Burner((byte?)dealer) + " 2";
                 case e_DatabaseMappableFields.CusQuestionVehicle:
                     return LanguageManager.Instance[271];
                 case e_DatabaseMappableFields.CusQuestionLitersCum:

@@ -28,6 +28,7 @@ using MITEVEX.Utility.Core;
 
 using static EVVARIO.Functions.Constants;
 using static MITEVEX.Utility.Core.Logger;
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 namespace EVVARIO.ViewModels
 {
@@ -179,7 +180,8 @@ namespace EVVARIO.ViewModels
       }
     }
 
-    public JAnalyzerService JSERVICEDEBUG => _SessionService.AnaSrv as JAnalyzerService;
+    // the J1 analyzer service (JAnalyzerService, out of the build with the J1 services): the one whose J1 is set
+    public AnalyzerService JSERVICEDEBUG => (_SessionService.AnaSrv?.J1 ?? false) ? _SessionService.AnaSrv : null;
 
     #endregion
 

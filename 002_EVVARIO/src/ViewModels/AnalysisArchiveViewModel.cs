@@ -1,6 +1,6 @@
 using EVVARIO.Extensions;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Report;
@@ -21,6 +21,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MITEVEX.Lang.Core;
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 namespace EVVARIO.ViewModels
 {
@@ -175,7 +176,7 @@ namespace EVVARIO.ViewModels
         //#############################################################################################################################
         #region Properties
         //-----------------------------------------------------------------------------------------------------------------------------
-        public bool QrAndDataloggerMode => Constants.QrAndDataloggerMode || Family == e_AnalyzerType.Datalogger;
+        public bool QrAndDataloggerMode => Constants.QrAndDataloggerMode || (_SessionService?.AnaSrv?.AnalysisIsDataLogger ?? false);
 
         public ObservableCollection<TabCustomer> Analyses => _MemoriesCollection;
 
@@ -213,9 +214,9 @@ namespace EVVARIO.ViewModels
                     if ((NotifyMultipleProperties) && (_MemorySelected != null))
                     {
                         if (_MemorySelected.Family == e_AnalyzerType.J1)
-                            NavigateTo<CustomerEditViewModel, CustomerEditInfo>(new CustomerEditInfo(_MemorySelected.Id, null, null, true));
+                            NavigateTo<CustomerEditViewModel, CustomerEditInfo>(new CustomerEditInfo(_MemorySelected.Id, null, null, true, false, false, false));
                         else
-                            NavigateTo<AnalysisEditViewModel, AnalysisEditInfo>(new AnalysisEditInfo(_MemorySelected.Id, true));
+                            NavigateTo<AnalysisEditViewModel, AnalysisEditInfo>(new AnalysisEditInfo(_MemorySelected.Id, true, false, false));
                     }
                 }
                 catch (Exception exc)
@@ -455,7 +456,7 @@ namespace EVVARIO.ViewModels
                 Logger_I("Progress: " + ad + ", Session stage: " + _SessionService.Stage);
 
                 if (
-                       (_SessionService.Stage == e_SessionStage.General_PDF_Service && ad.Progress >= 0 && ad.Progress <= 100) // full printing with download first
+                       (_SessionService.Stage == e_SessionStage.Print && ad.Progress >= 0 && ad.Progress <= 100) // full printing with download first
                     || (ad.Progress == 100)
                     )
                     PromptForProgress(ad.Progress, ad.MemoryDatabaseId);
@@ -493,7 +494,7 @@ namespace EVVARIO.ViewModels
             try
             {
                 if (
-                       (_SessionService.Stage != e_SessionStage.General_PDF_Service) // not during full printing with download first
+                       (_SessionService.Stage != e_SessionStage.Print) // not during full printing with download first
                     && (ae.Type != e_ProgressType.Download)
                     )
                     Progress = ae.Progress;
@@ -531,7 +532,7 @@ namespace EVVARIO.ViewModels
                                 memories.Add(await this._MemoriesService.GetMemoryAndSamples((uint)memoryId));
                         }
 
-                        var s = await BaseContentViewModel._SessionService.AnaSrv.MemoriesUpload(memories, null, null, false, _Prefs.Get<APP_SURNAME_FIRST>(true), null, m.RegistryOnly);
+                        var s = await BaseContentViewModel._SessionService.AnaSrv.MemoriesUpload(memories, null, null, false, _Prefs.Get<APP_SURNAME_FIRST>(true), null, m.RegistryOnly, System.Threading.CancellationToken.None);
 
                         if (s.Success == false)
                         {
@@ -595,16 +596,16 @@ namespace EVVARIO.ViewModels
             {
                 Busy = false;
 
-                Logger_I($"ChemistDownloadedAction: MemoryDownloaded: { m.MemoryDownloaded } Success: { m.Success }");
+                Logger_I($"ChemistDownloadedAction: MemoryDownloaded: { m.SelectedChemist } Success: { m.SlotFound }");
 
                 if (_ChemistDownloadBySlotId > 0)
                 {
-                    if (m.Success && m.MemoryDownloaded != null)
+                    if (m.SlotFound && m.SelectedChemist != null)
                     {
-                        _MemoriesList.Add(m.MemoryDownloaded);
+                        _MemoriesList.Add(m.SelectedChemist);
                         ReloadItems();
                         PromptToast(LanguageManager.Instance[242]);
-                        Logger_I($"ChemistDownloadedAction: MemoryDownloaded added { m.MemoryDownloaded }");
+                        Logger_I($"ChemistDownloadedAction: MemoryDownloaded added { m.SelectedChemist }");
                         AppCenterUtils.TrackEvent("AppDownloadedChemistBySlotId", new Dictionary<string, string> { { "From", "DownloadChemistBySlot" } });
                     }
                     else
@@ -615,7 +616,7 @@ namespace EVVARIO.ViewModels
                 else
                 if (_MemDownloadBySlotId > 0)
                 {
-                    bool upload = !m.Success;
+                    bool upload = !m.SlotFound;
 
                     if (!upload)
                     {
@@ -889,7 +890,7 @@ namespace EVVARIO.ViewModels
 
                     AppCenterUtils.TrackEvent("UploadCommand_Async", new Dictionary<string, string> { { "MemoryIds", (_MemoriesUploaded.Count).ToString() } });
 
-                    var t = await _SessionService.AnaSrv.MemoriesUpload(_MemoriesUploaded, null, memoriesUploadByArchive, false, _Prefs.Get<APP_SURNAME_FIRST>(true), null, MemoriesUploadRegistryOnly);
+                    var t = await _SessionService.AnaSrv.MemoriesUpload(_MemoriesUploaded, null, memoriesUploadByArchive, false, _Prefs.Get<APP_SURNAME_FIRST>(true), null, MemoriesUploadRegistryOnly, System.Threading.CancellationToken.None);
 
                     if (t.Success == false)
                     {

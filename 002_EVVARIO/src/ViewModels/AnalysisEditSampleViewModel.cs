@@ -11,7 +11,6 @@ using MvvmCross.ViewModels;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using AASW08_Lib.Core.Data;
-using AASW08_Lib.Core.Data.Interface;
 using AASW08_Lib.Core.Data.Models;
 using EVVARIO.Extensions;
 using EVVARIO.Functions;
@@ -24,6 +23,8 @@ namespace EVVARIO.ViewModels
 {
     public class AnalysisEditSampleViewModel : BaseContentViewModel<AnalysisEditSampleViewModelParameter>
     {
+        private const string CTag = nameof(AnalysisEditSampleViewModel);
+
         private readonly IMemoriesService _memSvc;
 
         private AnalysisEditSampleViewModelParameter _parameter;
@@ -63,7 +64,7 @@ namespace EVVARIO.ViewModels
                 LogInfo($"{nameof(Prepare)} for Sample {parameter.Sample?.Number}.{parameter.Sample?.Id}");
                 _parameter = parameter;
                 _notes = parameter.Sample?.Notes??"";
-                _isJ1Sample = _parameter.Sample?.Family == Analyzer.e_AnalyzerType.J1;
+                _isJ1Sample = _parameter.Sample?.Family == AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.J1;
                 _slotCustomer = string.IsNullOrWhiteSpace(_parameter.Customer?.Name) ? Instance[262] : _parameter.Customer?.Name;
                 _slotCustomer = Logger.Trim(_slotCustomer, 15);
                 _siteTag = _isJ1Sample

@@ -448,7 +448,7 @@ namespace EVVARIO.ViewModels
             {
                 LogI("=> " + message + " session stage: " + _SessionService.Stage);
 
-                if (((_SessionService.Stage == e_SessionStage.PairedPrnWorking)
+                if (((_SessionService.Stage == e_SessionStage.Print)
                      && (message.Progress >= 0)
                      && (message.Progress <= 100))
                     || (message.Progress == 100))

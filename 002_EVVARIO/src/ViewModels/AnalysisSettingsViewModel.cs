@@ -1,5 +1,5 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.Utils;
 using EVVARIO.Functions;
@@ -176,7 +176,7 @@ namespace EVVARIO.ViewModels
 
 				if (_UtilInfo.RuntimePlatform != e_RuntimePlatform.Windows)
 				{
-					DataLoggerTimeUnit = UNIT_TIME_ENUM.Sec;
+					DataLoggerTimeUnit = UNIT_TIME_ENUM.SEC;
 				}
 				if (H2AnyKind)
 				{
@@ -303,24 +303,24 @@ namespace EVVARIO.ViewModels
 				{
 					switch (_AnalysisMode.Enum)
 					{
-						case e_DataLoggerModesU.MANUAL:
-						case e_DataLoggerModesU.AUTOMATIC:
+						case e_DataLoggerModesU.DATA_LOGGER_MANUAL:
+						case e_DataLoggerModesU.DATA_LOGGER_DATALOGGER:
 							DataLoggerInterval = 120;
-							DataLoggerTimeUnit = UNIT_TIME_ENUM.Sec;
+							DataLoggerTimeUnit = UNIT_TIME_ENUM.SEC;
 							DataLoggerSamples = 3;
 							break;
 						case e_DataLoggerModesU.PERIODIC:
 							_PeriodicCalculator = new AnalysisSettingsPeriodicCalculator(
-								sampleMinInt: 3,
-								sampleMaxInt: 120,
-								sampleMQU: UNIT_TIME_ENUM.Sec,
-								cyclesMinInt: 10,
-								cyclesMaxInt: 600,
-								cyclesMQU: UNIT_TIME_ENUM.Sec,
-								repeatInt: 1,
-								autozeroInt: 3,
-								cleanInt: 3,
-								startScheduled: new DATE()
+								3,
+								120,
+								UNIT_TIME_ENUM.SEC,
+								10,
+								600,
+								UNIT_TIME_ENUM.SEC,
+								1,
+								3,
+								3,
+								new DATE()
 							);
 							UpdatePeriodicCalculator();
 							break;
@@ -369,9 +369,9 @@ namespace EVVARIO.ViewModels
 
 		public bool AnalysisModeAutoShow => !H2AnyKind && !AnalysisModePeriodic;
 
-		public bool PanelTimesEnable => (AnalysisMode?.Operable ?? false) && AnalysisMode?.Enum != e_DataLoggerModesU.IMMEDIATE && AnalysisMode?.Enum != e_DataLoggerModesU.STANDBY && !(AnalysisMode?.PcMode ?? true);
+		public bool PanelTimesEnable => (AnalysisMode?.Operable ?? false) && AnalysisMode?.Enum != e_DataLoggerModesU.SNAPSHOT && AnalysisMode?.Enum != e_DataLoggerModesU.FIND_MAX && !(AnalysisMode?.PcMode ?? true);
 
-		public string SettingsSectionTitle => _AnalysisMode?.Enum == e_DataLoggerModesU.IMMEDIATE || _AnalysisMode?.Enum == e_DataLoggerModesU.MANUAL ? LanguageManager.Instance[3147] : LanguageManager.Instance[3257];
+		public string SettingsSectionTitle => _AnalysisMode?.Enum == e_DataLoggerModesU.SNAPSHOT || _AnalysisMode?.Enum == e_DataLoggerModesU.DATA_LOGGER_MANUAL ? LanguageManager.Instance[3147] : LanguageManager.Instance[3257];
 
 		public bool AnalysisValueData
 		{
@@ -505,7 +505,7 @@ namespace EVVARIO.ViewModels
 		}
 		public UNIT_TIME_ENUM PeriodicTimeUnit
 		{
-			get => _PeriodicCalculator?.SampleInterval.MU ?? UNIT_TIME_ENUM.Sec;
+			get => _PeriodicCalculator?.SampleInterval.MU ?? UNIT_TIME_ENUM.SEC;
 			set
 			{
 				_PeriodicCalculator?.SampleIntervalSetMU(value);
@@ -539,7 +539,7 @@ namespace EVVARIO.ViewModels
 		}
 		public UNIT_TIME_ENUM PeriodicCycleTimeUnit
 		{
-			get => _PeriodicCalculator?.TCycleNext.MU ?? UNIT_TIME_ENUM.Sec;
+			get => _PeriodicCalculator?.TCycleNext.MU ?? UNIT_TIME_ENUM.SEC;
 			set
 			{
 				_PeriodicCalculator?.TCycleNextSetMU(value);
@@ -756,19 +756,19 @@ namespace EVVARIO.ViewModels
 				AppCenterUtils.TrackEvent(nameof(showMeasuresList));
 				switch(BaseContentViewModel._SessionService?.AnaSrv?.Family)
 				{
-					case e_AnalyzerType.FAMILY_K0XX:
+					case e_AnalyzerType.K0:
 						_ = await NavigateTo<EVVARIO.ViewModels.WPF.K0.MeasuresListViewModel>();
 						break;
-					case e_AnalyzerType.FAMILY_K2XX:
+					case e_AnalyzerType.K2:
 						_ = await NavigateTo<EVVARIO.ViewModels.WPF.K2.MeasuresListViewModel>();
 						break;
-					case e_AnalyzerType.FAMILY_K6XX:
+					case e_AnalyzerType.K6:
 						_ = await NavigateTo<EVVARIO.ViewModels.WPF.K6.MeasuresListViewModel>();
 						break;
-					case e_AnalyzerType.FAMILY_K40:
+					case e_AnalyzerType.K1:
 						break;
-					case e_AnalyzerType.FAMILY_J1:
-						_ = await NavigateTo<J1.MeasuresListViewModel>();
+					case e_AnalyzerType.J1:
+						_ = await NavigateTo<WPF.J1.MeasuresListViewModel>();
 						break;
 					default:
 						throw new Exception(@"UNSUPPORTED FAMILY: " + BaseContentViewModel._SessionService?.AnaSrv?.Family);
@@ -983,7 +983,7 @@ namespace EVVARIO.ViewModels
 				{
 					forceChanged = true;
 				}
-				if(!H2AnyKind && (_AnalysisMode?.Operable ?? false) && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.IMMEDIATE)
+				if(!H2AnyKind && (_AnalysisMode?.Operable ?? false) && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.SNAPSHOT)
 				{
 					if(_DataLoggerInterval != BaseContentViewModel._SessionService?.AnaSrv?.DataLoggerInterval)
 					{
@@ -994,7 +994,7 @@ namespace EVVARIO.ViewModels
 				{
 					forceChanged = true;
 				}
-				if(!H2AnyKind && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.IMMEDIATE
+				if(!H2AnyKind && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.SNAPSHOT
 					&& (_AnalysisMode?.Operable ?? false) && _UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows)
 				{
 					if(DataLoggerTimeUnit != BaseContentViewModel._SessionService?.AnaSrv?.DataLoggerIntervalUnit)
@@ -1002,7 +1002,7 @@ namespace EVVARIO.ViewModels
 						forceChanged = true;
 					}
 				}
-				if(!H2AnyKind && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.IMMEDIATE
+				if(!H2AnyKind && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.SNAPSHOT
 					&& (_AnalysisMode?.Operable ?? false))
 				{
 					if(_DataLoggerSamples != BaseContentViewModel._SessionService?.AnaSrv?.DataLoggerSamples)
@@ -1037,7 +1037,7 @@ namespace EVVARIO.ViewModels
 
 		private bool IsAnalyzerUpdateRequired()
 		{
-			if(!H2AnyKind && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.IMMEDIATE)
+			if(!H2AnyKind && _AnalysisMode?.Enum != e_DataLoggerModesU.PERIODIC && _AnalysisMode?.Enum != e_DataLoggerModesU.SNAPSHOT)
 			{
 				if(_UtilInfo.RuntimePlatform != e_RuntimePlatform.Windows && DataLoggerTimeUnit != BaseContentViewModel._SessionService?.AnaSrv?.DataLoggerIntervalUnit)
 				{

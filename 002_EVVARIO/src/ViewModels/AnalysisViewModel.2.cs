@@ -1,14 +1,9 @@
-using TORREVAN08_Lib.Core;
-using TORREVAN08_Lib.Core.Data;
-using TORREVAN08_Lib.Core.Data.Analyzer;
-using TORREVAN08_Lib.Core.Data.Models;
-using TORREVAN08_Lib.Core.K2.Data.Analyzer;
-using TORREVAN08_Lib.Core.TypeExtensions;
+using AASW08_Lib.Core;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Models;
+using AASW08_Lib.Core.K2.Data.Analyzer;
 using EVVARIO.Functions;
-using EVVARIO.Functions.AlarmsAndResets;
-using EVVARIO.Functions.Prefs;
-using EVVARIO.Helpers;
-using EVVARIO.Managers;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Models;
 using EVVARIO.Models.Charts;
 using EVVARIO.Services;
@@ -20,6 +15,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace EVVARIO.ViewModels
@@ -28,37 +24,37 @@ namespace EVVARIO.ViewModels
     {
         #region Command
 
-        public MvxAsyncCommand PumpToggleCommand => new MvxAsyncCommand(async () => await PumpToggle());
+        public MvxAsyncCommand PumpToggleCommand => new MvxAsyncCommand(TapPump);
 
-        public IMvxCommand<CSVClientSettings> StartPauseAnalysisCommand => new MvxCommand<CSVClientSettings>(async (settings) => await StartPauseAnalysis(settings));
+        public IMvxCommand<CSVClientSettings> StartPauseAnalysisCommand => new MvxCommand<CSVClientSettings>(OnMeasureTextClick);
 
-        public IMvxCommand<ChartSeriesConfig> AddChartSeriesConfigCommand => new MvxCommand<ChartSeriesConfig>(async config =>
+        public IMvxCommand<ChartSeriesConfig> AddChartSeriesConfigCommand => new MvxCommand<ChartSeriesConfig>(config =>
         {
             try
             {
-                await AddChartFeed(config.Id);
+                AddChartSeries(config);
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("Z" + "" + "Z" + "" + "Z", 2721, 1183), ex);
+                DL_E(global::aytn.f.a("Z" + "" + "Z" + "" + "Z", 2721, 1183), ex);
             }
         });
 
-        public IMvxCommand<ChartSeriesConfig> RemoveChartSeriesConfigCommand => new MvxCommand<ChartSeriesConfig>(async config =>
+        public IMvxCommand<ChartSeriesConfig> RemoveChartSeriesConfigCommand => new MvxCommand<ChartSeriesConfig>(config =>
         {
             try
             {
-                await RemoveChartFeed(config.Id);
+                RemoveChartSeries(config);
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("", 16361, 54678), ex);
+                DL_E(global::aytn.f.a("", 16361, 54678), ex);
             }
         });
 
-        public IMvxCommand SaveChartSeriesConfigCommand => new MvxCommand(SaveSeries);
+        public IMvxCommand SaveChartSeriesConfigCommand => new MvxCommand(SaveChartSeriesConfig);
 
-        public ICommand SaveChartConfig => new MvxCommand(() => { _Prefs.Set(PrefsConstants.APP_CHART_TIME_FRAME_MINUTES, AppChartTimeFrameMinutes); });
+        public ICommand SaveChartConfig => new MvxCommand(() => { SaveChartConfigToPrefs(); _Prefs.Set<APP_CHART_TIME_FRAME_MINUTES>(ChartRealTimeFrameMinutes); });
 
         public IMvxCommand ChartsRealTimeToggle => new MvxCommand(() =>
         {
@@ -69,13 +65,13 @@ namespace EVVARIO.ViewModels
             try
             {
                 // Track Event Alarm Reset
-                Analytics.TrackEvent(string.Format(global::aytn.f.a("", 17261, 8532), appVersion, appPackageName));
+                Analytics.TrackEvent(string.Format(global::aytn.f.a("", 17261, 8532), _UtilInfo.GetVersionNumber(), Constants.PRODUCT_CODE(_UtilInfo.RuntimePlatform)));
 
-                PumpToggle(AlarmReset, true);
+                AcknowledgeAlarm(AlarmReset);
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("", 13087, 17133), ex);
+                DL_E(global::aytn.f.a("", 13087, 17133), ex);
             }
         });
              
@@ -86,13 +82,14 @@ namespace EVVARIO.ViewModels
                 ForceAutozeroEnabled = true;
                 PromptToast(LanguageManager.Instance[2899]);
 
-                await RunOnPooledThread(async () => {
+                await Task.Run(async () => {
                     try
                     {
                         // Track Event Force AutoZero H2Total
-                        Analytics.TrackEvent(string.Format(global::aytn.f.a("", 3538, 52317), appVersion, appPackageName));
+                        Analytics.TrackEvent(string.Format(global::aytn.f.a("", 3538, 52317), _UtilInfo.GetVersionNumber(), Constants.PRODUCT_CODE(_UtilInfo.RuntimePlatform)));
 
-                        bool success = await _SessionService.ForceAutozero();
+                        ForceAutozero();
+                        bool success = true;
                         if (!success)
                         {
                             ForceAutozeroEnabled = false;
@@ -101,13 +98,13 @@ namespace EVVARIO.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        PromptErrorSup(global::aytn.f.a("Z" + "ZZ" + "" + "", 46225, 53898), ex, global::aytn.f.a("Z" + "ZZZ" + "", 27598, 17469));
+                        DL_E(global::aytn.f.a("Z" + "ZZ" + "" + "", 46225, 53898), ex, global::aytn.f.a("Z" + "ZZZ" + "", 27598, 17469));
                     }
                 });
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("", 788, 30353), ex, global::aytn.f.a("Z" + "ZZ" + "", 58470, 16802));
+                DL_E(global::aytn.f.a("", 788, 30353), ex, global::aytn.f.a("Z" + "ZZ" + "", 58470, 16802));
             }
         });
 
@@ -122,14 +119,14 @@ namespace EVVARIO.ViewModels
                 else
                 {
                     // Track Event Sample Notes Command Update
-                    Analytics.TrackEvent(string.Format(global::aytn.f.a("", 31410, 47291), appVersion, appPackageName));
+                    Analytics.TrackEvent(string.Format(global::aytn.f.a("", 31410, 47291), _UtilInfo.GetVersionNumber(), Constants.PRODUCT_CODE(_UtilInfo.RuntimePlatform)));
 
-                    PromptInputPcLandscape(LanguageManager.Instance[1736], SampleNotesCurrent, "", false, 0);
+                    TapOpenSamplePopup();
                 }
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("", 50425, 24501), ex);
+                DL_E(global::aytn.f.a("", 50425, 24501), ex);
             }
         });
 
@@ -137,36 +134,33 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                if (InputResult != null)
-                {
-                    NotesSaving(InputResult.Data.Input);
-                }
+                SampleNotesSave();
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("Z" + "ZZ" + "" + "", 47243, 39368), ex);
+                DL_E(global::aytn.f.a("Z" + "ZZ" + "" + "", 47243, 39368), ex);
             }
         });
 
         public override IMvxCommand NavBarIconCommand => new MvxCommand(async () =>
         {
-            if (aot.SampleNotes1Based.Count > 0)
+            if (_parameter.SampleNotes1Based.Count > 0)
             {
-                await OPCUAStateWarningDialog();
+                TapOpenSamplePopup();
                 return;
             }
 
-            await PopState();
+            await NavigationService.Close(this);
         });
 
         private void NotesSaving(string saving)
         {
-            if (aot.ManualAnalysisSaved)
+            if (_parameter.ManualAnalysisSaved)
             {
-                aot.SampleNotes1Based[(uint)aot.SampleNotes1Based.Count] = saving;
+                _parameter.SampleNotes1Based[(uint)_parameter.SampleNotes1Based.Count] = saving;
                 return;
         }
-            aot.SampleNotes1Based[Sample.GetAVGNumber(Family)] = saving;
+            _parameter.SampleNotes1Based[Sample.GetAVGNumber(Family)] = saving;
         }
         #endregion Command
 
@@ -176,7 +170,7 @@ namespace EVVARIO.ViewModels
         {
             get
             {
-                return string.Format(global::f.a("", 62756), aot.Disappearing, aot.FirstStart, aot.Saving, aot.Saved, aot.SampleNotes1Based?.Count, _SessionService?.Stage, IsPc, apc, _SessionService?.AnaSrv?.DataLoggerMode, apz, aot.AutomaticAnalysisStarted, aot.AutomaticAnalysisFinished, aot.ManualAnalysisSaved);
+                return string.Format(global::f.a("", 62756), _parameter.Disappearing, _parameter.FirstStart, _parameter.Saving, _parameter.Saved, _parameter.SampleNotes1Based?.Count, _SessionService?.Stage, IsPc, _backgroundTaskActive, _SessionService?.AnaSrv?.DataLoggerMode, _dataLoggerState, _parameter.AutomaticAnalysisStarted, _parameter.AutomaticAnalysisFinished, _parameter.ManualAnalysisSaved);
             }
         }
 
@@ -193,7 +187,7 @@ namespace EVVARIO.ViewModels
         /// </summary>
         private void SetRandomTestValue(PrintMeasure measure)
         {
-            PromptErrorSup(global::f.a("", 58589) + measure.Name + global::f.a("", 57631) + measure.Value + measure.Unit + global::f.a("", 58254) + measure.Description, null, global::f.a("", 61604));
+            DL_E(global::f.a("", 58589) + measure.Name + global::f.a("", 57631) + measure.Value + measure.Unit + global::f.a("", 58254) + measure.Description, null, global::f.a("", 61604));
 
             string name = measure.Name;
             if (name == global::f.a("", 57519))
@@ -230,16 +224,16 @@ namespace EVVARIO.ViewModels
             {
                 bool added = false;
 
-                apy = message.Snap;
+                _dataOutput = message.Snap;
 
-                LogEvent(global::aytn.f.a("" + "" + "ZZZ", 32701, 34812)
-                     + string.Format(global::aytn.f.a("ZZZ" + "Z", 12058, 16899), apy.DataLoggerRealWorldStatus)
-                     + string.Format(global::aytn.f.a("", 60390, 16702), apy.DataLoggerSamplesAcquiredCount, apy.DataLoggerSamplesToAcquireCount)
-                     + string.Format(global::aytn.f.a("", 52287, 5717), apy.DataLoggerCountdownSeconds, apy.DataLoggerPeriodSeconds), global::f.a("", 59433));
+                I(global::aytn.f.a("" + "" + "ZZZ", 32701, 34812)
+                     + string.Format(global::aytn.f.a("ZZZ" + "Z", 12058, 16899), _dataOutput.DataLoggerRealWorldStatus)
+                     + string.Format(global::aytn.f.a("", 60390, 16702), _dataOutput.DataLoggerSamplesAcquiredCount, _dataOutput.DataLoggerSamplesToAcquireCount)
+                     + string.Format(global::aytn.f.a("", 52287, 5717), _dataOutput.DataLoggerCountdownSeconds, _dataOutput.DataLoggerPeriodSeconds), global::f.a("", 59433));
 
                 if (!ForceAutozeroEnabled)
                 {
-                    PromptErrorSup(global::f.a("", 59988), null, global::f.a("", 59433));
+                    DL_E(global::f.a("", 59988), null, global::f.a("", 59433));
                     ForceAutozeroEnabled = true;
                 }
 
@@ -251,22 +245,24 @@ namespace EVVARIO.ViewModels
                     {
                         UISafe(() =>
                         {
-                            // Defaults to 1 here for: PhaseA (total gas) and PhaseB (water)
-                            int phase = aot.IsOilPlus
-                            ? 0
-                            : _SessionService.AnaSrv.DataLoggerMode == e_DataLoggerModesU.Oil
-                              ? 0
-                              : _SessionService.AnaSrv.DataLoggerMode == e_DataLoggerModesU.TotalPlusPhaseA &&
-                                (measure.Value.Name == Resources.Measurements.TotalGas ||
-                                 measure.Value.Name == Resources.Measurements.Water)
-                                   ? 1
-                                   : 0;
-
-                            Measures[phase].UpdateMeasure(measure.Value);
+                            var shown = Measures.FirstOrDefault(m => m.Name == measure.Value.Name);
+                            if (shown == null)
+                                Measures.Add(measure.Value);
+                            else
+                                Measures[Measures.IndexOf(shown)] = measure.Value;
                         }, true);
 
                         if (!H2AnyKind || message.Snap.DataLoggerAutoZeroDone)
-                            apg.AddOrUpdate(measure.Key, new AlarmTriggered(measure.Key, measure.Value.Alarmed, false), (key, existingMeasure) => ResetAlarms(key,_Prefs.Get<PREF_ALARMS_RESET_TIMEOUT_MINUTES>(typeof(PREF_ALARMS_RESET_TIMEOUT_MINUTES)).Value, existingMeasure));
+                        {
+                            var alarm = _alarmsTriggered.AddOrUpdate(measure.Key, new AlarmTriggered(measure.Key, measure.Value.Alarmed, false), (key, existingMeasure) => { existingMeasure.IsActive = measure.Value.Alarmed; return existingMeasure; });
+                            if (alarm.IsActive && !alarm.Disabled)
+                            {
+                                added = true;
+                                Alarmed = true;
+                                AlarmDescription = measure.Value.Description;
+                                AlarmTag = measure.Key;
+                            }
+                        }
                     }
                 }
 
@@ -278,83 +274,84 @@ namespace EVVARIO.ViewModels
                 }
                 
                 int ChartTimeFrame = _Prefs.Get<APP_CHART_TIME_FRAME_MINUTES>(1);
-                while (aoz.TryPeek(out var oldest))
+                while (_chartBuffer.TryPeek(out var oldest))
                 {
                     var age = DateTime.Now - oldest.Date;
                     if (age.TotalMinutes > ChartTimeFrame)
-                        aoz.TryDequeue(out _);
+                        _chartBuffer.TryDequeue(out _);
                     else
                         break;
                 }
-                apa = new ChartPoint(measures);
-                aoz.Enqueue(apa);
-                UpdateChartPoints();
+                _chartBufferLast = new ChartPoint(measures);
+                _chartBuffer.Enqueue(_chartBufferLast);
+                RaisePropertyChanged(() => ChartBufferLast);
 
-                if (message.Snap.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.MeasurementInProgress)
+                if (message.Snap.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Running)
                 {
-                    aot.AutomaticAnalysisStarted = true;
-                    aot.AutomaticAnalysisFinished = false;
+                    _parameter.AutomaticAnalysisStarted = true;
+                    _parameter.AutomaticAnalysisFinished = false;
                 }
                 else
                 {
-                    if (!aot.Disappearing && aot.AutomaticAnalysisStarted && (message.Snap.DataLoggerSamplesToAcquireCount == message.Snap.DataLoggerSamplesAcquiredCount && message.Snap.DataLoggerCountdownSeconds == 0 || FinishedGiven))
+                    if (!_parameter.Disappearing && _parameter.AutomaticAnalysisStarted && (message.Snap.DataLoggerSamplesToAcquireCount == message.Snap.DataLoggerSamplesAcquiredCount && message.Snap.DataLoggerCountdownSeconds == 0 || message.EndDateExpired))
                     {
-                        if (!aot.AutomaticAnalysisFinished)
+                        if (!_parameter.AutomaticAnalysisFinished)
                         {
-                            aot.AutomaticAnalysisFinished = true;
+                            _parameter.AutomaticAnalysisFinished = true;
 
-                            aot.SampleNotes1Based[Sample.GetAVGNumber(Family)] = "";
+                            _parameter.SampleNotes1Based[Sample.GetAVGNumber(Family)] = "";
                             RaisePropertyChanged(() => StartPauseAnalysisText);
                             RaisePropertyChanged(() => StartPauseAnalysisIcon);
                             RaisePropertyChanged(() => ImportButtonEnabled);
                             RaisePropertyChanged(() => PrintSupportedByAna);
-                            SampleNotesEnabled = CheckWhetherSampleNotesEnabled();
+                            SampleNotesEnabled = SampleNotesAllowed();
                             RaisePropertyChanged(() => SampleNotesCurrent);
                         }
                     }
 
-                    HandleDataLoggerSnapWorkaround();
+                    UpdateDataLoggerStatus();
                 }
 
-                if (aoy == null)
+                if (_chartLinesAll == null)
                 {
-                    this.aoy = new ObservableCollection<ChartSeriesConfig>();
+                    this._chartLinesAll = new ObservableCollection<ChartSeriesConfig>();
                     foreach (var measure in Measures)
                     {
                         if (!measure.HideOnScreen)
                         {
-                            this.aoy.Add(new ChartSeriesConfig(measure.Name, measure.Description, measure.Unit));
+                            this._chartLinesAll.Add(new ChartSeriesConfig(measure.Name, measure.Description, measure.Unit));
                         }
                     }
 
-                    UISafe(() => ChangeMeasuresAndOrder(), false);
-                    BuildAndApplyChartSeries();
+                    UISafe(() => UpdateChartLines(), false);
+                    RaisePropertyChanged(() => ChartLinesAll);
+                    RaisePropertyChanged(() => ChartButtonEnabled);
                 }
 
                 RaisePropertyChanged(() => PumpButtonEnabled);
 
                 //Switch to auto CSV mode logger btn update
-                if (message.CSVAutoStop)
+                if (message.EndDateExpired)
                 {
                     RaisePropertyChanged(() => StartPauseAnalysisText);
                     RaisePropertyChanged(() => StartPauseAnalysisIcon);
                     RaisePropertyChanged(() => CsvOn);
                 }
 
-                if (H2AnyKind || (_SessionService?.AnaSrv?.Family == e_AnalyzerType.H2 && _SessionService?.AnaSrv?.DataLoggerMode == e_DataLoggerModesU.TotalPlusPhaseA))
+                if (H2AnyKind || (_SessionService?.AnaSrv?.Family == e_AnalyzerType.K2 && _SessionService?.AnaSrv?.DataLoggerMode == e_DataLoggerModesU.PERIODIC))
                 {
                     if (!message.Snap.DataLoggerAutoZeroDone)
                     {
-                        if (message.H2PeriodicStats != null)
+                        if (message.H2Stats != null)
                         {
-                            if (message.H2PeriodicStats.CurrentStep == K2LibSessionManager.H2Steps.H2_AnalyzerAutoZeroing)
-                                apq = true;
+                            if (message.H2Stats.CurrentStep == K2LibSessionManager.H2Steps.autozero1)
+                                _autoZeroFailed = true;
                             else
-                                apq = false;
+                                _autoZeroFailed = false;
                         }
 
                         AZeroCleanIcon = "&#xf253;";
-                        if (apq)
+                        if (_autoZeroFailed)
                             AZeroCleanTooltip = LanguageManager.Instance[1657] + " (" + LanguageManager.Instance[2901];
                         else
                             AZeroCleanTooltip = LanguageManager.Instance[3266];
@@ -379,24 +376,24 @@ namespace EVVARIO.ViewModels
                 }
                 
                 //H2
-                if (message.H2PeriodicStats != null)
+                if (message.H2Stats != null)
                 {
-                    H2TotalTime = message.H2PeriodicStats.Time;
-                    H2Stage = BuildStateString(message.H2PeriodicStats.CurrentStep).ToLowerInvariant();
-                    H2Cycles = message.H2PeriodicStats.CurrentCycle + "/" + message.H2PeriodicStats.TotalCycles;
+                    H2TotalTime = message.H2Stats.Minutes + ":" + message.H2Stats.Seconds;
+                    H2Stage = GetStepDescription(message.H2Stats.CurrentStep).ToLowerInvariant();
+                    H2Cycles = message.H2Stats.CurrentCycle + "/" + message.H2Stats.TotalCycles;
 
-                    if (message.H2PeriodicStats.CurrentStep == K2LibSessionManager.H2Steps.H2_Idle)
+                    if (message.H2Stats.CurrentStep == K2LibSessionManager.H2Steps.Idle)
                     {
-                        LogEvent(global::f.a("", 62671), global::f.a("", 59433));
-                        apo = message.H2PeriodicStats.CurrentStep;
+                        I(global::f.a("", 62671), global::f.a("", 59433));
+                        _h2Step = message.H2Stats.CurrentStep;
                         RaisePropertyChanged(() => StartPauseAnalysisText);
                         RaisePropertyChanged(() => StartPauseAnalysisIcon);
                         PromptDisplayNonBlocking(new AlertMessage(LanguageManager.Instance[2900], LanguageManager.Instance[242] + "t -p" + Environment.NewLine + _SessionService.CsvPath, LanguageManager.Instance[180], false));
                     }
 
-                    if (message.H2PeriodicStats.CurrentStep == K2LibSessionManager.H2Steps.H2_Cleaning && apo == K2LibSessionManager.H2Steps.H2_Idle) 
+                    if (message.H2Stats.CurrentStep == K2LibSessionManager.H2Steps.Clean && _h2Step == K2LibSessionManager.H2Steps.Idle) 
                     {
-                        apo = message.H2PeriodicStats.CurrentStep;
+                        _h2Step = message.H2Stats.CurrentStep;
                         RaisePropertyChanged(() => StartPauseAnalysisText);
                         RaisePropertyChanged(() => StartPauseAnalysisIcon);
                     }
@@ -408,11 +405,11 @@ namespace EVVARIO.ViewModels
                     H2Cycles = "";
                 }
 
-                H2PeriodicStartDateCountdown = message.H2Countdown;
+                H2PeriodicStartDateCountdown = message.NextTest;
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("", 36200, 36068), ex, global::f.a("", 59433));
+                DL_E(global::aytn.f.a("", 36200, 36068), ex, global::f.a("", 59433));
             }
         }
 
@@ -421,9 +418,9 @@ namespace EVVARIO.ViewModels
             try
             {
                 ForceAutozeroEnabled = false;
-                apq = message.AZFailed;
+                _autoZeroFailed = message.AZFailed;
 
-                if (apq)
+                if (_autoZeroFailed)
                 {
                     PromptToast(LanguageManager.Instance[1657] + " (" + LanguageManager.Instance[2901]);
                 }
@@ -445,7 +442,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception ex)
             {
-                PromptErrorSup(global::aytn.f.a("Z" + "ZZ" + "Z" + "ZZ", 18346, 4484), ex, global::aytn.f.a("Z" + "ZZ" + "ZZ" + "ZZ", 20477, 39268));
+                DL_E(global::aytn.f.a("Z" + "ZZ" + "Z" + "ZZ", 18346, 4484), ex, global::aytn.f.a("Z" + "ZZ" + "ZZ" + "ZZ", 20477, 39268));
             }
         }
 

@@ -11,18 +11,14 @@ using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.K2.Analyzer;
-using AASW08_Lib.Core.K2.Common.Models;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 
-using EVVARIO.Common;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Models.Charts;
 using EVVARIO.Services;
-using EVVARIO.Views;
 
 namespace EVVARIO.ViewModels
 {
@@ -32,28 +28,28 @@ namespace EVVARIO.ViewModels
         {
             switch (df)
             {
-                case K2LibSessionManager.H2Steps.EXIT_FLOW_ADJUST:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_EXIT_FLOW_ADJUST, false];
+                case K2LibSessionManager.H2Steps.autozero3:
+                    return LanguageManager.Instance[e__Sd.ANA_EXIT_FLOW_ADJUST, false];
 
-                case K2LibSessionManager.H2Steps.AUTOZERO:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - autozero";
+                case K2LibSessionManager.H2Steps.autozero1:
+                    return LanguageManager.Instance[e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - autozero";
 
-                case K2LibSessionManager.H2Steps.AUTOZERO_FORCED:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - forced autozero";
+                case K2LibSessionManager.H2Steps.autozero2:
+                    return LanguageManager.Instance[e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - forced autozero";
 
-                case K2LibSessionManager.H2Steps.MATCHING_EDGES:
-                case K2LibSessionManager.H2Steps.READY_AUTOZERO_VALID:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_READY, false];
+                case K2LibSessionManager.H2Steps.Datalogger:
+                case K2LibSessionManager.H2Steps.Done:
+                    return LanguageManager.Instance[e__Sd.ANA_READY, false];
 
-                case K2LibSessionManager.H2Steps.READY_NO_MATCH:
-                case K2LibSessionManager.H2Steps.OPERATOR_FLOW_ADJUST:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_FLOWING, false];
+                case K2LibSessionManager.H2Steps.Pause:
+                case K2LibSessionManager.H2Steps.L2:
+                    return LanguageManager.Instance[e__Sd.ANA_FLOWING, false];
 
-                case K2LibSessionManager.H2Steps.VENT:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_VENT, false];
+                case K2LibSessionManager.H2Steps.CleanL1L2:
+                    return LanguageManager.Instance[e__Sd.ANA_VENT, false];
 
-                case K2LibSessionManager.H2Steps.SAMPLE_PREP:
-                    return LanguageManager.Instance[(int)e__Sd.ANA_SAMPLE_PREP, false];
+                case K2LibSessionManager.H2Steps.Clean:
+                    return LanguageManager.Instance[e__Sd.ANA_SAMPLE_PREP, false];
 
                 default:
                     return "";
@@ -64,7 +60,7 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                var ana = apy;
+                var ana = _dataOutput;
 
                 if (ana == null)
                 {
@@ -73,7 +69,7 @@ namespace EVVARIO.ViewModels
                 }
 
                 if (_SessionService.AnaSrv.AnalysisIsDataLogger == true
-                    && ana.DataLoggerRealWorldStatus != DataOutput.e_DataLoggerSimplifiedState.Stopped)
+                    && ana.DataLoggerRealWorldStatus != DataOutput.e_DataLoggerSimplifiedState.Idle)
                 {
                     string statNow = string.Format("Samples: {0}  Next: {1}s", ana.DataLoggerSamplesAcquiredCount, ana.DataLoggerCountdownSeconds);
 
@@ -88,28 +84,28 @@ namespace EVVARIO.ViewModels
                 {
                     try
                     {
-                        if (ana.DataLoggerSamplesAcquiredCount != apu)
+                        if (ana.DataLoggerSamplesAcquiredCount != _sampleCount)
                         {
-                            apu = ana.DataLoggerSamplesAcquiredCount;
-                            apv = DateTime.Now;
-                            apw = ana.DataLoggerPeriodSeconds;
+                            _sampleCount = ana.DataLoggerSamplesAcquiredCount;
+                            _lastUpdate = DateTime.Now;
+                            _samplePeriodSeconds = ana.DataLoggerPeriodSeconds;
 
                             if (ana.DataLoggerPeriodSeconds > 1)
                             {
                                 j_CTS_SignalAndWait();
-                                apt = new CancellationTokenSource();
-                                apx = Task.Run(j_BGWK_Ticker, apt.Token);
+                                _cancellation = new CancellationTokenSource();
+                                _backgroundTask = Task.Run(j_BGWK_Ticker, _cancellation.Token);
                             }
                         }
                     }
                     catch { }
                 }
 
-                if (apz != ana.DataLoggerRealWorldStatus)
+                if (_dataLoggerState != ana.DataLoggerRealWorldStatus)
                 {
-                    DLW(string.Format("{0}>{1}", apz, ana.DataLoggerRealWorldStatus), "DLog_KCB");
+                    DLW(string.Format("{0}>{1}", _dataLoggerState, ana.DataLoggerRealWorldStatus), "DLog_KCB");
 
-                    apz = ana.DataLoggerRealWorldStatus;
+                    _dataLoggerState = ana.DataLoggerRealWorldStatus;
 
                     RaisePropertyChanged(() => StartPauseAnalysisText);
                     RaisePropertyChanged(() => StartPauseAnalysisIcon);
@@ -117,19 +113,19 @@ namespace EVVARIO.ViewModels
                     RaisePropertyChanged(() => PrintSupportedByAna);
                     RaisePropertyChanged(() => SampleNotesCurrent);
 
-                    LogoVisible = (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Stopped);
+                    LogoVisible = (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Idle);
                     MultiPurposeHeaderIconVisible = (LogoVisible == false && (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Running || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Paused));
 
-                    if (apc == true
-                        && (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Stopped
-                        || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Waiting
+                    if (_backgroundTaskActive == true
+                        && (ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Idle
+                        || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.WaitingToPause
                         || ana.DataLoggerRealWorldStatus == DataOutput.e_DataLoggerSimplifiedState.Running))
                     {
-                        apc = false;
-                        j_HeaderInfo_Hostname();
+                        _backgroundTaskActive = false;
+                        _ = IsSampleNotesAvailable();
                     }
 
-                    SampleNotesEnabled = j_SampleNotesAllowed();
+                    SampleNotesEnabled = SampleNotesAllowed();
                 }
             }
             catch (Exception ex)
@@ -140,11 +136,11 @@ namespace EVVARIO.ViewModels
 
         void j_BGWK_Ticker()
         {
-            while (apt.IsCancellationRequested == false)
+            while (_cancellation.IsCancellationRequested == false)
             {
                 try
                 {
-                    var ana = apy;
+                    var ana = _dataOutput;
 
                     if (ana == null)
                     {
@@ -152,16 +148,16 @@ namespace EVVARIO.ViewModels
                         continue;
                     }
 
-                    var timMe = DateTime.Now - apv;
+                    var timMe = DateTime.Now - _lastUpdate;
                     int timForBg = ((int)timMe.TotalSeconds);
-                    int timUntilNextMeas = ((int)apw) - timForBg;
+                    int timUntilNextMeas = ((int)_samplePeriodSeconds) - timForBg;
 
                     if (timUntilNextMeas < 0)
                         timUntilNextMeas = 0;
 
                     if (timUntilNextMeas > 0)
                     {
-                        I("Countdown " + timForBg.ToString() + " sec since last meas " + apw.ToString() + " sec period, remaining " + this.DataLoggerStatistics, "DLog_BGWK");
+                        I("Countdown " + timForBg.ToString() + " sec since last meas " + _samplePeriodSeconds.ToString() + " sec period, remaining " + this.DataLoggerStatistics, "DLog_BGWK");
                     }
                     else
                     {
@@ -179,11 +175,11 @@ namespace EVVARIO.ViewModels
 
         void j_CTS_SignalAndWait()
         {
-            if (apx != null)
+            if (_backgroundTask != null)
             {
-                apt?.Cancel();
+                _cancellation?.Cancel();
 
-                while (apx.IsCompleted == false)
+                while (_backgroundTask.IsCompleted == false)
                 {
                     DLW("Background countdown completed", "DLog_CTS");
 
@@ -200,7 +196,7 @@ namespace EVVARIO.ViewModels
 
                 if (m.Progress == 100)
                 {
-                    j_HeaderInfo_Hostname();
+                    _ = IsSampleNotesAvailable();
                 }
             }
             catch (Exception ex)
@@ -218,7 +214,7 @@ namespace EVVARIO.ViewModels
                 if (m.Stage != e_SessionStage.Print)
                     this.PrintButtonBusy = false;
 
-                j_HeaderInfo_Hostname();
+                _ = IsSampleNotesAvailable();
             }
             catch (Exception ex)
             {
@@ -305,7 +301,7 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        void SaveChartConfig()
+        void SaveChartConfigToPrefs()
         {
             try
             {
@@ -321,7 +317,7 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                aov = !aov;
+                _chartsRealTimeEnabled = !_chartsRealTimeEnabled;
 
                 RaisePropertyChanged(() => ChartsRealtimeIcon);
                 RaisePropertyChanged(() => ChartsRealTimeEnabled);
@@ -343,7 +339,7 @@ namespace EVVARIO.ViewModels
 
                 if (!string.IsNullOrWhiteSpace(tag))
                 {
-                    apg.AddOrUpdate(tag, new AlarmTriggered(tag, true, true), DisableAlarm);
+                    _alarmsTriggered.AddOrUpdate(tag, new AlarmTriggered(tag, true, true), DisableAlarm);
                 }
             }
             catch (Exception ex)
@@ -392,7 +388,7 @@ namespace EVVARIO.ViewModels
             {
                 string strMsg
                     = "SampleNotesSave requested, ParamData has "
-                    + aot.SampleNotes1Based?.Count.ToString();
+                    + _parameter.SampleNotes1Based?.Count.ToString();
 
                 I(strMsg, "ANA_SNS");
 
@@ -403,7 +399,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception ex)
             {
-                ManageViewModelException(false, "Failed to save note", ex, "ANA_SNS");
+                DL_E("Failed to save note", ex, "ANA_SNS");
             }
         }
 
@@ -413,7 +409,7 @@ namespace EVVARIO.ViewModels
             {
                 string strMsg
                     = "SampleNotesSave requested, ParamData has "
-                    + aot.SampleNotes1Based?.Count.ToString();
+                    + _parameter.SampleNotes1Based?.Count.ToString();
 
                 I(strMsg, "ANA_SNS");
 
@@ -424,7 +420,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception ex)
             {
-                ManageViewModelException(false, "Failed to save note", ex, "ANA_SNS");
+                DL_E("Failed to save note", ex, "ANA_SNS");
             }
         }
     }

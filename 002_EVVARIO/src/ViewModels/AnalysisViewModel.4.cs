@@ -2,8 +2,6 @@ using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
-using AASW08_Lib.Core.Data.Posted;
-using AASW08_Lib.Core.Equipment.Analyzers;
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
@@ -61,19 +59,20 @@ namespace EVVARIO.ViewModels
             {
                 _Dialog.OpenSampleNotesPopup(
                     SampleNotesCurrent + " P" + LanguageManager.Instance[277],
-                                            aot.SampleNotes1Based.Last().Value,
+                                            _parameter.SampleNotes1Based.Last().Value,
                                             b => //OK
                                             {
                                                 if (b == null)
                                                 {
                                                     return; // cancelled popup
                                                 }
+                                                NotesSaving(b);
                                             }
                                                 );
             }
             catch (Exception ex)
             {
-                Logex(@"835220e1-b2e1-46aa-9fb0-394ac576f10b", ex, @"95dc9264-62c9-4548-b81f-3e25c6b1f77b");
+                DL_E(@"835220e1-b2e1-46aa-9fb0-394ac576f10b", ex, @"95dc9264-62c9-4548-b81f-3e25c6b1f77b");
                 PromptToast(LanguageManager.Instance[61]);
             }
         }
@@ -83,27 +82,27 @@ namespace EVVARIO.ViewModels
             try
             {
                 {
-                    if (aot?.Customer == null
-                        || aot?.Sito == null)
+                    if (_parameter?.Customer == null
+                        || _parameter?.Sito == null)
                     {
-                        PopupText(
+                        I(
                             @"FirstCustomerSiteIntervento", $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)}");
                     }
                     else
                     {
-                        PopupText(
+                        I(
                             $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)} IfCusSitInt: "
-                            + $" {aot.Customer?.Id}-{aot.Sito?.Id}"
+                            + $" {_parameter.Customer?.Id}-{_parameter.Sito?.Id}"
                             , $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)}");
                     }
-                    aot.Saving = true;
-                    aot.Saved = false;
+                    _parameter.Saving = true;
+                    _parameter.Saved = false;
                     Busy = true;
                     var CustIntPum = await BaseContentViewModel._SessionService.AnalysisDownload1
                         (
-                        aot?.Customer,
-                        aot?.Sito,
-                        aot.SampleNotes1Based
+                        _parameter?.Customer,
+                        _parameter?.Sito,
+                        _parameter.SampleNotes1Based
                         );
 
                     if( CustIntPum.Item1 == null )
@@ -114,13 +113,13 @@ namespace EVVARIO.ViewModels
                     {
                         CustomerEditInfo info;
 
-                        if (aot?.Customer == null || aot?.Sito == null)
+                        if (_parameter?.Customer == null || _parameter?.Sito == null)
                         {
                             var o_c1 = CustIntPum.Item1;
                             var o_s1 = o_c1?.Sites?.FirstOrDefault();
                             var o_i1 = o_s1?.Interventi?.FirstOrDefault();
 							
-                            PopupText(
+                            I(
                                 $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)} NoCustSitInt Args.1sts:"
                                 + $" {o_i1?.Id}-{CustIntPum.Item1?.Id}-{o_s1?.Id}" 
                                 , 
@@ -129,25 +128,27 @@ namespace EVVARIO.ViewModels
                                 CustIntPum.Item1?.Id,
                                 o_s1?.Id,
                                 o_i1?.Id,
-                                creating: false,
-                                beginAnalysis: true,
-                                inEdit: true
+                                false,
+                                true,
+                                true,
+                                false
                                 ); ;
                         }
                         else
                         {
-                            PopupText(
+                            I(
                                 $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)} IfCusSitInt Args.1st: CUST!="
-                                + $" {CustIntPum.Item2?.Id}-{aot.Customer?.Id}-{aot.Sito?.Id}"
+                                + $" {CustIntPum.Item2?.Id}-{_parameter.Customer?.Id}-{_parameter.Sito?.Id}"
                                 , 
                                 $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)}");
                             info = new CustomerEditInfo(
-                                aot.Customer?.Id,
-                                aot.Sito?.Id,
+                                _parameter.Customer?.Id,
+                                _parameter.Sito?.Id,
                                 CustIntPum.Item2?.Id,
-                                creating: false,
-                                beginAnalysis: true,
-                                inEdit: false
+                                false,
+                                true,
+                                false,
+                                false
                                 );
                         }
                     
@@ -165,7 +166,7 @@ namespace EVVARIO.ViewModels
 						//Questo è il metodo che apre la schermata successiva, ovvero quella ad esempio con la lista delle analisi
                         NavigateTo<EVVARIO.ViewModels.AnalysisEditViewModel, AnalysisEditInfo>(info);
                     }
-                    aot.Saved = true;
+                    _parameter.Saved = true;
                     if (_UtilInfo.RuntimePlatform != e_RuntimePlatform.Windows)
                     {
                         NavigationService.Close(this);//Questo gestisce la schermata
@@ -175,7 +176,7 @@ namespace EVVARIO.ViewModels
             catch (Exception ex)
             {
                 PromptToast(LanguageManager.Instance[61]);
-                Logex(@"e4ab6bc9-66ac-40d8-bee8-632eaa569f35", ex, @"c3b2c46a-3f01-4cd8-91c9-022fd5a7a2b3");
+                DL_E(@"e4ab6bc9-66ac-40d8-bee8-632eaa569f35", ex, @"c3b2c46a-3f01-4cd8-91c9-022fd5a7a2b3");
             }
             finally
             {
@@ -188,11 +189,11 @@ namespace EVVARIO.ViewModels
             try
             {
                 PrintButtonBusy = true;
-                await RefreshStatus();
+                await IsSampleNotesAvailable();
 
                 CommandConstants.e_PrintTicket e_Ticket = ( CommandConstants.e_PrintTicket )0x00;
 
-                if ( _SessionService?.Stage == EVVARIO.Services.e_SessionStage.Snap && aot.ManualAnalysisSaved  )
+                if ( _SessionService?.Stage == EVVARIO.Services.e_SessionStage.Snap && _parameter.ManualAnalysisSaved  )
                 {
                     if( Dealer == ( DEALER_ENUM )14 || Dealer == ( DEALER_ENUM )2 )
                     {
@@ -207,19 +208,19 @@ namespace EVVARIO.ViewModels
 
                 if ( !success )
                 {
-                    Logex( $"{nameof( AnalysisViewModel )}{nameof( TapsPrint )} PrintCurrentStart:" + success.ToString(), null, @"Print failed in Analysis View Model" );
+                    DL_E( $"{nameof( AnalysisViewModel )}{nameof( TapsPrint )} PrintCurrentStart:" + success.ToString(), null, @"Print failed in Analysis View Model" );
                     PrintButtonBusy = false;
-                    await RefreshStatus();
+                    await IsSampleNotesAvailable();
                 }
             }
             catch( Exception ex )
             {
                 try
                 {
-                    Logex( $"{nameof( AnalysisViewModel )}{nameof( TapsPrint )}", ex, @"Print failed in Analysis View Model" );
+                    DL_E( $"{nameof( AnalysisViewModel )}{nameof( TapsPrint )}", ex, @"Print failed in Analysis View Model" );
                     PromptToast( LanguageManager.Instance[3165] );
                     PrintButtonBusy = false;
-                    await RefreshStatus();
+                    await IsSampleNotesAvailable();
                 }
                 catch
                 {
@@ -243,7 +244,7 @@ namespace EVVARIO.ViewModels
             }
             catch(Exception ex)
             {
-                Logex( @"e43b1169-fc51-41f0-be03-f9d59c8c033d", ex, @"Pump start failed in Analysis View Model" );
+                DL_E( @"e43b1169-fc51-41f0-be03-f9d59c8c033d", ex, @"Pump start failed in Analysis View Model" );
                 PromptToast(
                     //Failed to successfully enable or disable pump
                     LanguageManager.Instance[3180]

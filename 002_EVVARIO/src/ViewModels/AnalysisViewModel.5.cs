@@ -4,17 +4,13 @@ using MvvmCross.ViewModels;
 using Microsoft.Extensions.Logging;
 using MITEVEX.Utility.Core;
 using MITEVEX.Lang.Core;
-using MITEVEX.VCom.Abstractions;
-using MITEVEX.VComOverBle.Abstractions;
-using SW.ACL.Abstractions;
 using AASW08_Lib.Core;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Analyzer.DataOutput;
+using static AASW08_Lib.Core.Data.Analyzer.DataOutput;
 using AASW08_Lib.Core.Data.Models;
 using EVVARIO.Functions;
 using EVVARIO.Models;
-using EVVARIO.ViewModels.PrintDevice;
 
 namespace EVVARIO.ViewModels
 {
@@ -24,110 +20,110 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                LogInfo($"{nameof(OnMeasureTextClick)}{InstanceTag}", nameof(OnMeasureTextClick));
-                IsBusy = true;
-                await UpdateBusyStateAsync();
+                I($"{nameof(OnMeasureTextClick)}{OBJECTID}", nameof(OnMeasureTextClick));
+                Busy = true;
+                await RaisePropertyChanged(() => Busy);
 
-                LogDebug($"Instance state set to BUSY{InstanceTag}", nameof(OnMeasureTextClick));
+                DL($"Instance state set to BUSY{OBJECTID}", nameof(OnMeasureTextClick));
                 if (IsPc)
                 {
                     if (PrefProvider.Instance.H2Periodic(H2AnyKind))
                     {
-                        LogInfo($"{nameof(CsvOn)}: {CsvOn}{InstanceTag}", nameof(OnMeasureTextClick));
+                        I($"{nameof(CsvOn)}: {CsvOn}{OBJECTID}", nameof(OnMeasureTextClick));
                         _SessionService?.H2PeriodicToggle(imradOutSettings.CompletePath, imradOutSettings.Notes);
                     }
                     else
                     {
-                        LogInfo($"{nameof(CsvOn)}: {CsvOn}{InstanceTag}", nameof(OnMeasureTextClick));
+                        I($"{nameof(CsvOn)}: {CsvOn}{OBJECTID}", nameof(OnMeasureTextClick));
                         _SessionService?.CsvRealTimeToggle(imradOutSettings.CompletePath, imradOutSettings.Notes);
                     }
                     await RaisePropertyChanged(() => StartPauseAnalysisIcon);
                     await RaisePropertyChanged(() => StartPauseAnalysisText);
                     await RaisePropertyChanged(() => CsvOn);
-                    IsBusy = false;
-                    await UpdateBusyStateAsync();
+                    Busy = false;
+                    await RaisePropertyChanged(() => Busy);
                 }
                 else if (_SessionService.AnaSrv.AnalysisIsDataLogger)
                 {
-                    switch (AnaSrv_DataLoggerSimplifiedState)
+                    switch (_dataLoggerState)
                     {
-                        case e_DataLoggerSimplifiedState.ReadyToStart:
-                            if (ViewModel_PersistentData.AutomaticAnalysisStarted)
+                        case e_DataLoggerSimplifiedState.Idle:
+                            if (_parameter.AutomaticAnalysisStarted)
                             {
-                                LogInfo($"{nameof(ViewModel_PersistentData.AutomaticAnalysisStarted)}{InstanceTag}", nameof(OnMeasureTextClick));
+                                I($"{nameof(_parameter.AutomaticAnalysisStarted)}{OBJECTID}", nameof(OnMeasureTextClick));
 
                                 bool toCsvFile;
                                 if (J1)
                                 {
                                     toCsvFile = await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[230, false], "M3038", LanguageManager.Instance[180, false], LanguageManager.Instance[3143, false], false));
 
-                                    LogInfo($"Prompt result: {toCsvFile}{InstanceTag}", nameof(OnMeasureTextClick));
+                                    I($"Prompt result: {toCsvFile}{OBJECTID}", nameof(OnMeasureTextClick));
                                 }
                                 else
                                 {
-                                    toCsvFile = await ShowPromptOnMainThread("M3039", true, 3178, 2945);
+                                    toCsvFile = await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[230, false], "M3039", LanguageManager.Instance[3178, false], LanguageManager.Instance[2945, false], true));
 
-                                    LogInfo($"Prompt result: {toCsvFile}{InstanceTag}", nameof(OnMeasureTextClick));
+                                    I($"Prompt result: {toCsvFile}{OBJECTID}", nameof(OnMeasureTextClick));
                                 }
 
                                 if (!toCsvFile)
                                 {
-                                    IsBusy = false;
-                                    await UpdateBusyStateAsync();
-                                    LogInfo($"Log before M3049{InstanceTag}", nameof(OnMeasureTextClick));
+                                    Busy = false;
+                                    await RaisePropertyChanged(() => Busy);
+                                    I($"Log before M3049{OBJECTID}", nameof(OnMeasureTextClick));
                                     return;
                                 }
                             }
 
-                            ViewModel_PersistentData.Saved = false;
-                            ViewModel_PersistentData.AutomaticAnalysisStarted = false;
-                            ViewModel_PersistentData.AutomaticAnalysisFinished = false;
+                            _parameter.Saved = false;
+                            _parameter.AutomaticAnalysisStarted = false;
+                            _parameter.AutomaticAnalysisFinished = false;
 
-                            LogDebug($"Starting automatic analysis; Log before M3051{InstanceTag}", nameof(OnMeasureTextClick));
+                            DL($"Starting automatic analysis; Log before M3051{OBJECTID}", nameof(OnMeasureTextClick));
 
                             if (await _SessionService.AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd.Start))
                             {
-                                UpdateDataLoggerInterface();
+                                UpdateDataLoggerStatus();
 
-                                LogWarning($"Log before M3079{InstanceTag}", nameof(OnMeasureTextClick));
+                                DLW($"Log before M3079{OBJECTID}", nameof(OnMeasureTextClick));
                             }
                             break;
-                        case e_DataLoggerSimplifiedState.ReadyToPause:
-                            LogDebug($"Pausing automatic analysis; Log before M3052{InstanceTag}", nameof(OnMeasureTextClick));
+                        case e_DataLoggerSimplifiedState.Running:
+                            DL($"Pausing automatic analysis; Log before M3052{OBJECTID}", nameof(OnMeasureTextClick));
 
-                            if (AutomaticMode)
+                            if (!IsUltraLightMode)
                             {
                                 if (await _SessionService.AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd.AutomaticStartPauseOrStop))
                                 {
-                                    UpdateDataLoggerInterface();
+                                    UpdateDataLoggerStatus();
                                 }
                             }
                             else if (await _SessionService.AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd.Stop))
                             {
-                                UpdateDataLoggerInterface();
+                                UpdateDataLoggerStatus();
                             }
                             break;
-                        case e_DataLoggerSimplifiedState.ReadyToReset:
-                        case e_DataLoggerSimplifiedState.ReadyToAnalyzeData:
-                            LogDebug($"Analyzing data, measured by J1; Log before M3053{InstanceTag}", nameof(OnMeasureTextClick));
+                        case e_DataLoggerSimplifiedState.Paused:
+                        case e_DataLoggerSimplifiedState.WaitingToPause:
+                            DL($"Analyzing data, measured by J1; Log before M3053{OBJECTID}", nameof(OnMeasureTextClick));
 
-                            if (AutomaticMode)
+                            if (!IsUltraLightMode)
                             {
                                 if (await _SessionService.AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd.AutomaticStartPauseOrStop))
                                 {
-                                    UpdateDataLoggerInterface();
+                                    UpdateDataLoggerStatus();
                                 }
                             }
                             else if (J1)
                             {
                                 if (await _SessionService.AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd.SaveMeasuresOnly))
                                 {
-                                    UpdateDataLoggerInterface();
+                                    UpdateDataLoggerStatus();
                                 }
                             }
                             else if (await _SessionService.AnalysisSaveAutomaticStartPauseStop(e_AnalysisDataloggerCmd.Stop))
                             {
-                                UpdateDataLoggerInterface();
+                                UpdateDataLoggerStatus();
                             }
                             break;
                     }
@@ -135,28 +131,28 @@ namespace EVVARIO.ViewModels
                 else
                 {
                     // Manual analysis
-                    LogDebug($"Manual analysis, saving measures; Log before M3054{InstanceTag}", nameof(OnMeasureTextClick));
-                    ViewModel_PersistentData.ManualAnalysisSaved = await _SessionService.AnalysisSaveManual();
-                    LogDebug($"{nameof(ViewModel_PersistentData.ManualAnalysisSaved)}: {ViewModel_PersistentData.ManualAnalysisSaved}; Log before M3055{InstanceTag}", nameof(OnMeasureTextClick));
+                    DL($"Manual analysis, saving measures; Log before M3054{OBJECTID}", nameof(OnMeasureTextClick));
+                    _parameter.ManualAnalysisSaved = await _SessionService.AnalysisSaveManual();
+                    DL($"{nameof(_parameter.ManualAnalysisSaved)}: {_parameter.ManualAnalysisSaved}; Log before M3055{OBJECTID}", nameof(OnMeasureTextClick));
 
                     // Add new sample notes
-                    ViewModel_PersistentData.SampleNotes1Based.Add((uint)(ViewModel_PersistentData.SampleNotes1Based.Count + 1), string.Empty);
+                    _parameter.SampleNotes1Based.Add((uint)(_parameter.SampleNotes1Based.Count + 1), string.Empty);
 
-                    ViewModel_PersistentData.Saved = false;
+                    _parameter.Saved = false;
 
-                    IsBusy = false;
-                    await UpdateBusyStateAsync();
+                    Busy = false;
+                    await RaisePropertyChanged(() => Busy);
 
-                    SampleNotesEnabled = CanEnableSampleNotes();
+                    SampleNotesEnabled = SampleNotesAllowed();
 
-                    LogDebug($"Measures saved with M3057; Log after M3057{InstanceTag}", nameof(OnMeasureTextClick));
+                    DL($"Measures saved with M3057; Log after M3057{OBJECTID}", nameof(OnMeasureTextClick));
                 }
 
-                LogDebug($"{nameof(OnMeasureTextClick)} exit{InstanceTag}", nameof(OnMeasureTextClick));
+                DL($"{nameof(OnMeasureTextClick)} exit{OBJECTID}", nameof(OnMeasureTextClick));
             }
             catch (Exception ex)
             {
-                LogError($"Unexpected error during measure retrieving{InstanceTag}", ex, nameof(OnMeasureTextClick));
+                DL_E($"Unexpected error during measure retrieving{OBJECTID}", ex, nameof(OnMeasureTextClick));
             }
         }
     }

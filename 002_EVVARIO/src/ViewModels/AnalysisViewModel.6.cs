@@ -2,73 +2,57 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using AASW08_Lib.Core.Communication.J1939.Valtra;
-using AASW08_Lib.Core.Communication.J1939.Valtra.GPS;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
-using EVVARIO.ApiClient;
-using EVVARIO.Delegates;
-using EVVARIO.FlatModels;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Data.Web;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
-using EVVARIO.Models.FilterParameter;
 using EVVARIO.Services;
-using EVVARIO.Services.J1Grpc;
-using EVVARIO.Services.RealTimeClock;
 using MvvmCross.Commands;
-using MvvmCross.Localization;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using Newtonsoft.Json;
 using MITEVEX.Lang.Core;
-using SW.SL.App.PopupToast;
-using Ch = AASW08_Lib.Core.LibConstants.Chemistries;
 
 namespace EVVARIO.ViewModels
 {
 #pragma warning disable CA1416
 
-  using e_Chemist                   = Constants.E_Chemist;
-  using e_UtilStatus                = AASW08_Lib.Core.Data.AnalyzerStatus.UtilStatus;
   using e_SSReturnCodes             = Services.e_SSReturnCodes;
-  using e_PC_SampleType             = PrintFilter.e_PC_SampleType;
-  using e_REMOTEPICTURE             = ApiClient.REMOTEPICTURE;
   using AlertMessage                = EVVARIO.Models.AlertMessage;
   
   public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelParameter>
   {
   private async Task AppearingInit(string iCaller)
   {
-   SSLogI($"{iCaller}.Init. {aot.Recovering}, {b_}"); 
+   I($"{iCaller}.Init. {_parameter.Recovering}, {DebugState}"); 
    _AnalysisStartPending = false;
                                  
    try
    {
-    if( aot.Disappearing )
+    if( _parameter.Disappearing )
     {
-     SSLogN($"{iCaller}.Init: Page is disappearing. {aot.Recovering}, {b_}");
+     I($"{iCaller}.Init: Page is disappearing. {_parameter.Recovering}, {DebugState}");
      return;
     }
 
     if( _SessionService.Stage != e_SessionStage.Pinging && _SessionService.Stage != e_SessionStage.Print )
     {
-     SSLogN($"{iCaller}.Init: Stage not ready. {aot.Recovering}, {b_}");
+     I($"{iCaller}.Init: Stage not ready. {_parameter.Recovering}, {DebugState}");
      return;
     }
 
-    SSLogI($"{iCaller}.Init. {aot.Recovering}, {b_}");
+    I($"{iCaller}.Init. {_parameter.Recovering}, {DebugState}");
 
     UISafe( Measures.Clear );
      
     if( !IsPc && !J1 )
     {
-     bool iContinue = aot.FirstStart;
+     bool iContinue = _parameter.FirstStart;
 
      if( _UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows )
      {
-      if( aot.FirstStart )
+      if( _parameter.FirstStart )
       {
        iContinue = await PromptDisplayOnMainThread(
             new AlertMessage(LanguageManager.Instance[2900, false],
@@ -81,7 +65,7 @@ namespace EVVARIO.ViewModels
         NavigationService.Close(this);
       }
      }
-     else if( iContinue && !aot.Saved )
+     else if( iContinue && !_parameter.Saved )
      {
       iContinue = await PromptDisplayOnMainThread( 
            new AlertMessage(LanguageManager.Instance[2900, false], 
@@ -94,7 +78,7 @@ namespace EVVARIO.ViewModels
 
      if( iContinue )
      {
-      aot.Saved = true;
+      _parameter.Saved = true;
 
       if( !await SaveAnalysisCompleted($"Close analysis from {iCaller} start", false, 3185, 3186) )
        return;
@@ -102,28 +86,28 @@ namespace EVVARIO.ViewModels
     }
           
     // Reset notes
-    if( !aot.Recovering )
+    if( !_parameter.Recovering )
     {
-     SSLogI($"{iCaller}.Zero notes. {aot.Recovering}, {b_}");
-     aot.SampleNotes1Based = new Dictionary<uint,string>();
+     I($"{iCaller}.Zero notes. {_parameter.Recovering}, {DebugState}");
+     _parameter.SampleNotes1Based = new Dictionary<uint,string>();
     }
     else
-     SampleNotesEnabled = SampleNotesActive();
+     SampleNotesEnabled = SampleNotesAllowed();
            
-    ulong iReturn = await _SessionService.AnalysisStart("'AnalysisViewModel'", aot.Recovering, aot);
+    ulong iReturn = await _SessionService.AnalysisStart("'AnalysisViewModel'", _parameter.Recovering, _parameter);
         
     if( iReturn != (ulong) 0 )
     {
-     SSLogE($"{iCaller}.Source stop unsuccessful: {aot.Recovering}, {(e_SSReturnCodes) iReturn}, {b_}");
+     DL_E($"{iCaller}.Source stop unsuccessful: {_parameter.Recovering}, {(e_SSReturnCodes) iReturn}, {DebugState}");
 
      PromptToast(LanguageManager.Instance[61, false]);
     }
     else
-     await AnalysisStatusMessage();
+     await IsSampleNotesAvailable();
    }
    catch(Exception iX)
    {
-    SSLogE($"Appearing init failure: {b_}", iX);
+    DL_E($"Appearing init failure: {DebugState}", iX);
    }
   }  
 
@@ -133,25 +117,25 @@ namespace EVVARIO.ViewModels
 		{
    try
    {
-    SSLogD($"SessionStageChanged: {iMsg.Stage}, {b_}");
+    DL($"SessionStageChanged: {iMsg.Stage}, {DebugState}");
 			
-    if( aot.Disappearing )
+    if( _parameter.Disappearing )
     {
-     SSLogN($"SessionStageChanged-{iMsg.Stage}: Page is disappearing, {b_}");
+     I($"SessionStageChanged-{iMsg.Stage}: Page is disappearing, {DebugState}");
      return;
     }    
     
     if ( iMsg.Stage == e_SessionStage.Pinging )
     {
-     aot.Recovering = true;
-     await AnalysisResumeMessage( "Resume" );
+     _parameter.Recovering = true;
+     await AppearingInit( "Resume" );
     }           
     
     await RaisePropertyChanged(() => PrintSupportedByAna);
    }
    catch(Exception iX)
    {
-    SSLogE($"SessionStageChanged failure: {b_}", iX);
+    DL_E($"SessionStageChanged failure: {DebugState}", iX);
     PromptToast(LanguageManager.Instance[61, false]);
    }
   }
@@ -167,7 +151,7 @@ namespace EVVARIO.ViewModels
    {
     if( AASW08_Lib.Core.LibConstants.K1WhiteList(Dealer, Family == e_AnalyzerType.K1) )
     {
-     SSLogE($"May start on k1: {Dealer}");
+     DL_E($"May start on k1: {Dealer}");
      return true;
     }
 
@@ -180,7 +164,7 @@ namespace EVVARIO.ViewModels
                                   LanguageManager.Instance[iConfirm, false],
                                   LanguageManager.Instance[3143, false],
                                   false));
-     SSLogI($"InitSaveExit: {iDealSave}");
+     I($"InitSaveExit: {iDealSave}");
                     
      if ( !iDealSave ) return false;
     
@@ -194,7 +178,7 @@ namespace EVVARIO.ViewModels
    }
    catch(Exception iX)
    {
-    SSLogE("Pre-start exit", iX);
+    DL_E("Pre-start exit", iX);
     await PromptDisplayOnMainThread(
             new AlertMessage(LanguageManager.Instance[230, false],
                              LanguageManager.Instance[3145, false] + " Please press 'Cancel'",

@@ -6,7 +6,6 @@ using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 using MvvmCross.Plugin.Messenger;
 using MITEVEX.Lang.Core;
-using AASW08.Lib;
 using EVVARIO.Functions;
 namespace EVVARIO.ViewModels
 {
@@ -16,7 +15,7 @@ namespace EVVARIO.ViewModels
 		{
 			try
 			{
-				SampleNotesEnabled = is_SampleNotesAvailable();
+				SampleNotesEnabled = SampleNotesAllowed();
 
 				await RaisePropertyChanged(() => PauseButtonVisible);
 				await RaisePropertyChanged(() => PumpButtonText);
@@ -30,21 +29,34 @@ namespace EVVARIO.ViewModels
 			}
 			catch (Exception ex)
 			{
-				LOG(Tag + "> IsSampleNotesAvailable() Exception ex=" + ex.ToString() + " GMethod=" + GMethod);
+				I(nameof(AnalysisViewModel) + "> IsSampleNotesAvailable() Exception ex=" + ex.ToString());
 			}
+		}
+
+		public override void ViewAppearing()
+		{
+			base.ViewAppearing();
+			OnViewAppearing();
+		}
+
+		public override void ViewDisappearing()
+		{
+			OnViewDisappearing();
+			base.ViewDisappearing();
 		}
 
 		async void OnViewDisappearing()
 		{
 			try
 			{
-				LogStop("> OnViewDisappearing()", "OnViewDisappearing");
-				UnsubscribeMessages();
-				await SaveStateAsync();
+				I("> OnViewDisappearing()", "OnViewDisappearing");
+				UnsubscribeMessengers(false);
+				_parameter.Disappearing = true;
+				await _SessionService.AnalysisStop();
 			}
 			catch (Exception ex)
 			{
-				LogException("> OnViewDisappearing() Exception", ex, "OnViewDisappearing");
+				DL_E("> OnViewDisappearing() Exception", ex, "OnViewDisappearing");
 			}
 		}
 
@@ -52,23 +64,23 @@ namespace EVVARIO.ViewModels
 		{
 			try
 			{
-				LogStart("Analysis", "OnViewAppearing");
-				ResetView();
-				viewState.Disappearing = false;
-				viewState.Saving = false;
-				await LoadStateAsync("Analysis");
-				viewState.FirstStart = false;
+				I("Analysis", "OnViewAppearing");
+				UISafe(Measures.Clear);
+				_parameter.Disappearing = false;
+				_parameter.Saving = false;
+				await AppearingInit("Analysis");
+				_parameter.FirstStart = false;
 
-				SubscribeOnMainThread<MessageSnapResponse>(OnSnapResponse, "AnalysisViewModel", false);
-				SubscribeOnMainThread<MessageAutoZeroing>(OnAutoZeroing, "AnalysisViewModel", false);
-				SubscribeOnMainThread<MessageProgressPrinting>(OnProgressPrinting, "AnalysisViewModel", false);
-				SubscribeOnMainThread<MessageSessionStageChanged>(OnSessionStageChanged, "AnalysisViewModel", false);
-				SubscribeOnMainThread<MessageTranslation>(OnTranslation, "AnalysisViewModel", false);
+				SubscribeOnMainThread<MessageSnapResponse>(Update, "AnalysisViewModel", false);
+				SubscribeOnMainThread<MessageAutoZeroing>(HandleAutoZeroing, "AnalysisViewModel", false);
+				SubscribeOnMainThread<MessageProgressPrinting>(OnPrintingProgress, "AnalysisViewModel", false);
+				SubscribeOnMainThread<MessageSessionStageChanged>(Msg_A_SessionStageChanged, "AnalysisViewModel", false);
+				SubscribeOnMainThread<MessageTranslation>(handle_MessageTranslation, "AnalysisViewModel", false);
 				SubscribeOnMainThread<MessagePumpResponse>(OnPumpResponse, "AnalysisViewModel", false);
 			}
 			catch (Exception ex)
 			{
-				LogException("> OnViewAppearing() Exception", ex, "OnViewAppearing");
+				DL_E("> OnViewAppearing() Exception", ex, "OnViewAppearing");
 				PromptToast(LanguageManager.Instance[61, false]);
 			}
 		}

@@ -3,7 +3,6 @@ using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using EVVARIO.Functions;
-using EVVARIO.Framework;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Models.Charts;
@@ -88,6 +87,14 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
     private DataOutput _dataOutput;
 
     private e_DataLoggerSimplifiedState? _dataLoggerState;
+
+    private uint _samplePeriodSeconds;
+
+    private bool _autoZeroFailed;
+
+    private bool _AnalysisStartPending;
+
+    private string _dataLoggerStatistics;
     #endregion
 
     #region fields/logic
@@ -104,7 +111,7 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
                 EVVARIO.Services.AnalyzerService analyzer = session.AnaSrv;
                 mode = analyzer?.DataLoggerMode;
             }
-            return mode == e_DataLoggerModesU.UltraLight;
+            return mode == e_DataLoggerModesU.FIND_MAX;
         }
     }
 
@@ -118,7 +125,7 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
     public AnalysisViewModel(ILoggerFactory logP, IMvxNavigationService navigation, IUtilInfo util, IMvxMessenger messenger, IPrefService prefs, IUIDialog dialog, EVVARIO.Services.IVComService vcomService)
             : base(logP, navigation, util, messenger, prefs, dialog, vcomService, true)
     {
-        Debug("Creating analysis view model");
+        DL("Creating analysis view model");
         try
         {
             HeaderText = LanguageManager.Instance[500, false];
@@ -144,7 +151,7 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
         }
         catch (Exception ex)
         {
-            Error($"{nameof(AnalysisViewModel)} error while initializing", ex);
+            DL_E($"{nameof(AnalysisViewModel)} error while initializing", ex);
         }
     }
 
@@ -152,14 +159,14 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
     {
         if (_parameter == null)
         {
-            Debug("Prepare called without data. Assume single analysis mode");
+            DL("Prepare called without data. Assume single analysis mode");
             _parameter = new AnalysisViewModelParameter();
         }
     }
 
     public override void Prepare(AnalysisViewModelParameter parameter)
     {
-        Info($"Prepare called with data for C{parameter?.Customer?.Id}, S{parameter?.Sito?.Id}");
+        I($"Prepare called with data for C{parameter?.Customer?.Id}, S{parameter?.Sito?.Id}");
         _parameter = parameter;
     }
 
@@ -242,7 +249,7 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
             }
             else if (BaseContentViewModel._SessionService.AnaSrv.AnalysisIsDataLogger)
             {
-                if (_dataLoggerState == e_DataLoggerSimplifiedState.Available)
+                if (_dataLoggerState == e_DataLoggerSimplifiedState.Running)
                     return IsUltraLightMode ? "ëêðî" : "";
                 else
                     return "";
@@ -264,7 +271,7 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
             }
             else if (BaseContentViewModel._SessionService.AnaSrv.AnalysisIsDataLogger)
             {
-                if (_dataLoggerState == e_DataLoggerSimplifiedState.Available)
+                if (_dataLoggerState == e_DataLoggerSimplifiedState.Running)
                     return IsUltraLightMode ? LanguageManager.Instance[204, false] : LanguageManager.Instance[203, false];
                 else
                     return LanguageManager.Instance[3287, false];
@@ -547,6 +554,11 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
         get => _h2PeriodicStartDateCountdown;
         set => SetProperty(ref _h2PeriodicStartDateCountdown, value);
     }
+    public string DataLoggerStatistics
+    {
+        get => _dataLoggerStatistics;
+        set => SetProperty(ref _dataLoggerStatistics, value);
+    }
     public bool ForceAutozeroEnabled
     {
         get => _forceAutozeroEnabled;
@@ -558,8 +570,8 @@ public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelP
 
     public ICommand SetViewTextCommand => new MvxCommand(() => Charts = false);
 
-    public ICommand ImportAnalysisCommand => new MvxAsyncCommand(ImportAnalysis);
+    public ICommand ImportAnalysisCommand => new MvxAsyncCommand(TapToSaveAnalysis);
 
-    public ICommand PrintCommand => new MvxCommand(DispatcherPrint);
+    public ICommand PrintCommand => new MvxCommand(TapsPrint);
     #endregion Commands
 }

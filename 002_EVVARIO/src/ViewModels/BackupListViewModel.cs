@@ -9,7 +9,8 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Input;
-using static AASW08_Lib.Core.Utils;
+using AASW08_Lib.Core.Utils;
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 namespace EVVARIO.ViewModels
 {
@@ -162,7 +163,7 @@ namespace EVVARIO.ViewModels
                         Services.AnalyzerService.BackupArchiveErrors err = result.Item1;
                         List<Models.BackupItem> list = result.Item2;
                         D(string.Format("List OK, Backups={0}, status={1}", list?.Count, err.ToString()));
-                        if (err != Services.AnalyzerService.BackupArchiveErrors.NONE)
+                        if (err != Services.AnalyzerService.BackupArchiveErrors.None)
                         {
                             var msg = new Functions.MessageErrors(this, Functions.MessageErrors.e_ErrorStage.BackupFailed, Functions.MessageErrors.e_ErrorLevel.Warning, MITEVEX.Lang.Core.LanguageManager.Instance[2831] + ": " + ((int)err).ToString());
                             _Messenger.Publish(msg);
@@ -221,10 +222,10 @@ namespace EVVARIO.ViewModels
                         err = await _SessionService.AnaSrv.BackupArchiveRestore(BackupSelected.File, p => { Progress = p; }, _cts.Token);
                         Functions.AppCenterUtils.TrackEvent("BackupEvent", new Dictionary<string, string>
                         {
-                            { Functions.AppCenterUtils.TrackProperty_LIST_ITEM, BackupSelected.File }
+                            { "LIST_ITEM", BackupSelected.File }
                         });
 
-                        if (err != Services.AnalyzerService.BackupArchiveErrors.NONE)
+                        if (err != Services.AnalyzerService.BackupArchiveErrors.None)
                         {
                             var msg = new Functions.MessageErrors(this, Functions.MessageErrors.e_ErrorStage.BackupFailed, Functions.MessageErrors.e_ErrorLevel.Warning, MITEVEX.Lang.Core.LanguageManager.Instance[2832] + ", errcode=" + ((int)err).ToString());
                             _Messenger.Publish(msg);

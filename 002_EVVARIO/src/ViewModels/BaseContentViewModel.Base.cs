@@ -10,7 +10,9 @@ using EVVARIO.Models;
 using EVVARIO.Resources;
 using EVVARIO.Services;
 using Microsoft.Extensions.Logging;
+using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
+using ApiService.Utility;
 using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.Commands;
@@ -63,6 +65,11 @@ namespace EVVARIO.ViewModels
         }
 
         public ILoggerFactory LoggerFactory { get; }
+
+        /// <summary>
+        /// This page's instance, as the logs tell it apart.
+        /// </summary>
+        public int OBJECTID => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         public IMvxNavigationService NavigationService { get; }
 
@@ -148,6 +155,16 @@ namespace EVVARIO.ViewModels
         }
 
         /// <summary>
+        /// What the multi-purpose header icon does.
+        /// </summary>
+        public IMvxCommand MultiPurposeHeaderCommand { get; set; }
+
+        /// <summary>
+        /// The page is one of the account pages (login, register).
+        /// </summary>
+        protected bool _LoginPages;
+
+        /// <summary>
         /// Pair when no analyzer is paired, else unpair.
         /// </summary>
         public string PairButtonText => (_SessionService?.IsPaired ?? false) ? Res.MAIN_SIGNOUT : Res.MAIN_SIGNIN;
@@ -166,6 +183,11 @@ namespace EVVARIO.ViewModels
 
         public bool H20021 => _SessionService?.AnaSrv?.H20021 ?? false;
 
+        /// <summary>
+        /// A K2 analyzer or an H2 one (the pages show their own sensor columns).
+        /// </summary>
+        public bool K2_OR_H2 => Family == e_AnalyzerType.K2 || H2AnyKind;
+
         public e_AnalyzerType Family => _SessionService?.AnaSrv?.Family ?? default(e_AnalyzerType);
 
         /// <summary>
@@ -178,7 +200,17 @@ namespace EVVARIO.ViewModels
         /// </summary>
         public DEALER_ENUM? DealerOrLocale => PrefProvider.Instance.DealerLast ?? PrefProvider.Instance.DealerLastRemember;
 
-        public bool PrintSupportedByAna => _SessionService?.PrintSupportedByAna ?? false;
+        /// <summary>
+        /// The Nortadex customization (another dealer's build: its own texts and icons) is not this product's.
+        /// </summary>
+        public bool Nortadex => false;
+
+        /// <summary>
+        /// The link to the analyzer is alive.
+        /// </summary>
+        public bool Connected => _SessionService?.AnaSrv?.IsAlive ?? false;
+
+        public virtual bool PrintSupportedByAna => _SessionService?.PrintSupportedByAna ?? false;
 
         #endregion
 
@@ -217,6 +249,20 @@ namespace EVVARIO.ViewModels
         public Task<bool> NavigateTo(Type viewModelType)
             => NavigationService.Navigate(viewModelType);
 
+        public Task<bool> NavigateTo(IMvxViewModel viewModel)
+            => NavigationService.Navigate(viewModel);
+
+        /// <summary>
+        /// The account session can no longer be refreshed: logs out, tells why (prompt) and goes back to the login.
+        /// </summary>
+        public async Task LogoutToRefreshSession(string message, bool prompt = true)
+        {
+            _SessionService.Logout();
+            if (prompt)
+                await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900], message, LanguageManager.Instance[180], true));
+            await NavigateTo<UserLoginViewModel>();
+        }
+
         #endregion
 
         #region prompts
@@ -229,6 +275,12 @@ namespace EVVARIO.ViewModels
 
         public void PromptToast(string message)
             => _Dialog.PromptToast(message);
+
+        /// <summary>
+        /// The text of an account server error, in the user's language.
+        /// </summary>
+        public string ApiExceptionMessage(ApiException ex)
+            => ex?.Message;
 
         /// <summary>
         /// Runs the action on the UI thread; wait: the caller waits until it has run.

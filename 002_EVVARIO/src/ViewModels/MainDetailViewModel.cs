@@ -126,7 +126,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                LogW(LangConsts.EXC_VDC_VIEW_APP_ING, e, "MAIN_VA_I");
+                LogW("Appearing Error! ..", e, "MAIN_VA_I");
             }
         }
 
@@ -142,7 +142,7 @@ namespace EVVARIO.ViewModels
                     {
                         if (_SessionService?.Stage >= e_SessionStage.Pinging)
                         {
-                            _settingsVM.ViewAppearedForce();
+                            _settingsVM.ViewAppearedForce(nameof(MainDetailViewModel));
                         }
                     }
                 }
@@ -151,7 +151,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                LogW(LangConsts.EXC_VDC_VIEW_APPED, e, "MAIN_VA_E");
+                LogW("Appeared Error! ..", e, "MAIN_VA_E");
             }
         }
 
@@ -181,7 +181,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                LogW(LangConsts.EXC_VDC_VIEW_APP_ING_AUTO_CANCEL, e, "MAIN_VD_I");
+                LogW("Disappearing Error! ..", e, "MAIN_VD_I");
             }
         }
 
@@ -220,13 +220,13 @@ namespace EVVARIO.ViewModels
 
                     for (int i = 0; i < modes.Count; i++)
                     {
-                        if (_Prefs.Get<Prefs.APP_H2_DATALOGGER_MODE>() == i)
+                        if (_Prefs.Get<Prefs.APP_H2_DATALOGGER_MODE>(0) == i)
                         {
                             switch (modes[i].Enum)
                             {
-                                case e_DataLoggerModesU.Generic:
+                                case e_DataLoggerModesU.SNAPSHOT:
                                     return LanguageManager.Instance[3256].ToUpperInvariant();
-                                case e_DataLoggerModesU.Adaptive:
+                                case e_DataLoggerModesU.FIND_MAX:
                                     return LanguageManager.Instance[3255].ToUpperInvariant();
                             }
                         }
@@ -243,29 +243,29 @@ namespace EVVARIO.ViewModels
 
                 switch (dataLoggerMode)
                 {
-                    case e_DataLoggerModesU.M:
+                    case e_DataLoggerModesU.DATA_LOGGER_DATALOGGER:
                         return LanguageManager.Instance[1603];
 
-                    case e_DataLoggerModesU.H:
+                    case e_DataLoggerModesU.DATA_LOGGER_UNI10389:
                         return LanguageManager.Instance[1604];
 
-                    case e_DataLoggerModesU.Manual:
-                        if (_Prefs.Get<Prefs.APP_DATALOGGER_PC>())
+                    case e_DataLoggerModesU.DATA_LOGGER_MANUAL:
+                        if (_Prefs.Get<Prefs.APP_DATALOGGER_PC>(false))
                         {
                             return LanguageManager.Instance[3256].ToUpperInvariant();
                         }
-                        return LangConsts.ManualSnapshotShort(Constants.J1Americas);
+                        return LangConsts.ManualSnapshot(Constants.J1Americas);
 
-                    case e_DataLoggerModesU.A:
+                    case e_DataLoggerModesU.DATA_LOGGER_ATESTATION:
                         return LanguageManager.Instance[3139];
 
-                    case e_DataLoggerModesU.H2:
-                        return Constants.DATA_LOGGER_H2;
+                    case e_DataLoggerModesU.DATA_LOGGER_PERIODIC:
+                        return LanguageManager.Instance[3255];
 
-                    case e_DataLoggerModesU.S:
+                    case e_DataLoggerModesU.DATA_LOGGER_SNAPSHOT:
                         return LanguageManager.Instance[3712];
 
-                    case e_DataLoggerModesU.Custom:
+                    case e_DataLoggerModesU.ADE_LINE_FINDER:
                         return "CUSTOM";
 
                     default:
@@ -371,7 +371,7 @@ namespace EVVARIO.ViewModels
                     samples = SettingsVM.DataLoggerSamples;
                 }
 
-                var promptUser = Constants.IsRevertingDefault(
+                var promptUser = Constants.DataLoggerModeOperable2(
                     _SessionService.AnaSrv.MemoryPositionKx,
                     _SessionService.AnaSrv.Family,
                     proc,
@@ -421,7 +421,7 @@ namespace EVVARIO.ViewModels
                     _Dialog.PromptDisplayNonBlocking(
                         new AlertMessage(
                             LanguageManager.Instance[2900], 
-                            string.Format(LanguageManager.Instance[3515], LanguageManager.Instance[264]) + "."));
+                            string.Format(LanguageManager.Instance[3515], LanguageManager.Instance[264]) + ".", LanguageManager.Instance[180]));
 
                     return;
                 }
@@ -518,7 +518,7 @@ namespace EVVARIO.ViewModels
 
                         case MessagePrefsChanged.e_PrefStatus.Error:
 
-                            PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900], LanguageManager.Instance[3214]));
+                            PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900], LanguageManager.Instance[3214], LanguageManager.Instance[180]));
 
                             Busy = false;
                             break;
@@ -558,7 +558,7 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                Log($"{er.Caller} {er.Sender}", "SettingsSettingsSaving");
+                Log($"{er.Info} {er.Sender}", "SettingsSettingsSaving");
 
                 RaisePropertyChanged(() => IsBootstrapped);
                 RaisePropertyChanged(() => IsBootstrappedOrNotBusyMobile);
@@ -576,7 +576,7 @@ namespace EVVARIO.ViewModels
             {
                 var progress = erP.Progress;
                 Progress = progress;
-                ProgressUnspecified = erP.Type != MessageProgressMemory.e_KindOfInfo.Progress;
+                ProgressUnspecified = erP.Type == e_ProgressType.Query || erP.Type == e_ProgressType.Analyzer_Synch_Clients_Queue; // no percentage
 
                 RaisePropertyChanged(() => ProgressUnspecified);
             }
@@ -602,7 +602,7 @@ namespace EVVARIO.ViewModels
                 {
                     if (_settingsVM != null && !_settingsVM.Appeared)
                     {
-                        _settingsVM.ViewAppearedForce();
+                        _settingsVM.ViewAppearedForce(nameof(MainDetailViewModel));
                     }
 
                     if (m.PreviousStage != e_SessionStage.Pinging && m.PreviousStage != e_SessionStage.Idle)
@@ -688,7 +688,7 @@ namespace EVVARIO.ViewModels
                 //The boostrap task might take some time before completed
                 var yp = (await _SessionService.Bootstrap(@this._analyzer, false, false).ConfigureAwait(false));
 
-                if (yp.Item1 && !yp.Item2 && @this._UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows && (@this._VComService?.VCom?.Layer == e_VComLayer.NetBiosAmerica || @this._VComService?.VCom?.Layer == e_VComLayer.Tcp || @this._VComService?.VCom?.Layer == e_VComLayer.Vcp))
+                if (yp.Item1 && !yp.Item2 && @this._UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows && (@this._VComService?.VCom?.Layer == e_VComLayer.Grpc || @this._VComService?.VCom?.Layer == e_VComLayer.Usb))
                 {
                     await Task.Delay(2000);
 

@@ -35,7 +35,7 @@ namespace EVVARIO.ViewModels
             
             _bugService = bugService;
 
-            if (!Constants.Windows7TLSBug(util.Windows7TLSBug))
+            if (!util.Windows7TLSBug)
                 MenuItems.Add(new MainMasterPageMenuItem(0, (LoggedIn ? LanguageManager.Instance[3149] : LanguageManager.Instance[3162]), LoginRegisterCommand, null));
 
             _miSettings = new MainMasterPageMenuItem(1, LanguageManager.Instance[17], SettingsCommand, null);
@@ -114,6 +114,13 @@ namespace EVVARIO.ViewModels
             }
         }
 
+        public bool LoggedIn => _SessionService.IsLogged;
+
+        /// <summary>
+        /// The front communications (the analyzer reached over the network): see LogReport.
+        /// </summary>
+        bool FrontDoorEnabled => LogReport();
+
         public bool AnalyzerConnected => _SessionService?.PairedDevice != null;
 
         public string AnalyzerName => _SessionService?.PairedDevice?.Model;
@@ -141,7 +148,7 @@ namespace EVVARIO.ViewModels
             {
                 if (PrefProvider.Instance.BackupEnabled)
                 {
-                    return _SessionService?.AnaSrv?.h?.Layer == e_VComLayer.AOA;
+                    return _SessionService?.AnaSrv?.LibComm?.Layer == e_VComLayer.Grpc;
                 }
                 return false;
             }
@@ -218,9 +225,9 @@ namespace EVVARIO.ViewModels
                         //Manage the Update Analyzer button
                         if (state == e_RuntimePlatform.Windows)
                         {
-                            if (LibConstants.K1WhiteList(Dealer,Family==e_AnalyzerType.MDI)==false)
+                            if (LibConstants.K1WhiteList(Dealer,Family==e_AnalyzerType.K1)==false)
                             { 
-                                if(stg != null && (int)stg.Stage>=(int)e_SessionStage.LOGIN && (int)stg.Stage <=(int)e_SessionStage.PAIRED)
+                                if(stg != null && (int)stg.Stage>=(int)e_SessionStage.Connecting && (int)stg.Stage <=(int)e_SessionStage.Pinging)
                                    if (!MenuItems.Contains(_miAnalyzerUpdate))
                                       MenuItems.Insert(2, _miAnalyzerUpdate);
                             }
@@ -286,10 +293,10 @@ namespace EVVARIO.ViewModels
         {
             var lgd = _SessionService.IsLogged ? true : false;
             var pd = _SessionService.IsPaired;
-            var wifi = this._VComService?.VCom?.Layer == e_VComLayer.WiFi;
+            var wifi = this._VComService?.VCom?.Layer == e_VComLayer.Grpc;
             
             if (lgd && pd && wifi)
-                return (Family == e_AnalyzerType.H2J2534E);
+                return (Family == e_AnalyzerType.J1);
             
             return false;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using EVVARIO.Components;
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
@@ -9,7 +8,6 @@ using EVVARIO.Services;
 using Microsoft.Extensions.Logging;
 using MvvmCross.Base;
 using MvvmCross.Commands;
-using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
@@ -54,15 +52,15 @@ namespace EVVARIO.ViewModels
         #region Public Methods
 
         public override void Prepare(Device analyzer)
-        { log("PairVM preparing w/analyzer '" + analyzer?.ToString()); this.analyzer = analyzer; bootstrapped = false; bootstrapTry = 0; errors = ""; _Busy = true; }
+        { log("PairVM preparing w/analyzer '" + analyzer?.ToString()); this.analyzer = analyzer; bootstrapped = false; bootstrapTry = 0; errors = ""; Busy = true; }
 
         public override void ViewAppearing()
         {
             try
             {
                 base.ViewAppearing();
-                base.Busy = !base.Bootstrapped;
-                if (!base.Bootstrapped && this.bootstrapTry <= bootstrapTries) this.Errors = "";
+                base.Busy = !this.Bootstrapped;
+                if (!this.Bootstrapped && this.bootstrapTry <= bootstrapTries) this.Errors = "";
                 base.SubscribeOnMainThread<MessageErrors>(new Action<MessageErrors>(this.OnErrors), this.ToString(), false);
             }
             catch (Exception eSysSty)

@@ -52,12 +52,12 @@ namespace EVVARIO.ViewModels
                 appLifecycle.Init(_SessionService);
                 Logger.D("d_ar" + appLifecycle.KeepScreenOn(), "i_a");
 
-                if (Constants.IsInDevelopmentMode())
+                if (System.Diagnostics.Debugger.IsAttached)
                 {
-                    _Prefs.Set<Prefs.APP_INIT_STEPS>(_Prefs.Get<Prefs.APP_INIT_STEPS>(0) | (Int32)APP_INIT_STEP.LOGIN);
+                    _Prefs.Set<Prefs.APP_INIT_STEPS>(_Prefs.Get<Prefs.APP_INIT_STEPS>(0) | (Int32)Prefs.APP_INIT_STEPS.e_AppInit.LOGIN);
                 }
 
-                if (_UtilInfo.RuntimePlatform != Interfaces.e_RuntimePlatform.Windows &&  ((_Prefs.Get<Prefs.APP_INIT_STEPS>(0) & (Int32)APP_INIT_STEP.LOGIN) == 0))
+                if (_UtilInfo.RuntimePlatform != Interfaces.e_RuntimePlatform.Windows &&  ((_Prefs.Get<Prefs.APP_INIT_STEPS>(0) & (Int32)Prefs.APP_INIT_STEPS.e_AppInit.LOGIN) == 0))
                 {
                     MvxNotifyTask.Create(GoToPresentation);
                 }
@@ -227,7 +227,7 @@ namespace EVVARIO.ViewModels
             set => SetProperty(ref updateAvailablePath, value);
         }
 
-        public bool LoginVisible => Functions.Constants.UIHideDevice1823s(_UtilInfo.Windows7TLSBug) ? false : true;
+        public bool LoginVisible => _UtilInfo.Windows7TLSBug ? false : true;
 
         public ICommand MasterMenuCommand => new MvxCommand(HideMasterMenu);
 

@@ -59,9 +59,9 @@ namespace EVVARIO.ViewModels
             UsbTabVisibility = parameter.SoftwareTag != "TOOL_PROBLEM";
             BtTabVisibility = parameter.SoftwareTag != "TOOL_BLE";
             if (parameter.Layer == e_VComLayer.None)
-               viewLayerSync = e_VComLayer.Ble;
-            else if (parameter.Layer == e_VComLayer.BluetoothOpen || parameter.Layer == e_VComLayer.JuratechBles)
-               viewLayerSync = e_VComLayer.BleOverOpen;
+               viewLayerSync = e_VComLayer.BleTIO;
+            else if (parameter.Layer == e_VComLayer.BleSPP)
+               viewLayerSync = e_VComLayer.GrpcOverBle;
             else
                viewLayerSync = parameter.Layer;
             connectionLayerTabSync = GetTabFromLayer(parameter.Layer);
@@ -75,7 +75,7 @@ namespace EVVARIO.ViewModels
             base.ViewAppearing();
             if (scanTriesCounter < 3 && scanningTry != 0) {
                LogInfo("VA USBRetry");
-               var _UIDialogPermissionResult = await _Dialog.CheckPermissions(true).ConfigureAwait(false);
+               var _UIDialogPermissionResult = await _Dialog.CheckPermissions(true, false, false).ConfigureAwait(false);
                if (_UIDialogPermissionResult.Success) {
                   scanningTry = _UIDialogPermissionResult.Attempts;
                   LogInfo("VA USBRetryBool " + scanningTry);
@@ -128,7 +128,7 @@ namespace EVVARIO.ViewModels
             try {
                if (SetProperty(ref selectedDevice, value) && value != null && !value.AnalyzerEmptyPlaceHolder) {
                   PairingCleanup();
-                  if (_VComService.VCom != null && (_VComService.VCom.Layer == e_VComLayer.BluetoothOpen || _VComService.VCom.Layer == e_VComLayer.JuratechBles || _VComService.VCom.Layer == e_VComLayer.BleOverOpen)) {
+                  if (_VComService.VCom != null && (_VComService.VCom.Layer == e_VComLayer.BleSPP || _VComService.VCom.Layer == e_VComLayer.GrpcOverBle)) {
                      _SessionService.UpdateConnectionLayer(nameof(ScanViewModel), value.AnalyzerName).ConfigureAwait(false);
                   }
                   NavigateTo(value);
@@ -237,7 +237,7 @@ namespace EVVARIO.ViewModels
          LogInfo(pm);
          switch (vcomStatus) {
             case e_VComStatus.Open:
-               if (scannerIsRefreshing && _VComService.VCom != null && (_VComService.VCom.Layer == e_VComLayer.BluetoothOpen || _VComService.VCom.Layer == e_VComLayer.JuratechBles || _VComService.VCom.Layer == e_VComLayer.BleOverOpen)) {
+               if (scannerIsRefreshing && _VComService.VCom != null && (_VComService.VCom.Layer == e_VComLayer.BleSPP || _VComService.VCom.Layer == e_VComLayer.GrpcOverBle)) {
                   var retryLog = "RTVS() Devices->" + Devices.Count + " RTR.";
                   LogInfo(retryLog);
                   if (scanTimeouts > 1 && Devices.Count <= 0) {
@@ -258,7 +258,7 @@ namespace EVVARIO.ViewModels
                break;
          }
 
-         scannerIsRefreshing = vcomStatus == e_VComStatus.Scan;
+         scannerIsRefreshing = vcomStatus == e_VComStatus.Scanning;
          Busy = scannerIsRefreshing;
          LogoVisible = scannerIsRefreshing;
          MultiPurposeHeaderIconVisible = !scannerIsRefreshing;
@@ -272,15 +272,15 @@ namespace EVVARIO.ViewModels
             scanTimeouts++;
             if (_VComService.VCom != null) {                     
                var sasc = _VComService.VCom.ScanStart(20000);
-               if(sasc == 0 || _VComService.VCom.Status == e_VComStatus.Scan)
+               if(sasc == 0 || _VComService.VCom.Status == e_VComStatus.Scanning)
                   LogWarning(string.Format("Scanner error:{0}. {1}", sasc, _VComService.VCom.Status));
                else 
                { 
                   Busy = false;
-                  if (_VComService.VCom.Status == e_VComStatus.NoAdapter) {
+                  if (_VComService.VCom.Status == e_VComStatus.PowerOff) {
                      if(scanTriesCounter < 6 && scanningTry != 0){
                         LogInfo("Scanning USBRetry");
-                        var _UIDialogPermissionResult = await _Dialog.CheckPermissions(true).ConfigureAwait(false);
+                        var _UIDialogPermissionResult = await _Dialog.CheckPermissions(true, false, false).ConfigureAwait(false);
                         if (_UIDialogPermissionResult.Success) {
                            scanningTry = _UIDialogPermissionResult.Attempts;
                            LogInfo("Scanning USBRetryBool "+scanningTry);
@@ -323,11 +323,11 @@ namespace EVVARIO.ViewModels
       private int GetTabFromLayer(e_VComLayer l) {
          switch (l) {
             case e_VComLayer.None:
-            case e_VComLayer.Ble:
+            case e_VComLayer.BleTIO:
                return 0;
             case e_VComLayer.Usb:
                return 1;
-            case e_VComLayer.JuratechBles:
+            case e_VComLayer.BleSPP:
             default:
                return 2;
          }
@@ -336,12 +336,12 @@ namespace EVVARIO.ViewModels
       private e_VComLayer GetLayerFromTab(int iTab) {
          switch (iTab) {
             case 0:
-               return e_VComLayer.Ble;
+               return e_VComLayer.BleTIO;
             case 1:
                return e_VComLayer.Usb;
             case 2:
             default:
-               return e_VComLayer.BleOverOpen;
+               return e_VComLayer.GrpcOverBle;
          }
       }
 

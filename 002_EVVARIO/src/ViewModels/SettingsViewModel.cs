@@ -1,8 +1,8 @@
+using System.Linq;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Report;
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
-using EVVARIO.Resources.CA2000_CR.Strings;
 using EVVARIO.Services;
 using Microsoft.Extensions.Logging;
 using MvvmCross.Commands;
@@ -60,7 +60,7 @@ namespace EVVARIO.ViewModels
         {
             _ReportCsvFlows = Constants.ReportCSVFlows();
             _ReportFormats = Constants.ReportTypes(Dealer);
-            _ReportFormat = MITEVEX.Lang.EnumTrans<AnalyzerReportType>.Trova(ReportFormats, base._Prefs.Get<Prefs.APP_REPORT_FORMAT>(AnalyzerReportType.H2.ToString(), false));
+            _ReportFormat = ReportFormats.FirstOrDefault(r => r.Enum.ToString() == base._Prefs.Get<Prefs.APP_REPORT_FORMAT>(AnalyzerReportType.H2.ToString(), false));
 
             //_Lang
             _Lang = null;
@@ -231,7 +231,7 @@ namespace EVVARIO.ViewModels
             {
                 if (ReportBannerFileIsDefault)
                 {
-                    return CA2000_CRLanguage.H2_Defaults;
+                    return System.IO.Path.GetFileName(EVVARIO.Functions.Prefs.APP_REPORT_BANNER_PATH.PlatformDefault(_UtilInfo));
                 }
                 else
                 {
@@ -473,7 +473,7 @@ namespace EVVARIO.ViewModels
         {
             get
             {
-                return MITEVEX.Lang.EnumTrans<AnalyzerReportFileCreationType>.Trova(FileCreationModes, _ReportSettings.FileSplitStrategy);
+                return FileCreationModes.FirstOrDefault(r => r.Enum.Equals(_ReportSettings.FileSplitStrategy));
             }
             set
             {
@@ -581,7 +581,7 @@ namespace EVVARIO.ViewModels
         {
             get
             {
-                return MITEVEX.Lang.EnumTrans<CSV_REPORT_TYPE_FORMAT>.Trova(ReportCsvFlows, _ReportSettings.CsvReportFlow);
+                return ReportCsvFlows.FirstOrDefault(r => r.Enum.Equals(_ReportSettings.CsvReportFlow));
             }
             set
             {

@@ -26,9 +26,9 @@ namespace EVVARIO.ViewModels
                 _Dialog.TopPageHasNoHistorySet(true);
                 if (QrMode)
                 {
-                    _SessionService.Stop(SysTrc.SSetST0023, true);
+                    _SessionService.Stop("SSetST0023", true);
                     _SessionService.Unpair();
-                    Logger.I(String.Format("QrMode is true in {0}", this.GetType().ToString()), this.GetType());
+                    Logger.I(String.Format("QrMode is true in {0}", this.GetType().ToString()), this.GetType().Name);
                 }
                 else
                 { base.ViewAppearing(); }
@@ -37,7 +37,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                Logger.E(SysTrc.SSetLO0010, e, typeof(SummaryMenuViewModel));
+                Logger.E("SSetLO0010", e, nameof(SummaryMenuViewModel));
             }
         }
 
@@ -84,11 +84,11 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                NavigateTo<ScanViewModel, ScanParameter>(new ScanParameter(MITEVEX.VCom.e_VComLayer.eLayerBleX, null));
+                NavigateTo<ScanViewModel, ScanParameter>(new ScanParameter(MITEVEX.VCom.e_VComLayer.BleTIO, null));
             }
             catch (Exception e)
             {
-                Logger.E(SysTrc.SSetST0026, e, typeof(ScanViewModel));
+                Logger.E("SSetST0026", e, nameof(ScanViewModel));
             }
         }
 
@@ -100,7 +100,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                Logger.E(SysTrc.SSetST0024, e, typeof(QrScanViewModel));
+                Logger.E("SSetST0024", e, nameof(QrScanViewModel));
             }
         }
 
@@ -112,7 +112,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                Logger.E(SysTrc.SSetST0025, e, typeof(AnalysisArchiveViewModel));
+                Logger.E("SSetST0025", e, nameof(AnalysisArchiveViewModel));
             }
         }
         #endregion

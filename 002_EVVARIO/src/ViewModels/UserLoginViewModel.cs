@@ -43,7 +43,7 @@ namespace EVVARIO.ViewModels
             Services.IVComService vcomService)
             : base(logP, navigation, util, messenger, prefs, dialog, vcomService, true)
         {
-            if (Constants.a(util.Windows7TLSBug))
+            if (util.Windows7TLSBug)
             {
                 this.HeaderText = string.Empty;
             }
@@ -71,7 +71,7 @@ namespace EVVARIO.ViewModels
             this.NavBarText = null;
             this.NavBarIcon = null;
 
-            if (Constants.a(this._UtilInfo.Windows7TLSBug))
+            if (this._UtilInfo.Windows7TLSBug)
             {
                 this.Busy = false;
             }
@@ -90,19 +90,19 @@ namespace EVVARIO.ViewModels
 
             try
             {
-                if (Constants.a(this._UtilInfo.Windows7TLSBug))
+                if (this._UtilInfo.Windows7TLSBug)
                 {
                     try
                     {
-                        if (Constants.b() is null)
+                        if (string.IsNullOrEmpty(this._Prefs.Get<Prefs.API_LOGIN_EMAIL>(string.Empty, true)))
                         {
                             throw new ApiException(HttpStatusCode.OK, "User isn't logged previously");
                         }
 
                         ApiAccount p_LauncherData = new ApiAccount()
                         {
-                            email = Constants.b(),
-                            password = Constants.c(),
+                            email = this._Prefs.Get<Prefs.API_LOGIN_EMAIL>(string.Empty, true),
+                            password = this._Prefs.Get<Prefs.API_LOGIN_PASSWORD>(string.Empty, true),
                         };
 
                         ApiAccount _User = await ApiService.Manager.Instance.LoginAnalyzersAsyncV2(p_LauncherData);

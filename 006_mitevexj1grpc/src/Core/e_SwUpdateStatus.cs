@@ -12,5 +12,8 @@ namespace mitevex.j1grpc.Core
         LoadedFile,
         UploadingFw,
         UploadSuccessful,
+        UploadFailed,
+        Rebooting,
+        UpdateFailed,
     }
 }

@@ -1,4 +1,3 @@
-using AASW08_Lib.Organization.Analysis;
 
 namespace EVVARIO.ViewModels.J1
 {

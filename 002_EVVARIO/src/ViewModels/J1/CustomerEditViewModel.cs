@@ -21,6 +21,7 @@ using MvvmCross.ViewModels;
 using mitevex.j1grpc;
 using MITEVEX.Lang.Core;
 using IMvxNavigationService = MvvmCross.Navigation.IMvxNavigationService;
+using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 
 #endregion
 

@@ -1,31 +1,19 @@
-using AASW08.Entities.ApiModels.Customers;
-using AASW08.Entities.ApiModels.Sito;
-using EVVARIO.Backend;
-using EVVARIO.Backend.Abstractions.Services;
 using EVVARIO.Extensions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Services;
-using EVVARIO.Views.J1;
 using MvvmCross.Base;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
-using SW.ACL.Core.Interfaces;
-using MITEVEX.J1Comm.Commands;
-using MITEVEX.J1Comm.Commands.Abstractions;
-using MITEVEX.J1Comm.Commands.Models.Requests;
 using MITEVEX.Lang.Core;
-using MITEVEX.Lang.Trans.Gen;
-using MITEVEX.Lang.Trans.Gen.Defaults;
 using MITEVEX.Utility.Core;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using static EVVARIO.Models.AppModels;
 
 namespace EVVARIO.ViewModels.J1
 {

@@ -146,7 +146,7 @@ namespace EVVARIO.ViewModels.J1
                     return;
                 }
 
-                UpdateSampleProgress(message.Progress, message.SampleNumber);
+                UpdateSampleProgress(message.Progress, message.SampleId);
             }
             catch (Exception ex)
             {
@@ -166,7 +166,7 @@ namespace EVVARIO.ViewModels.J1
                 TabSample sample = null;
                 if (!sampleNumber.HasValue)
                 {
-                    sample = Samples.FirstOrDefault(item => item.Type.IsAverage());
+                    sample = Samples.FirstOrDefault(item => Record.IsAverage(item.Type));
 
                     if (sample == null)
                     {
@@ -269,7 +269,7 @@ namespace EVVARIO.ViewModels.J1
                 for (int i = 0; i < tabSamples.Count; i++)
                 {
                     TabSample tabSample = tabSamples[i];
-                    if (!tabSample.Type.IsAverage())
+                    if (!Record.IsAverage(tabSample.Type))
                     {
                         tabSample.ProgressUpdate(100);
                         Samples.Add(tabSample);
@@ -385,7 +385,7 @@ namespace EVVARIO.ViewModels.J1
                 }
 
                 // Aggiorno campione utilizzato nella visualizzazione
-                sample.SetVolatileMeasures(reportData.GetValidPrintMeasuresForSampleNumber(sample.Type.IsAverage() ? LanguageManager.Instance[1132] : sample.Number.ToString(), sample.Type));
+                sample.SetVolatileMeasures(reportData.GetValidPrintMeasuresForSampleNumber(Record.IsAverage(sample.Type) ? LanguageManager.Instance[1132] : sample.Number.ToString(), sample.Type));
 
                 _ = NavigateTo<AnalysisEditSampleViewModel, AnalysisEditSampleViewModelParameter>(new AnalysisEditSampleViewModelParameter(_info.Customer, _info.Sito, _info.Intervento, sample, false));
             }
@@ -430,7 +430,7 @@ namespace EVVARIO.ViewModels.J1
 
                 // Id non rilevante in caso di media
                 uint? number = sample.Number;
-                if (sample.Type.IsAverage())
+                if (Record.IsAverage(sample.Type))
                 {
                     number = null;
                 }

@@ -17,7 +17,7 @@ using EVVARIO.Services;
 using EVVARIO.Report;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Extensions;
 
 namespace EVVARIO.ViewModels.J1

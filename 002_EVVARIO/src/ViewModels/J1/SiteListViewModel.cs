@@ -1,16 +1,11 @@
-using EVVARIO.Consts;
 using EVVARIO.Extensions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
-using EVVARIO.Proxies;
 using EVVARIO.Services;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
-using SW.ACL.Models;
-using SW.ACL.Utilities;
 using MITEVEX.Lang.Core;
-using SW.Proto.J1Comm;
 using MITEVEX.Utility.Core;
 using System;
 using System.Collections.ObjectModel;

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Extensions.Logging;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Models;
 using EVVARIO.Services;
 using MvvmCross.Commands;
@@ -13,7 +13,6 @@ using AASW08_Lib.Core.Data.Analyzer;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using SW.ACL;
-using EVVARIO.Properties;
 using System.Linq.Expressions;
 
 namespace EVVARIO.ViewModels.WPF
@@ -82,11 +81,11 @@ namespace EVVARIO.ViewModels.WPF
 		public string Protocol { get { return Constants.PROTOCOL_NUMBER; } }
 		public string Build { get { return Constants.SVN_NUMBER; } }
 
-		public string S1 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S1_SYSTEMS, Cfg.DealerOrLocale); } }
-		public string S2 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S2_LANGUAGE_2, Cfg.DealerOrLocale); } }
-		public string S3 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S3_CREATOR, Cfg.DealerOrLocale); } }
-		public string S4 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S4_VERSION, Cfg.DealerOrLocale); } }
-		public string S5 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S5_PROTOKOLL, Cfg.DealerOrLocale); } }
+		public string S1 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S1_SYSTEMS, (byte?)DealerOrLocale); } }
+		public string S2 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S2_LANGUAGE_2, (byte?)DealerOrLocale); } }
+		public string S3 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S3_CREATOR, (byte?)DealerOrLocale); } }
+		public string S4 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S4_VERSION, (byte?)DealerOrLocale); } }
+		public string S5 { get { return LangConsts.CompanyAddress(LangCore.UD_ABOUT1_S5_PROTOKOLL, (byte?)DealerOrLocale); } }
 
 		#endregion  #################### Properties
 

@@ -113,12 +113,12 @@ namespace EVVARIO.ViewModels.WPF
 			{
 				switch (Relay)
 				{
-					case RELAY_ENUM.Undetermined:
-					case RELAY_ENUM.Relay3:
-					case RELAY_ENUM.Relay4:
+					case RELAY_ENUM.NONE:
+					case RELAY_ENUM.RELAY_2:
+					case RELAY_ENUM.RELAY_3:
 						var gasLineSwitchMode = AnalyzerDataProvider.AnalyzerData?.Configuration4K2?.GasLineSwitchMode;
 
-						return gasLineSwitchMode != null && gasLineSwitchMode != AASW08_Lib.Core.K2.Data.Analyzer.GAS_LINE_ENUM.Off;
+						return gasLineSwitchMode != null && gasLineSwitchMode != AASW08_Lib.Core.Data.Analyzer.GAS_LINE_ENUM.GAS_LINE_OFF;
 
 					default:
 						return false;

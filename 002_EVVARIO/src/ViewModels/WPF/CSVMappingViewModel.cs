@@ -1,11 +1,7 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Attributes;
 using AASW08_Lib.Core.Data.Models;
 using EVVARIO.Models;
 using EVVARIO.Services;
-using EVVARIO.Services.ENS.BU.Chemist;
-using EVVARIO.Services.ENS.BU.NordeZo;
-using EVVARIO.Services.WPF;
 using mitevex.j1grpc;
 using MvvmCross.Commands;
 using MITEVEX.J1Comm;
@@ -339,7 +335,7 @@ namespace EVVARIO.ViewModels.WPF
                 this.UISafe(() => Examples.Rows.Add(rownew), true);
             }
             this.RowsCounter = i;
-            Logger.I(Tr.mapping_preview, Tr.map_job);
+            Logger.I(nameof(Tr.mapping_preview), Tr.map_job);
         }
 
         /// <summary>

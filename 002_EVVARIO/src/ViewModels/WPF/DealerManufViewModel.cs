@@ -73,12 +73,8 @@ namespace EVVARIO.ViewModels.WPF
 
         public string SerialNumber
         {
-            get => DataStructsFunctions.SerialNumberTracciabilitàPatch(_configuration2.Sernum).ToString();
-            set
-            {
-                if (DataStructsFunctions.SerialNumberTracciabilitàPatch(uint.Parse(value), out string serialOut))
-                    _configuration2.SerNumSet(serialOut);
-            }
+            get => DataStructsFunctions.TracciabilitàPatchToString8(_configuration2.Sernum);
+            set => _configuration2.SerNumSet(DataStructsFunctions.TracciabilitàPatchToDecimal(value));
         }
 
         private void GasSet(ushort gas, bool bValue)

@@ -1,8 +1,7 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Models;
 using EVVARIO.Services;
-using EVVARIO.Views;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
@@ -13,11 +12,6 @@ using MITEVEX.Utility.Core;
 using System;
 using MITEVEX.VCom;
 
-using j1_services.Messaging;
-using j1_services;
-using J1Comm.GRPC.Utilities;
-using EVVARIO.Constants;
-using EVVARIO.Messengers;
 using EVVARIO.Functions;
 using EVVARIO.Extensions;
 using EVVARIO.Interfaces;
@@ -60,9 +54,9 @@ namespace EVVARIO.ViewModels.WPF
                 _Prefs.Set<APP_PC_SCAN_TYPE>(v ?? "");
                 var type = v switch
                 {
-                    "_blluetooth" => e_VComLayer.BLE,
-                    "_usb" => e_VComLayer.CDC,
-                    _ => _VComService?.VCom?.Layer ?? e_VComLayer.CDC
+                    "_blluetooth" => e_VComLayer.BleTIO,
+                    "_usb" => e_VComLayer.Usb,
+                    _ => _VComService?.VCom?.Layer ?? e_VComLayer.Usb
                 };
 
                 NavigationService.Navigate<ScanViewModel, ScanParameter>(
@@ -78,7 +72,7 @@ namespace EVVARIO.ViewModels.WPF
         {
             try
             {
-                ((SessionService)_SessionService).Main(NavigationService);
+                ((SessionService)_SessionService).Main(NavigationService, null);
             }
             catch (Exception ex)
             { Logger.E("FindView HomeCommand", ex, "Session HomeCommand"); }

@@ -9,7 +9,6 @@ using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using System;
 
-using EVVARIO.Foundation;
 using EVVARIO.Interfaces;
 
 namespace EVVARIO.ViewModels.WPF
@@ -48,7 +47,7 @@ namespace EVVARIO.ViewModels.WPF
             set => SetProperty(ref saveButtonEnabled, value);
         }
 
-        public bool DensityEnabled => fuelSelected.Phase == COMB_PHASE_ENUM.LIQUID;
+        public bool DensityEnabled => fuelSelected.Phase == COMB_PHASE_ENUM.PHASE_MISC;
 
         public IMvxCommand SaveCommand => new MvxCommand(async () =>
         {

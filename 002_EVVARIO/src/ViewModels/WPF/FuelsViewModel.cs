@@ -11,7 +11,6 @@ using EVVARIO.Functions;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Services;
-using EVVARIO.ViewModels.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

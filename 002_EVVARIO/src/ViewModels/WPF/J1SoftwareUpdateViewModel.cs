@@ -1,7 +1,6 @@
 using EVVARIO.Functions;
 using EVVARIO.Models;
 using EVVARIO.Services;
-using AASW08_Lib.Functions;
 using System;
 using System.IO;
 using System.IO.Compression;

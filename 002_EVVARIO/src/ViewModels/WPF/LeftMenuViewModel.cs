@@ -14,7 +14,6 @@ using Microsoft.Extensions.Logging;
 using SW.ACL;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
-using static EVVARIO.Functions.LocalizedConstants.Mono;
 using EVVARIO.ViewModels.WPF.K0;
 using EVVARIO.ViewModels.WPF.K2;
 using EVVARIO.ViewModels.WPF.K6;
@@ -247,13 +246,13 @@ namespace EVVARIO.ViewModels.WPF
 
                     switch (_SessionService?.AnaSrv?.Family)
                     {
-                        case e_AnalyzerType.OTG:
+                        case e_AnalyzerType.K0:
                             NavigateTo(typeof(EVVARIO.ViewModels.WPF.K0.MeasuresListViewModel));
                             break;
-                        case e_AnalyzerType.C51:
+                        case e_AnalyzerType.K2:
                             NavigateTo(typeof(EVVARIO.ViewModels.WPF.K2.MeasuresListViewModel));
                             break;
-                        case e_AnalyzerType.C571:
+                        case e_AnalyzerType.K6:
                             NavigateTo(typeof(EVVARIO.ViewModels.WPF.K6.MeasuresListViewModel));
                             break;
                         case e_AnalyzerType.J1:
@@ -498,8 +497,8 @@ namespace EVVARIO.ViewModels.WPF
                     {
                         if (_cDealerMgmt != null && _cMaintenance != null)
                         {
-                            if (m.Stage >= e_SessionStage.Connected
-                                && m.Stage < e_SessionStage.Loaded)
+                            if (m.Stage >= e_SessionStage.Pinging
+                                && m.Stage < e_SessionStage.FatalBlockingError)
                             {
                                 OnLicenseChanged(new MessageLicenseChanged(this));
                             }
@@ -517,16 +516,16 @@ namespace EVVARIO.ViewModels.WPF
                             MenuItems.Remove(_cServSettAnalyzer);
                             MenuItems.Remove(_cSensors);
 
-                            if (m.Stage >= e_SessionStage.Connected
-                                && m.Stage < e_SessionStage.Loaded)
+                            if (m.Stage >= e_SessionStage.Pinging
+                                && m.Stage < e_SessionStage.FatalBlockingError)
                             {
                                 MenuItems.Insert(1, _cSensors);
                             }
 
                             if (!H2AnyKind)
                             {
-                                if (m.Stage >= e_SessionStage.Connected
-                                    && m.Stage < e_SessionStage.Loaded)
+                                if (m.Stage >= e_SessionStage.Pinging
+                                    && m.Stage < e_SessionStage.FatalBlockingError)
                                 {
                                     MenuItems.Insert(1, _cServSettAnalyzer);
                                     MenuItems.Insert(1, _cServArchAnalyzer);

@@ -1,4 +1,3 @@
-using SW.J1Products.DeviceInfo;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using EVVARIO.Interfaces;
@@ -43,11 +42,11 @@ namespace EVVARIO.ViewModels.WPF
                     {
                         _J1DataLoaded = true;
 
-                        _A41RemainderEnableOrigin = rdata.Enabled;
-                        _A41RemainderExpireYearOrigin = rdata.Year;
-                        _A41RemainderExpireMonthOrigin = rdata.Month;
-                        _A41RemainderExpireDayOrigin = rdata.Day;
-                        _A41RemainderNoticeOrigin = rdata.Notice;
+                        _A41RemainderEnableOrigin = rdata.success;
+                        _A41RemainderExpireYearOrigin = rdata.year;
+                        _A41RemainderExpireMonthOrigin = rdata.month;
+                        _A41RemainderExpireDayOrigin = rdata.day;
+                        _A41RemainderNoticeOrigin = rdata.noticeDayBeforeToExpire;
 
                         _A41RemainderEnableSave = _A41RemainderEnableOrigin;
                         _A41RemainderExpireYearSave = _A41RemainderExpireYearOrigin;

@@ -20,7 +20,6 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using EVVARIO.Wrappers;
 
 #endregion
 
@@ -109,12 +108,12 @@ namespace EVVARIO.ViewModels.WPF
 
     protected void MEAS_I(string message,
       [CallerMemberName] string caller = "MEAS_I")
-      => Logger.I($"{caller}: {message}", Category);
+      => Logger.I($"{caller}: {message}", nameof(MeasuresListViewModel));
 
     protected void MEAS_E(string message,
       Exception ex = null,
       [CallerMemberName] string caller = "MEAS_E")
-      => Logger.E($"{caller}: {message}", ex, Category);
+      => Logger.E($"{caller}: {message}", ex, nameof(MeasuresListViewModel));
 
     #endregion MessageLogging
 
@@ -399,7 +398,7 @@ namespace EVVARIO.ViewModels.WPF
             PromptToast(LanguageManager.Instance.Forgot3);
           }
         }
-        _Messenger.Publish(new MessageSettingsSaving(this, SS.Messaging.VisibilityChanged), false);
+        _Messenger.Publish(new MessageSettingsSaving(this, "VisibilityChanged"), false);
         await _SessionService.UpdateConfigurationMeasList(new SS.AnalyzerConfiguration()
         {
           AnalysesList = GetAnalysesList(),

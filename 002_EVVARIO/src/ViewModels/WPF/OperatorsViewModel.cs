@@ -37,7 +37,7 @@ namespace EVVARIO.ViewModels.WPF
 
                 var result = await _Save();
 
-                Log($@"{result} result from _Save", nameof(ReferencesEditorViewModel));
+                Log($@"{result} result from _Save", nameof(OperatorsViewModel));
 
                 Busy = false;
 
@@ -53,7 +53,7 @@ namespace EVVARIO.ViewModels.WPF
             }
             catch (Exception e)
             {
-                LogError($"Save Command Error", e, nameof(ReferencesEditorViewModel));
+                LogError($"Save Command Error", e, nameof(OperatorsViewModel));
 
                 Busy = false;
 
@@ -69,13 +69,13 @@ namespace EVVARIO.ViewModels.WPF
             {
                 try
                 {
-                    Log($"Deleting operator with id: {op?.Id}", nameof(ReferencesEditorViewModel));
+                    Log($"Deleting operator with id: {op?.Id}", nameof(OperatorsViewModel));
 
                     Operators.Remove(op);
                 }
                 catch (Exception e)
                 {
-                    LogError($"Error deleting operator", e, nameof(ReferencesEditorViewModel));
+                    LogError($"Error deleting operator", e, nameof(OperatorsViewModel));
 
                     await PromptDisplayOnMainThread(new AlertMessage(
                         LanguageManager.Instance[702, false],
@@ -95,7 +95,7 @@ namespace EVVARIO.ViewModels.WPF
             }
             catch (Exception e)
             {
-                LogError("Error Saving Operators View", e, nameof(ReferencesEditorViewModel));
+                LogError("Error Saving Operators View", e, nameof(OperatorsViewModel));
             }
         }
         
@@ -117,7 +117,7 @@ namespace EVVARIO.ViewModels.WPF
             }
             catch (Exception e)
             {
-                LogError("Error while _Save", e, nameof(ReferencesEditorViewModel));
+                LogError("Error while _Save", e, nameof(OperatorsViewModel));
 
                 return false;
             }

@@ -1,5 +1,4 @@
-using TORREVAN08_Lib.Core.Data.Analyzer;
-using TORREVAN08_Lib.Core.Data.Analyzer.DataStructs;
+using AASW08_Lib.Core.Data.Analyzer;
 using EVVARIO.Functions;
 using EVVARIO.Models;
 using EVVARIO.Services;
@@ -65,7 +64,7 @@ namespace EVVARIO.ViewModels.WPF
 
 			try
 			{
-				if (m.Stage >= ESessionStage.AnalyzerTranslationsReadyToUpload && m.Stage <= ESessionStage.AnalyzerTranslationsOptionsChecked)
+				if (m.Stage == e_SessionStage.Pinging)
 				{
 					LoadData();
 				}
@@ -135,7 +134,7 @@ namespace EVVARIO.ViewModels.WPF
 								continue;
 							}
 
-							if (LicenseLevelManager.Instance.IsRetailerOrMore && AnalyzerDataProvider.AnalyzerData.SensorStatistics(s, out STATISTIC_MEASURE statistics))
+							if (LicenseLevelManager.Instance.IsRetailerOrMore && AnalyzerDataProvider.AnalyzerData.SensorStatistics(s, out DataStructs.STATISTIC_MEASURE statistics))
 							{
 								s.StatististicsVolatile = statistics;
 							}
@@ -190,7 +189,7 @@ namespace EVVARIO.ViewModels.WPF
 
 				configuration02.GasPosition = gasPosition;
 
-				if (!await _SessionService.UpdateRetailer(configuration02))
+				if (!await _SessionService.UpdateRetailer(configuration02, null))
 				{
 					throw new Exception("Updating the sensor configuration failed");
 				}

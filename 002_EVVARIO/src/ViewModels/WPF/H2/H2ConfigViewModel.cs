@@ -25,10 +25,10 @@ namespace EVVARIO.ViewModels.WPF.H2
     {
         #region Private 
         private void LogI(string s, [CallerMemberName] string p = "H2S_I")
-            => Logger.I($"{p} {s}", Program.TAG);
+            => Logger.I($"{p} {s}", nameof(H2ConfigViewModel));
 
         private void LogE(string s, Exception ex = null, [CallerMemberName] string p = "H2S_E")
-            => Logger.E($"{p} {s}", ex, Program.TAG);
+            => Logger.E($"{p} {s}", ex, nameof(H2ConfigViewModel));
 
         private AnalyzerConfigurationH2 _cL2;
         private Configuration02 _cRdealer;
@@ -49,9 +49,9 @@ namespace EVVARIO.ViewModels.WPF.H2
             FooterVisibled = false;
             IsBusy = false;
 
-            _pSwitchProbeTrans = K2Configuration4.SwitchProbes();
+            _pSwitchProbeTrans = K2DataStructs.InputModesLangs();
             _pHeatedProbeMUTrans = Configuration5.TemperatureUnits;
-            if (AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT == UNIT_TEMP_ENUM.F)
+            if (AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT == UNIT_TEMP_ENUM.UNIT_TEMP_F)
             {
                 _pHeatedProbeTMin = Configuration5.MIN_F;
                 _pHeatedProbeTMax = Configuration5.MAX_F;
@@ -214,7 +214,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                 this.RaisePropertyChanged(() => IsChanged);
             }
         }
-        public bool SwitchProbeTimeVisible { get { return SwitchProbeSelected == GAS_LINE_ENUM.id_GASLINE_ON; } }
+        public bool SwitchProbeTimeVisible { get { return SwitchProbeSelected == GAS_LINE_ENUM.GAS_LINE_ALTERNATE; } }
         public bool PeltierOn
         {
             get { return _cL2.PeltierOn == 1; }
@@ -245,7 +245,7 @@ namespace EVVARIO.ViewModels.WPF.H2
             get
             {
                 UInt16 t = _cL2.HeatedProbeT;
-                if (AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT == UNIT_TEMP_ENUM.F)
+                if (AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT == UNIT_TEMP_ENUM.UNIT_TEMP_F)
                 {
                     t = (UInt16)(_cL2.HeatedProbeT * Conversions.Unit_T.convA1[(int)AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT] + Conversions.Unit_T.convA0[(int)AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT]);
                 }
@@ -254,7 +254,7 @@ namespace EVVARIO.ViewModels.WPF.H2
             }
             set
             {
-                if (AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT == UNIT_TEMP_ENUM.F)
+                if (AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT == UNIT_TEMP_ENUM.UNIT_TEMP_F)
                 {
                     value = (UInt16)((value - Conversions.Unit_T.convA0[(int)AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT]) / Conversions.Unit_T.convA1[(int)AnalyzerDataProvider.AnalyzerData.Configuration5.UnitT]);
                 }
@@ -506,7 +506,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                     {
                         if (IsBusy)
                         {
-                            LogE(Program.AASW08_Busy);
+                            LogE("Busy");
                             _Messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.Saved, "H2C S Busy"));
                             return;
                         }
@@ -515,7 +515,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                         if (DealerPartsChanged)
                         {
                             LogI(LanguageManager.Instance[TKeys.LOCAL_PREFERENCES_SAVE]);
-                            bool rD = await _SessionService.UpdateRetailer(_cR).ConfigureAwait(true);
+                            bool rD = await _SessionService.UpdateRetailer(_cR, null).ConfigureAwait(true);
                             LogI(String.Format(LanguageManager.Instance[TKeys.LOCAL_PREFERENCES_SAVE_COUNT], rD));
                         }
                         // Si ha cambiado lo guardamos

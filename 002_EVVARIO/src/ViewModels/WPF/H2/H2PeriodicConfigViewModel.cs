@@ -1,4 +1,4 @@
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Services;
@@ -12,6 +12,7 @@ using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using System;
 using System.Collections.Generic;
+using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using System.ComponentModel;
 using System.Windows.Input;

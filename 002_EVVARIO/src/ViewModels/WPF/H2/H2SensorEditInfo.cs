@@ -1,5 +1,4 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Driver.J1;
 
 namespace EVVARIO.ViewModels.WPF.H2
 {

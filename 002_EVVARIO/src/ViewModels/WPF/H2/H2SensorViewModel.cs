@@ -1,5 +1,5 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Data.Analyzer.DataStructs;
+using static AASW08_Lib.Core.Data.Analyzer.DataStructs;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
@@ -76,7 +76,7 @@ namespace EVVARIO.ViewModels.WPF.H2
         }
         private void LogE(string s, Exception ep = null, [CallerMemberName] string memberName = "SENSOR_E")
         {
-            Logger.E($"{memberName}: " + s, ep: ep);
+            Logger.E($"{memberName}: " + s, ep);
         }
 
         public override async Task Initialize()
@@ -216,7 +216,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                         k22.IRLinearHCEnabled = LinearEnabled;
                         for (int i = 0; i < LinearCoords.Length; i++)
                             k22.IRLinearHCCoordinates[i] = LinearCoords[i];
-                        res = await _SessionService.UpdateRetailer(k22cfg);
+                        res = await _SessionService.UpdateRetailer(k22cfg, null);
                     }
                     else if (att.Gas == SENS_GAS_TYPE_ENUM.CO_VOL)
                     {
@@ -225,7 +225,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                         k22.IRLinearCOEnabled = LinearEnabled;
                         for (int i = 0; i < LinearCoords.Length; i++)
                             k22.IRLinearCOCoordinates[i] = LinearCoords[i];
-                        res = await _SessionService.UpdateRetailer(k22cfg);
+                        res = await _SessionService.UpdateRetailer(k22cfg, null);
                     }
                 }
                 if (!res)

@@ -7,7 +7,6 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MITEVEX.J1Comm.Data;
-using MITEVEX.J1Comm.ProtocolMessages.Data;
 using MITEVEX.J1Comm.Report;
 using MITEVEX.Lang;
 using MITEVEX.Utility.Core;
@@ -16,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using mitevex.j1grpc;
 using MITEVEX.J1Comm.Extensions;
-using EVVARIO.Services.IPCService;
 
 namespace EVVARIO.ViewModels.WPF.J1
 {

@@ -14,7 +14,6 @@ using MITEVEX.Utility.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EVVARIO.Services.IPCService;
 
 namespace EVVARIO.ViewModels.WPF.K0
 {

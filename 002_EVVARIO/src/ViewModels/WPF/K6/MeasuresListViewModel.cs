@@ -1,6 +1,6 @@
-using TORREVAN08_Lib.Core.Data.Analyzer;
-using TORREVAN08_Lib.Core.K6.Data.Analyzer;
-using TORREVAN08_Lib.Core.K6.Report;
+using AASW08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.K6.Data.Analyzer;
+using AASW08_Lib.Core.K6.Report;
 using EVVARIO.Functions;
 using MITEVEX.Lang;
 using MITEVEX.Lang.Core;
@@ -57,7 +57,7 @@ namespace EVVARIO.ViewModels.WPF.K6
 			AnalyzerDataProvider.AnalyzerData.Configuration2, AnalyzerDataProvider.AnalyzerData.Configuration5, AnalyzerDataProvider.AnalyzerData.Sensors, true).ToList();
 		#endregion
 
-		protected override List<(byte analysis_id, short analyzerGas)> GetAnalysesList()
+		protected override List<(byte, short)> GetAnalysesList()
 		{
 			List<(byte analysis_id, short analyzerGas)> l = new List<(byte, short)>();
 
@@ -78,7 +78,7 @@ namespace EVVARIO.ViewModels.WPF.K6
 		}
 
 
-		protected override List<(byte analysis_id, short analyzerGas)> GetReportsList()
+		protected override List<(byte, short)> GetReportsList()
 		{
 			List<(byte analysis_id, short analyzerGas)> l = new List<(byte, short)>();
 

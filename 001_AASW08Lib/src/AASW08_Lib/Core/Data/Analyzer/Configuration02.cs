@@ -39,7 +39,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         /// <summary>
         /// National analyses the device offers, from StdType.
         /// </summary>
-        public ANALYSIS_AVAIL_ENUM Analysis => (ANALYSIS_AVAIL_ENUM)StdType;
+        public ANALYSIS_AVAIL_ENUM Analysis { get => (ANALYSIS_AVAIL_ENUM)StdType; set => StdType = (byte)value; }
 
         public abstract byte[] ToRawByte();
         public abstract Configuration02 Copy();

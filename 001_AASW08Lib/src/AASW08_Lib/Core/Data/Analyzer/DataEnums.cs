@@ -546,6 +546,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         SENS_GAS_CO,
         SENS_GAS_NO,
         SENS_GAS_TYPE_MAX,
+        CO_VOL = SENS_GAS_CO, CO2_VOL, CH4_LEL, // the gases of the infrared bench (H2SensorViewModel)
     }
 
     public enum SENS_STATUS_ENUM : byte
