@@ -28,12 +28,10 @@ namespace EVVARIO.ViewModels
     /// </summary>
     public abstract class BaseContentViewModel : MvxViewModel
     {
-        private static ISessionService _sessionService;
-
         /// <summary>
-        /// The session of the analyzer, one for the whole app (static: used from static helpers too).
+        /// The session of the analyzer, one for the whole app (static: used from static helpers too); the IoC container holds it.
         /// </summary>
-        public static ISessionService _SessionService => _sessionService ?? (_sessionService = Mvx.IoCProvider.Resolve<ISessionService>());
+        public static ISessionService _SessionService => Mvx.IoCProvider != null && Mvx.IoCProvider.TryResolve(out ISessionService session) ? session : null;
 
         protected readonly IUtilInfo _UtilInfo;
         protected readonly IMvxMessenger _Messenger;

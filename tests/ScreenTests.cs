@@ -1,0 +1,390 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ApiService.Utility;
+using EVVARIO;
+using EVVARIO.Functions;
+using EVVARIO.Interfaces;
+using EVVARIO.Models;
+using EVVARIO.Services;
+using EVVARIO.ViewModels;
+using EVVARIO.ViewModels.WPF;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using MvvmCross;
+using MvvmCross.Core;
+using MvvmCross.IoC;
+using MvvmCross.Plugin.Messenger;
+using MvvmCross.Presenters;
+using MvvmCross.ViewModels;
+using SW.ACL;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The screens (002's view models) run alone: they work on the static Mvx IoC, AnalyzerDataProvider and the account roots of ApiService.
+    /// </summary>
+    [CollectionDefinition("Screens", DisableParallelization = true)]
+    public class ScreensCollection : ICollectionFixture<AccountServerFixture>
+    {
+    }
+
+    /// <summary>
+    /// The screens as the program runs them: the MvvmCross setup builds CoreApp, the app start navigates, the navigation service creates the
+    /// view models and a presenter shows them (003's views and Windows services replaced by the doubles below), over the real services, the
+    /// analyzer stand-in on a serial pty and the account stand-in.
+    /// </summary>
+    [Collection("Screens")]
+    public class ScreenTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ScreenTests_" + Guid.NewGuid().ToString("N"));
+        private readonly ScreenSetup _setup;
+        private TransportTests.PtyPair _pty;
+        private AnalyzerDevice.SerialAnalyzer _device;
+
+        public ScreenTests(AccountServerFixture server)
+        {
+            ApiConstants.API_ROOT = server.Root;
+            ApiConstants.API_ROOT_GALRELIA = server.Root;
+            ApiConstants.API_PUBLIC_IP = server.Root + "/public-ip";
+            _setup = new ScreenSetup(_dir);
+            _setup.Initialize();
+        }
+
+        public void Dispose()
+        {
+            if (_device != null)
+            {
+                _device.Stop();
+                Task.Delay(300).Wait();
+                Session.Stop("test", true);
+                _device.Dispose();
+                _pty.Dispose();
+            }
+            try { Directory.Delete(_dir, true); } catch { }
+        }
+
+        private SessionService Session => (SessionService)Mvx.IoCProvider.Resolve<ISessionService>();
+
+        private static MvvmCross.Navigation.IMvxNavigationService Nav => Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>();
+
+        private static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
+        {
+            for (int i = 0; i < seconds * 10; i++)
+            {
+                T v = value();
+                if (done(v))
+                    return v;
+                await Task.Delay(100);
+            }
+            return value();
+        }
+
+        /// <summary>
+        /// A K2 (or other) stand-in on a serial pty, paired through the pair screen as the scan screen hands it over, until the main screen shows.
+        /// </summary>
+        private async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2)
+        {
+            _pty = new TransportTests.PtyPair();
+            _device = new AnalyzerDevice.SerialAnalyzer(family);
+            _device.Start(_pty.Device);
+            Session.IdToken = "id"; // logged in, as Find (the way to the pair screen) is only reached so
+            Session.RefreshToken = "refresh";
+            await Nav.Navigate<PairViewModel, Device>(Device.CreateFromScanInfo(_pty.Program));
+            var pair = _setup.Presenter.Top<PairViewModel>();
+            Assert.True(await Until(() => pair.Bootstrapped, b => b), "bootstrap");
+
+            pair.PairCommand.Execute(null);
+
+            var main = await Until(() => _setup.Presenter.Top<MainDetailViewModel>(), m => m != null);
+            Assert.NotNull(main);
+            // the main screen bootstraps the paired analyzer anew
+            Assert.True(await Until(() => main.IsBootstrapped, b => b), "main bootstrap");
+            // the bootstrap goes on with the fuels and the service information; 001's session manager runs one flow at a time
+            await Until(() => Session.AnaSrv?.Infoservice, s => s != null);
+            return main;
+        }
+
+        [Fact]
+        public async Task Root_RoutesToTheLogin_WhenLoggedOut_AndToFind_WhenLoggedInOnWindows()
+        {
+            await Mvx.IoCProvider.Resolve<IMvxAppStart>().StartAsync();
+
+            Assert.NotNull(await Until(() => _setup.Presenter.Top<UserLoginViewModel>(), v => v != null));
+            Assert.NotNull(_setup.Presenter.Top<LeftMenuViewModel>());
+            Assert.Null(_setup.Presenter.Top<FindViewModel>());
+
+            Session.IdToken = "id";
+            Session.RefreshToken = "refresh";
+            _setup.Presenter.Top<RootViewModel>().ViewAppearing();
+
+            Assert.NotNull(await Until(() => _setup.Presenter.Top<FindViewModel>(), v => v != null));
+        }
+
+        private static async Task Register(string email, string password)
+        {
+            await Nav.Navigate<UserRegisterViewModel, RegisterParameter>(new RegisterParameter { EditingAccount = false });
+            var register = ScreenSetup.Current.Presenter.Top<UserRegisterViewModel>();
+            register.UserEmail = email;
+            register.UserPassword = password;
+            register.UserPasswordAgain = password;
+            register.UserPhone = "0123456789";
+            register.UserPrivacy1 = true;
+
+            register.RegisterOrUpdateCommand.Execute(null);
+
+            await Until(() => ScreenSetup.Current.Presenter.Top<UserRegisterViewModel>(), v => v == null);
+        }
+
+        [Fact]
+        public async Task Register_CreatesTheAccount_ThatThenLogsIn()
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.test";
+
+            await Register(email, "secret-pw1");
+
+            Assert.Empty(_setup.Dialog.Prompts);
+            var user = await ApiService.Manager.Instance.LoginAnalyzersAsyncV2(new ApiService.Models.ApiAccount { email = email, password = "secret-pw1" });
+            Assert.False(string.IsNullOrEmpty(user.idToken));
+        }
+
+        private async Task<UserLoginViewModel> Login(string email, string password)
+        {
+            await Nav.Navigate<UserLoginViewModel>();
+            var login = _setup.Presenter.Top<UserLoginViewModel>();
+            login.UserEmail = email;
+            login.UserPassword = password;
+            login.LoginUserCommand.Execute(null);
+            return login;
+        }
+
+        [Fact]
+        public async Task Login_RightPassword_LogsIn_AndOpensFind()
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.test";
+            await Register(email, "secret-pw1");
+
+            await Login(email, "secret-pw1");
+
+            Assert.NotNull(await Until(() => _setup.Presenter.Top<FindViewModel>(), v => v != null));
+            Assert.True(Session.IsLogged);
+        }
+
+        [Fact]
+        public async Task Login_WrongPassword_IsRefused_WithThePromptOfTheServer()
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.test";
+            await Register(email, "secret-pw1");
+
+            await Login(email, "wrong-pw12");
+
+            var prompt = await Until(() => _setup.Dialog.Prompts.LastOrDefault(), p => p != null);
+            Assert.NotNull(prompt);
+            Assert.False(Session.IsLogged);
+            Assert.Null(_setup.Presenter.Top<FindViewModel>());
+        }
+
+        [Fact]
+        public async Task Pair_BootstrapsTheAnalyzer_AndOpensItsMainScreen()
+        {
+            var main = await Pair();
+
+            Assert.True(main.IsBootstrapped);
+            Assert.True(Session.IsPaired);
+            Assert.Equal("K2 stand-in", Session.PairedDevice.Model);
+        }
+
+        [Fact]
+        public async Task Analysis_Starts_AndShowsTheLiveMeasures()
+        {
+            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0);
+            lock (_device.Analyzer.Lock)
+                _device.Analyzer.Live = new AnalyzerDevice.Measures { O2 = 5.5m, CO = 80m, NO = 20m, Tflue = 150m, Tair = 20m };
+            _setup.Prefs.Set<Prefs.APP_DATALOGGER_PC>(true); // the PC records the analysis (no analyzer memory to clear first)
+
+            await Nav.Navigate<AnalysisViewModel, AnalysisViewModelParameter>(new AnalysisViewModelParameter());
+            var analysis = _setup.Presenter.Top<AnalysisViewModel>();
+
+            await Until(() => analysis.Measures.Count, c => c > 0);
+            Assert.Equal(e_SessionStage.Snap, Session.Stage);
+            Assert.Equal(5.5m, decimal.Parse(analysis.Measures.Single(m => m.Name == "O2").Value, System.Globalization.CultureInfo.CurrentCulture));
+            Assert.NotNull(analysis.ChartBufferLast);
+        }
+
+        [Fact]
+        public async Task AnalysesImport_DownloadsTheAnalyzersMemories()
+        {
+            await Pair();
+
+            await Nav.Navigate<AnalysesImportViewModel, AnalysesImportInfo>(new AnalysesImportInfo(true, null));
+            var import = _setup.Presenter.Top<AnalysesImportViewModel>();
+
+            await Until(() => import.Recs.Count, c => c >= 2);
+            Assert.Equal(2, import.Recs.Count);
+        }
+
+        [Fact]
+        public async Task AnalysisSettings_SaveAChange_StoresIt_AndPublishesTheSaving()
+        {
+            await Pair();
+            await Nav.Navigate<AnalysisSettingsViewModel>();
+            var settings = _setup.Presenter.Top<AnalysisSettingsViewModel>();
+            MessageSettingsSaving saving = null;
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageSettingsSaving>(m => saving = m);
+            bool textual = _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true);
+
+            settings.AnalysisValueData = !textual;
+            await settings.SaveSettings("test");
+
+            Assert.NotNull(saving);
+            Assert.Equal(!textual, _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true));
+            Assert.False(settings.IsChanged);
+        }
+
+        [Fact]
+        public async Task About_RefusesALicenceKey()
+        {
+            await Nav.Navigate<AboutViewModel>();
+            var about = _setup.Presenter.Top<AboutViewModel>();
+            MessageLicenseChanged changed = null;
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageLicenseChanged>(m => changed = m);
+
+            about.LicenseKey = "FULL-1111-2222-3333";
+            about.UnlockCommand.Execute();
+
+            Assert.Null(changed);
+            Assert.Equal("", _setup.Prefs.Get<Prefs.APP_LICENSE_KEY>("", true));
+            Assert.Single(_setup.Dialog.Toasts);
+            Assert.Equal(LicenseType.Open, LicenseLevelManager.Instance.License);
+        }
+
+        [Fact]
+        public async Task DealerScreens_StayLocked_WithoutARetailerLicence()
+        {
+            await Nav.Navigate<LeftMenuViewModel>();
+            var menu = _setup.Presenter.Top<LeftMenuViewModel>();
+            int items = menu.MenuItems.Count;
+
+            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new MessageLicenseChanged(this));
+
+            Assert.Equal(items, menu.MenuItems.Count);
+            Assert.DoesNotContain(menu.MenuItems, i => i.Title == MITEVEX.Lang.Core.LanguageManager.Instance[856] || i.Title == MITEVEX.Lang.Core.LanguageManager.Instance[950]);
+            await Nav.Navigate<MaintenanceViewModel>();
+            Assert.False(_setup.Presenter.Top<MaintenanceViewModel>().Retailer);
+            Assert.False(_setup.Presenter.Top<MaintenanceViewModel>().RemainderEnableVisible);
+        }
+    }
+
+    /// <summary>
+    /// 003's Setup (MvxWpfSetup&lt;CoreApp&gt;) with its Windows services replaced: preferences in memory, the database in a folder, a dialog that
+    /// records what it is asked, the analyzer on a serial line, a presenter that shows the view models without views.
+    /// </summary>
+    internal sealed class ScreenSetup : MvxSetup<CoreApp>
+    {
+        private readonly string _dir;
+
+        public ScreenSetup(string dir)
+        {
+            _dir = dir;
+            Current = this;
+        }
+
+        public static ScreenSetup Current { get; private set; }
+
+        public SessionDoubles.TestPrefs Prefs { get; } = new SessionDoubles.TestPrefs();
+
+        public ScreenDialog Dialog { get; } = new ScreenDialog();
+
+        public ScreenPresenter Presenter { get; } = new ScreenPresenter();
+
+        protected override ILoggerFactory CreateLogFactory() => NullLoggerFactory.Instance;
+
+        protected override ILoggerProvider CreateLogProvider() => NullLoggerProvider.Instance;
+
+        protected override void InitializePlatformServices(IMvxIoCProvider ioc)
+        {
+            var vcomService = new SessionDoubles.SerialVComService();
+            ioc.RegisterSingleton<IMvxViewPresenter>(Presenter);
+            ioc.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
+            ioc.RegisterSingleton<IPrefService>(Prefs);
+            ioc.RegisterSingleton<IUtilInfo>(new SessionDoubles.TestUtilInfo());
+            ioc.RegisterSingleton<IUIDialog>(Dialog);
+            ioc.RegisterSingleton<ISave>(new SessionDoubles.TestSave(_dir));
+            ioc.RegisterSingleton<IBugReporterService>(new SessionDoubles.TestBugReporter());
+            ioc.RegisterSingleton<ISystemInfo>(new SessionDoubles.TestSystemInfo());
+            ioc.RegisterSingleton<IAppLifecycle>(new ScreenAppLifecycle());
+            ioc.RegisterSingleton<IVComService>(vcomService);
+            ioc.RegisterSingleton<IVComFactory>(vcomService);
+        }
+    }
+
+    /// <summary>Shows a view model as a view would: appearing, appeared; and closes it: disappearing, disappeared.</summary>
+    internal sealed class ScreenPresenter : IMvxViewPresenter
+    {
+        private readonly List<IMvxViewModel> _shown = new List<IMvxViewModel>();
+
+        public T Top<T>() where T : class, IMvxViewModel
+        {
+            lock (_shown)
+                return _shown.OfType<T>().LastOrDefault();
+        }
+
+        public Task<bool> Show(MvxViewModelRequest request)
+        {
+            var viewModel = ((MvxViewModelInstanceRequest)request).ViewModelInstance;
+            lock (_shown)
+                _shown.Add(viewModel);
+            viewModel.ViewAppearing();
+            viewModel.ViewAppeared();
+            return Task.FromResult(true);
+        }
+
+        public Task<bool> Close(IMvxViewModel viewModel)
+        {
+            viewModel.ViewDisappearing();
+            viewModel.ViewDisappeared();
+            lock (_shown)
+                _shown.Remove(viewModel);
+            return Task.FromResult(true);
+        }
+
+        public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
+    }
+
+    /// <summary>Records the prompts and toasts; answers every question with yes.</summary>
+    internal sealed class ScreenDialog : IUIDialog
+    {
+        public List<AlertMessage> Prompts { get; } = new List<AlertMessage>();
+        public List<string> Toasts { get; } = new List<string>();
+
+        public void InitApiService() { }
+        public Task<UIDialogPermissionResult> CheckPermissions(bool showDialog, bool isCameraNeeded, bool isLocalStorageNeeded) => Task.FromResult(new UIDialogPermissionResult { Success = true });
+        public bool LoginOrRegister() => false;
+        public void HideMasterMenu(MvvmCross.Navigation.IMvxNavigationService navigation, string toggle = null) { }
+        public Task NavigateFromMaster<TViewModel>(MvvmCross.Navigation.IMvxNavigationService navigation) where TViewModel : IMvxViewModel => navigation.Navigate<TViewModel>();
+        public Task NavigateFromMaster<TViewModel, TParameter>(TParameter par, MvvmCross.Navigation.IMvxNavigationService navigation) where TViewModel : IMvxViewModel<TParameter> where TParameter : class => navigation.Navigate<TViewModel, TParameter>(par);
+        public Task OpenBrowserAsync(string url) => Task.CompletedTask;
+        public Task<bool> PromptDisplayOnMainThread(AlertMessage message) { lock (Prompts) Prompts.Add(message); return Task.FromResult(true); }
+        public void PromptDisplayNonBlocking(AlertMessage message) { lock (Prompts) Prompts.Add(message); }
+        public void PromptToast(string message) { lock (Toasts) Toasts.Add(message); }
+        public void OpenMemoryNumberPopup(string title, uint? memorySlotPreselected, Action<string> callback) { }
+        public void ClosePopup() { }
+        public bool CheckNetworkConnection() => true;
+        public void Vibrate(TimeSpan timeSpan) { }
+        public void QrScanStart() { }
+        public void QrScanStop() { }
+        public void OpenSampleNotesPopup(string currentIndex, string currentValue, Action<string> callback) { }
+        public int GetGooglePlayServicesStatus() => 0;
+        public void TopPageHasNoHistorySet(bool hasNoHistory) { }
+    }
+
+    internal sealed class ScreenAppLifecycle : IAppLifecycle
+    {
+        public void Init(ISessionService session) { }
+        public void KeepAlive() { }
+        public bool KeepScreenOn() => false;
+    }
+}
