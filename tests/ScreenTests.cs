@@ -233,7 +233,7 @@ namespace Tests
             await Nav.Navigate<AnalysisSettingsViewModel>();
             var settings = _setup.Presenter.Top<AnalysisSettingsViewModel>();
             MessageSettingsSaving saving = null;
-            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageSettingsSaving>(m => saving = m);
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageSettingsSaving>(m => saving = m, MvxReference.Strong);
             bool textual = _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true);
 
             settings.AnalysisValueData = !textual;
@@ -245,12 +245,27 @@ namespace Tests
         }
 
         [Fact]
+        public async Task QrScan_ShowsTheReportRead_AndKeepsItInTheArchive()
+        {
+            await Nav.Navigate<QrScanViewModel>();
+
+            _setup.Presenter.Top<QrScanViewModel>().QrScannedCommand.Execute("O2,5.5,%,CO,80,ppm");
+
+            var result = await Until(() => _setup.Presenter.Top<QrResultViewModel>(), v => v != null);
+            Assert.Equal(new[] { "O2", "CO" }, result.Items.Select(i => i.Description));
+            await result.SaveCommand.ExecuteAsync();
+            Assert.NotNull(_setup.Presenter.Top<AnalysisArchiveViewModel>());
+            var memory = Assert.Single(await Mvx.IoCProvider.Resolve<IMemoriesService>().GetAllMemories());
+            Assert.Equal("O2,5.5,%,CO,80,ppm", (await Mvx.IoCProvider.Resolve<IMemoriesService>().GetMemoryAndSamples(memory.Id.Value)).Samples.Single().QrRaw);
+        }
+
+        [Fact]
         public async Task About_RefusesALicenceKey()
         {
             await Nav.Navigate<AboutViewModel>();
             var about = _setup.Presenter.Top<AboutViewModel>();
             MessageLicenseChanged changed = null;
-            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageLicenseChanged>(m => changed = m);
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageLicenseChanged>(m => changed = m, MvxReference.Strong);
 
             about.LicenseKey = "FULL-1111-2222-3333";
             about.UnlockCommand.Execute();
@@ -316,6 +331,7 @@ namespace Tests
             ioc.RegisterSingleton<IBugReporterService>(new SessionDoubles.TestBugReporter());
             ioc.RegisterSingleton<ISystemInfo>(new SessionDoubles.TestSystemInfo());
             ioc.RegisterSingleton<IAppLifecycle>(new ScreenAppLifecycle());
+            ioc.RegisterSingleton<EVVARIO.Report.IShareService>(new ScreenShare());
             ioc.RegisterSingleton<IVComService>(vcomService);
             ioc.RegisterSingleton<IVComFactory>(vcomService);
         }
@@ -379,6 +395,12 @@ namespace Tests
         public void OpenSampleNotesPopup(string currentIndex, string currentValue, Action<string> callback) { }
         public int GetGooglePlayServicesStatus() => 0;
         public void TopPageHasNoHistorySet(bool hasNoHistory) { }
+    }
+
+    /// <summary>Shares nothing (003 opens the Windows share dialog).</summary>
+    internal sealed class ScreenShare : EVVARIO.Report.IShareService
+    {
+        public Task<int> ShareReportAsync(List<TabCustomer> memories, AASW08_Lib.Core.Report.AnalyzerReportType reportFormat, AASW08_Lib.Core.Report.ReportSettings reportSettings) => Task.FromResult(0);
     }
 
     internal sealed class ScreenAppLifecycle : IAppLifecycle
