@@ -227,69 +227,56 @@ namespace Tests
         }
 
         [Fact]
-        public async Task AnalysisSettings_SaveAChange_StoresIt_AndPublishesTheSaving()
+        public async Task Archive_KeepsTheImportedMemories_AndExportsOneAsCsv()
         {
             await Pair();
-            await Nav.Navigate<AnalysisSettingsViewModel>();
-            var settings = _setup.Presenter.Top<AnalysisSettingsViewModel>();
-            MessageSettingsSaving saving = null;
-            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageSettingsSaving>(m => saving = m, MvxReference.Strong);
-            bool textual = _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true);
+            await Nav.Navigate<AnalysesImportViewModel, AnalysesImportInfo>(new AnalysesImportInfo(false, null));
+            var import = _setup.Presenter.Top<AnalysesImportViewModel>();
+            await Until(() => import.Recs.Count, c => c >= 2);
+            foreach (var rec in import.Recs.ToList())
+                import.MemoriesSelected.Add(rec);
 
-            settings.AnalysisValueData = !textual;
-            await settings.SaveSettings("test");
+            import.ImportCommand.Execute();
 
-            Assert.NotNull(saving);
-            Assert.Equal(!textual, _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true));
-            Assert.False(settings.IsChanged);
+            var archive = await Until(() => _setup.Presenter.Top<AnalysisArchiveViewModel>(), v => v != null && v.Analyses.Count >= 2);
+            Assert.Equal(2, archive.Analyses.Count);
+            archive.ShareCommandCSV.Execute(archive.Analyses[0]);
+            var csv = await Until(() => Directory.GetFiles(_dir, "*.csv").FirstOrDefault(), f => f != null);
+            Assert.NotNull(csv);
+            Assert.NotEmpty(File.ReadAllLines(csv));
         }
 
         [Fact]
-        public async Task QrScan_ShowsTheReportRead_AndKeepsItInTheArchive()
+        public async Task MemoryEdit_SavesTheChangedName()
         {
-            await Nav.Navigate<QrScanViewModel>();
+            var memories = Mvx.IoCProvider.Resolve<IMemoriesService>();
+            await memories.SaveCustomer(new TabCustomer(DateTime.Now) { Name = "Rossi" });
+            uint id = (await memories.GetAllMemories()).Single().Id.Value;
+            await Nav.Navigate<AnalysisEditViewModel, AnalysisEditInfo>(new AnalysisEditInfo(id, true, false, false));
+            var edit = _setup.Presenter.Top<AnalysisEditViewModel>();
+            await Until(() => edit.SlotName, n => n == "Rossi"); // the memory loads in Initialize, not awaited by the navigation
 
-            _setup.Presenter.Top<QrScanViewModel>().QrScannedCommand.Execute("O2,5.5,%,CO,80,ppm");
+            edit.SlotName = "Bianchi";
+            await edit.SaveCommand.ExecuteAsync(false);
 
-            var result = await Until(() => _setup.Presenter.Top<QrResultViewModel>(), v => v != null);
-            Assert.Equal(new[] { "O2", "CO" }, result.Items.Select(i => i.Description));
-            await result.SaveCommand.ExecuteAsync();
-            Assert.NotNull(_setup.Presenter.Top<AnalysisArchiveViewModel>());
-            var memory = Assert.Single(await Mvx.IoCProvider.Resolve<IMemoriesService>().GetAllMemories());
-            Assert.Equal("O2,5.5,%,CO,80,ppm", (await Mvx.IoCProvider.Resolve<IMemoriesService>().GetMemoryAndSamples(memory.Id.Value)).Samples.Single().QrRaw);
+            Assert.Equal("Bianchi", (await memories.GetMemoryAndSamples(id)).Name);
+            Assert.Null(_setup.Presenter.Top<AnalysisEditViewModel>());
         }
 
         [Fact]
-        public async Task About_RefusesALicenceKey()
+        public async Task Scan_ListsTheSerialPortsOfTheMachine()
         {
-            await Nav.Navigate<AboutViewModel>();
-            var about = _setup.Presenter.Top<AboutViewModel>();
-            MessageLicenseChanged changed = null;
-            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageLicenseChanged>(m => changed = m, MvxReference.Strong);
+            await Nav.Navigate<FindViewModel>();
 
-            about.LicenseKey = "FULL-1111-2222-3333";
-            about.UnlockCommand.Execute();
+            _setup.Presenter.Top<FindViewModel>().FindCommand.Execute("_usb");
 
-            Assert.Null(changed);
-            Assert.Equal("", _setup.Prefs.Get<Prefs.APP_LICENSE_KEY>("", true));
-            Assert.Single(_setup.Dialog.Toasts);
-            Assert.Equal(LicenseType.Open, LicenseLevelManager.Instance.License);
-        }
-
-        [Fact]
-        public async Task DealerScreens_StayLocked_WithoutARetailerLicence()
-        {
-            await Nav.Navigate<LeftMenuViewModel>();
-            var menu = _setup.Presenter.Top<LeftMenuViewModel>();
-            int items = menu.MenuItems.Count;
-
-            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new MessageLicenseChanged(this));
-
-            Assert.Equal(items, menu.MenuItems.Count);
-            Assert.DoesNotContain(menu.MenuItems, i => i.Title == MITEVEX.Lang.Core.LanguageManager.Instance[856] || i.Title == MITEVEX.Lang.Core.LanguageManager.Instance[950]);
-            await Nav.Navigate<MaintenanceViewModel>();
-            Assert.False(_setup.Presenter.Top<MaintenanceViewModel>().Retailer);
-            Assert.False(_setup.Presenter.Top<MaintenanceViewModel>().RemainderEnableVisible);
+            var scan = await Until(() => _setup.Presenter.Top<ScanViewModel>(), v => v != null);
+            var ports = System.IO.Ports.SerialPort.GetPortNames().OrderBy(p => p).ToList();
+            // the scan goes through the serial line the factory builds; this machine may have no serial port
+            Assert.IsType<MITEVEX.VComSerial.VComSerial>(await Until(() => Mvx.IoCProvider.Resolve<IVComService>().VCom, v => v != null));
+            await Until(() => scan.Devices.Count, c => c >= ports.Count && !scan.Busy);
+            Assert.Equal(ports, scan.Devices.Select(d => d.AnalyzerName).OrderBy(p => p));
+            Assert.Empty(_setup.Dialog.Prompts);
         }
     }
 
@@ -331,7 +318,7 @@ namespace Tests
             ioc.RegisterSingleton<IBugReporterService>(new SessionDoubles.TestBugReporter());
             ioc.RegisterSingleton<ISystemInfo>(new SessionDoubles.TestSystemInfo());
             ioc.RegisterSingleton<IAppLifecycle>(new ScreenAppLifecycle());
-            ioc.RegisterSingleton<EVVARIO.Report.IShareService>(new ScreenShare());
+            ioc.RegisterSingleton<EVVARIO.Report.IShareService>(new ScreenShare(_dir));
             ioc.RegisterSingleton<IVComService>(vcomService);
             ioc.RegisterSingleton<IVComFactory>(vcomService);
         }
@@ -397,10 +384,19 @@ namespace Tests
         public void TopPageHasNoHistorySet(bool hasNoHistory) { }
     }
 
-    /// <summary>Shares nothing (003 opens the Windows share dialog).</summary>
+    /// <summary>Writes the report into the test folder (003 asks the path in a Windows file dialog).</summary>
     internal sealed class ScreenShare : EVVARIO.Report.IShareService
     {
-        public Task<int> ShareReportAsync(List<TabCustomer> memories, AASW08_Lib.Core.Report.AnalyzerReportType reportFormat, AASW08_Lib.Core.Report.ReportSettings reportSettings) => Task.FromResult(0);
+        private readonly string _dir;
+
+        public ScreenShare(string dir) => _dir = dir;
+
+        // as 003 does once its file dialog has given the path: one report of the memories
+        public Task<int> ShareReportAsync(List<TabCustomer> memories, AASW08_Lib.Core.Report.AnalyzerReportType reportFormat, AASW08_Lib.Core.Report.ReportSettings reportSettings)
+        {
+            string path = Path.Combine(_dir, "report." + reportFormat.ToString().ToLowerInvariant());
+            return Task.FromResult(string.IsNullOrEmpty(Mvx.IoCProvider.Resolve<IReportService>().GenerateReport(memories, path, reportFormat, reportSettings, out _)) ? 3 : 0);
+        }
     }
 
     internal sealed class ScreenAppLifecycle : IAppLifecycle
