@@ -7,7 +7,6 @@ using SYBENO.Interfaces;
 using MvvmCross.Core;
 using MvvmCross.Platforms.Wpf.Views;
 using SW.ACL;
-using SW.Log.W10;
 using MITEVEX.Utility.Core;
 using System;
 using System.IO;
@@ -69,7 +68,7 @@ namespace SYBENO
 						}
 						else
 						{
-							Logger.E("closeInt parsing failed", methodName: "App:App_Startup");
+							Logger.E("closeInt parsing failed", caller: "App:App_Startup");
 							App.Current.Shutdown(-1);
 						}
 					}
@@ -157,8 +156,7 @@ namespace SYBENO
 					Constants.PRODUCT_CODE(e_RuntimePlatform.WINDOWS) + "_ui.log",
 					_serilogMinLevel,
 					_serilogMinLevelDB,
-					Path.Combine(save.DatabasePath, Constants.DB_FILE),
-					true
+					Path.Combine(save.DatabasePath, Constants.DB_FILE)
 					);
 			}
 			return seriLog;

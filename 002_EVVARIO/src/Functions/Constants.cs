@@ -15,7 +15,7 @@ using System.Reflection;
 
 namespace EVVARIO.Functions
 {
-    public static class Constants
+    public static partial class Constants
     {
         public static readonly ushort MEMORY_SLOT_BUFFER = 1;
 

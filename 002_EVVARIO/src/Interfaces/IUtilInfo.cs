@@ -3,6 +3,9 @@ namespace EVVARIO.Interfaces {
     Android,
     iOS,
     Windows,
+    // the Windows (WPF) program's names of the same platform
+    WINDOWS = Windows,
+    WPF = Windows,
   }
 
   /// <summary>

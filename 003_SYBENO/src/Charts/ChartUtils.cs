@@ -28,11 +28,11 @@ namespace SYBENO.Charts
         public static void ChartConfigApplyYAxis(YAxisRangeConfig fy, Axis axe)
         {
 
-            axe.Interval = fy.Interval;
-            axe.Minimum = fy.Minimum;
-            axe.Maximum = fy.Maximum;
+            axe.Interval = (double)fy.Interval;
+            axe.Minimum = (double)fy.Minimum;
+            axe.Maximum = (double)fy.Maximum;
             axe.MinorGrid.Enabled = fy.MinorGridEnabled;
-            axe.MinorGrid.Interval = fy.MinorGridInterval;
+            axe.MinorGrid.Interval = (double)fy.MinorGridInterval;
             axe.MinorGrid.LineColor = fy.MinorGridColor;
         }
 

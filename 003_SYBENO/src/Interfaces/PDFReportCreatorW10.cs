@@ -7,6 +7,9 @@ using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.Shapes;
 using MigraDocCore.DocumentObjectModel.Tables;
 using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using PdfSharpCore.Utils;
+using SixLabors.ImageSharp.PixelFormats;
 using Application = System.Windows.Application;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -103,6 +106,12 @@ namespace SYBENO.Interfaces
             }
 
             return exportResult;
+        }
+
+        public List<string> ExportDataQr(List<ReportData> toExport, string fullFilePath, ReportSettings settings,
+            CSV_REPORT_TYPE_FORMAT csvMode)
+        {
+            return ExportData(toExport, fullFilePath, settings, csvMode);
         }
 
         /// <summary>
@@ -319,7 +328,10 @@ namespace SYBENO.Interfaces
         {
             try
             {
-                var image = section.Headers.Primary.AddImage(settings.BannerFilePath);
+                // MigraDocCore reads images through an image source: the ImageSharp one of PdfSharpCore
+                if (ImageSource.ImageSourceImpl == null)
+                    ImageSource.ImageSourceImpl = new ImageSharpImageSource<Rgba32>();
+                var image = section.Headers.Primary.AddImage(ImageSource.FromFile(settings.BannerFilePath));
                 image.LockAspectRatio = true;
 
                 image.RelativeHorizontal = RelativeHorizontal.Margin;

@@ -90,11 +90,11 @@ namespace SYBENO.Interfaces
             .MinimumLevel.ControlledBy(logCommunicationLevelSwitch)
             .Filter.ByIncludingOnly(logEvent => logEvent.Properties.ContainsKey("COM")))
             .WriteTo.Logger(lc => lc
-            .WriteTo.File(FullPath, outputTemplate: Logger.OutputTemplate, rollingInterval: Logger.RollingInterval, fileSizeLimitBytes: FileSizeLimit, retainedFileCountLimit: FileCountLimit)
+            .WriteTo.File(FullPath, outputTemplate: Logger.OutputTemplate, rollingInterval: (RollingInterval)Logger.RollingInterval, fileSizeLimitBytes: FileSizeLimit, retainedFileCountLimit: FileCountLimit)
             .MinimumLevel.ControlledBy(logNormalLevelSwitch)
             .Filter.ByExcluding(logEvent => logEvent.Properties.ContainsKey("COM")))
            .WriteTo.Logger(lc => lc
-           .WriteTo.File(FullPathCom, outputTemplate: Logger.OutputTemplate, rollingInterval: Logger.RollingInterval, fileSizeLimitBytes: FileSizeLimit, retainedFileCountLimit: FileCountLimit)
+           .WriteTo.File(FullPathCom, outputTemplate: Logger.OutputTemplate, rollingInterval: (RollingInterval)Logger.RollingInterval, fileSizeLimitBytes: FileSizeLimit, retainedFileCountLimit: FileCountLimit)
            .MinimumLevel.ControlledBy(logCommunicationLevelSwitch)
            .Filter.ByIncludingOnly(logEvent => logEvent.Properties.ContainsKey("COM")));
             Log.Logger = loggerConfig.CreateLogger();

@@ -1,11 +1,9 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.People.GenderClassifier;
 using AASW08_Lib.Core.Report;
 using EVVARIO.Interfaces;
 using EVVARIO.Models;
 using EVVARIO.Report;
 using EVVARIO.Services;
-using SW.Log.Core;
 using MITEVEX.Lang.Core;
 using MITEVEX.Utility.Core;
 using System;
@@ -140,7 +138,7 @@ namespace SYBENO.Interfaces
                         }
                         else
                         {
-                            memoryFileName = firstMemory.ToFileName(null, null) + Constants.UNDERSCORE + LanguageManager.Instance[i_str.Sport];
+                            memoryFileName = firstMemory.ToFileName(null, null) + Constants.UNDERSCORE + LanguageManager.Instance[LangIndex.SYS_SITE];
                         }
 
                         var singleMemoryReportDirectoryPath = SelectDirectory();
@@ -168,7 +166,7 @@ namespace SYBENO.Interfaces
 
             if (!String.IsNullOrWhiteSpace(reportPath))
             {
-                await share.Share(reportPath);
+                await share.Share(reportPath, null);
             }
 
             return 0;

@@ -1,4 +1,3 @@
-using AASW08_Lib.Core.Data.Analyzer.Mode;
 using AASW08_Lib.Core.Report;
 using EVVARIO.Functions;
 using EVVARIO.Interfaces;
@@ -35,7 +34,7 @@ namespace SYBENO.Interfaces
 			try
 			{
                 var hints = Mvx.IoCProvider.Resolve<MvxPresentationHint>();
-                MvvmExtension.SetPresentationHints(hints, MvvmExtension.e_MvxAction.HidePopup, (int)PopupIds.MasterMenu, toggle);
+                MvvmExtension.SetPresentationHints(hints, MvvmExtension.e_MvxAction.ToggleMasterMenu, 0, toggle);
                 navigation.ChangePresentation(hints);
             }
             catch { }

@@ -4,6 +4,7 @@ using MITEVEX.VCom;
 using MITEVEX.VComOverBle;
 using MITEVEX.VComSerial;
 using EVVARIO.Interfaces;
+using Sw.VComGrpc;
 
 namespace SYBENO.Interfaces
 {

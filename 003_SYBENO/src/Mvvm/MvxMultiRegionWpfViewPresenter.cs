@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using EVVARIO.Functions;
 using static EVVARIO.Functions.MvvmExtension;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Services;
 using EVVARIO.ViewModels;
 using SYBENO.Views;
@@ -41,7 +41,7 @@ namespace SYBENO.Mvvm
             var viewType = GetViewType(request);
 
             var hhint = new MvxHamburgerTogglePresentationHint();
-            hhint.SetPresentationHints(e_MvxAction.EnableHamburgerGlyphAndAction, (int)toggleCode.DisableHamburgerImage, (bool.FalseString));
+            hhint.SetPresentationHints(e_MvxAction.ToggleMasterMenu, 0, (bool.FalseString));
             await ChangePresentation(hhint);
 
             if (viewType.HasRegionAttribute())
@@ -50,7 +50,7 @@ namespace SYBENO.Mvvm
                 FrameworkElement view = null;
                 var loader = Mvx.IoCProvider.Resolve<IMvxWpfViewLoader>();
                 if (string.IsNullOrEmpty(Mvx.IoCProvider.Resolve<IPrefService>().Get<API_LOGIN_TOKEN_ACC>("", true)) &&
-                    (regionName == "ContentRegion" || regionName == "FullscreenRegion") &&
+                    (regionName == "PageContent" || regionName == "FullScreenContent") &&
                     viewType != typeof(UserLoginView) && viewType != typeof(UserRegisterView) && viewType != typeof(PrivacyView) && viewType != typeof(MarketingView) && viewType != typeof(J1SoftwareUpdateView))
                 {
                     Logger.W(GetType().Name, $"Login Required for viewType:{viewType}");
@@ -61,8 +61,8 @@ namespace SYBENO.Mvvm
                     view = loader.CreateView(request);
 
                     var region = FindChild<Frame>(me, regionName);
-                    var content = FindChild<Frame>(me, "ContentRegion");
-                    if (regionName != "ContentRegion")
+                    var content = FindChild<Frame>(me, "PageContent");
+                    if (regionName != "PageContent")
                     {
                         content.Visibility = Visibility.Hidden;
                         while (content.CanGoBack)
@@ -70,7 +70,7 @@ namespace SYBENO.Mvvm
                     }
                     else
                     {
-                        var fullscreen = FindChild<Frame>(me, "FullscreenRegion");
+                        var fullscreen = FindChild<Frame>(me, "FullScreenContent");
                         while (fullscreen.CanGoBack)
                             fullscreen.NavigationService.GoBack();
                         content.Visibility = Visibility.Visible;
@@ -145,7 +145,7 @@ namespace SYBENO.Mvvm
             if (me.Content is RootView root)
             {
                 root.GoBackFullScreen();
-                root.GoBackContentPage();
+                root.GoBackContentPage(null);
             }
             return await base.Close(toClose);
         }
@@ -183,8 +183,8 @@ namespace SYBENO.Mvvm
                     }
                     else
                     {
-                        var region = FindChild<Frame>(me, "FullscreenRegion");
-                        var image = FindChild<Image>(me, "MenuTag");
+                        var region = FindChild<Frame>(me, "MenuMasterContent");
+                        var image = FindChild<Image>(me, "pctHamburger");
                         if (region != null && image != null)
                         {
                             string isEnableFullScreenMaster = hint.Body.Data[MvvmExtension.MVVM_MASTER_ENABLE_HINT_KEY];

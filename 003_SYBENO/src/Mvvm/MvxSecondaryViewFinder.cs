@@ -1,6 +1,5 @@
 using System;
 using EVVARIO;
-using EVVARIO.ViewModels.UC;
 using EVVARIO.ViewModels.WPF;
 using SYBENO.Views;
 

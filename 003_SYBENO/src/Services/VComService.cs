@@ -1,7 +1,6 @@
 using AASW08_Lib.Core.Data.Analyzer;
-using AASW08_Lib.Core.Interfaces;
 using EVVARIO.Functions;
-using EVVARIO.Functions.Prefs;
+using static EVVARIO.Functions.Prefs;
 using EVVARIO.Interfaces;
 using EVVARIO.Services;
 using SYBENO.Interfaces;
@@ -10,6 +9,7 @@ using MITEVEX.Utility.Core;
 using MITEVEX.VCom;
 using System;
 using System.Threading.Tasks;
+using Sw.VComGrpc;
 
 namespace SYBENO.Services
 {
@@ -62,6 +62,7 @@ namespace SYBENO.Services
                             analyzerSvc = new KAnalyzerService(sessionService, vcom);
                             break;
 
+#if !J1_SERVICES_PENDING
                         case e_VComLayer.eVC_Grpc:
                             analyzerSvc = new JGrpcAnalyzerService(sessionService, (vcom as VComGrpc));
                             break;
@@ -69,6 +70,7 @@ namespace SYBENO.Services
                         case e_VComLayer.eVC_J1BLE_Impl:
                             analyzerSvc = new JBleAnalyzerService(sessionService, vcom);
                             break;
+#endif
 
                         default:
                             throw new Exception($"{layer} is not managed by AASW");

@@ -1,7 +1,6 @@
 using EVVARIO.ViewModels.WPF;
 using SYBENO.Charts.UI;
 using SYBENO.Mvvm;
-using SYBENO.UI;
 using MvvmCross.Platforms.Wpf.Views;
 using System.Windows;
 using System.Windows.Controls;

@@ -105,7 +105,7 @@ namespace SYBENO.Views
                             }
                             foreach (var item in analyses.Analyses_)
                             {
-                                var pos = item.Tipo == (uint)AnalysisType.Carotaggio || item.Tipo == (uint)AnalysisType.CarotaggioMemsl || item.Tipo == (uint)AnalysisType.StartAnalisi ? item.Numero : composite;
+                                var pos = item.Tipo == (uint)AnalysisType.Analysis ? item.Numero : composite;
                                 var sample = item.ToTabSample();
                                 inte.Samples.Add(sample);
 

@@ -39,39 +39,39 @@ namespace SYBENO.Views
                 {
                     case "Name":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DecendingName;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NameDes;
                         else
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AscendingName;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NameAsc;
                         break;
-                    case "Gender":
+                    case "Surname":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DecendingGender;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.SurnameDes;
                         else
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AscendingGender;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.SurnameAsc;
                         break;
-                    case "ShowDate":
+                    case "Date":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DecendingDate;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DateDes;
                         else
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AscendingDate;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DateAsc;
                         break;
-                    case "Remarks":
+                    case "Notes":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DecendingRemarks;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NotesDes;
                         else
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AscendingRemarks;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NotesAsc;
                         break;
-                    case "MessExported":
+                    case "Address":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DecendingExported;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AddressDes;
                         else
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AscendingExported;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AddressAsc;
                         break;
-                    case "Status":
+                    case "Boiler":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DecendingStatus;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.BurnerDes;
                         else
-                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AscendingStatus;
+                            this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.BurnerAsc;
                         break;
                 }
 

@@ -21,7 +21,6 @@ using AASW08_Lib.Core.Data.Models;
 
 using MITEVEX.Lang;
 using MITEVEX.Lang.Core;
-using SW.Log.W10;
 using MITEVEX.Utility.Core;
 using MITEVEX.WPF.UI;
 using AASW08_Lib.Core.K2.Data.Analyzer;
@@ -216,7 +215,7 @@ namespace SYBENO.Views {
         var diag=new Microsoft.Win32.SaveFileDialog();
         diag.FileName=Utility.SafeFileName(ViewModel.NavBarText);
         diag.DefaultExt=".png";
-        diag.Filter=Translations.English_v_English.PngBitmapsJpgLJpgJpegBmpBmpGi.FormatI("png");
+        diag.Filter=Constants.DialogImagesFilter;
         bool? result=diag.ShowDialog();
         if(result==true) {
           //get the file format
@@ -278,7 +277,7 @@ namespace SYBENO.Views {
             var m=ViewModel.H2PeriodicCalc;
             frmCsvSettings.LastNotes="";
             frmCsvSettings.LastNotes=frmCsvSettings.LastNotes+LanguageManager.Instance[1657]+"="+m.AutoZeroMinutes.ToString()+LanguageManager.Instance[466]+Environment.NewLine;
-            frmCsvSettings.LastNotes=frmCsvSettings.LastNotes+LanguageManager.Instance[3279]+"="+K2DataStructs.Translate(m.InputMode)+Environment.NewLine;
+            frmCsvSettings.LastNotes=frmCsvSettings.LastNotes+LanguageManager.Instance[3279]+"="+K2DataStructs.InputModesLangs().Find(t=>t.Enum==m.InputMode)?.Trans+Environment.NewLine;
             frmCsvSettings.LastNotes=frmCsvSettings.LastNotes+LanguageManager.Instance[3271]+"="+m.FrequencySec.ToString()+LanguageManager.Instance[465]+Environment.NewLine;
             frmCsvSettings.LastNotes=frmCsvSettings.LastNotes+LanguageManager.Instance[1656]+LanguageManager.Instance[1307]+"="+m.L1TestLengthMinutes.ToString()+LanguageManager.Instance[466]+Environment.NewLine;
             frmCsvSettings.LastNotes=frmCsvSettings.LastNotes+LanguageManager.Instance[1659]+LanguageManager.Instance[1658]+"="+(m.L1L2Clean? LanguageManager.Instance[455]: LanguageManager.Instance[454])+Environment.NewLine;
@@ -299,7 +298,7 @@ namespace SYBENO.Views {
           var name=Utility.SafeFileName(ViewModel.NavBarText+"_"+DateTime.Now.ToString("yyyyMMdd_HHmmss"));
           sfd.FileName=name;
           sfd.DefaultExt=".csv";
-          sfd.Filter=Translations.English_v_English.CsvFilesCsv.FormatI("files");
+          sfd.Filter=Constants.DIALOG_FILTER_CSV_FILES;
           bool? result=sfd.ShowDialog();
           if(result!=true) return;
           csvPath=sfd.FileName;

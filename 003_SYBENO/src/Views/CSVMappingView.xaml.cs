@@ -1,7 +1,6 @@
 using EVVARIO.ViewModels.WPF;
 using SYBENO.Charts.UI;
 using SYBENO.Mvvm;
-using SYBENO.UI;
 using MvvmCross.Platforms.Wpf.Views;
 using System;
 using System.Collections.ObjectModel;
@@ -38,7 +37,7 @@ namespace SYBENO.Views
                     ObservableCollection<EVVARIO.Models.Charts.IBullet> al = new ObservableCollection<EVVARIO.Models.Charts.IBullet>();
                     foreach (string k in ViewModel.CSVFieldsForBullets)
                     {
-                        al.Add(new EVVARIO.Models.CSVMap(ViewModel.DealerOrLocale, default(AASW08_Lib.Core.Data.Models.e_DatabaseMappableFields), k));
+                        al.Add(new EVVARIO.Models.CSVMap(ViewModel.DealerOrLocale, default(EVVARIO.Models.e_DatabaseMappableFields), k));
                     }
 
                     frmChartSeriesAdder l = new frmChartSeriesAdder(al, true);

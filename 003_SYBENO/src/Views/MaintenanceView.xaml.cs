@@ -1,9 +1,7 @@
-using EVVARIO.Models.SystemInfo;
 using EVVARIO.ViewModels;
 using EVVARIO.ViewModels.WPF;
 using SYBENO.Charts.UI;
 using SYBENO.Mvvm;
-using SYBENO.UI;
 using MvvmCross.Platforms.Wpf.Views;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Microsoft.Win32;
-using EVVARIO.Core.Reports;
 using SYBENO.Mvvm;
 using MvvmCross.Platforms.Wpf.Views;
 using MITEVEX.Lang.Core;

@@ -1,4 +1,3 @@
-using TORREVAN08.Global;
 using EVVARIO.Models.Charts;
 using MITEVEX.Lang.Core;
 using MITEVEX.WPF.Controls;
@@ -102,6 +101,29 @@ namespace SYBENO.Charts.UI
             Config = _customConfig;
 
             Close();
+        }
+
+        private void ConfigFromUI()
+        {
+            if (txtColorBack.SelectedColor != null)
+                _customConfig.BackColor = ChartUtils.ColorFromMediaColor(txtColorBack.SelectedColor.Value);
+            if (txtColorPattern.SelectedColor != null)
+                _customConfig.PatternColor = ChartUtils.ColorFromMediaColor(txtColorPattern.SelectedColor.Value);
+            if (txtGridColor.SelectedColor != null)
+                _customConfig.GridColor = ChartUtils.ColorFromMediaColor(txtGridColor.SelectedColor.Value);
+            if (cmbPatternStyles.SelectedItem != null)
+                _customConfig.PatternString = cmbPatternStyles.SelectedItem.ToString();
+            RealTimeFrameMinutes = (int)numTimeFrame.Value;
+            _customConfig.YAxisConfig.Interval = numMajorInterval.Value;
+            _customConfig.YAxisConfig.Minimum = numMin.Value;
+            _customConfig.YAxisConfig.Maximum = numMax.Value;
+            _customConfig.YAxisConfig.MinorGridEnabled = chkMinorGrid.IsChecked == true;
+            _customConfig.YAxisConfig.MinorGridInterval = numSecondaryInterval.Value;
+            _customConfig.YAxisConfig2.Interval = numMajorInterval2.Value;
+            _customConfig.YAxisConfig2.Minimum = numMin2.Value;
+            _customConfig.YAxisConfig2.Maximum = numMax2.Value;
+            _customConfig.YAxisConfig2.MinorGridEnabled = chkMinorGrid2.IsChecked == true;
+            _customConfig.YAxisConfig2.MinorGridInterval = numSecondaryInterval2.Value;
         }
 
         private void chkMinorGrid_Checked(object sender, RoutedEventArgs e)

@@ -1,4 +1,3 @@
-using TORREVAN08.Global;
 using EVVARIO.Models.Charts;
 using MITEVEX.Lang.Core;
 using MITEVEX.WPF.UI;
@@ -48,6 +47,22 @@ namespace SYBENO.Charts.UI
                 Close();
             }
         }
+        private void ToUI()
+        {
+            chkEnabled.IsChecked = _config.Enabled;
+            txtName.Text = _config.Description;
+            var color = _config.ForeColorUser ?? _config.ForeColorAuto;
+            if (color != null)
+                txtColor.SelectedColor = ChartUtils.ColorToMediaColor(color.Value);
+            chkMin.IsChecked = _config.Min;
+            chkMax.IsChecked = _config.Max;
+            cmbLine.ItemsSource = GetChartTypes();
+            if (Enum.TryParse(_config.ChartTypeString, out DV.SeriesChartType chartType))
+                cmbLine.SelectedItem = chartType;
+            numLineThickness.Value = _config.LineThickness;
+            chkSecondaryYAxe.IsChecked = _config.SecondaryYAxe;
+        }
+
         private void ConfigFromUI()
         {
             _config.Enabled = chkEnabled.IsChecked == true;

@@ -31,7 +31,7 @@ namespace SYBENO.Views.J1
             }
             catch (System.Exception ex)
             {
-                MITEVEX.Utility.Core.Logger.E(ex);
+                MITEVEX.Utility.Core.Logger.E(ex, nameof(grdSamples_MouseDoubleClick));
             }
         }
     }
