@@ -183,8 +183,8 @@ namespace SYBENO.Mvvm
                     }
                     else
                     {
-                        var region = FindChild<Frame>(me, "MenuMasterContent");
-                        var image = FindChild<Image>(me, "pctHamburger");
+                        var region = FindChild<Frame>(me, "FullscreenRegion");
+                        var image = FindChild<Image>(me, "MenuTag");
                         if (region != null && image != null)
                         {
                             string isEnableFullScreenMaster = hint.Body.Data[MvvmExtension.MVVM_MASTER_ENABLE_HINT_KEY];
