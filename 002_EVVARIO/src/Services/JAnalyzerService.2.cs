@@ -28,7 +28,7 @@ namespace EVVARIO.Services
                     if (SessionSrv.Stage != e_SessionStage.PowerOff)
                     {
                         Stop("Analysis stopped");
-                        if (base.h.Status == e_VComStatus.BootStrap)
+                        if (LibComm?.Status == e_VComStatus.BootStrap)
                         {
                             SessionSrv.Stage = e_SessionStage.PowerOff;
                             msg = new MessageErrors(this, MessageErrors.e_ErrorStage.BootstrapFailed, MessageErrors.e_ErrorLevel.Error, 3173);

@@ -18,68 +18,13 @@ namespace EVVARIO.Services
 {
     public abstract partial class JAnalyzerService : AnalyzerService
     {
-        public override async Task<List<TabCustomer>> AnaJ1DownloadClientiFull(List<Cliente> clientiLight, CancellationToken cancelToken)
-        {
-            var tabClientsToAdd = new List<TabCustomer>();
-            uint count = 0;
-            foreach (var itemLight in clientiLight)
-            {
-                var tokenWrapper = new CancellationTokenWrapper(cancelToken);
-                string serialNumber = SerialNumber;
-                var operationForProgress = new MessageProgressMemory(this, e_ProgressType.Analyzer_Synch_Clients_Queue);
-                operationForProgress.SerialNumber = serialNumber;
-                operationForProgress.FindOneBy = e_ProgressFindOneBy.ByCustomerID;
-                operationForProgress.CustomerID = itemLight.ClienteId;
-                uint totCli = (uint)clientiLight.Count;
-                operationForProgress.OperationMessage = itemLight.Nome;
-                var t1_fullInfo = await _IJ1CommService.ConnClientAnaSrv.DownloadClienteCompleteAsync(new Cliente { ClienteId = itemLight.ClienteId }, tokenWrapper);
-                var tabCust = new TabCustomer(e_DataSource.FromAnalyzer, processRichClienteFromJAnalyzer(t1_fullInfo.Cliente), serialNumber);
-                var tabInesito = new List<TabIntervento>(processRichClienteInterventiFromJAnalyzer(tabCust, t1_fullInfo.Cliente?.Interventi));
-                AnapostProcessIntervDateTime(tabCust, tabInesito);
-                if (tabInesito.Count > 0)
-                {
-                    tabCust.ExtendedData.DateLastOpOrGetPriority = tabInesito.Max(j => j.DateTimeVisita);
-                    foreach (var itemSite in tabCust.Sites)
-                    {
-                        itemSite.ExtendedData.DateLastOpOrGetPriority = (itemSite.Interventi.Count == 0)
-                            ? tabCust.ExtendedData.DateLastOpOrGetPriority
-                            : itemSite.Interventi.Max(j => j.DateTimeVisita);
-                    }
-                }
-                tabClientsToAdd.Add(tabCust);
-                Messenger.Publish(operationForProgress);
-            }
-            return tabClientsToAdd;
-        }
-        private void updatePercent(int oneStepValue, int progressCount, int progressTot, string opThis)
-        {
-            if (progressTot <= 0) return;
-            var progPerc = 100 * progressCount / progressTot;
-            var stepNow = oneStepValue / progressTot;
-            if (stepNow == 0) stepNow = 1;
-            int percToSet = progPerc + stepNow;
-            if (percToSet < 0) percToSet = 0;
-            if (percToSet > 100) percToSet = 100;
-            var operationForProgress = new MessageProgressMemory(this, e_ProgressType.Analyzer_Working, percToSet, opThis, opThis);
-            Messenger.Publish(operationForProgress);
-        }
-        public override async Task<(TabCustomer, TabIntervento)> AnalysisDownloadSingleRecord(ushort bogus, Dictionary<uint, string> sampleNotes1Based, TabCustomer j1CustomerToAttach, TabSito j1SiteToAttach, CancellationToken cancelToken)
-        {
-            var tkwrap = new CancellationTokenWrapper(cancelToken);
-            var respAna = await _IJ1CommService.ConnAnalyzerSrv.DownloadAnalysisAsync(new AnalysisDownloadCriterias { KeyData = bogus }, tkwrap);
-            var analysisData = respAna.Data;
-            var analSample = SampleGetFromSnap(analysisData);
-            var snap = SampleSnapGetFromSample(analSample, sampleNotes1Based);
-            var tabJ1Interv = new TabIntervento(j1CustomerToAttach, j1SiteToAttach, snap, e_DataSource.FromAnalyzer, this.SerialNumber, CloudInfo.Shared.SelfUserEmail);
-            return (tabJ1Interv.Cliente, tabJ1Interv);
-        }
         public override async Task<FuelLib> FuelSet(FuelLib editOrNewOrDelFuel, CancellationToken cancelToken)
         {
             var fuelApply = editOrNewOrDelFuel;
             return fuelApply;
         }
 
-        public override Task<(bool success, string usedHash)> AnaDataStats(string crcAddon, CancellationToken cancelToken)
+        public override Task<(bool, string)> AnaDataStats(string crcAddon, CancellationToken cancelToken)
         {
             return Task.FromResult((false, (string)null));
         }
@@ -138,51 +83,51 @@ namespace EVVARIO.Services
                         ret.Model = itemVer.Value ?? "";
                         AS_I("New model: " + ret.Model);
                         break;
-                    case TipoSystemInfo.SerialNumber:
+                    case TipoSystemInfo.Serial:
                         ret.SerialNumber = itemVer.Value ?? "";
                         AS_I("New SerialNumber: " + ret.SerialNumber);
                         break;
-                    case TipoSystemInfo.FirmwareRelease:
+                    case TipoSystemInfo.FwVersion:
                         ret.VersionFw = itemVer.Value?.TrimStart('v')?.Replace("sdk_test", "") ?? "";
                         AS_I("New FirmwareRelease: " + ret.VersionFw);
                         break;
-                    case TipoSystemInfo.SdkRelease:
+                    case TipoSystemInfo.SdkVersion:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham1))
                             continue; // dont break, can be undefined repres.
                         ret.VersionSdk = (uint)ham1;
                         AS_I("New Sdk: " + ret.VersionSdk);
                         break;
-                    case TipoSystemInfo.Db:
+                    case TipoSystemInfo.DbVersion:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham2))
                             continue;
                         ret.VersionDb = (uint)ham2;
                         AS_I("New Db: " + ret.VersionDb);
                         break;
-                    case TipoSystemInfo.LcdHw:
+                    case TipoSystemInfo.ScreenHwRevision:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham3))
                             continue;
                         ret.HwRevisionLcd = (uint)ham3;
                         AS_I("New LcdHw: " + ret.HwRevisionLcd);
                         break;
-                    case TipoSystemInfo.BatteryHw:
+                    case TipoSystemInfo.BatteryHwRevision:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham4))
                             continue;
                         ret.HwRevisionBattery = (uint)ham4;
                         AS_I("New BatteryHw: " + ret.HwRevisionBattery);
                         break;
-                    case TipoSystemInfo.InternalCfg:
+                    case TipoSystemInfo.InternalConfigVersion:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham5))
                             continue;
                         ret.VersionInternalCfg = (uint)ham5;
                         AS_I("New InternalCfg: " + ret.VersionInternalCfg);
                         break;
-                    case TipoSystemInfo.CountryCfg:
+                    case TipoSystemInfo.CountryVersion:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham6))
                             continue;
                         ret.VersionCountry = (uint)ham6;
                         AS_I("New CountryCfg: " + ret.VersionCountry);
                         break;
-                    case TipoSystemInfo.AnalyzerCfg:
+                    case TipoSystemInfo.ExternalConfigVersion:
                         if (!uint.TryParse(itemVer.Value ?? "", out uint ham7))
                             continue;
                         ret.VersionExternalCfg = (uint)ham7;
@@ -196,7 +141,7 @@ namespace EVVARIO.Services
         }
         protected J1Sample SampleGetFromSnap(AnalysisDataElements analysis)
         {
-            var ret = new J1Sample(1, 0, DateTime.Now, 1, AnalysisType.MtAnaFree, analysis.List.ToList());
+            var ret = new J1Sample(1, 0, DateTime.Now, 1, AnalysisType.Analysis, analysis.List.ToList(), null);
             return ret;
         }
         protected void InfoserviceGet(AddressDetails infos)
@@ -247,71 +192,6 @@ namespace EVVARIO.Services
             return Task.FromResult(true);
         }
 
-        protected void progressDownloadAll(byte[] rawData, Request callerRequest)
-        {
-            try
-            {
-                if (rawData != null)
-                {
-                    var curLen = rawData.Length;
-                    if (curLen > 0)
-                    {
-                        var remFrames = CommandExtensions.GetRemainingFrames(rawData, e_DeviceFamily.MT, base.h.Layer);
-                        var rFram = (int)remFrames;
-                        if (awj == null)
-                        {
-                            awj = rFram + 1;
-                        }
-                        var totPack = awj ?? 1;
-                        int per = -1;
-                        if (totPack > 0)
-                        {
-                            per = (100 * (totPack - rFram)) / totPack;
-                        }
-                        AS_D($"Received_{rFram}/{totPack} : {per}%", "SCARICO");
-                        if (per >= 0)
-                        {
-                            var operationForProgress = new MessageProgressMemory(this, e_ProgressType.Analyzer_Download_Working, per);
-                            Messenger.Publish(operationForProgress);
-                        }
-                    }
-                }
-            }
-            catch { }
-        }
-        protected void progressUpload(byte[] rawData, Request request)
-        {
-            try
-            {
-                if (rawData != null)
-                {
-                    var curLen = rawData.Length;
-                    if (curLen > 0)
-                    {
-                        var remFrames = CommandExtensions.GetRemainingFrames(rawData, e_DeviceFamily.MT, base.h.Layer);
-                        var rFram = (int)remFrames;
-                        if (awm == null)
-                        {
-                            awm = rFram + 1;
-                        }
-                        var totPack = awm ?? 1;
-                        int per = -1;
-                        if (totPack > 0)
-                        {
-                            per = (100 * (totPack - rFram)) / totPack;
-                        }
-                        int goodPerc = awk > 0 ? 100 * awl / awk : -1;
-                        AS_E($"Received_{rFram}/{totPack} : {per}% --//-- {goodPerc}%");
-                        if (per >= 0)
-                        {
-                            var operationForProgress = new MessageProgressMemory(this, e_ProgressType.Analyzer_Upload_Working, per);
-                            Messenger.Publish(operationForProgress);
-                        }
-                    }
-                }
-            }
-            catch { }
-        }
         #endregion
     }
 }
