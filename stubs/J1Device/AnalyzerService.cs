@@ -62,6 +62,25 @@ namespace J1Device
 			});
 		}
 
+		/// <summary>
+		/// The measures of the analysis, streamed while the caller listens.
+		/// </summary>
+		public override async Task AnalysisDataGet(Empty request, IServerStreamWriter<AnalysisDataElements> responseStream, ServerCallContext context)
+		{
+			var ct = context.CancellationToken;
+			while (!ct.IsCancellationRequested)
+			{
+				await responseStream.WriteAsync(_state.Measures());
+				try { await Task.Delay(HEADER_PERIOD, ct); }
+				catch (OperationCanceledException) { break; }
+			}
+		}
+
+		/// <summary>
+		/// The measures the J1 can show: those its analysis data carries.
+		/// </summary>
+		public override Task<AnalysisDataElements> AnalysisMeasureListGet(Empty request, ServerCallContext context) => Task.FromResult(_state.Measures());
+
 		public override Task<Empty> RebootSet(RebootRequest request, ServerCallContext context)
 		{
 			_state.Reboot(request.Update, request.Timeout);

@@ -23,6 +23,28 @@ namespace J1Device
 		public string FirmwareVersion { get; set; } = "v1.0";
 
 		/// <summary>
+		/// The J1's database: operators and customers (DbService).
+		/// </summary>
+		internal System.Collections.Generic.List<mitevex.j1grpc.Operatore> Operators { get; } = new System.Collections.Generic.List<mitevex.j1grpc.Operatore>
+		{
+			new mitevex.j1grpc.Operatore { OperatoreId = 1, Nome = "Mario", Ordine = 1, Attivo = true, Selezionato = true },
+		};
+		internal System.Collections.Generic.List<mitevex.j1grpc.Cliente> Clienti { get; } = new System.Collections.Generic.List<mitevex.j1grpc.Cliente>
+		{
+			new mitevex.j1grpc.Cliente { ClienteId = 1, Ragionesociale = "Rossi SpA", City = "Milano" },
+		};
+
+		/// <summary>
+		/// The measures of the running analysis (AnalysisDataGet): the O2 value moves with each reading.
+		/// </summary>
+		private int _readings;
+		internal mitevex.j1grpc.AnalysisDataElements Measures()
+		{
+			var n = System.Threading.Interlocked.Increment(ref _readings);
+			return new mitevex.j1grpc.AnalysisDataElements { List = { new mitevex.j1grpc.AnalysisDataElement { Id = mitevex.j1grpc.MeasureType.O2, Pos = 0, Value = (20.0 + n / 10.0).ToString(System.Globalization.CultureInfo.InvariantCulture), Enable = true } } };
+		}
+
+		/// <summary>
 		/// Set by RebootSet: the J1 restarts, into firmware update mode when the request asks for it.
 		/// </summary>
 		public int Reboots { get; private set; }

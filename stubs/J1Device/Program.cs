@@ -42,6 +42,8 @@ namespace J1Device
 			var app = builder.Build();
 			app.MapGrpcService<AnalyzerService>();
 			app.MapGrpcService<SdkService>();
+			app.MapGrpcService<DbService>();
+			app.MapGrpcService<PrinterService>();
 			return app;
 		}
 	}

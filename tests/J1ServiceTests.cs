@@ -1,0 +1,107 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using AASW08_Lib.Core.Data.Analyzer;
+using EVVARIO.Interfaces;
+using EVVARIO.Services;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using MITEVEX.VCom;
+using MvvmCross;
+using MvvmCross.IoC;
+using MvvmCross.Plugin.Messenger;
+using Sw.VComGrpc;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 002's J1 service (JBleAnalyzerService, as 003's VComService builds it) joined to a session, its J1 commands (CommandsJ1) sent over
+    /// 013's gRPC VCom to the J1 stand-in on 127.0.0.1. Works on the static Mvx IoC: shares the AnalyzerDataProvider collection.
+    /// </summary>
+    [Collection("AnalyzerDataProvider")]
+    public class J1ServiceTests : IAsyncLifetime
+    {
+        private WebApplication _host;
+        private VComGrpc _vcom;
+        private JBleAnalyzerService _service;
+        private J1Device.J1State State => _host.Services.GetRequiredService<J1Device.J1State>();
+
+        public async Task InitializeAsync()
+        {
+            var ioc = MvxIoCProvider.Initialize();
+            ioc.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
+            var prefs = new SessionDoubles.TestPrefs();
+            ioc.RegisterSingleton<IPrefService>(prefs);
+            ioc.RegisterSingleton<IUtilInfo>(new SessionDoubles.TestUtilInfo());
+            _host = J1Device.Program.Build("127.0.0.1", 0);
+            await _host.StartAsync();
+            VComGrpc.Port = new Uri(_host.Urls.First()).Port;
+            _vcom = new VComGrpc();
+            var session = new SessionService(Mvx.IoCProvider.Resolve<IMvxMessenger>(), null, prefs, new SessionDoubles.TestUtilInfo(), new SessionDoubles.TestDialog(), new SessionDoubles.TestVComService(), new SessionDoubles.TestVComFactory());
+            _service = new JBleAnalyzerService(session, _vcom);
+            Assert.Equal(0, _vcom.ConnectStart("127.0.0.1", 1000, 1000));
+        }
+
+        public async Task DisposeAsync()
+        {
+            _vcom.ConnectStop();
+            await _host.StopAsync();
+            await _host.DisposeAsync();
+        }
+
+        [Fact]
+        public async Task Ping_AndVersion_ReadTheJ1sModel()
+        {
+            var (ok, hw, sw) = await _service.AnaPing(CancellationToken.None);
+            var info = await _service.AnaVersionSystem(CancellationToken.None);
+
+            Assert.True(ok);
+            Assert.Equal("J1", hw);
+            Assert.Equal("1.0", info.VersionFw);
+            Assert.Equal("J1000001", _service.SerialNumber);
+        }
+
+        [Fact]
+        public async Task Configuration_ComesFromTheJ1sPages()
+        {
+            Assert.True(await _service.AnaConfigGet(CancellationToken.None));
+            Assert.Equal(50U, _service.RhAir);
+            Assert.Equal(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.J1, _service.Family);
+        }
+
+        [Fact]
+        public async Task Operators_ReadWrittenAndReadBack()
+        {
+            Assert.True(await _service.AnaOperators(CancellationToken.None));
+            Assert.Equal("Mario", Assert.Single(_service.Operators).Name);
+            Assert.Equal((byte)0, _service.OperatorCurrentIndex);
+
+            var ops = new ObservableCollection<Operator> { new Operator { Id = 1, Name = "Luigi", Order = 1 }, new Operator { Name = "Anna" } };
+            Assert.True(await _service.AnaOperatorsSet(ops, CancellationToken.None));
+            Assert.True(await _service.AnaOperators(CancellationToken.None));
+
+            Assert.Equal(new[] { "Luigi", "Anna" }, _service.Operators.Select(o => o.Name));
+            Assert.Equal(2U, ops[1].Id);
+        }
+
+        [Fact]
+        public async Task Snapshot_GivesTheRunningAnalysisMeasures()
+        {
+            var first = await _service.AnaJ1Snap(CancellationToken.None);
+            var second = await _service.AnaJ1Snap(CancellationToken.None);
+
+            Assert.Equal(mitevex.j1grpc.MeasureType.O2, Assert.Single(first.List).Id);
+            Assert.NotEqual(first.List[0].Value, second.List[0].Value);
+        }
+
+        [Fact]
+        public async Task Customer_ReadFromTheJ1sDatabase_AnUnknownOneIsNull()
+        {
+            Assert.Equal("Rossi SpA", (await _service.AnaJ1ClienteGet(1, CancellationToken.None)).Ragionesociale);
+            Assert.Null(await _service.AnaJ1ClienteGet(99, CancellationToken.None));
+        }
+    }
+}
