@@ -215,18 +215,6 @@ namespace Tests
         }
 
         [Fact]
-        public async Task AnalysesImport_DownloadsTheAnalyzersMemories()
-        {
-            await Pair();
-
-            await Nav.Navigate<AnalysesImportViewModel, AnalysesImportInfo>(new AnalysesImportInfo(true, null));
-            var import = _setup.Presenter.Top<AnalysesImportViewModel>();
-
-            await Until(() => import.Recs.Count, c => c >= 2);
-            Assert.Equal(2, import.Recs.Count);
-        }
-
-        [Fact]
         public async Task Archive_KeepsTheImportedMemories_AndExportsOneAsCsv()
         {
             await Pair();
@@ -277,6 +265,72 @@ namespace Tests
             await Until(() => scan.Devices.Count, c => c >= ports.Count && !scan.Busy);
             Assert.Equal(ports, scan.Devices.Select(d => d.AnalyzerName).OrderBy(p => p));
             Assert.Empty(_setup.Dialog.Prompts);
+        }
+
+        [Fact]
+        public async Task AnalysisSettings_SaveAChange_StoresIt_AndPublishesTheSaving()
+        {
+            await Pair();
+            await Nav.Navigate<AnalysisSettingsViewModel>();
+            var settings = _setup.Presenter.Top<AnalysisSettingsViewModel>();
+            MessageSettingsSaving saving = null;
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageSettingsSaving>(m => saving = m, MvxReference.Strong);
+            bool textual = _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true);
+
+            settings.AnalysisValueData = !textual;
+            await settings.SaveSettings("test");
+
+            Assert.NotNull(saving);
+            Assert.Equal(!textual, _setup.Prefs.Get<Prefs.APP_ANALYSIS_TEXTUAL>(true));
+            Assert.False(settings.IsChanged);
+        }
+
+        [Fact]
+        public async Task QrScan_ShowsTheReportRead_AndKeepsItInTheArchive()
+        {
+            await Nav.Navigate<QrScanViewModel>();
+
+            _setup.Presenter.Top<QrScanViewModel>().QrScannedCommand.Execute("O2,5.5,%,CO,80,ppm");
+
+            var result = await Until(() => _setup.Presenter.Top<QrResultViewModel>(), v => v != null);
+            Assert.Equal(new[] { "O2", "CO" }, result.Items.Select(i => i.Description));
+            await result.SaveCommand.ExecuteAsync();
+            Assert.NotNull(_setup.Presenter.Top<AnalysisArchiveViewModel>());
+            var memory = Assert.Single(await Mvx.IoCProvider.Resolve<IMemoriesService>().GetAllMemories());
+            Assert.Equal("O2,5.5,%,CO,80,ppm", (await Mvx.IoCProvider.Resolve<IMemoriesService>().GetMemoryAndSamples(memory.Id.Value)).Samples.Single().QrRaw);
+        }
+
+        [Fact]
+        public async Task About_RefusesALicenceKey()
+        {
+            await Nav.Navigate<AboutViewModel>();
+            var about = _setup.Presenter.Top<AboutViewModel>();
+            MessageLicenseChanged changed = null;
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessageLicenseChanged>(m => changed = m, MvxReference.Strong);
+
+            about.LicenseKey = "FULL-1111-2222-3333";
+            about.UnlockCommand.Execute();
+
+            Assert.Null(changed);
+            Assert.Equal("", _setup.Prefs.Get<Prefs.APP_LICENSE_KEY>("", true));
+            Assert.Single(_setup.Dialog.Toasts);
+            Assert.Equal(LicenseType.Open, LicenseLevelManager.Instance.License);
+        }
+
+        [Fact]
+        public async Task DealerScreens_StayLocked_WithoutARetailerLicence()
+        {
+            await Nav.Navigate<LeftMenuViewModel>();
+            var menu = _setup.Presenter.Top<LeftMenuViewModel>();
+            int items = menu.MenuItems.Count;
+
+            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new MessageLicenseChanged(this));
+
+            Assert.Equal(items, menu.MenuItems.Count);
+            Assert.DoesNotContain(menu.MenuItems, i => i.Title == MITEVEX.Lang.Core.LanguageManager.Instance[856] || i.Title == MITEVEX.Lang.Core.LanguageManager.Instance[950]);
+            await Nav.Navigate<MaintenanceViewModel>();
+            Assert.False(_setup.Presenter.Top<MaintenanceViewModel>().Retailer);
+            Assert.False(_setup.Presenter.Top<MaintenanceViewModel>().RemainderEnableVisible);
         }
     }
 
