@@ -137,14 +137,14 @@ namespace EVVARIO.Services
 
         void AlarmMessageDataCb(LibSessionManager.ExitCode exitCode, H2PeriodicStats stats, Request request)
         {
-            exitCode = exitCode;
+            this.exitCode = exitCode;
             pendingRequest = request;
             commandLock.Release();
         }
 
         void GenericCb(LibSessionManager.ExitCode exitCode, Request request)
         {
-            exitCode = exitCode;
+            this.exitCode = exitCode;
             pendingRequest = request;
             commandLock.Release();
         }
