@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using AASW08_Lib.Core.Data.Analyzer;
@@ -58,10 +59,10 @@ namespace Tests
         /// A stand-in of <paramref name="family"/> on a pty, paired through the session as the program does; returns once the
         /// bootstrap's follow-up (fuels and service information, DownloadAllFuels) is over, since 001 runs one flow at a time.
         /// </summary>
-        private async Task<SessionService> Paired(e_AnalyzerType family = e_AnalyzerType.K2)
+        private async Task<SessionService> Paired(e_AnalyzerType family = e_AnalyzerType.K2, PRODUCT_FAMILY_ENUM productFamily = PRODUCT_FAMILY_ENUM.ANALYZER)
         {
             _pty = new TransportTests.PtyPair();
-            _device = new AnalyzerDevice.SerialAnalyzer(family);
+            _device = new AnalyzerDevice.SerialAnalyzer(family, productFamily);
             _device.Start(_pty.Device);
             return await Connect();
         }
@@ -143,6 +144,60 @@ namespace Tests
             session = await Connect();
             Assert.Equal(fuel.Number, session.AnaSrv.FuelCurrent.Number);
             Assert.Equal((byte)1, session.AnaSrv.OperatorCurrentIndex);
+        }
+
+        [Fact]
+        public async Task FuelsOperatorsAlarms_AreDownloadedFromTheDevice()
+        {
+            var session = await Paired(e_AnalyzerType.K0); // the K2 bootstrap reads all fuels and ends: alarms and operators only come with K0 and K6
+            Assert.Equal(new[] { "Operator 1", "Operator 2" }, session.AnaSrv.Operators.Take(2).Select(o => o.Name));
+            var alarm = AnalyzerDataProvider.AnalyzerData.AlarmsToList[0];
+            Assert.Equal((byte)ALARM_TYPE_ENUM.ALARM_CO, alarm.Type);
+            Assert.Equal(100m, alarm.ThresholdForHumans);
+            lock (_device.Analyzer.Lock)
+                _device.Analyzer.Fuels[32] = new AnalyzerDevice.FuelData { Name = "Biogas", Phase = COMB_PHASE_ENUM.PHASE_GASEOUS, A1 = 0.6m, A2 = 0.7m, B = 0.01m, CO2t = 17m, LHV = 20000m, HHV = 22000m };
+
+            await Published<MessagePrefsChanged>(() => session.DownloadAllFuels(1), m => m.Status == MessagePrefsChanged.e_PrefStatus.Saved);
+
+            Assert.Contains("Biogas", session.AnaSrv.FuelsValid.Select(f => f.Name));
+        }
+
+        [Fact]
+        public async Task K2H2Periodic_StartsWithTheCsvWriting_AndStops()
+        {
+            // PrefProvider keeps the preferences it met first (the program has one): let it take these.
+            typeof(PrefProvider).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            _prefs.Set<Prefs.APP_DATALOGGER_PC>(true);
+            _prefs.Set<Prefs.APP_H2_DATALOGGER_MODE>(Constants.DataLoggerModesForH2().FindIndex(m => m.Enum == e_DataLoggerModesU.PERIODIC));
+            var session = await Paired(e_AnalyzerType.K2, PRODUCT_FAMILY_ENUM.PRODUCT_FAMILY_ROOT_H20010);
+            string csv = Path.Combine(_dir, "h2.csv");
+            Assert.Equal(0ul, await session.AnalysisStart("test", false, null));
+
+            // The next snap starts the periodic test: the analyzer cleans, then the first cycle begins with an autozero.
+            var started = await Published<MessageSnapResponse>(() => session.H2PeriodicToggle(csv, "test"), m => m.H2Stats?.CurrentStep == AASW08_Lib.Core.K2.Data.Analyzer.K2LibSessionManager.H2Steps.autozero1);
+            Assert.True(session.CsvRealTime);
+            Assert.Equal(1, started.H2Stats.CurrentCycle);
+
+            var done = await Published<MessageSnapResponse>(() => session.H2PeriodicToggle(csv, "test"), m => m.H2Stats?.CurrentStep == AASW08_Lib.Core.K2.Data.Analyzer.K2LibSessionManager.H2Steps.Done);
+            Assert.False(session.CsvRealTime);
+            await Until(() => _device.Analyzer.GasLine == 0);
+        }
+
+        [Fact]
+        public async Task SilentDevice_TheSessionReportsTheBootstrapFailed()
+        {
+            _pty = new TransportTests.PtyPair(); // nothing answers on the other end
+            var vcomService = new SessionDoubles.SerialVComService();
+            _session = new SessionService(_messenger, null, _prefs, new SessionDoubles.TestUtilInfo(), new SessionDoubles.TestDialog(), vcomService, vcomService);
+            (bool, bool) result = default;
+
+            var error = await Published<MessageErrors>(() => result = _session.Bootstrap(Device.CreateFromScanInfo(_pty.Program), false, true).Result);
+
+            Assert.Equal((true, false), result);
+            Assert.Equal(MessageErrors.e_ErrorStage.BootstrapFailed, error.ErrorStage);
+            Assert.Equal(MessageErrors.e_ErrorLevel.Error, error.ErrorLevel);
+            Assert.Null(_session.AnaSrv.Model);
+            Assert.Equal(e_SessionStage.Idle, _session.Stage);
         }
     }
 }

@@ -30,9 +30,9 @@ namespace AnalyzerDevice
 			Memories.Add(NewMemory(2, day.AddHours(14), "Smith house", "Wall boiler", "Operator 2", 3, new[] { 6.2m, 6.0m }));
 		}
 
-		public static Analyzer Create(e_AnalyzerType family)
+		public static Analyzer Create(e_AnalyzerType family, PRODUCT_FAMILY_ENUM productFamily = PRODUCT_FAMILY_ENUM.ANALYZER)
 		{
-			return family == e_AnalyzerType.K1 ? new K1Analyzer() : (Analyzer)new KxAnalyzer(family);
+			return family == e_AnalyzerType.K1 ? new K1Analyzer() : (Analyzer)new KxAnalyzer(family, productFamily);
 		}
 
 		public e_AnalyzerType Family { get; }

@@ -22,7 +22,7 @@ namespace AnalyzerDevice
 		/// <summary>
 		/// The device's manufacturer and dealer configuration (one the program serves, LibConstants.ACCEPTED_CONFS).
 		/// </summary>
-		private static readonly DataStructs.CONFIGURATION_TYPE CONFIGURATION_TYPE = new DataStructs.CONFIGURATION_TYPE(PRODUCT_FAMILY_ENUM.ANALYZER, (byte)TRADEMARK_ENUM.SWITZERLAND, (byte)DEALER_ENUM.DEALER_GALRELIA);
+		private readonly DataStructs.CONFIGURATION_TYPE CONFIGURATION_TYPE;
 
 		/// <summary>
 		/// Gas of each sensor slot (configuration page 5); the first three hold a sensor.
@@ -50,8 +50,10 @@ namespace AnalyzerDevice
 		/// </summary>
 		private byte[] _calculationPart0;
 
-		public KxAnalyzer(e_AnalyzerType family) : base(family)
+		/// <param name="productFamily">An H2 leak tester (PRODUCT_FAMILY_ROOT_H2...) or a combustion analyzer.</param>
+		public KxAnalyzer(e_AnalyzerType family, PRODUCT_FAMILY_ENUM productFamily = PRODUCT_FAMILY_ENUM.ANALYZER) : base(family)
 		{
+			CONFIGURATION_TYPE = new DataStructs.CONFIGURATION_TYPE(productFamily, (byte)TRADEMARK_ENUM.SWITZERLAND, (byte)DEALER_ENUM.DEALER_GALRELIA);
 			switch (family)
 			{
 				case e_AnalyzerType.K0:

@@ -20,9 +20,9 @@ namespace AnalyzerDevice
 		private Thread _thread;
 		private volatile bool _stop;
 
-		public SerialAnalyzer(e_AnalyzerType family)
+		public SerialAnalyzer(e_AnalyzerType family, PRODUCT_FAMILY_ENUM productFamily = PRODUCT_FAMILY_ENUM.ANALYZER)
 		{
-			Analyzer = Analyzer.Create(family);
+			Analyzer = Analyzer.Create(family, productFamily);
 		}
 
 		public Analyzer Analyzer { get; }

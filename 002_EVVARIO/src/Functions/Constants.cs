@@ -511,7 +511,8 @@ namespace EVVARIO.Functions
         {
             return new List<EnumTransDL>(new EnumTransDL[] {
                 new EnumTransDL(e_DataLoggerModesU.SNAPSHOT, LanguageManager.Instance[3256], true, true),
-                new EnumTransDL(e_DataLoggerModesU.FIND_MAX, LanguageManager.Instance.GetTranslation("Find_Max"), false, true)
+                new EnumTransDL(e_DataLoggerModesU.FIND_MAX, LanguageManager.Instance.GetTranslation("Find_Max"), false, true),
+                new EnumTransDL(e_DataLoggerModesU.PERIODIC, LanguageManager.Instance.GetTranslation("H2_Periodic"), false, true)
             });
         }
 

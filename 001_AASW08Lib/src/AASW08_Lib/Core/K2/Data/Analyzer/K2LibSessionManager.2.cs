@@ -97,7 +97,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                             AnalyzerDataProvider.AnalyzerData.Configuration4K2.GasLineSwitchMode = GAS_LINE_ENUM.GAS_LINE_AUTO;
                         }
 
-                        Request cfgRequest = Request.New(CommandConstants.H2WriteConfigurationRAM(CommunicationEnums.e_CommandPrivilege.OPERATOR, AnalyzerDataProvider.AnalyzerData.Configuration4K2.ToRawByte(), 5), "", callerRequest.SessionPath);
+                        Request cfgRequest = Request.New(CommandConstants.H2WriteConfigurationRAM(CommunicationEnums.e_CommandPrivilege.OPERATOR, AnalyzerDataProvider.AnalyzerData.Configuration4K2.ToRawByte(), 5), "", CommunicationEnums.e_AnalyzerSessionPath.H2Periodic);
                         cfgRequest.Action = new Request.Callback(H2PeriodicPresetCfg4WriteResponse);
                         cfgRequest.ActionFail = new Request.CallbackFail(protocolActionFailed);
                         V("H2Periodic restored Datalogger Autoclean Interval: {0}, gasline {1}",
