@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -28,7 +29,6 @@ namespace Tests
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "KJobTests_" + Guid.NewGuid().ToString("N"));
         private readonly SessionDoubles.TestPrefs _prefs = new SessionDoubles.TestPrefs();
         private readonly IMvxMessenger _messenger = new MvxMessengerHub();
-        private readonly List<IDisposable> _open = new List<IDisposable>();
         private TransportTests.PtyPair _pty;
         private AnalyzerDevice.SerialAnalyzer _device;
         private SessionService _session;
@@ -40,7 +40,13 @@ namespace Tests
             ioc.RegisterSingleton<IPrefService>(_prefs);
             ioc.RegisterSingleton<IUtilInfo>(new SessionDoubles.TestUtilInfo());
             ioc.RegisterSingleton<IMemoriesService>(new MemoriesService(new MemoriesRepository(new SessionDoubles.TestSave(_dir)), _prefs));
+            ForgetPrefProvider();
         }
+
+        /// <summary>
+        /// PrefProvider keeps the preferences it met first (the program has one): each test lets it take its own.
+        /// </summary>
+        private static void ForgetPrefProvider() => typeof(PrefProvider).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         /// <summary>
         /// The device falls silent first, so that no frame reaches the serial port while the session closes it.
@@ -52,6 +58,7 @@ namespace Tests
             _session?.Stop("test", false);
             _device?.Dispose();
             _pty?.Dispose();
+            ForgetPrefProvider();
             try { Directory.Delete(_dir, true); } catch { }
         }
 
@@ -163,10 +170,27 @@ namespace Tests
         }
 
         [Fact]
+        public async Task OperatorsAndAlarmsWritten_AreReadBackByTheNextSession()
+        {
+            var session = await Paired(e_AnalyzerType.K0);
+            var operators = new ObservableCollection<Operator>(session.AnaSrv.Operators.Select(o => new Operator { Order = o.Order, Name = o.Name }));
+            operators[1].Name = "Mario Rossi";
+            var alarms = AnalyzerDataProvider.AnalyzerData.AlarmsToList;
+            alarms[0].ThresholdForHumans = 150m;
+            var written = AnalyzerDataProvider.AnalyzerData.Alarms.Copy();
+            written.NumberSet(alarms);
+
+            Assert.True(await session.UpdateOperators(operators));
+            Assert.True(await session.UpdateAlarms(written));
+
+            session = await Connect();
+            Assert.Equal("Mario Rossi", session.AnaSrv.Operators[1].Name);
+            Assert.Equal(150m, AnalyzerDataProvider.AnalyzerData.AlarmsToList[0].ThresholdForHumans);
+        }
+
+        [Fact]
         public async Task K2H2Periodic_StartsWithTheCsvWriting_AndStops()
         {
-            // PrefProvider keeps the preferences it met first (the program has one): let it take these.
-            typeof(PrefProvider).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             _prefs.Set<Prefs.APP_DATALOGGER_PC>(true);
             _prefs.Set<Prefs.APP_H2_DATALOGGER_MODE>(Constants.DataLoggerModesForH2().FindIndex(m => m.Enum == e_DataLoggerModesU.PERIODIC));
             var session = await Paired(e_AnalyzerType.K2, PRODUCT_FAMILY_ENUM.PRODUCT_FAMILY_ROOT_H20010);
@@ -178,7 +202,7 @@ namespace Tests
             Assert.True(session.CsvRealTime);
             Assert.Equal(1, started.H2Stats.CurrentCycle);
 
-            var done = await Published<MessageSnapResponse>(() => session.H2PeriodicToggle(csv, "test"), m => m.H2Stats?.CurrentStep == AASW08_Lib.Core.K2.Data.Analyzer.K2LibSessionManager.H2Steps.Done);
+            await Published<MessageSnapResponse>(() => session.H2PeriodicToggle(csv, "test"), m => m.H2Stats?.CurrentStep == AASW08_Lib.Core.K2.Data.Analyzer.K2LibSessionManager.H2Steps.Done);
             Assert.False(session.CsvRealTime);
             await Until(() => _device.Analyzer.GasLine == 0);
         }

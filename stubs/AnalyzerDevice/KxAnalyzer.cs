@@ -194,13 +194,15 @@ namespace AnalyzerDevice
 		#region Writes
 
 		/// <summary>
-		/// A configuration write: argument 2 is the page + 1 (WRITE_INFOSERVICE_CODE the service information, argument 1 its half).
+		/// A configuration write: argument 2 is the page + 1 (WRITE_INFOSERVICE_CODE, WRITE_ALARMS_CODE, WRITE_OPERATORS_CODE the service
+		/// information, the alarms, the operators: argument 1 the half).
 		/// </summary>
 		private bool Write(byte function, byte arg1, byte arg2, byte[] data, byte[][] pages)
 		{
-			if (function == WRITE_CONFIGURATION_FUNCTION && arg2 == WRITE_INFOSERVICE_CODE && (arg1 == 1 || arg1 == 2) && data.Length == PAGE_SIZE)
+			byte[] halves = arg2 == WRITE_INFOSERVICE_CODE ? _infoService : arg2 == WRITE_ALARMS_CODE ? _alarms : arg2 == WRITE_OPERATORS_CODE ? _operators : null;
+			if (function == WRITE_CONFIGURATION_FUNCTION && halves != null && (arg1 == 1 || arg1 == 2) && data.Length == PAGE_SIZE)
 			{
-				Array.Copy(data, 0, _infoService, (arg1 - 1) * PAGE_SIZE, PAGE_SIZE);
+				Array.Copy(data, 0, halves, (arg1 - 1) * PAGE_SIZE, PAGE_SIZE);
 				return true;
 			}
 			int page = arg2 - 1;

@@ -228,6 +228,8 @@ namespace EVVARIO.ViewModels
                                     return LanguageManager.Instance[3256].ToUpperInvariant();
                                 case e_DataLoggerModesU.FIND_MAX:
                                     return LanguageManager.Instance[3255].ToUpperInvariant();
+                                case e_DataLoggerModesU.PERIODIC:
+                                    return modes[i].Trans.ToUpperInvariant();
                             }
                         }
                     }
