@@ -22,7 +22,7 @@ namespace AnalyzerDevice
 		/// <summary>
 		/// The device's manufacturer and dealer configuration (one the program serves, LibConstants.ACCEPTED_CONFS).
 		/// </summary>
-		private static readonly DataStructs.CONFIGURATION_TYPE CONFIGURATION_TYPE = new DataStructs.CONFIGURATION_TYPE(PRODUCT_FAMILY_ENUM.ANALYZER, (byte)TRADEMARK_ENUM.SWITZERLAND, (byte)DEALER_ENUM.DEALER_GALRELIA);
+		private readonly DataStructs.CONFIGURATION_TYPE CONFIGURATION_TYPE;
 
 		/// <summary>
 		/// Gas of each sensor slot (configuration page 5); the first three hold a sensor.
@@ -50,8 +50,10 @@ namespace AnalyzerDevice
 		/// </summary>
 		private byte[] _calculationPart0;
 
-		public KxAnalyzer(e_AnalyzerType family) : base(family)
+		/// <param name="productFamily">An H2 leak tester (PRODUCT_FAMILY_ROOT_H2...) or a combustion analyzer.</param>
+		public KxAnalyzer(e_AnalyzerType family, PRODUCT_FAMILY_ENUM productFamily = PRODUCT_FAMILY_ENUM.ANALYZER) : base(family)
 		{
+			CONFIGURATION_TYPE = new DataStructs.CONFIGURATION_TYPE(productFamily, (byte)TRADEMARK_ENUM.SWITZERLAND, (byte)DEALER_ENUM.DEALER_GALRELIA);
 			switch (family)
 			{
 				case e_AnalyzerType.K0:
@@ -192,13 +194,15 @@ namespace AnalyzerDevice
 		#region Writes
 
 		/// <summary>
-		/// A configuration write: argument 2 is the page + 1 (WRITE_INFOSERVICE_CODE the service information, argument 1 its half).
+		/// A configuration write: argument 2 is the page + 1 (WRITE_INFOSERVICE_CODE, WRITE_ALARMS_CODE, WRITE_OPERATORS_CODE the service
+		/// information, the alarms, the operators: argument 1 the half).
 		/// </summary>
 		private bool Write(byte function, byte arg1, byte arg2, byte[] data, byte[][] pages)
 		{
-			if (function == WRITE_CONFIGURATION_FUNCTION && arg2 == WRITE_INFOSERVICE_CODE && (arg1 == 1 || arg1 == 2) && data.Length == PAGE_SIZE)
+			byte[] halves = arg2 == WRITE_INFOSERVICE_CODE ? _infoService : arg2 == WRITE_ALARMS_CODE ? _alarms : arg2 == WRITE_OPERATORS_CODE ? _operators : null;
+			if (function == WRITE_CONFIGURATION_FUNCTION && halves != null && (arg1 == 1 || arg1 == 2) && data.Length == PAGE_SIZE)
 			{
-				Array.Copy(data, 0, _infoService, (arg1 - 1) * PAGE_SIZE, PAGE_SIZE);
+				Array.Copy(data, 0, halves, (arg1 - 1) * PAGE_SIZE, PAGE_SIZE);
 				return true;
 			}
 			int page = arg2 - 1;
