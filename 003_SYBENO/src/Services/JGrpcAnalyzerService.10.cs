@@ -16,7 +16,7 @@ namespace SYBENO.Services
     {
         #region overrides
 
-        public override async Task<BackupArchiveErrors> BackupArchiveProcessAsync(string zipPath, Action<int> onProgressUpdated, System.Threading.CancellationToken cancellationToken)
+        public override async Task<BackupArchiveErrors> BackupArchiveRestore(string zipPath, Action<int> onProgressUpdated, System.Threading.CancellationToken cancellationToken)
         {
             try
             {
@@ -124,27 +124,27 @@ namespace SYBENO.Services
 
                 AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_last_info, parsed.Clienti.Clienti_.Count), TAG);
 
-                return BackupArchiveErrors.NONE;
+                return BackupArchiveErrors.None;
             }
             catch (System.Threading.Tasks.TaskCanceledException toex)
             {
                 AS_E($"{aasw.Resources.BackupArchiveProcessAsync_canceled}{zipPath}", toex, TAG);
 
-                return BackupArchiveErrors.CANCELED;
+                return BackupArchiveErrors.CancelledByUser;
             }
             catch (Exception ex)
             {
                 AS_E($"{aasw.Resources.BackupArchiveProcessAsync_general_error}{zipPath}", ex, TAG);
             }
 
-            return BackupArchiveErrors.GENERAL_READ;
+            return BackupArchiveErrors.GeneralRestoreException;
         }
 
-        public override async Task<int> ConnectDeviceAsync(Device device, int dynamicPH, int dynamicTH)
+        public async Task<int> ConnectDeviceAsync(Device device, int dynamicPH, int dynamicTH)
         {
             try
             {
-                return await Task.FromResult(mk.ConnectStart(device.ConnectionId, LayerUtility.ScanTimeoutMS(mk.Layer), dynamicPH, dynamicTH));
+                return await Task.FromResult(mk.ConnectStart(device.ConnectionId, LayerUtility.ScanTimeoutMS(mk.Layer), dynamicPH));
             }
             catch (Exception ex)
             {

@@ -1,14 +1,11 @@
 using EVVARIO;
 using EVVARIO.Models;
 using EVVARIO.Services;
-using EVVARIO.Statics;
 using EVVARIO.ViewModels;
 using SYBENO.Services;
 using AASW08_Lib.Core;
 using AASW08_Lib.Core.Data;
 using AASW08_Lib.Core.Data.Analyzer;
-using ApiService.Api.Grpc.MsgPack.Analyzer;
-using ApiService.Api.Grpc.V1.MsgPack.Analyzer;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using System;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using EVVARIO.Services;
+using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using mitevex.j1grpc;
@@ -108,7 +109,7 @@ namespace SYBENO.Services
                         {
                             var det = callSensor.ResponseStream.Current;
                             if (det?.List is not null)
-                                Sensors.Add(new J1C.J1Sensor(item.Id, det));
+                                Sensors.Add(new J1C.J1Sensor(new DiaSensorElements { List = { item } }.ToByteArray()));
                         }
                     }
                     AS_I($"GetSensors({true}) - successfull");

@@ -1,7 +1,6 @@
 using AASW08_Lib;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
-using EVVARIO.Core.Messages;
 using EVVARIO.Services;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
@@ -12,7 +11,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using static AASW08_Lib.Core.Communication.CommandConstants;
-using static MITEVEX.J1Comm.PacketMng;
 
 namespace SYBENO.Services
 {
@@ -96,7 +94,7 @@ namespace SYBENO.Services
                 var reply = await mk.AnaClient.InfoReminderSetAsync(state);
                 if (reply != null)
                 {
-                    _ReminderDate = state;
+                    _ReminderDate = reply;
                     var msg = $"Impostato nuovo promemoria remoto: {state}";
                     AS_I(msg);
                     return true;

@@ -12,7 +12,7 @@ using static EVVARIO.Services.AnalyzerService;
 
 namespace SYBENO.Services
 {
-    public sealed class JGrpcAnalyzerService : JAnalyzerService
+    public sealed partial class JGrpcAnalyzerService : JAnalyzerService
     {
         /// <summary>
         /// Performs the complete backup.
@@ -21,14 +21,14 @@ namespace SYBENO.Services
         /// <param name="progress">A function to report the progress</param>
         /// <param name="ct">A cancelation token that can be used to abort the backup</param>
         /// <returns><see cref="BackupArchiveErrors"/> indicating whether the backup process was successful</returns>
-        public async Task<BackupArchiveErrors> MakeBackupForcedAsync(string backupFolder, Action<int> progress, CancellationToken ct)
+        public override async Task<BackupArchiveErrors> BackupArchiveFull(string backupFolder, Action<int> progress, CancellationToken ct)
         {
             AS_I($"{backupFolder} start");
 
             if (string.IsNullOrEmpty(backupFolder) || !Directory.Exists(backupFolder))
             {
                 AS_E($"Backup folder not found: {backupFolder}", null);
-                return BackupArchiveErrors.BadCredentials;
+                return BackupArchiveErrors.WrongPath;
             }
 
             var percent = 0;
@@ -149,17 +149,17 @@ namespace SYBENO.Services
                 LogZipper.Zip(backup_, siteFile);
                 AS_I($"Written {backup_.Length} bytes in {siteFile}");
 
-                return BackupArchiveErrors.Success;
+                return BackupArchiveErrors.None;
             }
             catch (TaskCanceledException tce) // the user cancelled the operation
             {
                 AS_E("User cancelled", tce);
-                return BackupArchiveErrors.UserCancelled;
+                return BackupArchiveErrors.CancelledByUser;
             }
             catch (Exception ex)
             {
                 AS_E("Exception", ex);
-                return BackupArchiveErrors.Other;
+                return BackupArchiveErrors.GeneralException;
             }
         }
     }

@@ -11,14 +11,20 @@
     using System.Threading;
     using System.Threading.Tasks;
 	using SYBENO.Interfaces;
+	using Sw.VComGrpc;
+	using AASW08_Lib.Core.Communication.J1;
 
 	namespace SYBENO.Services
     {
-        public sealed class JGrpcAnalyzerService : JAnalyzerService
+        public sealed partial class JGrpcAnalyzerService : JAnalyzerService
         {
 			VComGrpc vcom;
+			/// <summary>
+			/// The gRPC clients of the J1 (AnaClient, DbClient, PrintClient) on the VComGrpc, as the .N files call them.
+			/// </summary>
+			VComGrpc mk => vcom;
 
-			public JGrpcAnalyzerService(SessionService sessionService, VComGrpc vcomGrpc) : base(sessionService, new LibCommunicationManager(vcomGrpc, CommunicationEnums.e_DeviceFamily.J1, 0))
+			public JGrpcAnalyzerService(SessionService sessionService, VComGrpc vcomGrpc) : base(sessionService, new LibCommunicationManager(vcomGrpc, CommunicationEnums.e_DeviceFamily.Analyzer, 0))
 			{
 				vcom = vcomGrpc;			
 			}
@@ -47,7 +53,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = true;
+					var cr = await FuelDataGetAsync(cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -56,7 +62,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = true;
+					var cr = await UpdateFuelAtAnalyzerAsync();
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -65,7 +71,7 @@
 			{
 				return AnalyzerServiceExecutor<Fuel>.ANATEMPLATE(async () =>
 				{
-					var cr = new mitevex.j1grpc.Fuel();
+					var cr = await FuelCreateAsyncAwait(f);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -74,7 +80,7 @@
 			{
 				return AnalyzerServiceExecutor<Fuel>.ANATEMPLATE(async () =>
 				{
-					var cr = new mitevex.j1grpc.Fuel();
+					var cr = await FuelUpdateAsyncAwait(f);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -83,12 +89,12 @@
 			{
 				return AnalyzerServiceExecutor<Fuel>.ANATEMPLATE(async () =>
 				{
-					var cr = new mitevex.j1grpc.Fuel();
+					var cr = await mk.DbClient.FuelDeleteAsync(new Fuel { FuelId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
 
-			public override Task<(bool ok, string controlMessage, string action)> AnaPing(CancellationToken cancelToken)
+			public override Task<(bool, string, string)> AnaPing(CancellationToken cancelToken)
 			{
 				return AnalyzerServiceExecutor<(bool ok, string controlMessage, string action)>.ANATEMPLATE(async () =>
 				{
@@ -101,7 +107,7 @@
 			{
 				 return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = await vcom.AnaPump (on);
+					var cr = await PumpGasUpdateAsync(on, cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -110,7 +116,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.ReadConfig();
+					var cr = await AnalyzerSetExternalConfiguration(cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -119,7 +125,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					return await Task.FromResult(true);
+					return await GetOperatorsAsync();
 				}, this, false);
 			}
 
@@ -127,7 +133,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					return await Task.FromResult(true);
+					return await UpdateAnalizzatoreOperatoriAsync(ops);
 				}, this, false);
 			}
 
@@ -135,7 +141,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					return await Task.FromResult(true);
+					return await GetMeasuringSensorList(cancelToken);
 				}, this, false);
 			}
 
@@ -143,7 +149,7 @@
 			{
 				return await AnalyzerServiceExecutor<AnalysisDataElements>.ANATEMPLATE(async () =>
 				{
-					return await vcom.J1SnapGetPost(CancellationToken.None);
+					return await CommandsJ1.Analyzer.AnaSnapAsync(Handler, cancelToken) as AnalysisDataElements;
 				}, this, false); ;
 			}
 
@@ -151,7 +157,7 @@
 			{
 				return await AnalyzerServiceExecutor<AnalysisPlayStatus>.ANATEMPLATE(async () =>
 				{
-					return await vcom.GetJ1SnapStatus(CancellationToken.None);
+					return await CommandsJ1.Analyzer.AnaSnapStatusAsync(Handler, cancelToken);
 				}, this, false);
 			}
 
@@ -159,7 +165,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.ClearUnsendedAnalyses();
+					var cr = await CommandsJ1.Analyzer.AnaClearUnsavedAnalysesAsync(Handler, cancelToken);
 					return await Task.FromResult(true);
 				}, this, false);
 			}
@@ -168,7 +174,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.AnalysisToggle(desiredStatus );
+					var cr = await CmdWorkerAsync(desiredStatus);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -177,7 +183,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.AnaJ1AnalysisDone();
+					var cr = await PutAnalysisDonenAsync();
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -186,21 +192,16 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.AnaAutozero();
+					var cr = await CommandsJ1.Analyzer.AnaAutoZeroStartAsync(Handler, false, cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
 
-			public override Task<(
-				bool enable, 
-				byte year, 
-				byte month, 
-				byte day, 
-				byte notice)> MaintenanceReminderRead(CancellationToken cancelToken)
+			public override Task<(bool, byte, byte, byte, byte)> MaintenanceReminderRead(CancellationToken cancelToken)
 			{
 				return AnalyzerServiceExecutor<(bool enable, byte year, byte month, byte day, byte notice)>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.GetMntWarning();
+					var cr = await ReminderDateGetAsync();
 					return await Task.FromResult(cr);
 				}, this, true);               
 			}
@@ -209,7 +210,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.SetMntWarning(year, month, day);
+					var cr = await SetReminderAsync(year, month, day);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -218,7 +219,7 @@
 			{
 				return AnalyzerServiceExecutor<Clienti>.ANATEMPLATE(async () =>
 				{
-					var cr = new Clienti();
+					var cr = await ClientsGetAsync();
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -227,7 +228,7 @@
 			{
 				return AnalyzerServiceExecutor<Siti>.ANATEMPLATE(async () =>
 				{
-					var cr = new Siti();
+					var cr = await ReadSitiListAsync(clienteId);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -236,7 +237,7 @@
 			{
 				return AnalyzerServiceExecutor<Interventi>.ANATEMPLATE(async () =>
 				{
-					var cr = new Interventi();
+					var cr = await ReadInterventiListAsync(sitoId);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -245,7 +246,7 @@
 			{
 				return AnalyzerServiceExecutor<Analyses>.ANATEMPLATE(async () =>
 				{
-					var cr = new Analyses();
+					var cr = await ReadAnalysisListAsync(interventoId);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -254,7 +255,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.SetConfig();
+					var cr = await mk.AnaClient.ExternalConfigSetAsync(_configExt, cancellationToken: cancelToken) != null;
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -262,7 +263,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.SetMeasList();
+					var cr = await mk.AnaClient.AnalysisMeasureListSetAsync(new AnalysisDataElements { List = { J1MeasuresListSelected } }, cancellationToken: cancelToken) != null;
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -274,7 +275,7 @@
 			{
 				return AnalyzerServiceExecutor<CommandConstants.e_PrintStatus>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.AnaPrintCurrent((byte)mode);
+					var cr = await PrintStatusAsync(mode, cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -283,7 +284,7 @@
 			{
 				return AnalyzerServiceExecutor<CommandConstants.e_PrintStatus>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.AnaPrintDb(j1DbAnalysisId);
+					var cr = await CommandsJ1.Printer.AnaPrintDbMemoryAnalysis(Handler, j1DbAnalysisId, bogus, cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -300,7 +301,7 @@
 			{
 				return AnalyzerServiceExecutor<Cliente>.ANATEMPLATE(async () =>
 				{
-					var cr = new Cliente();
+					var cr = await mk.DbClient.GetClienteAsync(new Cliente { ClienteId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -309,7 +310,7 @@
 			{
 				return AnalyzerServiceExecutor<Cliente>.ANATEMPLATE(async () =>
 				{
-					var cr = new Cliente();
+					var cr = await mk.DbClient.CreateClienteAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -318,7 +319,7 @@
 			{
 				return AnalyzerServiceExecutor<Cliente>.ANATEMPLATE(async () =>
 				{
-					var cr = new Cliente();
+					var cr = await mk.DbClient.UpdateClienteAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -327,7 +328,7 @@
 			{
 				return AnalyzerServiceExecutor<Sito>.ANATEMPLATE(async () =>
 				{
-					var cr = new Sito();
+					var cr = await mk.DbClient.GetSitoAsync(new Sito { SitoId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -336,7 +337,7 @@
 			{
 				return AnalyzerServiceExecutor<Sito>.ANATEMPLATE(async () =>
 				{
-					var cr = new Sito();
+					var cr = await mk.DbClient.CreateSitoAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -345,7 +346,7 @@
 			{
 				return AnalyzerServiceExecutor<Sito>.ANATEMPLATE(async () =>
 				{
-					var cr = new Sito();
+					var cr = await mk.DbClient.UpdateSitoAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -354,7 +355,7 @@
 			{
 				return AnalyzerServiceExecutor<Intervento>.ANATEMPLATE(async () =>
 				{
-					var cr = new Intervento();
+					var cr = await mk.DbClient.GetInterventoAsync(new Intervento { InterventoId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -363,7 +364,7 @@
 			{
 				return AnalyzerServiceExecutor<Intervento>.ANATEMPLATE(async () =>
 				{
-					var cr = new Intervento();
+					var cr = await ProtoSiteAcceptAsync(c);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -372,7 +373,7 @@
 			{
 				return AnalyzerServiceExecutor<Intervento>.ANATEMPLATE(async () =>
 				{
-					var cr = new Intervento();
+					var cr = await ProtoSiteUpdateAsync(c);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -381,7 +382,7 @@
 			{
 				return AnalyzerServiceExecutor<Analysis>.ANATEMPLATE(async () =>
 				{
-					var cr = new Analysis();
+					var cr = await ProtoAnalysisAcceptAsync(c);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -390,7 +391,7 @@
 			{
 				return AnalyzerServiceExecutor<Analysis>.ANATEMPLATE(async () =>
 				{
-					var cr = new Analysis();
+					var cr = await ProtoAnalysisUpdateAsync(c);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -398,7 +399,7 @@
 			{
 				return AnalyzerServiceExecutor<mitevex.j1grpc.SdkSysInfo>.ANATEMPLATE(async () =>
 				{
-					var cr = vcom.GetVersionSystem();
+					var cr = _sysInfo = await SkdInfoVersionGetAsync();
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -407,39 +408,11 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					return await Task.FromResult(true);
+					return await ServiceAddressUpdateAsync();
 				}, this, false);
 			}
 
-			public override async Task<BackupArchiveErrors> BackupArchiveFull(string backupFolder, Action<int> progressDelegate, CancellationToken cancelToken)
-			{
-				List<string> packAnalyzerData = [];
-				MmcMemGroup mmg = new(SerialNumber);
-				try
-				{
-					packAnalyzerData = mmg.GetMemItemsByModel("Model_Zalbera_P_AAS_04");
-					mmg.SetFilenameLast();
-				}
-				catch (Exception ex)
-				{
-					AS_E(ex.Message);
-				}
-
-				var fileOut = Path.Combine(backupFolder, $"aas30_{SerialNumber}__{Family}_{DateTime.Now.ToFnDateTimeString()}");
-
-				void fnProgress(int percent)
-				{
-					progressDelegate?.Invoke(percent);
-				}
-				return await AnalyzerServiceExecutor<BackupArchiveErrors>.ANATEMPLATE(async () =>
-				{
-					var cr = BackupArchiveErrors.Ok;
-					cr = (await vcom.FileGet(fileOut, 0x4430, 64 * 1024, 0, cancelToken, fnProgress)) ? BackupArchiveErrors.Ok : BackupArchiveErrors.FileInvalid;
-					return await Task.FromResult(cr);
-				}, this, false);
-			}
-
-			public override Task<(BackupArchiveErrors err, List<BackupItem> resifles)> BackupArchiveList(string backupFolder, CancellationToken cancelToken)
+			public override Task<(BackupArchiveErrors, List<BackupItem>)> BackupArchiveList(string backupFolder, CancellationToken cancelToken)
 			{
 				var items = new List<BackupItem>();
 				try
@@ -448,7 +421,7 @@
 					AS_I($"({all.Count()}) ({backupFolder})");
 					items.AddRange(
 							BackupItem.FilterValids(Family, SerialNumber.ToString(), all)
-							.OrderByDescending(item => item.Info.CreationTimeUtc)
+							.OrderByDescending(item => File.GetCreationTimeUtc(item.File))
 							.ToList()
 							);
 					AS_I($"Filter in ({items.Count}) from ({backupFolder})");
@@ -457,33 +430,20 @@
 				{
 					AS_E($"", ex);
 					return Task.FromResult(
-						(BackupArchiveErrors.Ko, items)
+						(BackupArchiveErrors.GeneralException, items)
 						);
 				}
 				return Task.FromResult(
-					(BackupArchiveErrors.Ok, items)
+					(BackupArchiveErrors.None, items)
 					);
 			}
 
-			public override async Task<BackupArchiveErrors> BackupArchiveRestore(string backupFullPath, Action<int> progressDelegate, CancellationToken cancelToken)
-			{
-				void fnProgress(int percent)
-				{
-					progressDelegate?.Invoke(percent);
-				}
-				return await AnalyzerServiceExecutor<BackupArchiveErrors>.ANATEMPLATE(async () =>
-				{
-					var cr = BackupArchiveErrors.Ok;
-					cr = (await vcom.FilePut(backupFullPath, 0x4430, 64 * 1024, 0, cancelToken, fnProgress)) ?  BackupArchiveErrors.Ok : BackupArchiveErrors.FileInvalid;
-					return await Task.FromResult(cr);
-				}, this, false);
-			}
 			public override async Task<int> Connect(Device analyzer, int timeoutMs, CancellationToken cancelToken)
 			{
 				int CR_OK = 0;
 				int CR_ERR = -1;
 				AS_I($"");
-				var cr = vcom.Connect(analyzer, true);
+				var cr = mk.ConnectStart(analyzer.ConnectionId, MITEVEX.VCom.LayerUtility.ScanTimeoutMS(mk.Layer), timeoutMs) == 0;
 				await Task.Delay(0);
 				return cr ? CR_OK : CR_ERR;
 			}

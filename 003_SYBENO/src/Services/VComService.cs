@@ -62,7 +62,6 @@ namespace SYBENO.Services
                             analyzerSvc = new KAnalyzerService(sessionService, vcom);
                             break;
 
-#if !J1_SERVICES_PENDING
                         case e_VComLayer.eVC_Grpc:
                             analyzerSvc = new JGrpcAnalyzerService(sessionService, (vcom as VComGrpc));
                             break;
@@ -70,7 +69,6 @@ namespace SYBENO.Services
                         case e_VComLayer.eVC_J1BLE_Impl:
                             analyzerSvc = new JBleAnalyzerService(sessionService, vcom);
                             break;
-#endif
 
                         default:
                             throw new Exception($"{layer} is not managed by AASW");

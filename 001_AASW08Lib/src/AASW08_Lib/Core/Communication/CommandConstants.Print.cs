@@ -12,6 +12,7 @@ namespace AASW08_Lib.Core.Communication
         {
             PRINT_TEST_LOGO = 0x10,
             PRINT_UPDATE_LOGO = 0x11,
+            MeasureList = 0x12,
         }
 
         /// <summary>
@@ -23,6 +24,7 @@ namespace AASW08_Lib.Core.Communication
             NoServiceInPrinter = 0x0001,
             PinterError = 0x0002,
             PRINT_NOT_AVAIBLE = 0xFFFF,
+            Starting = 0x0100, Printing = 0x0101, NoFile = 0x0102,
         }
     }
 }
