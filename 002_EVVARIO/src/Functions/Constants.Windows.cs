@@ -1,6 +1,6 @@
 namespace EVVARIO.Functions
 {
-    // The constants the Windows program (003_SYBENO) reads: its command-line protocol, file names and log tag.
+    // The constants of the Windows program: its command-line protocol, file names, log tag and start checks.
     public static partial class Constants
     {
         // Command-line arguments of the program: the updater asks it to close (exit code PROTOCOL_NUMBER) or for its version (exit code major*100+minor).
@@ -18,5 +18,11 @@ namespace EVVARIO.Functions
 
         public static readonly string DIALOG_FILE_EXTENSION_CSV = ".csv";
         public static readonly string DIALOG_FILTER_CSV_FILES = "CSV (*.csv)|*.csv";
+
+        // A debugger is attached: the developer's run skips the first-start steps (login)
+        public static bool IsInDevelopmentMode() => System.Diagnostics.Debugger.IsAttached;
+
+        // The login is hidden where the system's TLS cannot reach the account server (Windows 7)
+        public static bool UIHideDevice1823s(bool windows7TLSBug) => windows7TLSBug;
     }
 }

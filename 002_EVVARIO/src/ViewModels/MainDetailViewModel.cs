@@ -126,7 +126,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                LogW("Appearing Error! ..", e, "MAIN_VA_I");
+                LogW(LangConsts.EXC_VDC_VIEW_APP_ING, e, "MAIN_VA_I");
             }
         }
 
@@ -151,7 +151,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                LogW("Appeared Error! ..", e, "MAIN_VA_E");
+                LogW(LangConsts.EXC_VDC_VIEW_APPED, e, "MAIN_VA_E");
             }
         }
 
@@ -181,7 +181,7 @@ namespace EVVARIO.ViewModels
             }
             catch (Exception e)
             {
-                LogW("Disappearing Error! ..", e, "MAIN_VD_I");
+                LogW(LangConsts.EXC_VDC_VIEW_APP_ING_AUTO_CANCEL, e, "MAIN_VD_I");
             }
         }
 

@@ -52,7 +52,7 @@ namespace EVVARIO.ViewModels
                 appLifecycle.Init(_SessionService);
                 Logger.D("d_ar" + appLifecycle.KeepScreenOn(), "i_a");
 
-                if (System.Diagnostics.Debugger.IsAttached)
+                if (Constants.IsInDevelopmentMode())
                 {
                     _Prefs.Set<Prefs.APP_INIT_STEPS>(_Prefs.Get<Prefs.APP_INIT_STEPS>(0) | (Int32)Prefs.APP_INIT_STEPS.e_AppInit.LOGIN);
                 }
@@ -227,7 +227,7 @@ namespace EVVARIO.ViewModels
             set => SetProperty(ref updateAvailablePath, value);
         }
 
-        public bool LoginVisible => _UtilInfo.Windows7TLSBug ? false : true;
+        public bool LoginVisible => Functions.Constants.UIHideDevice1823s(_UtilInfo.Windows7TLSBug) ? false : true;
 
         public ICommand MasterMenuCommand => new MvxCommand(HideMasterMenu);
 
