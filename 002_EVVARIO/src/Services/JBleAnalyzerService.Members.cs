@@ -238,47 +238,10 @@ namespace EVVARIO.Services
                 return true;
             });
 
-        /// <summary>
-        /// The customers of the J1 with their sites and interventions, as the program's memories (J1DTOExtensions).
-        /// </summary>
-        public override async Task<List<TabCustomer>> AnaJ1DownloadClientiFull(List<Cliente> clientiLight, CancellationToken cancelToken)
-        {
-            var ret = new List<TabCustomer>();
-            foreach (var light in clientiLight)
-            {
-                var cliente = await AnaJ1ClienteGet(light.ClienteId, cancelToken) ?? light;
-                var tabCust = cliente.ToTabCustomer(DateTime.Now, Model, SerialNumber, Sensors, FuelsAll, AltitudeMU, J1MeasuresListSelected);
-                foreach (var sito in (await AnaJ1DownloadSiti(cliente.ClienteId, null, cancelToken))?.Siti_ ?? Enumerable.Empty<Sito>())
-                {
-                    var tabSito = sito.ToTabSito();
-                    foreach (var intervento in (await AnaJ1DownloadInterventi(sito.SitoId, null, cancelToken))?.Interventi_ ?? Enumerable.Empty<Intervento>())
-                        tabSito.Interventi.Add(intervento.ToTabIntervento(AltitudeMU));
-                    tabCust.Sites.Add(tabSito);
-                }
-                ret.Add(tabCust);
-                Messenger.Publish(new MessageProgressMemory(this, EVVARIO.Functions.e_ProgressType.Analyzer_Synch_Clients_Queue));
-            }
-            return ret;
-        }
 
-        public override async Task<bool> AnaJ1MemoriesExists(TabCustomer customerToUpload, CancellationToken cancelToken)
-            => customerToUpload?.J1IdCliente > 0 && await AnaJ1ClienteGet(customerToUpload.J1IdCliente, cancelToken) != null;
         #endregion
 
         #region Memories
-        /// <summary>
-        /// The customers of the J1 as memory slots (as JAnalyzerService.3's AnalysisMemoriesAll3Async).
-        /// </summary>
-        public override async Task<bool> AnalysisDownloadAll(bool registryOnly, CancellationToken cancelToken)
-        {
-            var clienti = await AnaJ1DownloadClientiLight(cancelToken);
-            if (clienti == null) return false;
-            _memorySlots.Clear();
-            foreach (var cliente in clienti.Clienti_)
-                _memorySlots.Add(new J1Record((byte)1, 1, DateTime.Now, FuelsValid, AltitudeMU) { Customer = cliente });
-            MemorySlotsDownloaded = true;
-            return true;
-        }
 
         /// <summary>
         /// One analysis of the J1's database (its id as the memory number) as an intervention of the given customer and site.
@@ -295,46 +258,6 @@ namespace EVVARIO.Services
             return (j1CustomerToAttach, tabIntervento);
         }
 
-        /// <summary>
-        /// Writes the memories into the J1's database: customers, sites, interventions and (unless registryOnly) their analyses,
-        /// created or updated (as JAnalyzerService.7's MemoriesUpload of another version).
-        /// </summary>
-        public override async Task<UploadReturn> MemoriesUpload(IEnumerable<TabCustomer> memories, uint? sampleOrNullForAverage, uint? chemistUploadPositionOrNullForFirstFree, bool uploadForPrinting, bool surnameFirst, uint? j1InterventoId, bool registryOnly, CancellationToken cancelToken)
-        {
-            uint? analysisId = null, customerId = null;
-            var failed = 0;
-            foreach (var customer in memories)
-            {
-                var cliente = customer.ToCliente();
-                cliente = customer.J1IdCliente > 0 ? await AnaJ1ClienteUpdate(cliente, cancelToken) : await AnaJ1ClienteCreate(cliente, cancelToken);
-                if (cliente == null) { failed++; continue; }
-                customerId = customer.J1IdCliente = cliente.ClienteId;
-                foreach (var site in customer.Sites)
-                {
-                    var sito = site.ToSito(cliente.ClienteId);
-                    sito = site.J1IdSito > 0 ? await AnaJ1SitoUpdate(sito, cancelToken) : await AnaJ1SitoCreate(sito, cancelToken);
-                    if (sito == null) { failed++; continue; }
-                    site.J1IdSito = sito.SitoId;
-                    foreach (var work in site.Interventi.Where(w => j1InterventoId == null || w.J1IdIntervento == j1InterventoId))
-                    {
-                        var intervento = work.ToIntervento(sito.SitoId);
-                        intervento = work.J1IdIntervento > 0 ? await AnaJ1InterventoUpdate(intervento, cancelToken) : await AnaJ1InterventoCreate(intervento, cancelToken);
-                        if (intervento == null) { failed++; continue; }
-                        work.J1IdIntervento = intervento.InterventoId;
-                        if (registryOnly) continue;
-                        foreach (var sample in work.Samples.Where(x => sampleOrNullForAverage == null || x.Number == (sampleOrNullForAverage ?? 0)))
-                        {
-                            sample.J1IdIntervento = intervento.InterventoId;
-                            var a = await AnaJ1AnalysisCreate(sample.ToSample(), cancelToken);
-                            if (a == null) { failed++; continue; }
-                            sample.J1IdAnalysis = a.AnalysisId;
-                            analysisId ??= a.AnalysisId;
-                        }
-                    }
-                }
-            }
-            return new UploadReturn(failed == 0, analysisId, customerId);
-        }
         #endregion
 
         #region BackupArchive (as JBleAnalyzerService.2: a J1 over BLE keeps no backup archive)
