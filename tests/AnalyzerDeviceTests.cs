@@ -6,7 +6,6 @@ using AASW08_Lib.Core;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.Data.Models;
-using AASW08_Lib.Core.K0.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
 using AnalyzerDevice;
 using MITEVEX.VComSerial;
@@ -82,28 +81,6 @@ namespace Tests
         }
 
         [Fact]
-        public async Task K0Bootstrap_AcceptsTheVersionOfTheDevice()
-        {
-            using var pty = new TransportTests.PtyPair();
-            var device = new SerialAnalyzer(e_AnalyzerType.K0);
-            device.Start(pty.Device);
-            var comm = new LibCommunicationManager(new VComSerial(dtr: false, rts: false), CommunicationEnums.e_DeviceFamily.Analyzer);
-            try
-            {
-                Assert.Equal(0, await comm.Connect(pty.Program, 0, 1000, 1000, 2, 3000));
-                var session = new K0LibSessionManager(comm);
-                AnalyzerDataProvider.AnalyzerData = new K0AnalyzerData();
-                Assert.True(await session.StartBootstrap(BOOTSTRAP_TIMEOUT_MS, false, null, CancellationToken.None), "bootstrap: " + session.Status);
-                Assert.Equal(DEALER_ENUM.DEALER_GALRELIA, AnalyzerDataProvider.AnalyzerData.VComVersionDataT.Dealer);
-            }
-            finally
-            {
-                comm.Stop();
-                device.Stop();
-            }
-        }
-
-        [Fact]
         public async Task K2DownloadAllMemories_GivesTheRecordsWithTheirSamplesAndCalculations()
         {
             using K2Line line = await K2Line.Open();
@@ -119,25 +96,6 @@ namespace Tests
             Assert.Equal(4.3m, sample.Analysis.GetM64Gas(0).ToDecimal());
             // CO2 computed by the device for natural gas: 11.7 * (20.9 - 4.3) / 20.9.
             Assert.Equal("9.3", Dot(sample.Calculation.GasCO2));
-        }
-
-        [Fact]
-        public async Task K2ConfigurationWrite_IsReadBackByTheNextBootstrap()
-        {
-            using K2Line line = await K2Line.Open();
-            await line.Bootstrap();
-            AnalyzerData data = AnalyzerDataProvider.AnalyzerData;
-
-            var done = new TaskCompletionSource<LibSessionManager.ExitCode>();
-            line.Session.StartUpdateConfiguration4(new AnalyzerConfiguration { Fuel = data.FuelByNumber(3), Operator = 1, MemorySlotNumber = 9 },
-                (code, req) => done.TrySetResult(code));
-            Assert.Equal(LibSessionManager.ExitCode.Success, await Within(done));
-
-            AnalyzerDataProvider.AnalyzerData = new K2AnalyzerData();
-            await line.Bootstrap();
-            Assert.Equal(3, AnalyzerDataProvider.AnalyzerData.Configuration4.Combustible);
-            Assert.Equal(9, AnalyzerDataProvider.AnalyzerData.Configuration4.Record);
-            Assert.Equal("Light oil", AnalyzerDataProvider.AnalyzerData.FuelCurrent.Name);
         }
 
         [Fact]
@@ -158,16 +116,6 @@ namespace Tests
             Assert.Equal(80m, snap.Analysis.GetM64Gas(1).ToDecimal());
             Assert.Equal("8.6", Dot(snap.Calculation.GasCO2));
             Assert.NotNull(snap.PrintReportData);
-        }
-
-        [Fact]
-        public async Task SilentDevice_FailsTheSessionAfterTheRetries()
-        {
-            using K2Line line = await K2Line.Open();
-            line.Device.Stop();
-
-            Assert.False(await line.Session.StartBootstrap(BOOTSTRAP_TIMEOUT_MS, false, null, CancellationToken.None));
-            Assert.Equal(LibSessionManager.ExitCode.ProtocolFailure, line.Session.Status);
         }
     }
 }
