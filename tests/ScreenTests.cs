@@ -86,10 +86,10 @@ namespace Tests
         /// <summary>
         /// A K2 (or other) stand-in on a serial pty, paired through the pair screen as the scan screen hands it over, until the main screen shows.
         /// </summary>
-        private async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2)
+        private async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER)
         {
             _pty = new TransportTests.PtyPair();
-            _device = new AnalyzerDevice.SerialAnalyzer(family);
+            _device = new AnalyzerDevice.SerialAnalyzer(family, productFamily);
             _device.Start(_pty.Device);
             Session.IdToken = "id"; // logged in, as Find (the way to the pair screen) is only reached so
             Session.RefreshToken = "refresh";
@@ -285,6 +285,75 @@ namespace Tests
             Assert.False(settings.IsChanged);
         }
 
+        private AnalyzerDevice.KxAnalyzer Kx => (AnalyzerDevice.KxAnalyzer)_device.Analyzer;
+
+        [Fact]
+        public async Task FuelAdded_IsSavedToTheAnalyzer()
+        {
+            await Pair();
+            await Nav.Navigate<FuelsViewModel>();
+
+            _setup.Presenter.Top<FuelsViewModel>().AddFuelCommand.Execute(null);
+            var edit = await Until(() => _setup.Presenter.Top<FuelEditViewModel>(), v => v != null);
+            edit.FuelSelected.Name = "Biogas";
+            edit.FuelSelected.Phase = AASW08_Lib.Core.Data.Analyzer.COMB_PHASE_ENUM.PHASE_GASEOUS;
+            edit.FuelSelected.A1 = 0.6m;
+            edit.FuelSelected.CO2t = 17m;
+            edit.SaveCommand.Execute(null);
+
+            Assert.Null(await Until(() => _setup.Presenter.Top<FuelEditViewModel>(), v => v == null));
+            Assert.Empty(_setup.Dialog.Prompts);
+            lock (_device.Analyzer.Lock)
+            {
+                Assert.Equal("Biogas", _device.Analyzer.Fuels[32]?.Name);
+                Assert.Equal(0.6m, _device.Analyzer.Fuels[32].A1);
+                Assert.Equal(17m, _device.Analyzer.Fuels[32].CO2t);
+            }
+        }
+
+        [Fact]
+        public async Task OperatorsAndAlarmEdited_AreSavedToTheAnalyzer()
+        {
+            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0); // a K2 bootstrap reads no alarms nor operators
+            await Nav.Navigate<OperatorsViewModel>();
+            var operators = _setup.Presenter.Top<OperatorsViewModel>();
+            operators.DeleteCommand.Execute(operators.Operators[0]);
+            operators.Operators[1].Name = "Mario Rossi";
+            await Nav.Navigate<AlarmsViewModel>();
+            var alarms = _setup.Presenter.Top<AlarmsViewModel>();
+            alarms.EditCommand.Execute(alarms.Alarms[0]);
+            var edit = await Until(() => _setup.Presenter.Top<AlarmEditViewModel>(), v => v != null);
+            edit.ThresholdForHumans = 150m;
+
+            operators.SaveCommand.Execute(null);
+            await Until(() => operators.Busy, b => !b);
+            edit.SaveCommand.Execute(null);
+
+            Assert.Null(await Until(() => _setup.Presenter.Top<AlarmEditViewModel>(), v => v == null));
+            Assert.Empty(_setup.Dialog.Prompts);
+            lock (_device.Analyzer.Lock)
+            {
+                Assert.Equal(new[] { "Operator 2", "Mario Rossi" }, new AASW08_Lib.Core.Data.Analyzer.Operators(Kx.OperatorsData).List.Take(2).Select(o => o.Name));
+                var alarm = MITEVEX.Utility.Core.Utility.FromRawByte<AASW08_Lib.Core.Data.Analyzer.DataStructs.ALARM>(Kx.AlarmsData).number[0];
+                Assert.Equal(150m, new AASW08_Lib.Core.Data.Analyzer.m64(alarm.threshold).ToDecimal());
+            }
+        }
+
+        [Fact]
+        public async Task H2Config_SaveAChange_WritesTheConfigurationOfTheAnalyzer()
+        {
+            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.PRODUCT_FAMILY_ROOT_H20010);
+            await Nav.Navigate<EVVARIO.ViewModels.WPF.H2.H2ConfigViewModel>();
+            var config = _setup.Presenter.Top<EVVARIO.ViewModels.WPF.H2.H2ConfigViewModel>();
+
+            config.ModbusAddress = 7;
+            config.SaveCommand.Execute(null);
+
+            Assert.Null(await Until(() => _setup.Presenter.Top<EVVARIO.ViewModels.WPF.H2.H2ConfigViewModel>(), v => v == null));
+            byte address = await Until(() => { lock (_device.Analyzer.Lock) return new AASW08_Lib.Core.K2.Data.Analyzer.K2Configuration4(Kx.ConfigurationPage(4)).ModbusAddress; }, a => a == 7);
+            Assert.Equal(7, address);
+        }
+
         [Fact]
         public async Task QrScan_ShowsTheReportRead_AndKeepsItInTheArchive()
         {
@@ -372,7 +441,9 @@ namespace Tests
             ioc.RegisterSingleton<IBugReporterService>(new SessionDoubles.TestBugReporter());
             ioc.RegisterSingleton<ISystemInfo>(new SessionDoubles.TestSystemInfo());
             ioc.RegisterSingleton<IAppLifecycle>(new ScreenAppLifecycle());
-            ioc.RegisterSingleton<EVVARIO.Report.IShareService>(new ScreenShare(_dir));
+            var share = new ScreenShare(_dir);
+            ioc.RegisterSingleton<EVVARIO.Report.IShareService>(share);
+            ioc.RegisterSingleton<IShare>(share);
             ioc.RegisterSingleton<IVComService>(vcomService);
             ioc.RegisterSingleton<IVComFactory>(vcomService);
         }
@@ -438,8 +509,8 @@ namespace Tests
         public void TopPageHasNoHistorySet(bool hasNoHistory) { }
     }
 
-    /// <summary>Writes the report into the test folder (003 asks the path in a Windows file dialog).</summary>
-    internal sealed class ScreenShare : EVVARIO.Report.IShareService
+    /// <summary>Writes the report into the test folder (003 asks the path in a Windows file dialog); a file shared stays where it is (003 shows it in the explorer).</summary>
+    internal sealed class ScreenShare : EVVARIO.Report.IShareService, IShare
     {
         private readonly string _dir;
 
@@ -451,6 +522,8 @@ namespace Tests
             string path = Path.Combine(_dir, "report." + reportFormat.ToString().ToLowerInvariant());
             return Task.FromResult(string.IsNullOrEmpty(Mvx.IoCProvider.Resolve<IReportService>().GenerateReport(memories, path, reportFormat, reportSettings, out _)) ? 3 : 0);
         }
+
+        public Task Share(string filePath, string contentType) => Task.CompletedTask;
     }
 
     internal sealed class ScreenAppLifecycle : IAppLifecycle

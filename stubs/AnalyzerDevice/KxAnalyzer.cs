@@ -124,6 +124,13 @@ namespace AnalyzerDevice
 		protected override string ProductCode => _productCode;
 
 		/// <summary>
+		/// The operators, the alarms and configuration page <c>page</c> as stored (copies; lock <see cref="Analyzer.Lock"/> to read them).
+		/// </summary>
+		public byte[] OperatorsData => (byte[])_operators.Clone();
+		public byte[] AlarmsData => (byte[])_alarms.Clone();
+		public byte[] ConfigurationPage(int page) => (byte[])_pages[page].Clone();
+
+		/// <summary>
 		/// Configuration page as stored (<paramref name="page"/> 0-7).
 		/// </summary>
 		private Box Page(int page) => _pageLayout[page](_pages[page]);
@@ -178,6 +185,8 @@ namespace AnalyzerDevice
 					return arg2 <= 32 ? One(function, FuelBlock(first + arg2 - 1)) : null;
 				case DOWNLOAD_RECORDS_FUNCTION:
 					return Frames(function, MemoryNodes(arg1 | arg2 << 8).SelectMany(node => new[] { node.SubArray(0, 512), node.SubArray(512, 512) }).ToList());
+				case WRITE_FUELS_FUNCTION:
+					return arg2 == USER_FUEL && arg1 >= 1 && arg1 <= 32 && WriteFuel(32 + arg1 - 1, payload) ? One(function) : null;
 				case WRITE_CONFIGURATION_FUNCTION:
 					return Write(function, arg1, arg2, payload, _pages) ? One(function) : null;
 				case H2_WRITE_CONFIGURATION_RAM_FUNCTION:
@@ -211,6 +220,23 @@ namespace AnalyzerDevice
 			pages[page] = (byte[])data.Clone();
 			if (pages == _pages)
 				_ramPages[page] = null;
+			return true;
+		}
+
+		/// <summary>
+		/// A user fuel write (the COMBUSTIBLE the program's fuel writes): stored in place <paramref name="number"/>; an erased pattern empties it.
+		/// </summary>
+		private bool WriteFuel(int number, byte[] data)
+		{
+			if (data.Length != FuelBlock(number).Length)
+				return false;
+			var c = Utility.FromRawByte<DataStructs.COMBUSTIBLE>(data);
+			Fuels[number] = c.pattern == 0xFF ? null : new FuelData
+			{
+				Name = HexUtils.GetString4Class(c.name), Phase = c.phase,
+				A1 = new m64(c.A1).ToDecimal(), A2 = new m64(c.A2).ToDecimal(), B = new m64(c.B).ToDecimal(),
+				CO2t = new m64(c.CO2t).ToDecimal(), LHV = new m64(c.LHV).ToDecimal(), HHV = new m64(c.HHV).ToDecimal(),
+			};
 			return true;
 		}
 
