@@ -321,12 +321,17 @@ namespace Tests
             operators.Operators[1].Name = "Mario Rossi";
             await Nav.Navigate<AlarmsViewModel>();
             var alarms = _setup.Presenter.Top<AlarmsViewModel>();
-            alarms.EditCommand.Execute(alarms.Alarms[0]);
+            alarms.AddAlarmCommand.Execute(null); // the first free alarm
             var edit = await Until(() => _setup.Presenter.Top<AlarmEditViewModel>(), v => v != null);
             edit.ThresholdForHumans = 150m;
 
+            int written = 0;
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessagePrefsChanged>(m => { if (m.Status == MessagePrefsChanged.e_PrefStatus.OperatorsUpdated) written++; }, MvxReference.Strong);
+
             operators.SaveCommand.Execute(null);
-            await Until(() => operators.Busy, b => !b);
+            await Until(() => written, n => n == 1);
+            await Nav.Close(operators); // leaving the screen saves them once more
+            await Until(() => written, n => n == 2);
             edit.SaveCommand.Execute(null);
 
             Assert.Null(await Until(() => _setup.Presenter.Top<AlarmEditViewModel>(), v => v == null));
@@ -334,9 +339,11 @@ namespace Tests
             lock (_device.Analyzer.Lock)
             {
                 Assert.Equal(new[] { "Operator 2", "Mario Rossi" }, new AASW08_Lib.Core.Data.Analyzer.Operators(Kx.OperatorsData).List.Take(2).Select(o => o.Name));
-                var alarm = MITEVEX.Utility.Core.Utility.FromRawByte<AASW08_Lib.Core.Data.Analyzer.DataStructs.ALARM>(Kx.AlarmsData).number[0];
+                var alarm = MITEVEX.Utility.Core.Utility.FromRawByte<AASW08_Lib.Core.Data.Analyzer.DataStructs.ALARM>(Kx.AlarmsData).number[1];
+                Assert.Equal(edit.Measure, alarm.type);
                 Assert.Equal(150m, new AASW08_Lib.Core.Data.Analyzer.m64(alarm.threshold).ToDecimal());
             }
+            Assert.Equal(2, await Until(() => alarms.Alarms.Count, n => n == 2)); // the alarms screen lists the new one
         }
 
         [Fact]
@@ -347,11 +354,15 @@ namespace Tests
             var config = _setup.Presenter.Top<EVVARIO.ViewModels.WPF.H2.H2ConfigViewModel>();
 
             config.ModbusAddress = 7;
+            config.Out420_5 = AASW08_Lib.Core.Data.Analyzer.ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Tflue;
             config.SaveCommand.Execute(null);
 
             Assert.Null(await Until(() => _setup.Presenter.Top<EVVARIO.ViewModels.WPF.H2.H2ConfigViewModel>(), v => v == null));
-            byte address = await Until(() => { lock (_device.Analyzer.Lock) return new AASW08_Lib.Core.K2.Data.Analyzer.K2Configuration4(Kx.ConfigurationPage(4)).ModbusAddress; }, a => a == 7);
-            Assert.Equal(7, address);
+            // page 4, then (once it is written) the 4-20 mA outputs of page 6
+            var output = await Until(() => { lock (_device.Analyzer.Lock) return new AASW08_Lib.Core.K2.Data.Analyzer.K2Configuration6(Kx.ConfigurationPage(6)).Out_4_20mA_list2[0]; }, o => o == AASW08_Lib.Core.Data.Analyzer.ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Tflue);
+            Assert.Equal(AASW08_Lib.Core.Data.Analyzer.ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Tflue, output);
+            lock (_device.Analyzer.Lock)
+                Assert.Equal(7, new AASW08_Lib.Core.K2.Data.Analyzer.K2Configuration4(Kx.ConfigurationPage(4)).ModbusAddress);
         }
 
         [Fact]

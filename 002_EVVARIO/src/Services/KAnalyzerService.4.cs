@@ -68,8 +68,10 @@ namespace EVVARIO.Services
         public override async Task<bool> AnaOperatorsSet(System.Collections.ObjectModel.ObservableCollection<Operator> operators, CancellationToken ct)
         {
             var current = CurrentData?.Operators as Operators;
-            for (int i = 0; i < operators.Count && i < current?.List.Count; i++)
-                current.List[i].Name = operators[i].Name;
+            // the screen edits the list's own operators: the names are taken first, and the places past the last left empty
+            var names = operators.Select(o => o.Name).ToList();
+            for (int i = 0; i < current?.List.Count; i++)
+                current.List[i] = new Operator { Order = i, Name = i < names.Count ? names[i] : "" };
             var operatorsJson = current.ToRawByte();
 
             var request = Request.NewAsync(new UploadOperation(

@@ -243,6 +243,7 @@ namespace EVVARIO.ViewModels.WPF
                         switch (x.Status)
                         {
                             case MessagePrefsChanged.e_PrefStatus.AlarmsDownloaded:
+                            case MessagePrefsChanged.e_PrefStatus.AlarmsUpdated: // what an alarm write publishes
                                 {
                                     I("Download alarms.");
                                     DisplayAlarms();
