@@ -312,33 +312,36 @@ namespace Tests
         }
 
         [Fact]
-        public async Task OperatorsAndAlarmEdited_AreSavedToTheAnalyzer()
+        public async Task OperatorsEdited_AndAnAlarmAdded_AreSavedToTheAnalyzer()
         {
             await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0); // a K2 bootstrap reads no alarms nor operators
+            int written = 0;
+            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessagePrefsChanged>(m => { if (m.Status == MessagePrefsChanged.e_PrefStatus.OperatorsUpdated) written++; }, MvxReference.Strong);
             await Nav.Navigate<OperatorsViewModel>();
             var operators = _setup.Presenter.Top<OperatorsViewModel>();
             operators.DeleteCommand.Execute(operators.Operators[0]);
             operators.Operators[1].Name = "Mario Rossi";
+
+            operators.SaveCommand.Execute(null);
+            await Until(() => written, n => n == 1);
+            await Nav.Close(operators); // leaving the screen saves them once more
+            await Until(() => written, n => n == 2);
+
+            lock (_device.Analyzer.Lock)
+                Assert.Equal(new[] { "Operator 2", "Mario Rossi" }, new AASW08_Lib.Core.Data.Analyzer.Operators(Kx.OperatorsData).List.Take(2).Select(o => o.Name));
+
             await Nav.Navigate<AlarmsViewModel>();
             var alarms = _setup.Presenter.Top<AlarmsViewModel>();
             alarms.AddAlarmCommand.Execute(null); // the first free alarm
             var edit = await Until(() => _setup.Presenter.Top<AlarmEditViewModel>(), v => v != null);
             edit.ThresholdForHumans = 150m;
 
-            int written = 0;
-            var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessagePrefsChanged>(m => { if (m.Status == MessagePrefsChanged.e_PrefStatus.OperatorsUpdated) written++; }, MvxReference.Strong);
-
-            operators.SaveCommand.Execute(null);
-            await Until(() => written, n => n == 1);
-            await Nav.Close(operators); // leaving the screen saves them once more
-            await Until(() => written, n => n == 2);
             edit.SaveCommand.Execute(null);
 
             Assert.Null(await Until(() => _setup.Presenter.Top<AlarmEditViewModel>(), v => v == null));
             Assert.Empty(_setup.Dialog.Prompts);
             lock (_device.Analyzer.Lock)
             {
-                Assert.Equal(new[] { "Operator 2", "Mario Rossi" }, new AASW08_Lib.Core.Data.Analyzer.Operators(Kx.OperatorsData).List.Take(2).Select(o => o.Name));
                 var alarm = MITEVEX.Utility.Core.Utility.FromRawByte<AASW08_Lib.Core.Data.Analyzer.DataStructs.ALARM>(Kx.AlarmsData).number[1];
                 Assert.Equal(edit.Measure, alarm.type);
                 Assert.Equal(150m, new AASW08_Lib.Core.Data.Analyzer.m64(alarm.threshold).ToDecimal());

@@ -228,7 +228,7 @@ namespace AnalyzerDevice
 		/// </summary>
 		private bool WriteFuel(int number, byte[] data)
 		{
-			if (data.Length != FuelBlock(number).Length)
+			if (data.Length != System.Runtime.InteropServices.Marshal.SizeOf<DataStructs.COMBUSTIBLE>())
 				return false;
 			var c = Utility.FromRawByte<DataStructs.COMBUSTIBLE>(data);
 			Fuels[number] = c.pattern == 0xFF ? null : new FuelData
