@@ -198,12 +198,11 @@ namespace Tests
         }
 
         [Fact]
-        public async Task Analysis_Starts_AndShowsTheLiveMeasures()
+        public async Task Analysis_Starts_ShowsTheLiveMeasures_AndSavesThem()
         {
             await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0);
             lock (_device.Analyzer.Lock)
                 _device.Analyzer.Live = new AnalyzerDevice.Measures { O2 = 5.5m, CO = 80m, NO = 20m, Tflue = 150m, Tair = 20m };
-            _setup.Prefs.Set<Prefs.APP_DATALOGGER_PC>(true); // the PC records the analysis (no analyzer memory to clear first)
 
             await Nav.Navigate<AnalysisViewModel, AnalysisViewModelParameter>(new AnalysisViewModelParameter());
             var analysis = _setup.Presenter.Top<AnalysisViewModel>();
@@ -212,6 +211,17 @@ namespace Tests
             Assert.Equal(e_SessionStage.Snap, Session.Stage);
             Assert.Equal(5.5m, decimal.Parse(analysis.Measures.Single(m => m.Name == "O2").Value, System.Globalization.CultureInfo.CurrentCulture));
             Assert.NotNull(analysis.ChartBufferLast);
+
+            // the save key: the analyzer keeps the measures as a sample of its memory in use; the import brings it into the archive
+            int samples = _device.Analyzer.Memories.Sum(m => m.Samples.Count);
+            analysis.StartPauseAnalysisCommand.Execute(null);
+            Assert.Equal(samples + 1, await Until(() => _device.Analyzer.Memories.Sum(m => m.Samples.Count), n => n > samples));
+            analysis.ImportAnalysisCommand.Execute(null);
+            var edit = await Until(() => _setup.Presenter.Top<AnalysisEditViewModel>(), v => v != null);
+            var memories = Mvx.IoCProvider.Resolve<IMemoriesService>();
+            var memory = Assert.Single(await memories.GetAllMemories());
+            // the memory in use was cleared at the start: the saved sample (and the average of the samples)
+            Assert.Single((await memories.GetMemoryAndSamples(memory.Id.Value)).Samples, s => !AASW08_Lib.Core.Data.Analyzer.Record.IsAverage(s.Type));
         }
 
         [Fact]

@@ -228,6 +228,22 @@ namespace AnalyzerDevice
 			return fuels;
 		}
 
+		/// <summary>
+		/// The save key: what the sensors read now becomes a sample of the memory in use (a new memory, in the order of the numbers,
+		/// if it holds none yet).
+		/// </summary>
+		protected void SaveSample(ushort number)
+		{
+			Memory memory = Memories.Find(m => m.Number == number);
+			if (memory == null)
+			{
+				memory = new Memory { Number = number, Date = DateTime.Now, Operator = "Operator 1" };
+				int position = Memories.FindIndex(m => m.Number > number);
+				Memories.Insert(position < 0 ? Memories.Count : position, memory);
+			}
+			memory.Samples.Add(new Measures { Date = DateTime.Now, O2 = Live.O2, CO = Live.CO, NO = Live.NO, Tflue = Live.Tflue, Tair = Live.Tair, Draft = Live.Draft });
+		}
+
 		private static Memory NewMemory(ushort number, DateTime date, string client, string burner, string op, byte fuel, decimal[] o2)
 		{
 			var memory = new Memory { Number = number, Date = date, Client = client, Burner = burner, Operator = op, Fuel = fuel };

@@ -195,6 +195,12 @@ namespace AnalyzerDevice
 					return CalculationAnswer(function, request);
 				case SNAP_FUNCTION:
 					return Frames(function, DataOutput());
+				case DELETE_RECORDS_FUNCTION:
+					Memories.RemoveAll(m => m.Number == (arg1 | arg2 << 8));
+					return One(function);
+				case SAVE_SAMPLE_FUNCTION:
+					SaveSample(Convert.ToUInt16(Page(4).Get("record")));
+					return One(function);
 				default:
 					return null;
 			}
@@ -491,7 +497,7 @@ namespace AnalyzerDevice
 					break;
 				case 4:
 					p.Set("pattern", Version("PATTERN")).Set("version", Version("USER_CFG_VERSION"))
-						.Set("combustible", 0).Set("operator_index", 0).Set("record", Memories.Count + 1).Set("rh_air", 50)
+						.Set("combustible", 0).Set("operator_index", 0).Set("record", 1).Set("rh_air", 50)
 						.Set("datalogger_mode", DATA_LOGGER_MODE_ENUM.DATA_LOGGER_MANUAL)
 						.Set("autozero_time_sec", 10).Set("datalogger_autoclean_time", 60).Set("gas_line_switch_mode", GAS_LINE_ENUM.GAS_LINE_OFF);
 					for (int i = 0; i < 5; i++)
