@@ -7,7 +7,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
     /// <summary>
     /// Device data structures of the K2, byte for byte as they travel in the frames (Pack = 1, fixed arrays).
     /// </summary>
-    public partial class K2DataStructs
+    public partial class K2DataStructs : KxDataStructs
     {
         /// <summary>
         /// Linearisation points of an IR sensor (16 x, y pairs, 0xFFFF when not set).
@@ -117,7 +117,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         /// Configuration page 4 (user settings), 256 bytes; data logger period, unit and samples per DATA_LOGGER_MODE_ENUM.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
-        public struct CONFIGURATION_4
+        public new struct CONFIGURATION_4
         {
             public byte pattern;
             public byte version;
@@ -209,7 +209,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         /// Configuration page 6 (analysis and report lists, 4-20 mA outputs), 256 bytes.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
-        public struct CONFIGURATION_6
+        public new struct CONFIGURATION_6
         {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
             public byte[] analysis_list;
@@ -318,63 +318,6 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             public ANALYSIS analysis;
             public byte version;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
-            public byte[] free;
-        }
-
-        /// <summary>
-        /// Plant of a record: number, conditions, customer, burner, operator, meters (493 bytes).
-        /// </summary>
-        [StructLayout(LayoutKind.Sequential, Pack = 1)]
-        public struct PLANT
-        {
-            public ushort number;
-            public byte version;
-            public DataStructs.DATE date;
-            public byte combustible;
-            public ushort altitude;
-            public byte rh_air;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] client_name;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] client_addr1;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] client_addr2;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] client_addr3;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
-            public byte[] client_tel;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] burner_model;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] burner_addr1;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] burner_addr2;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] burner_addr3;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
-            public byte[] burner_tel;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
-            public byte[] operator_name;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
-            public byte[] meter_0;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
-            public byte[] meter_1;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
-            public byte[] meter_2;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
-            public byte[] meter_3;
-        }
-
-        /// <summary>
-        /// Record node (tag 0x00), 1024 bytes.
-        /// </summary>
-        [StructLayout(LayoutKind.Sequential, Pack = 1)]
-        public struct RECORD
-        {
-            public byte tag_id;
-            public PLANT plant;
-            public byte version;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 529)]
             public byte[] free;
         }
 
