@@ -39,6 +39,14 @@ namespace AASW08_Lib.Core.Data.Analyzer
         /// </summary>
         public abstract void SetDataLogger(DATA_LOGGER_MODE_ENUM mode, ushort interval, UNIT_TIME_ENUM unit, ushort samples);
 
+        /// <summary>
+        /// Position of a data logger mode in the period, unit and samples arrays of the page (the first for an unknown mode).
+        /// </summary>
+        protected static int ModeIndex(DATA_LOGGER_MODE_ENUM mode)
+        {
+            return mode < DATA_LOGGER_MODE_ENUM.DATA_LOGGER_MODE_MAX ? (int)mode : 0;
+        }
+
         public abstract byte[] ToRawByte();
         public abstract Configuration4 Copy();
 

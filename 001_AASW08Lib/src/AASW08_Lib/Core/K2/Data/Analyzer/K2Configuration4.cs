@@ -47,11 +47,6 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             _conf4.datalogger_samples[i] = samples;
         }
 
-        private static int ModeIndex(DATA_LOGGER_MODE_ENUM mode)
-        {
-            return mode < DATA_LOGGER_MODE_ENUM.DATA_LOGGER_MODE_MAX ? (int)mode : 0;
-        }
-
         #region H2 (K2)
 
         public ushort DataloggerNumberCycles { get => _conf4.datalogger_number_cycles; set => _conf4.datalogger_number_cycles = value; }
