@@ -6,18 +6,14 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
     /// <summary>
     /// Measures of one K0 analysis (sample, snapshot, average).
     /// </summary>
-    public class K0Analysis : Analysis
+    public class K0Analysis : KxAnalysis<K0DataStructs.ANALYSIS>
     {
-        private K0DataStructs.ANALYSIS data;
-
-        public K0Analysis(ref K0DataStructs.ANALYSIS analysis)
+        public K0Analysis(ref K0DataStructs.ANALYSIS analysis) : base(ref analysis)
         {
-            data = analysis;
         }
 
-        public K0Analysis(byte[] rawData)
+        public K0Analysis(byte[] rawData) : base(rawData)
         {
-            data = FromRawByte<K0DataStructs.ANALYSIS>(rawData);
         }
 
         public override ushort Number { get => data.number; set => data.number = value; }
@@ -41,44 +37,11 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
         public override DataStructs.THERMAL_POWER ThermalPower { get => data.thermal_power; set => data.thermal_power = value; }
         public DataStructs.M64RAW GasCOExt { get => data.gas_co_ext; set => data.gas_co_ext = value; }
         public DataStructs.VENTILATION Ventilation { get => data.ventilation; set => data.ventilation = value; }
-        /// <summary>
-        /// Smoke numbers, "s1 s2 s3 (avg)"; empty when none was measured.
-        /// </summary>
-        public override string SmokeToString
-        {
-            get
-            {
-                DataStructs.SMOKE s = data.smoke;
-                if (s.smoke1 == 255 && s.smoke2 == 255 && s.smoke3 == 255)
-                    return "";
-                return string.Format("{0} {1} {2} ({3})", s.smoke1, s.smoke2, s.smoke3, s.smokeAVG);
-            }
-        }
 
         public override DataStructs.M64RAW GetGasValue(int gasIndex) => data.gas[gasIndex];
 
         public override void SetGasValue(int gasIndex, DataStructs.M64RAW value) => data.gas[gasIndex] = value;
 
-        public override m64 GetM64Gas(int gasIndex) => new m64(GetGasValue(gasIndex));
-
-        public override byte[] ToRawByte() => ToRawByte<K0DataStructs.ANALYSIS>(data);
-
         public override Analysis Copy() => new K0Analysis(ToRawByte());
-
-        /// <summary>
-        /// Takes the measures taken apart from the gases (draft, smoke, ambient CO, temperatures, pressure, ionization, Pitot, tightness, power).
-        /// </summary>
-        public override void CopyAuxiliaryMeasures(Analysis analysis)
-        {
-            Draft = analysis.Draft;
-            Smoke = analysis.Smoke;
-            AmbientGas = analysis.AmbientGas;
-            Temperature = analysis.Temperature;
-            Pressure = analysis.Pressure;
-            Ionization = analysis.Ionization;
-            Pitot = analysis.Pitot;
-            Tightness = analysis.Tightness;
-            ThermalPower = analysis.ThermalPower;
-        }
     }
 }

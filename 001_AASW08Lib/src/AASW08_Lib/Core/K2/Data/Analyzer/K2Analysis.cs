@@ -6,18 +6,14 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
     /// <summary>
     /// Measures of one K2 analysis (sample, snapshot, average).
     /// </summary>
-    public class K2Analysis : Analysis
+    public class K2Analysis : KxAnalysis<K2DataStructs.ANALYSIS>
     {
-        private K2DataStructs.ANALYSIS data;
-
-        public K2Analysis(ref K2DataStructs.ANALYSIS analysis)
+        public K2Analysis(ref K2DataStructs.ANALYSIS analysis) : base(ref analysis)
         {
-            data = analysis;
         }
 
-        public K2Analysis(byte[] rawData)
+        public K2Analysis(byte[] rawData) : base(rawData)
         {
-            data = FromRawByte<K2DataStructs.ANALYSIS>(rawData);
         }
 
         public override ushort Number { get => data.number; set => data.number = value; }
@@ -48,44 +44,11 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         public DataStructs.M64RAW Tsen { get => data.Tsen; set => data.Tsen = value; }
         public DataStructs.M64RAW FlowRate { get => data.flow_rate; set => data.flow_rate = value; }
         public DataStructs.M64RAW VPitot { get => data.v_pitot; set => data.v_pitot = value; }
-        /// <summary>
-        /// Smoke numbers, "s1 s2 s3 (avg)"; empty when none was measured.
-        /// </summary>
-        public override string SmokeToString
-        {
-            get
-            {
-                DataStructs.SMOKE s = data.smoke;
-                if (s.smoke1 == 255 && s.smoke2 == 255 && s.smoke3 == 255)
-                    return "";
-                return string.Format("{0} {1} {2} ({3})", s.smoke1, s.smoke2, s.smoke3, s.smokeAVG);
-            }
-        }
 
         public override DataStructs.M64RAW GetGasValue(int gasIndex) => data.gas[gasIndex];
 
         public override void SetGasValue(int gasIndex, DataStructs.M64RAW value) => data.gas[gasIndex] = value;
 
-        public override m64 GetM64Gas(int gasIndex) => new m64(GetGasValue(gasIndex));
-
-        public override byte[] ToRawByte() => ToRawByte<K2DataStructs.ANALYSIS>(data);
-
         public override Analysis Copy() => new K2Analysis(ToRawByte());
-
-        /// <summary>
-        /// Takes the measures taken apart from the gases (draft, smoke, ambient CO, temperatures, pressure, ionization, Pitot, tightness, power).
-        /// </summary>
-        public override void CopyAuxiliaryMeasures(Analysis analysis)
-        {
-            Draft = analysis.Draft;
-            Smoke = analysis.Smoke;
-            AmbientGas = analysis.AmbientGas;
-            Temperature = analysis.Temperature;
-            Pressure = analysis.Pressure;
-            Ionization = analysis.Ionization;
-            Pitot = analysis.Pitot;
-            Tightness = analysis.Tightness;
-            ThermalPower = analysis.ThermalPower;
-        }
     }
 }
