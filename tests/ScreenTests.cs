@@ -379,6 +379,21 @@ namespace Tests
         }
 
         [Fact]
+        public async Task Settings_SaveAChange_StoresIt_AndCloses()
+        {
+            await Nav.Navigate<SettingsViewModel>();
+            var settings = _setup.Presenter.Top<SettingsViewModel>();
+            string separator = settings.CSVSeparator == ";" ? "|" : ";";
+
+            settings.CSVSeparator = separator;
+            Assert.True(settings.IsChanged);
+            settings.SaveCommand.Execute();
+
+            Assert.Equal(separator, _setup.Prefs.Get<Prefs.APP_REPORT_CSV_SEPARATOR>("", true));
+            Assert.Null(_setup.Presenter.Top<SettingsViewModel>());
+        }
+
+        [Fact]
         public async Task QrScan_ShowsTheReportRead_AndKeepsItInTheArchive()
         {
             await Nav.Navigate<QrScanViewModel>();
