@@ -10,6 +10,7 @@ using AASW08_Lib.Core.Utils;
 using EVVARIO.Functions;
 using EVVARIO.Models;
 using EVVARIO.Models.J1;
+using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using mitevex.j1grpc;
 using MITEVEX.J1Comm.Data;
@@ -149,6 +150,12 @@ namespace EVVARIO.Services
         {
             var result = await CommandsJ1.Analyzer.AnaGetAllSensorsAsync(Handler, cancelToken);
             AS_I($"{result.Item2?.Count} sensors");
+            if (result.Item1)
+            {
+                // as JGrpcAnalyzerService.GetMeasuringSensorList: a J1 sensor is built from its element's bytes
+                _sensors.Clear();
+                _sensors.AddRange(result.Item2.Select(s => new J1Sensor(new DiaSensorElements { List = { s.sensor } }.ToByteArray())));
+            }
             return result.Item1;
         }
 
