@@ -53,7 +53,7 @@ namespace SYBENO.Mvvm
                     (regionName == "PageContent" || regionName == "FullScreenContent") &&
                     viewType != typeof(UserLoginView) && viewType != typeof(UserRegisterView) && viewType != typeof(PrivacyView) && viewType != typeof(MarketingView) && viewType != typeof(J1SoftwareUpdateView))
                 {
-                    Logger.W(GetType().Name, $"Login Required for viewType:{viewType}");
+                    Logger.W($"Login Required for viewType:{viewType}", GetType().Name);
                     return await Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>().Navigate<UserLoginViewModel>();
                 }
                 else
