@@ -52,6 +52,60 @@ namespace Tests
             await _host.DisposeAsync();
         }
 
+        /// <summary>
+        /// The J1 paired through the session as the program does: the session's Bootstrap over a VComService double that builds the
+        /// J1 service on 013's gRPC VCom (as 003's VComService for the gRPC layer).
+        /// </summary>
+        [Fact]
+        public async Task Bootstrap_ThroughTheSession_FillsTheJ1sData()
+        {
+            var vcomService = new GrpcVComService();
+            var session = new SessionService(Mvx.IoCProvider.Resolve<IMvxMessenger>(), null, Mvx.IoCProvider.Resolve<IPrefService>(), new SessionDoubles.TestUtilInfo(), new SessionDoubles.TestDialog(), vcomService, vcomService);
+            var analyzer = EVVARIO.Models.Device.CreateFromScanInfo("127.0.0.1");
+            State.PumpOn = true;
+
+            var (booted, connected) = await session.Bootstrap(analyzer, false, true);
+
+            Assert.True(booted && connected);
+            var j1 = Assert.IsType<JBleAnalyzerService>(session.AnaSrv);
+            Assert.Equal(("J1", "J1000001", e_AnalyzerType.J1), (analyzer.Model, analyzer.Serial, analyzer.Family));
+            Assert.Equal(new[] { "Metano", "GPL", "Gasolio" }, j1.FuelsValid.Select(f => f.Name));
+            Assert.Equal("Metano", j1.FuelCurrent?.Name);
+            Assert.Equal("Mario", Assert.Single(j1.Operators).Name);
+            Assert.Equal(new[] { "O2", "CO", "NO" }, j1.Sensors.Select(s => s.NameOrDefault));
+            Assert.False(State.PumpOn);
+            await vcomService.AnalyzerServiceStop(dispose: true);
+        }
+
+        /// <summary>
+        /// 003's VComService as it builds the J1 service over the gRPC VCom (to the stand-in's port, VComGrpc.Port).
+        /// </summary>
+        private sealed class GrpcVComService : IVComService, EVVARIO.Interfaces.IVComFactory
+        {
+            public IVCom VCom { get; private set; }
+            public AnalyzerService AnalyzerService { get; private set; }
+            public IVCom BuildVCom(e_VComLayer layer) => new VComGrpc();
+            public void DisposeDelegate(bool unpair = false) { AnalyzerService?.Dispose(); AnalyzerService = null; (VCom as VComGrpc)?.ConnectStop(); VCom = null; }
+            public Task<int> AnalyzerServiceFactory(e_VComLayer layer, EVVARIO.Interfaces.IVComFactory vcomFactory, SessionService sessionService)
+            {
+                if (VCom == null || AnalyzerService == null)
+                {
+                    VCom = vcomFactory.BuildVCom(e_VComLayer.eVC_Grpc);
+                    AnalyzerService = new JBleAnalyzerService(sessionService, VCom);
+                }
+                return Task.FromResult(0);
+            }
+            public Task AnalyzerServiceStop(int awaitAfterStopTimeMs = 0, bool dispose = false, bool unpair = false)
+            {
+                AnalyzerService?.Stop(nameof(AnalyzerServiceStop));
+                if (dispose) DisposeDelegate(unpair);
+                return Task.CompletedTask;
+            }
+            public string GetJ1AnalyzerIPFirstOrDefault() => null;
+            public Task<bool> J1AnalyzerIsConnectedViaGrpc(string ipJ1) => Task.FromResult(false);
+            public Task<bool> J1AnalyzerSoftwareUpdate(string ipJ1) => Task.FromResult(false);
+        }
+
         [Fact]
         public async Task Ping_AndVersion_ReadTheJ1sModel()
         {

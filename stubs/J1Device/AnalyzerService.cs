@@ -1,5 +1,6 @@
 // Stand-in for a J1 analyzer: the Analyzer service rpcs that the program calls, answered from J1State.
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
@@ -80,6 +81,46 @@ namespace J1Device
 		/// The measures the J1 can show: those its analysis data carries.
 		/// </summary>
 		public override Task<AnalysisDataElements> AnalysisMeasureListGet(Empty request, ServerCallContext context) => Task.FromResult(_state.Measures());
+
+		/// <summary>
+		/// The J1's sensors, streamed while the caller listens.
+		/// </summary>
+		public override async Task DiagnosticSensorsGet(DiaSensorMode request, IServerStreamWriter<DiaSensorElements> responseStream, ServerCallContext context)
+		{
+			var ct = context.CancellationToken;
+			while (!ct.IsCancellationRequested)
+			{
+				var list = new DiaSensorElements();
+				lock (_state.Sensors)
+					list.List.AddRange(_state.Sensors.Select(s => s.Clone()));
+				await responseStream.WriteAsync(list);
+				try { await Task.Delay(HEADER_PERIOD, ct); }
+				catch (OperationCanceledException) { break; }
+			}
+		}
+
+		/// <summary>
+		/// The details of one sensor (by its id), streamed while the caller listens.
+		/// </summary>
+		public override async Task DiagnosticSensorIdDetailsGet(UInt32Value request, IServerStreamWriter<DiaSensorDetails> responseStream, ServerCallContext context)
+		{
+			var ct = context.CancellationToken;
+			DiaSensorElement sensor;
+			lock (_state.Sensors)
+				sensor = _state.Sensors.FirstOrDefault(s => s.Id == request.Value) ?? throw new RpcException(new Status(StatusCode.NotFound, "sensor"));
+			while (!ct.IsCancellationRequested)
+			{
+				await responseStream.WriteAsync(_state.SensorDetails(sensor));
+				try { await Task.Delay(HEADER_PERIOD, ct); }
+				catch (OperationCanceledException) { break; }
+			}
+		}
+
+		public override Task<PumpGasState> PumpGasSet(PumpGasState request, ServerCallContext context)
+		{
+			_state.PumpOn = request.Enabled;
+			return Task.FromResult(new PumpGasState { Enabled = _state.PumpOn });
+		}
 
 		public override Task<Empty> RebootSet(RebootRequest request, ServerCallContext context)
 		{

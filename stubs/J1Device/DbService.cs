@@ -1,5 +1,6 @@
-// Stand-in for a J1 analyzer: the DB service rpcs that the program's J1 services call (operators, customers), answered from J1State.
+// Stand-in for a J1 analyzer: the DB service rpcs that the program's J1 services call (operators, customers, fuels), answered from J1State.
 using System.Linq;
+using Google.Protobuf.WellKnownTypes;
 using System.Threading.Tasks;
 using Grpc.Core;
 using mitevex.j1grpc;
@@ -53,6 +54,25 @@ namespace J1Device
 			{
 				if (_state.Operators.RemoveAll(x => x.OperatoreId == request.OperatoreId) == 0) throw new RpcException(new Status(StatusCode.NotFound, "operatore"));
 				return Task.FromResult(request);
+			}
+		}
+
+		public override Task<FuelElements> FuelDataGet(Empty request, ServerCallContext context)
+		{
+			lock (_state.Fuels)
+			{
+				var ret = new FuelElements();
+				ret.List.AddRange(_state.Fuels.Select(f => new FuelElement { Index = f.FuelId }));
+				return Task.FromResult(ret);
+			}
+		}
+
+		public override Task<Fuel> FuelGetRecord(FuelQuery request, ServerCallContext context)
+		{
+			lock (_state.Fuels)
+			{
+				var f = _state.Fuels.FirstOrDefault(x => x.FuelId == request.FuelId) ?? throw new RpcException(new Status(StatusCode.NotFound, "fuel"));
+				return Task.FromResult(f.Clone());
 			}
 		}
 

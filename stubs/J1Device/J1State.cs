@@ -13,7 +13,7 @@ namespace J1Device
 		/// Configuration pages, kept as the J1 stores them (read by InternalConfigGet, ExternalConfigGet,
 		/// CountriesSettingsGet; the model details list their versions).
 		/// </summary>
-		internal mitevex.j1grpc.ExternalConfig External { get; set; } = new mitevex.j1grpc.ExternalConfig { Model = "J1", Serialnumber = "J1000001", Altitude = 0, RHair = 50 };
+		internal mitevex.j1grpc.ExternalConfig External { get; set; } = new mitevex.j1grpc.ExternalConfig { Model = "J1", Serialnumber = "J1000001", Altitude = 0, RHair = 50, Fuel = 1 };
 		internal mitevex.j1grpc.InternalConfig Internal { get; set; } = new mitevex.j1grpc.InternalConfig
 		{
 			Serialnumberboard = "B000001",
@@ -33,6 +33,43 @@ namespace J1Device
 		{
 			new mitevex.j1grpc.Cliente { ClienteId = 1, Ragionesociale = "Rossi SpA", City = "Milano" },
 		};
+
+		/// <summary>
+		/// The fuels of the J1's database (FuelDataGet lists their ids, FuelGetRecord reads one).
+		/// </summary>
+		internal System.Collections.Generic.List<mitevex.j1grpc.Fuel> Fuels { get; } = new System.Collections.Generic.List<mitevex.j1grpc.Fuel>
+		{
+			new mitevex.j1grpc.Fuel { FuelId = 1, Nome = "Metano", A1 = 0.66f, B = 0.009f, Co2T = 11.7f, Lhv = 50.0f, Hhv = 55.5f, Fisso = 1 },
+			new mitevex.j1grpc.Fuel { FuelId = 2, Nome = "GPL", A1 = 0.63f, B = 0.008f, Co2T = 13.9f, Lhv = 46.0f, Hhv = 50.0f, Fisso = 1 },
+			new mitevex.j1grpc.Fuel { FuelId = 3, Nome = "Gasolio", A1 = 0.68f, B = 0.007f, Co2T = 15.1f, Lhv = 42.7f, Hhv = 45.6f, Fisso = 0 },
+		};
+
+		/// <summary>
+		/// The J1's sensors (DiagnosticSensorsGet) and the details of each by its id (DiagnosticSensorIdDetailsGet).
+		/// </summary>
+		internal System.Collections.Generic.List<mitevex.j1grpc.DiaSensorElement> Sensors { get; } = new System.Collections.Generic.List<mitevex.j1grpc.DiaSensorElement>
+		{
+			new mitevex.j1grpc.DiaSensorElement { Id = 1, Name = "O2", SwitchEnable = true, SwitchToggle = true },
+			new mitevex.j1grpc.DiaSensorElement { Id = 2, Name = "CO", SwitchEnable = true, SwitchToggle = true },
+			new mitevex.j1grpc.DiaSensorElement { Id = 3, Name = "NO", SwitchEnable = false },
+		};
+		internal mitevex.j1grpc.DiaSensorDetails SensorDetails(mitevex.j1grpc.DiaSensorElement sensor)
+		{
+			mitevex.j1grpc.DiaSensorDetail Detail(mitevex.j1grpc.tipoSensorDetail kind, string value) => new mitevex.j1grpc.DiaSensorDetail { Id = sensor.Id, Value = value, TipoSensorDetail = (uint)kind };
+			return new mitevex.j1grpc.DiaSensorDetails
+			{
+				List =
+				{
+					Detail(mitevex.j1grpc.tipoSensorDetail.Gas, sensor.Name),
+					Detail(mitevex.j1grpc.tipoSensorDetail.SerialNumber, $"S{sensor.Id:D6}"),
+				}
+			};
+		}
+
+		/// <summary>
+		/// The gas pump (PumpGasSet).
+		/// </summary>
+		public bool PumpOn { get; set; }
 
 		/// <summary>
 		/// The measures of the running analysis (AnalysisDataGet): the O2 value moves with each reading.
