@@ -71,7 +71,7 @@ namespace Tests
 
         private static MvvmCross.Navigation.IMvxNavigationService Nav => Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>();
 
-        private static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
+        internal static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
         {
             for (int i = 0; i < seconds * 10; i++)
             {

@@ -38,7 +38,7 @@ namespace EVVARIO.Models
             this.databaseColumn = databaseColumn;
             _CSVcolumn = cSVColumn;
 
-            if (this.databaseColumn == e_DatabaseMappableFields.AnalyzerId)
+            if (this.databaseColumn == e_DatabaseMappableFields.JOB_DATE)
             {
                 _format = @"d.M.yyyy H:mm:ss";
             }
@@ -182,7 +182,7 @@ namespace EVVARIO.Models
         public DataColumn GetColumnDefinition()
         {
             DataColumn dc;
-            if (this.DatabaseColumn == e_DatabaseMappableFields.AnalyzerId)
+            if (this.DatabaseColumn == e_DatabaseMappableFields.JOB_DATE)
             {
                 dc = new DataColumn(DatabaseColumnName(dealer, DatabaseColumn), typeof(DateTime));
             }
@@ -224,7 +224,7 @@ namespace EVVARIO.Models
         {
             switch (DatabaseColumn)
             {
-                case e_DatabaseMappableFields.AnalyzerId:
+                case e_DatabaseMappableFields.JOB_DATE:
                     try
                     {
                         eval = Trim(eval);

@@ -41,10 +41,7 @@ namespace EVVARIO.Models
         CusQuestionBurner1, CusQuestionBurner2, CusQuestionVehicle, CusQuestionLitersCum, CusQuestionMjCum, CusQuestionNotes,
         CusQuestionFreq, ActivationDate, DPFCusQuestionType, DPFCusQuestionTimeBetweenRegenerationsId, DPFCusQuestionSensorOk,
         DPFCusQuestionSafeMode, DPFCusQuestionLed, DPFCusQuestionLogBookCheck, DPFCusQuestionForcedRigenerationDone,
-        DPFCusQuestionNotes, DateYymmdd,
-
-        // CSVMap's name of the date column (a DateTime read with a format)
-        AnalyzerId = JOB_DATE,
+        DPFCusQuestionNotes, DateYymmdd, AnalyzerId,
     }
 
     public static class DatabaseMappableFieldsExtensions

@@ -10,7 +10,8 @@ namespace MITEVEX.WPF.CSV
 {
     /// <summary>
     /// Loads a CSV file (as Excel writes it: separator, optional text qualifier, optional header row)
-    /// into <see cref="Table"/>, one string column per field, and tells its progress row by row.
+    /// into <see cref="Table"/>: whether the row is to be imported (it has the fields of the header), its line in the file,
+    /// then one string column per field; and tells its progress row by row.
     /// </summary>
     public class CsvExcelLoader
     {
@@ -45,6 +46,8 @@ namespace MITEVEX.WPF.CSV
             var lines = File.ReadAllLines(path, Encoding.UTF8).Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
             var rows = lines.Select(l => Split(l, separator, textQualifier)).ToList();
             Table = new DataTable(Path.GetFileNameWithoutExtension(path));
+            Table.Columns.Add("Import", typeof(bool));
+            Table.Columns.Add("Row", typeof(int));
             int columns = rows.Count == 0 ? 0 : rows.Max(r => r.Count);
             for (int c = 0; c < columns; c++)
             {
@@ -63,7 +66,7 @@ namespace MITEVEX.WPF.CSV
                     errors++;
                     rowError = new InvalidDataException($"{rows[r].Count} fields, {rows[0].Count} expected");
                 }
-                Table.Rows.Add(rows[r].Cast<object>().ToArray());
+                Table.Rows.Add(new object[] { rowError == null, r + 1 }.Concat(rows[r]).ToArray());
                 progress?.Invoke(previewMode, r + 1, rowError, (int)(100L * (r + 1) / Math.Max(1, last)), null, errors, false, cts);
             }
             progress?.Invoke(previewMode, last, null, 100, Table, errors, true, cts);

@@ -301,7 +301,7 @@ namespace EVVARIO.ViewModels.WPF
 
                 for (int col = 4; col < Examples.Columns.Count; col++)
                 {
-                    CSVMap cm = Examples.Columns[col].ExtendedProperties["CsvMap"] as CSVMap;
+                    CSVMap cm = Examples.Columns[col].ExtendedProperties["CSVMap"] as CSVMap;
                     string ciccio = cm?.CSVColumn;
                     foreach (DataColumn item in io.Columns)
                     {
