@@ -36,10 +36,12 @@ namespace SYBENO.Interfaces
         public string FullPath { get => Path.Combine(this.Folder, this.File); }
         public string FullPathCom { get => Path.Combine(Folder, FileCom); }
         public string DatabaseFullPath { get => loggerDatabaseFullPath; set => loggerDatabaseFullPath = value; }
-        private LoggerConfiguration loggerConfig;
+        private Func<LoggerConfiguration> loggerConfig;
 
         public Serilog.ILogger Create()
         {
+            if (Serilog.Log.Logger == Serilog.Core.Logger.None)
+                Serilog.Log.Logger = loggerConfig().CreateLogger();
             return Serilog.Log.Logger;
         }
 
@@ -78,7 +80,7 @@ namespace SYBENO.Interfaces
             this.DEFAULT_LOG_LEVEL_COM = defaultLogLevelCom;
             logNormalLevelSwitch = new LoggingLevelSwitch(defaultLogLevel);
             logCommunicationLevelSwitch = new LoggingLevelSwitch(defaultLogLevelCom);
-            loggerConfig = new LoggerConfiguration()
+            loggerConfig = () => new LoggerConfiguration()
              .MinimumLevel.Verbose()
              .Enrich.WithProperty(nameof(Prefix), Prefix)
              .WriteTo.Logger(lc => lc
@@ -97,7 +99,7 @@ namespace SYBENO.Interfaces
            .WriteTo.File(FullPathCom, outputTemplate: Logger.OutputTemplate, rollingInterval: (RollingInterval)Logger.RollingInterval, fileSizeLimitBytes: FileSizeLimit, retainedFileCountLimit: FileCountLimit)
            .MinimumLevel.ControlledBy(logCommunicationLevelSwitch)
            .Filter.ByIncludingOnly(logEvent => logEvent.Properties.ContainsKey("COM")));
-            Log.Logger = loggerConfig.CreateLogger();
+            Log.Logger = loggerConfig().CreateLogger();
             Log.Fatal("");
             Log.Fatal("***************************************************");
             Log.Fatal("");
