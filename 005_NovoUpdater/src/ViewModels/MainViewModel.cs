@@ -309,7 +309,7 @@ namespace NovoUpdater.ViewModels
                         catch (Exception ex)
                         {
                             Logger.E($"PATCH:Error {ex}");
-                            SetState(e_UpdaterState.Error, $"{Lang.T("SLG_PATCH_FAILED")} '{ex.Message}'");
+                            SetState(e_UpdaterState.Error, String.Format(Lang.T("SLG_PATCH_FAILED"), ex.Message));
                             return;
                         }
 
