@@ -1,6 +1,4 @@
 using AASW08_Lib.Core.Data.Models;
-using AASW08_Lib.Core.Enums;
-using AASW08_Lib.Core.Event;
 using MITEVEX.Lang.Core;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

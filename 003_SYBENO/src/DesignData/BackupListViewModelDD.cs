@@ -1,5 +1,4 @@
 using EVVARIO.Services;
-using SW.Log.W10;
 using Microsoft.Extensions.Logging;
 using System.Linq;
 using System.Collections.ObjectModel;

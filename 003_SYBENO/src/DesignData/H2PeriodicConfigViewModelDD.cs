@@ -1,4 +1,4 @@
-using TORREVAN08_Lib.Core.K2.Data.Analyzer;
+using AASW08_Lib.Core.Data.Analyzer;
 using EVVARIO.Models;
 using MITEVEX.Lang;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using TORREVAN08_Lib.Core.Data.Analyzer;
+using AASW08_Lib.Core.Data.Analyzer;
 using System.Collections.ObjectModel;
 namespace SYBENO.DesignData
 {
