@@ -15,9 +15,9 @@ namespace SYBENO.DesignData
 
         public AnalysisEditViewModelDD()
         {
-            Record lRecordN2 = Record.FromEmpty(e_AnalyzerType.k2, 2);
+            Record lRecordN2 = Record.FromEmpty(e_AnalyzerType.K2, 2);
             lRecordN2.Operator = "Meier Peter";
-            mSlot = new TabCustomer(e_AnalyzerType.k2, "73214", "191", null, "Land: CH, 9999 Musterdorf", "00 41 55 555 55 55", "info@heating-service.example", "68.iOn Muster", null, "Paul Beispiel", "Musterweg 15", "000 555 55 55", "Reuse", null, null, null, null, null, lRecordN2, null, null);
+            mSlot = new TabCustomer(e_AnalyzerType.K2, "73214", "191", null, "Land: CH, 9999 Musterdorf", "00 41 55 555 55 55", "info@heating-service.example", "68.iOn Muster", null, "Paul Beispiel", "Musterweg 15", "000 555 55 55", "Reuse", null, null, null, null, null, lRecordN2, null, null);
             mSlot.Date = DateTime.Now.AddMinutes(-1);
             mSlot.Id = 0;
             for (int i = 0; i < 12; i++)
