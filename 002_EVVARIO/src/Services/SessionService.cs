@@ -127,7 +127,7 @@ namespace EVVARIO.Services
                 _vcomService = vcomService;
                 _vcomFactory = vcomFactory;
                 _h2Waiting = false;
-                _softwareUpdate = new AnalyzerSoftwareUpdate(SoftwareUpdateLog, SoftwareUpdateChanged, SoftwareUpdateGetPackageAsync, SoftwareUpdateConfirmAsync) { FindAnalyzerAsync = PingFirstIpViaGrpcAsync };
+                _softwareUpdate = new AnalyzerSoftwareUpdate(SoftwareUpdateLog, SoftwareUpdateChanged, SoftwareUpdateGetPackageAsync, SoftwareUpdateConfirmAsync) { FindAnalyzerAsync = PingFirstIpViaGrpcAsync, RebootIntoUpdateModeAsync = _vcomService.J1AnalyzerSoftwareUpdate };
                 _progressToken = _messenger.Subscribe<MessageProgress>(OnMessageProgress, MvxReference.Weak, ToString(), false);
             }
             catch (Exception ex)

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 namespace mitevex.j1grpc.Core
 {
     /// <summary>
-    /// The update itself (002 J1SoftwareUpdateViewModel drives it): find the analyzer, post the package to URL_UPLOAD, follow the
+    /// The update itself (002 J1SoftwareUpdateViewModel drives it): find the analyzer, reboot it into update mode, post the package to URL_UPLOAD, follow the
     /// install on the status WebSocket (URL_STATUS) until the analyzer closes it to reboot.
     /// </summary>
     public partial class AnalyzerSoftwareUpdate
@@ -19,6 +19,11 @@ namespace mitevex.j1grpc.Core
         /// Finds the analyzer on the network: its address and whether it answers (the session sets it).
         /// </summary>
         public Func<Task<(string ip, bool connected)>> FindAnalyzerAsync { get; set; }
+
+        /// <summary>
+        /// Reboots the analyzer at the address into update mode, where it takes the package (the session sets it).
+        /// </summary>
+        public Func<string, Task<bool>> RebootIntoUpdateModeAsync { get; set; }
 
         public string Ip { get; private set; }
 
@@ -64,7 +69,7 @@ namespace mitevex.j1grpc.Core
             try
             {
                 package = await _getPackageAsync().ConfigureAwait(false);
-                if (string.IsNullOrEmpty(Ip) || !File.Exists(package))
+                if (string.IsNullOrEmpty(Ip) || !File.Exists(package) || !await RebootIntoUpdateModeAsync(Ip).ConfigureAwait(false))
                 {
                     SetStatus(e_SwUpdateStatus.UploadFailed);
                     return;
