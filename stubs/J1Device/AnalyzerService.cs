@@ -13,10 +13,12 @@ namespace J1Device
 		private static readonly TimeSpan HEADER_PERIOD = TimeSpan.FromSeconds(1);
 
 		private readonly J1State _state;
+		private readonly UpdateMode _updateMode;
 
-		public AnalyzerService(J1State state)
+		public AnalyzerService(J1State state, UpdateMode updateMode)
 		{
 			_state = state;
+			_updateMode = updateMode;
 		}
 
 		/// <summary>
@@ -122,10 +124,12 @@ namespace J1Device
 			return Task.FromResult(new PumpGasState { Enabled = _state.PumpOn });
 		}
 
-		public override Task<Empty> RebootSet(RebootRequest request, ServerCallContext context)
+		public override async Task<Empty> RebootSet(RebootRequest request, ServerCallContext context)
 		{
 			_state.Reboot(request.Update, request.Timeout);
-			return Task.FromResult(new Empty());
+			if (request.Update)
+				await _updateMode.EnterAsync();
+			return new Empty();
 		}
 	}
 }

@@ -88,6 +88,11 @@ namespace J1Device
 		public bool UpdateMode { get; private set; }
 		public uint RebootTimeout { get; private set; }
 
+		/// <summary>
+		/// The firmware package last taken in update mode (UpdateMode).
+		/// </summary>
+		public byte[] Package { get; set; }
+
 		public void Reboot(bool update, uint timeout)
 		{
 			lock (_lock)

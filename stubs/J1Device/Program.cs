@@ -1,5 +1,6 @@
 // Stand-in for a J1 analyzer (reached by the program over gRPC, 013 VComGrpc): a plain gRPC server on
-// 127.0.0.1:50051 (address and port from the arguments) that answers the rpcs of the J1 schema (006) from its own state.
+// 127.0.0.1:50051 (address and port from the arguments) that answers the rpcs of the J1 schema (006) from its own state;
+// rebooted into update mode it also serves the firmware upload on port 8080 of the address (UpdateMode).
 using System;
 using System.Net;
 using Microsoft.AspNetCore.Builder;
@@ -38,6 +39,8 @@ namespace J1Device
 			builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Parse(address), port, o => o.Protocols = HttpProtocols.Http2));
 			builder.Services.AddGrpc();
 			builder.Services.AddSingleton<J1State>();
+			builder.Services.AddSingleton(s => new UpdateMode(s.GetRequiredService<J1State>(), address));
+			builder.Services.AddHostedService(s => s.GetRequiredService<UpdateMode>());
 
 			var app = builder.Build();
 			app.MapGrpcService<AnalyzerService>();
