@@ -78,9 +78,10 @@ namespace Tests
         }
 
         /// <summary>
-        /// 003's VComService as it builds the J1 service over the gRPC VCom (to the stand-in's port, VComGrpc.Port).
+        /// 003's VComService as it builds the J1 service over the gRPC VCom (to the stand-in's port, VComGrpc.Port); its J1 found at J1Ip
+        /// (003 looks it up with WMI, Windows only).
         /// </summary>
-        private sealed class GrpcVComService : IVComService, EVVARIO.Interfaces.IVComFactory
+        internal sealed class GrpcVComService : IVComService, EVVARIO.Interfaces.IVComFactory
         {
             public IVCom VCom { get; private set; }
             public AnalyzerService AnalyzerService { get; private set; }
@@ -101,9 +102,10 @@ namespace Tests
                 if (dispose) DisposeDelegate(unpair);
                 return Task.CompletedTask;
             }
-            public string GetJ1AnalyzerIPFirstOrDefault() => null;
-            public Task<bool> J1AnalyzerIsConnectedViaGrpc(string ipJ1) => Task.FromResult(false);
-            public Task<bool> J1AnalyzerSoftwareUpdate(string ipJ1) => Task.FromResult(false);
+            public string J1Ip { get; set; }
+            public string GetJ1AnalyzerIPFirstOrDefault() => J1Ip;
+            public Task<bool> J1AnalyzerIsConnectedViaGrpc(string ipJ1) => VComGrpc.GrpcPingTest(ipJ1);
+            public Task<bool> J1AnalyzerSoftwareUpdate(string ipJ1) => VComGrpc.RunSoftwareUpdate(ipJ1, new mitevex.j1grpc.RebootRequest { Update = true, Timeout = 2 });
         }
 
         [Fact]
