@@ -67,12 +67,15 @@ namespace SYBENO.Mvvm
                         content.Visibility = Visibility.Hidden;
                         while (content.CanGoBack)
                             content.NavigationService.GoBack();
+                        if (region != null)
+                            region.Visibility = Visibility.Visible;
                     }
                     else
                     {
                         var fullscreen = FindChild<Frame>(me, "FullScreenContent");
                         while (fullscreen.CanGoBack)
                             fullscreen.NavigationService.GoBack();
+                        fullscreen.Visibility = Visibility.Hidden;
                         content.Visibility = Visibility.Visible;
                     }
 
