@@ -44,6 +44,10 @@ namespace AnalyzerDevice
 		private byte[] _infoService;
 		private byte[] _alarms;
 		private byte[] _operators;
+		/// <summary>
+		/// The receipt headers (DataStructs.HEADERS), in the 512 bytes the program reads and writes in two halves.
+		/// </summary>
+		private byte[] _headers;
 
 		/// <summary>
 		/// First half of the analysis sent by a calculation request (part 0), till part 1 comes.
@@ -119,6 +123,7 @@ namespace AnalyzerDevice
 			_infoService = InitialInfoService();
 			_alarms = InitialAlarms();
 			_operators = InitialOperators();
+			_headers = InitialHeaders();
 		}
 
 		protected override string ProductCode => _productCode;
@@ -129,6 +134,16 @@ namespace AnalyzerDevice
 		public byte[] OperatorsData => (byte[])_operators.Clone();
 		public byte[] AlarmsData => (byte[])_alarms.Clone();
 		public byte[] ConfigurationPage(int page) => (byte[])_pages[page].Clone();
+
+		/// <summary>
+		/// The print frames received: what to print (the ticket), the memory and its sample (0xFFFF: their average).
+		/// </summary>
+		public List<(byte Ticket, ushort Memory, ushort Sample)> Prints { get; } = new List<(byte, ushort, ushort)>();
+
+		/// <summary>
+		/// The state of the printer, which the print answer gives.
+		/// </summary>
+		public CommandConstants.e_PrintStatus PrinterStatus { get; set; } = CommandConstants.e_PrintStatus.STATUS_READY;
 
 		/// <summary>
 		/// Configuration page as stored (<paramref name="page"/> 0-7).
@@ -201,6 +216,29 @@ namespace AnalyzerDevice
 				case SAVE_SAMPLE_FUNCTION:
 					SaveSample(Convert.ToUInt16(Page(4).Get("record")));
 					return One(function);
+				case HEADERS_FUNCTION:
+					if (arg1 == 0)
+						return One(function, _headers);
+					if (arg2 != 1 && arg2 != 2 || payload.Length > PAGE_SIZE)
+						return null;
+					Array.Copy(payload, 0, _headers, (arg2 - 1) * PAGE_SIZE, payload.Length);
+					return One(function);
+				case PRINT_FUNCTION:
+					if (PrinterStatus == CommandConstants.e_PrintStatus.STATUS_READY)
+						Prints.Add((arg1, BitConverter.ToUInt16(payload, 2), BitConverter.ToUInt16(payload, 4)));
+					return One(function, BitConverter.GetBytes((ushort)PrinterStatus));
+				case REBOOT_FUNCTION:
+					// What an H2 RAM write changed is lost.
+					Array.Clear(_ramPages);
+					return One(function);
+				case WRITE_RECORD_FUNCTION:
+				case WRITE_SAMPLE_FUNCTION:
+					// Part 0 the record (or sample) node, part 1 the same again, to check it.
+					if (payload.Length < 2)
+						return null;
+					if (payload[0] == 0)
+						WriteMemory(function == WRITE_RECORD_FUNCTION, (ushort)(arg1 | arg2 << 8), payload.SubArray(1, payload.Length - 1));
+					return One(function);
 				default:
 					return null;
 			}
@@ -244,6 +282,36 @@ namespace AnalyzerDevice
 				CO2t = new m64(c.CO2t).ToDecimal(), LHV = new m64(c.LHV).ToDecimal(), HHV = new m64(c.HHV).ToDecimal(),
 			};
 			return true;
+		}
+
+		/// <summary>
+		/// A memory written by the program: its record (the plant; the memory of that number starts anew) or one of its samples (the analysis,
+		/// in the place of its number).
+		/// </summary>
+		private void WriteMemory(bool record, ushort number, byte[] node)
+		{
+			if (record)
+			{
+				Box plant = _plant(node.SubArray(1, node.Length - 1));
+				Memories.RemoveAll(m => m.Number == number);
+				int position = Memories.FindIndex(m => m.Number > number);
+				Memories.Insert(position < 0 ? Memories.Count : position, new Memory
+				{
+					Number = number, Date = ((DataStructs.DATE)plant.Get("date")).ToDateTime(), Fuel = Convert.ToByte(plant.Get("combustible")),
+					Client = HexUtils.GetString4Class((byte[])plant.Get("client_name")), Burner = HexUtils.GetString4Class((byte[])plant.Get("burner_model")),
+					Operator = HexUtils.GetString4Class((byte[])plant.Get("operator_name")),
+				});
+				return;
+			}
+			Memory memory = Memories.Find(m => m.Number == number);
+			byte[] analysis = node.SubArray(1, node.Length - 1);
+			int sample = Convert.ToInt32(_analysis(analysis).Get("number"));
+			if (memory == null || sample < 1 || sample > memory.Samples.Count + 1)
+				return;
+			if (sample <= memory.Samples.Count)
+				memory.Samples[sample - 1] = FromAnalysis(analysis);
+			else
+				memory.Samples.Add(FromAnalysis(analysis));
 		}
 
 		/// <summary>
@@ -522,6 +590,15 @@ namespace AnalyzerDevice
 					break;
 			}
 			return p.ToRawByte(PAGE_SIZE);
+		}
+
+		private byte[] InitialHeaders()
+		{
+			var headers = Utility.FromRawByte<DataStructs.HEADERS>(null);
+			headers.pattern = Version("PATTERN");
+			"Service centre".SetString4Class(headers.row_0);
+			"Main street 1".SetString4Class(headers.row_1);
+			return Utility.ToRawByte(headers, 0, 2 * PAGE_SIZE);
 		}
 
 		private byte[] InitialInfoService()
