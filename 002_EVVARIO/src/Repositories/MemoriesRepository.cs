@@ -53,6 +53,7 @@ namespace EVVARIO.Repositories
                         var n = _connection.GetConnection().Execute(query);
                         Logger.D("Table Created =" + n);
                     }
+                    _connection.GetConnection().Execute(Res.dbSample8DeleteSql);
                 }
 
 

@@ -86,6 +86,7 @@ namespace EVVARIO.Resources
             "VersionCalculation integer, IsQrSample integer, QrRaw varchar, Notes varchar, J1Type integer, J1Report varchar, " +
             "J1IdAnalysis integer, J1IdIntervento integer);" +
             "CREATE INDEX IF NOT EXISTS MemorySlotSample_MemoryId ON MemorySlotSample (MemoryId);" +
+            "CREATE VIEW IF NOT EXISTS sample8 AS SELECT Id, MemoryId AS MemId FROM MemorySlotSample;" +
             "CREATE TABLE IF NOT EXISTS sito (Id integer primary key autoincrement not null, cliente integer, nomegeneratore varchar(40), " +
             "produttore varchar(40), modello varchar(40), numeroseriale varchar(40), potenzageneratore varchar(40), tipogeneratore varchar(40), " +
             "note varchar(40), J1IdSito integer);" +
@@ -93,6 +94,11 @@ namespace EVVARIO.Resources
             "nomeoperatore varchar(40), combustibile blob, modalita integer, altitude float, altitudemu integer, rhair integer, " +
             "note varchar(40), J1IdIntervento integer);" +
             "PRAGMA user_version = 8";
+
+        // The samples of a memory under the names MemoriesRepository.DeleteSamplesForChemist deletes them by: the view sample8 of
+        // dbCreateSql and its delete (one statement, which the split of dbCreateSql at ';' would cut).
+        internal static string dbSample8DeleteSql =>
+            "CREATE TRIGGER IF NOT EXISTS sample8_delete INSTEAD OF DELETE ON sample8 BEGIN DELETE FROM MemorySlotSample WHERE Id = OLD.Id; END";
 
         // The steps from older databases. dbCreateSql writes every column of the models, so a database made here starts at
         // version 8 and takes none of them; the columns that the steps 1 to 7 added are not in the models.
