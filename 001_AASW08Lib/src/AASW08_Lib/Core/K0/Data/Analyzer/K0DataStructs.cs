@@ -45,6 +45,21 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
         }
 
         /// <summary>
+        /// Configuration page 6 (analysis and report lists), 256 bytes: the K0's analysis list holds 0x20 entries (MeasuresListViewModel of the K0).
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public new struct CONFIGURATION_6
+        {
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 0x20)]
+            public byte[] analysis_list;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 0x40)]
+            public byte[] report_list;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 158)]
+            public byte[] free;
+            public ushort crc16;
+        }
+
+        /// <summary>
         /// Configuration page 2 (dealer), 256 bytes.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
