@@ -69,8 +69,7 @@ namespace EVVARIO.Services
             Stage = e_SessionStage.Print;
             _printTask = Task.Run(async () =>
             {
-                
-                return true;
+                return await PrintCurrent(ticket);
             });
             return true;
         }
@@ -103,8 +102,7 @@ namespace EVVARIO.Services
             Stage = e_SessionStage.Print;
             _printTask = Task.Run(async () =>
             {
-
-                return true;
+                return await DownloadUploadPrintAsync(customerId, j1InterventoId, sampleNumberOrNullForAverage, j1SampleIds);
             });
             return true;
         }

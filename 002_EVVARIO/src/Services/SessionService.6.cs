@@ -15,29 +15,31 @@ namespace EVVARIO.Services
 {
     public sealed partial class SessionService : ISessionService
     {
-        private async Task<bool> PrintCurrent(uint customerId)
+        private MvvmCross.Plugin.Messenger.IMvxMessenger Messenger => _messenger;
+
+        private async Task<bool> PrintCurrent(CommandConstants.e_PrintTicket ticket)
         {
             try
             {
                 Messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3203]));
                 Messenger.Publish(new MessageProgressPrinting(this, 25));
-                var status = await AnaSrv.AnaPrintCurrent(customerId, CancellationTokenSrc.Token).ConfigureAwait(false);
+                var status = await AnaSrv.AnaPrintCurrent(ticket, _analysisCts.Token).ConfigureAwait(false);
                 Messenger.Publish(new MessageProgressPrinting(this, 41));
                 LogInfo($"AnaPrintCurrent = {status}", nameof(SessionService));
                 
                 var performed = true;
-                if (AnaSrv.PrinterIsBle &&  AnaSrv.h.Layer != e_VComLayer.J1939 && AnaSrv.h.Layer != e_VComLayer.Integra) 
-                    performed = await CheckPrinter().ConfigureAwait(false);
+                if (AnaSrv.PrinterIsBle &&  AnaSrv.LibComm.Layer != e_VComLayer.J1939 && AnaSrv.LibComm.Layer != e_VComLayer.Integra) 
+                    performed = await Bootstrap(null, null, null).ConfigureAwait(false); // waits for the analyzer back from its printer
                 
                 if (performed)
                 {
-                    if (status == CommandConstants.e_PrintStatus.PrinterBusy)
+                    if (status == CommandConstants.e_PrintStatus.NoServiceInPrinter)
                     {
                         Messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3182]));
                         return false;
                     }
 
-                    if (status == CommandConstants.e_PrintStatus.PrintFailed)
+                    if (status == CommandConstants.e_PrintStatus.PinterError)
                     {
                         Messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3165]));
                         return false;
@@ -50,20 +52,20 @@ namespace EVVARIO.Services
                     
                     return true;
                 }
-                LogEx("Can't print current, no valid confirmation received", null, nameof(SessionService));
+                LogError("Can't print current, no valid confirmation received", null, nameof(SessionService));
                 Messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3165]));
                 return false;
             }
             catch (Exception e)
             {
-                LogEx("PrintCurrent failed", e, nameof(SessionService));
+                LogError("PrintCurrent failed", e, nameof(SessionService));
                 Messenger.Publish(new MessageTranslation(this, LanguageManager.Instance[3165]));
                 return false;
             }
             finally
             {
                 Messenger.Publish(new MessageProgressPrinting(this, 100));
-                DisconnectAnalyzer(nameof(SessionService));
+                Stage = e_SessionStage.Pinging; // the print is over: the session pings the analyzer again
             }
         }
     }

@@ -20,6 +20,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
         K6,
         K1,
         J1,
+        // Another product's analyzer, which the session's print step turns away (SessionService.7.cs); no memory here is one.
+        Cl200,
     }
 
     public enum e_VersionDataValidation : byte
