@@ -40,10 +40,10 @@ namespace Tests
     [Collection("Screens")]
     public class ScreenTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ScreenTests_" + Guid.NewGuid().ToString("N"));
-        private readonly ScreenSetup _setup;
+        internal readonly string _dir = Path.Combine(Path.GetTempPath(), "ScreenTests_" + Guid.NewGuid().ToString("N"));
+        internal readonly ScreenSetup _setup;
         private TransportTests.PtyPair _pty;
-        private AnalyzerDevice.SerialAnalyzer _device;
+        internal AnalyzerDevice.SerialAnalyzer _device;
 
         public ScreenTests(AccountServerFixture server)
         {
@@ -67,11 +67,11 @@ namespace Tests
             try { Directory.Delete(_dir, true); } catch { }
         }
 
-        private SessionService Session => (SessionService)Mvx.IoCProvider.Resolve<ISessionService>();
+        internal SessionService Session => (SessionService)Mvx.IoCProvider.Resolve<ISessionService>();
 
-        private static MvvmCross.Navigation.IMvxNavigationService Nav => Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>();
+        internal static MvvmCross.Navigation.IMvxNavigationService Nav => Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>();
 
-        private static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
+        internal static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
         {
             for (int i = 0; i < seconds * 10; i++)
             {
@@ -86,7 +86,7 @@ namespace Tests
         /// <summary>
         /// A K2 (or other) stand-in on a serial pty, paired through the pair screen as the scan screen hands it over, until the main screen shows.
         /// </summary>
-        private async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER)
+        internal async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER)
         {
             _pty = new TransportTests.PtyPair();
             _device = new AnalyzerDevice.SerialAnalyzer(family, productFamily);
@@ -295,7 +295,7 @@ namespace Tests
             Assert.False(settings.IsChanged);
         }
 
-        private AnalyzerDevice.KxAnalyzer Kx => (AnalyzerDevice.KxAnalyzer)_device.Analyzer;
+        internal AnalyzerDevice.KxAnalyzer Kx => (AnalyzerDevice.KxAnalyzer)_device.Analyzer;
 
         [Fact]
         public async Task FuelAdded_IsSavedToTheAnalyzer()
@@ -488,7 +488,7 @@ namespace Tests
         }
     }
 
-    /// <summary>Shows a view model as a view would: appearing, appeared; and closes it: disappearing, disappeared.</summary>
+    /// <summary>Shows a view model as a view would: appearing, appeared; and closes it once: disappearing, disappeared.</summary>
     internal sealed class ScreenPresenter : IMvxViewPresenter
     {
         private readonly List<IMvxViewModel> _shown = new List<IMvxViewModel>();
@@ -511,10 +511,11 @@ namespace Tests
 
         public Task<bool> Close(IMvxViewModel viewModel)
         {
+            lock (_shown)
+                if (!_shown.Remove(viewModel))
+                    return Task.FromResult(false); // no view shows it (any more)
             viewModel.ViewDisappearing();
             viewModel.ViewDisappeared();
-            lock (_shown)
-                _shown.Remove(viewModel);
             return Task.FromResult(true);
         }
 
