@@ -136,6 +136,9 @@ namespace EVVARIO.Services
             {
                 if (_analysisCts?.IsCancellationRequested == false)
                     _analysisCts.Cancel();
+                _analysisCts = new System.Threading.CancellationTokenSource(); // the session's next jobs (memories, measures, fuels) run on a new token
+                if (Stage == e_SessionStage.Snap)
+                    _ = Prepare();
             }
         }
     }
