@@ -92,52 +92,6 @@ namespace EVVARIO.Services
 			return (false, 0, 0, 0, 0);
 		}
 
-		private async Task<bool> AnaPing()
-		{
-			try
-			{
-				bool l_IsPingable = false;
-
-				while ((!l_IsPingable || cm_LastPing.Item1) && Stage == e_SessionStage.Pinging)
-				{
-					if (!l_IsPingable || (AnaSrv?.IsPingable ?? false))
-					{
-						l_IsPingable = true;
-
-						DebugVerbose($"{nameof(AnaPing)}() - Start");
-
-						cm_LastPing = await AnaSrv.AnaPing(cm_CancelToken.Token).ConfigureAwait(false);
-
-						DebugInfo($"{cm_LastPing.Item1} - {cm_LastPing.Item2}/{cm_LastPing.Item3}");
-					}
-
-					if (cm_LastPing.Item1)
-					{
-						if (cm_StatusInfo != null)
-						{
-							if (cm_StatusInfo.BatteryIcon != cm_LastPing.Item2)
-							{
-								cm_StatusInfo.BatteryIcon = cm_LastPing.Item2;
-
-								DebugVerbose($"BatteryIcon: Updated to {cm_StatusInfo?.BatteryIcon}");
-
-								cm_Messenger.Publish(new MessageSessionStageChanged(this, Stage, PairedDevice, Stage));
-							}
-						}
-					}
-
-					await Task.Delay(1500);
-				}
-
-				if (!cm_LastPing.Item1) DebugError($"{nameof(AnaPing)}() - FAILED/{cm_LastPing.Item3}");
-
-				return cm_LastPing.Item1;
-			}
-			catch (Exception ex) { DebugError($"{nameof(AnaPing)}() - {cm_LastPing}", ex); }
-
-			return false;
-		}
-
 		private async Task<bool> AnaJ1TripExists(TabCustomer a_TabCustomer)
 		{
 			try

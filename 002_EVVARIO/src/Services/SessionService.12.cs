@@ -138,6 +138,52 @@ namespace EVVARIO.Services
             }
         }
 
+        private async Task<bool> AnaPing()
+        {
+            try
+            {
+                bool l_IsPingable = false;
+
+                while ((!l_IsPingable || _lastError.Item1) && Stage == e_SessionStage.Pinging)
+                {
+                    if (!l_IsPingable || (AnaSrv?.IsPingable ?? false))
+                    {
+                        l_IsPingable = true;
+
+                        LogD($"{nameof(AnaPing)}() - Start");
+
+                        _lastError = await AnaSrv.AnaPing(_analysisCts.Token).ConfigureAwait(false);
+
+                        LogI($"{_lastError.Item1} - {_lastError.Item2}/{_lastError.Item3}");
+                    }
+
+                    if (_lastError.Item1)
+                    {
+                        if (_pairedDevice != null)
+                        {
+                            if (_pairedDevice.BatteryIcon != _lastError.Item2)
+                            {
+                                _pairedDevice.BatteryIcon = _lastError.Item2;
+
+                                LogD($"BatteryIcon: Updated to {_pairedDevice?.BatteryIcon}");
+
+                                _messenger.Publish(new MessageSessionStageChanged(this, Stage, PairedDevice, Stage));
+                            }
+                        }
+                    }
+
+                    await Task.Delay(1500);
+                }
+
+                if (!_lastError.Item1) LogE($"{nameof(AnaPing)}() - FAILED/{_lastError.Item3}");
+
+                return _lastError.Item1;
+            }
+            catch (Exception ex) { LogE($"{nameof(AnaPing)}() - {_lastError}", ex); }
+
+            return false;
+        }
+
         private async Task<bool> K1ScontrinoChanged(Headers h)
         { 
             try

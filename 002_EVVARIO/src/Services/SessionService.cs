@@ -356,6 +356,7 @@ namespace EVVARIO.Services
         internal Task<bool> Prepare()
         {
             Stage = e_SessionStage.Pinging;
+            _ = AnaPing();
             return Task.FromResult(true);
         }
 
