@@ -70,6 +70,7 @@ namespace EVVARIO.Services
 					return new ValueTuple<bool, bool>(false, false);
 				}
 				_analysisCts = new CancellationTokenSource();
+				Busy = false; // a fuel download of an earlier connection ends with it
 				_candidateDevice = null;
 				_pairedDevice = null;
 				if (m)

@@ -282,6 +282,10 @@ namespace EVVARIO.Services
             {
                 LogI($"{nameof(DownloadAllFuels)}() - [{_fuelRetries}]->[{retries}]");
 
+                if (retries.HasValue && Busy)
+                    return; // one download at a time: the one running publishes the fuels when done
+                Busy = true;
+
                 if (retries.HasValue)
                 {
                     _fuelRetries = retries.Value;
@@ -324,8 +328,9 @@ namespace EVVARIO.Services
                 {
                     _messenger.Publish(new MessagePrefsChanged(this, success ? MessagePrefsChanged.e_PrefStatus.Saved : MessagePrefsChanged.e_PrefStatus.NotSavedNoMemory, $""));
                 }
+                Busy = false;
             }
-            catch (Exception ex) { LogE($"{nameof(DownloadAllFuels)}()", ex); }
+            catch (Exception ex) { LogE($"{nameof(DownloadAllFuels)}()", ex); Busy = false; }
         }
 
         public async Task<bool> DownloadAllSensors()
