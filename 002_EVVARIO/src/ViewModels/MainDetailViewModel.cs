@@ -112,7 +112,7 @@ namespace EVVARIO.ViewModels
 
                 #region Settings VDC ...
 
-                if (_settingsVM != null)
+                if (SettingsVM != null) // the settings panel's view model (made on first use) goes through its lifecycle with the page
                 {
                     if (!_settingsVM.Appearing)
                     {
