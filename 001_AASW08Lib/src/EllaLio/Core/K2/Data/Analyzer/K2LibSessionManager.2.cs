@@ -66,6 +66,8 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 if (remainingFrames != 0)
                 {
                     int dataLength = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
+                    if (lastCopiedBytes == 0)
+                        buffer = new byte[2656]; // the first frame: a flow answered after this request was queued (the service information) may have taken the buffer
                     Array.Copy(rawData, cmdHeaderLength, buffer, lastCopiedBytes, dataLength);
                     lastCopiedBytes += dataLength;
                     return;
