@@ -691,8 +691,10 @@ namespace AASW08_Lib.Core.Data.Analyzer
                     case e_AnalyzerSessionPath.Xml:
                         downloadRecordsRequestSDK(callerRequest.SessionPath);
                         return;
-                    case e_AnalyzerSessionPath.SerialNumber:
                     case e_AnalyzerSessionPath.Bootstrap:
+                        BootstrapSpecialRequestsAlarms(callerRequest.SessionPath); // the bootstrap goes on as after the current fuel: alarms, operators, sensors
+                        return;
+                    case e_AnalyzerSessionPath.SerialNumber:
                         StatusChanged(LibSessionManager.ExitCode.Success, callerRequest, callerRequest.SessionPath);
                         return;
                     case e_AnalyzerSessionPath.Fuels:
