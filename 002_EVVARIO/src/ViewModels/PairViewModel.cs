@@ -134,7 +134,7 @@ namespace EVVARIO.ViewModels
             }
             set
             {
-                if (base.SetProperty(ref this.bootstrapped, value, "bootstrapped"))
+                if (base.SetProperty(ref this.bootstrapped, value, nameof(Bootstrapped)))
                 {
                     base.RaisePropertyChanged(() => AnalyzerName);
                     base.RaisePropertyChanged(() => AnalyzerIcon);
@@ -145,7 +145,7 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        public string Errors { get { return this.errors; } set { this.SetProperty(ref this.errors, value, "errors"); } }
+        public string Errors { get { return this.errors; } set { this.SetProperty(ref this.errors, value, nameof(Errors)); } }
 
         public string ConnectionStatus
         {
