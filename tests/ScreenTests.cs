@@ -41,9 +41,9 @@ namespace Tests
     public class ScreenTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "ScreenTests_" + Guid.NewGuid().ToString("N"));
-        private readonly ScreenSetup _setup;
+        internal readonly ScreenSetup _setup;
         private TransportTests.PtyPair _pty;
-        private AnalyzerDevice.SerialAnalyzer _device;
+        internal AnalyzerDevice.SerialAnalyzer _device;
 
         public ScreenTests(AccountServerFixture server)
         {
@@ -67,11 +67,11 @@ namespace Tests
             try { Directory.Delete(_dir, true); } catch { }
         }
 
-        private SessionService Session => (SessionService)Mvx.IoCProvider.Resolve<ISessionService>();
+        internal SessionService Session => (SessionService)Mvx.IoCProvider.Resolve<ISessionService>();
 
-        private static MvvmCross.Navigation.IMvxNavigationService Nav => Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>();
+        internal static MvvmCross.Navigation.IMvxNavigationService Nav => Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>();
 
-        private static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
+        internal static async Task<T> Until<T>(Func<T> value, Func<T, bool> done, int seconds = 20)
         {
             for (int i = 0; i < seconds * 10; i++)
             {
@@ -86,7 +86,7 @@ namespace Tests
         /// <summary>
         /// A K2 (or other) stand-in on a serial pty, paired through the pair screen as the scan screen hands it over, until the main screen shows.
         /// </summary>
-        private async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER)
+        internal async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER, bool settled = true)
         {
             _pty = new TransportTests.PtyPair();
             _device = new AnalyzerDevice.SerialAnalyzer(family, productFamily);
@@ -104,7 +104,8 @@ namespace Tests
             // the main screen bootstraps the paired analyzer anew
             Assert.True(await Until(() => main.IsBootstrapped, b => b), "main bootstrap");
             // the bootstrap goes on with the fuels and the service information; 001's session manager runs one flow at a time
-            await Until(() => Session.AnaSrv?.Infoservice, s => s != null);
+            if (settled)
+                await Until(() => Session.AnaSrv?.Infoservice, s => s != null);
             return main;
         }
 
@@ -324,7 +325,7 @@ namespace Tests
         [Fact]
         public async Task OperatorsEdited_AndAnAlarmAdded_AreSavedToTheAnalyzer()
         {
-            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0); // a K2 bootstrap reads no alarms nor operators
+            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0);
             int written = 0;
             var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessagePrefsChanged>(m => { if (m.Status == MessagePrefsChanged.e_PrefStatus.OperatorsUpdated) written++; }, MvxReference.Strong);
             await Nav.Navigate<OperatorsViewModel>();
