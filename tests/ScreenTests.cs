@@ -86,7 +86,7 @@ namespace Tests
         /// <summary>
         /// A K2 (or other) stand-in on a serial pty, paired through the pair screen as the scan screen hands it over, until the main screen shows.
         /// </summary>
-        internal async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER)
+        internal async Task<MainDetailViewModel> Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType family = AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM productFamily = AASW08_Lib.Core.Data.Analyzer.PRODUCT_FAMILY_ENUM.ANALYZER, bool settled = true)
         {
             _pty = new TransportTests.PtyPair();
             _device = new AnalyzerDevice.SerialAnalyzer(family, productFamily);
@@ -104,7 +104,8 @@ namespace Tests
             // the main screen bootstraps the paired analyzer anew
             Assert.True(await Until(() => main.IsBootstrapped, b => b), "main bootstrap");
             // the bootstrap goes on with the fuels and the service information; 001's session manager runs one flow at a time
-            await Until(() => Session.AnaSrv?.Infoservice, s => s != null);
+            if (settled)
+                await Until(() => Session.AnaSrv?.Infoservice, s => s != null);
             return main;
         }
 
@@ -324,7 +325,7 @@ namespace Tests
         [Fact]
         public async Task OperatorsEdited_AndAnAlarmAdded_AreSavedToTheAnalyzer()
         {
-            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0); // a K2 bootstrap reads no alarms nor operators
+            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0);
             int written = 0;
             var token = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<MessagePrefsChanged>(m => { if (m.Status == MessagePrefsChanged.e_PrefStatus.OperatorsUpdated) written++; }, MvxReference.Strong);
             await Nav.Navigate<OperatorsViewModel>();
