@@ -69,6 +69,9 @@ namespace AnalyzerDevice
 		public decimal PlowInt { get; set; } = -0.02m;
 		/// <summary>H2 gas line: 0 off (background air), 1 line 1, 2 line 2.</summary>
 		public byte GasLine { get; private set; }
+		/// <summary>The data logger: on (running or paused) or off.</summary>
+		public bool DataloggerOn { get; private set; }
+		public bool DataloggerPaused { get; private set; }
 
 		/// <summary>
 		/// The answer frames (header and payload, before CRC and COBS) to a request frame; null when the device does not answer it.
@@ -120,6 +123,8 @@ namespace AnalyzerDevice
 					case SWITCH_FUNCTION:
 						GasLine = arg1;
 						return One(function);
+					case DATA_LOGGER_FUNCTION:
+						return Datalogger((e_AnalysisDataloggerCmd)arg1) ? One(function) : null;
 					default:
 						return Answer(function, arg1, arg2, payload, request);
 				}
@@ -142,10 +147,35 @@ namespace AnalyzerDevice
 		protected virtual TimeSpan AutozeroTime => TimeSpan.Zero;
 		protected virtual TimeSpan CleanTime => TimeSpan.Zero;
 
+		/// <summary>
+		/// A data logger command; its key (AutomaticStartPauseOrStop) starts it, pauses it while it runs, stops it while paused.
+		/// </summary>
+		private bool Datalogger(e_AnalysisDataloggerCmd command)
+		{
+			if (command == e_AnalysisDataloggerCmd.AutomaticStartPauseOrStop)
+				command = !DataloggerOn ? e_AnalysisDataloggerCmd.Start : DataloggerPaused ? e_AnalysisDataloggerCmd.Stop : e_AnalysisDataloggerCmd.Pause;
+			switch (command)
+			{
+				case e_AnalysisDataloggerCmd.Start:
+				case e_AnalysisDataloggerCmd.Resume:
+					DataloggerOn = DataloggerOn || command == e_AnalysisDataloggerCmd.Start;
+					DataloggerPaused = false;
+					return true;
+				case e_AnalysisDataloggerCmd.Pause:
+					DataloggerPaused = DataloggerOn;
+					return true;
+				case e_AnalysisDataloggerCmd.Stop:
+					DataloggerOn = DataloggerPaused = false;
+					return true;
+				default:
+					return false;
+			}
+		}
+
 		private bool AutozeroRunning => _autozero != null && _autozero.Elapsed < AutozeroTime;
 
 		/// <summary>
-		/// Data logger state of the snapshot: autozero and clean done, gas line.
+		/// Data logger state of the snapshot: on, running or paused, autozero and clean done, gas line.
 		/// </summary>
 		protected DataStructs.DATA_LOGGER_SAMPLE DataloggerSample()
 		{
@@ -158,7 +188,7 @@ namespace AnalyzerDevice
 				statuses |= DL_STATUSES_ENUM.L1_STATUS;
 			if (GasLine == 2)
 				statuses |= DL_STATUSES_ENUM.L2_STATUS;
-			return new DataStructs.DATA_LOGGER_SAMPLE { on = (byte)(PumpOn ? 1 : 0), status = DL_STATUS_ENUM.DL_RUN, statuses = statuses };
+			return new DataStructs.DATA_LOGGER_SAMPLE { on = (byte)(DataloggerOn ? 1 : 0), status = DataloggerPaused ? DL_STATUS_ENUM.DL_PAUSE : DL_STATUS_ENUM.DL_RUN, statuses = statuses };
 		}
 
 		/// <summary>
