@@ -308,9 +308,8 @@ namespace EVVARIO.ViewModels
                             RaisePropertyChanged(() => SampleNotesCurrent);
                         }
                     }
-
-                    UpdateDataLoggerStatus();
                 }
+                UpdateDataLoggerStatus();
 
                 if (_chartLinesAll == null)
                 {
