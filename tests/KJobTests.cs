@@ -46,7 +46,7 @@ namespace Tests
         /// <summary>
         /// PrefProvider keeps the preferences it met first (the program has one): each test lets it take its own.
         /// </summary>
-        private static void ForgetPrefProvider() => typeof(PrefProvider).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        internal static void ForgetPrefProvider() => typeof(PrefProvider).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         /// <summary>
         /// The device falls silent first, so that no frame reaches the serial port while the session closes it.
