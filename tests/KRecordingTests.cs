@@ -22,7 +22,6 @@ namespace Tests
         public KRecordingTests(AccountServerFixture server)
         {
             _screens = new ScreenTests(server);
-            KJobTests.ForgetPrefProvider(); // it reads this setup's preferences, as the program's one setup
         }
 
         public void Dispose() => _screens.Dispose();

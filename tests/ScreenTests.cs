@@ -455,6 +455,7 @@ namespace Tests
         {
             _dir = dir;
             Current = this;
+            KJobTests.ForgetPrefProvider(); // PrefProvider keeps the first preferences it finds: this setup's, as the program's one setup
         }
 
         public static ScreenSetup Current { get; private set; }

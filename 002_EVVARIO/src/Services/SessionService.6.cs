@@ -65,7 +65,7 @@ namespace EVVARIO.Services
             finally
             {
                 Messenger.Publish(new MessageProgressPrinting(this, 100));
-                Stage = e_SessionStage.Pinging; // the print is over: the session pings the analyzer again
+                _ = Prepare(); // the print is over: the session pings the analyzer again
             }
         }
     }

@@ -183,7 +183,7 @@ namespace EVVARIO.Services
 			{
 				_messenger.Publish(new MessageProgressPrinting(
 					this, 100, tabId, key, printFor));
-				Stage = e_SessionStage.Pinging; // the print is over: the session pings the analyzer again
+				_ = Prepare(); // the print is over: the session pings the analyzer again
 			}
 		}
 
