@@ -56,7 +56,7 @@ namespace SYBENO.Interfaces
         {
             try
             {
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             catch (Win32Exception exception)
             {

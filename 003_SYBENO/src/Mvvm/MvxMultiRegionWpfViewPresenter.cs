@@ -79,6 +79,9 @@ namespace SYBENO.Mvvm
                         content.Visibility = Visibility.Visible;
                     }
 
+                    // The frame's empty first page (RootView.xaml) is navigated to at a low priority: let it land first.
+                    if (regionName == "FullScreenContent" && region?.Content == null)
+                        await region.Dispatcher.InvokeAsync(() => { }, DispatcherPriority.ContextIdle);
                     if (region != null)
                         return region.Navigate(view);
                 }

@@ -55,6 +55,7 @@ namespace SYBENO.Views
                 }
                 if (tCount == 1) {
                     tFrame.Visibility = System.Windows.Visibility.Hidden;
+                    this.PageContent.Visibility = System.Windows.Visibility.Visible;
                 }
                 if (tFrame.CanGoBack) {
                     tFrame.GoBack();
