@@ -11,6 +11,7 @@ using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
 using AASW08_Lib.Core.K2.Data.Analyzer;
+using ANALYSIS_LIST_ENUM = AASW08_Lib.Core.Data.Analyzer.ANALYSIS_LIST_ENUM;
 using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.Data.Utils;
 using MITEVEX.VCom;

@@ -9,6 +9,8 @@ using EVVARIO.ViewModels;
 using MvvmCross;
 using Xunit;
 using static Tests.ScreenTests;
+using K0Analysis = AASW08_Lib.Core.K0.Data.Analyzer.ANALYSIS_LIST_ENUM;
+using K0Report = AASW08_Lib.Core.K0.Data.Analyzer.REPORT_LIST_ENUM;
 
 namespace Tests
 {
@@ -109,9 +111,13 @@ namespace Tests
             await Nav.Navigate<EVVARIO.ViewModels.WPF.K0.MeasuresListViewModel>();
             var list = _screens._setup.Presenter.Top<EVVARIO.ViewModels.WPF.K0.MeasuresListViewModel>();
             await Until(() => list.Scontrino1, r => r == "Service centre"); // the headers are read in Initialize, not awaited by the navigation
-            var moved = ((MITEVEX.Lang.EnumTrans<ANALYSIS_LIST_ENUM>)list.LoadedMeasures[1]).Enum;
+            var moved = ((MITEVEX.Lang.EnumTrans<K0Analysis>)list.LoadedMeasures[1]).Enum;
             list.LoadedMeasureSelected = list.LoadedMeasures[1];
             list.MoveUpCommand.Execute(null);
+            list.AvailableMeasureSelected = list.AvailableMeasures.Single(m => ((MITEVEX.Lang.EnumTrans<K0Analysis>)m).Enum == K0Analysis.ANALYSIS_LIST_Lambda);
+            list.AddMeasureCommand.Execute(null);
+            list.AvailableMeasureReportSelected = list.AvailableMeasuresReport.Single(m => ((MITEVEX.Lang.EnumTrans<K0Report>)m).Enum == K0Report.REPORT_LIST_Lambda);
+            list.AddMeasureReportCommand.Execute(null);
             list.Scontrino1 = "Heating Ltd";
 
             list.SaveCommand.Execute(null);
@@ -120,7 +126,9 @@ namespace Tests
             await _screens.Session.Bootstrap(_screens.Session.PairedDevice, false, true);
             await Nav.Navigate<EVVARIO.ViewModels.WPF.K0.MeasuresListViewModel>();
             list = _screens._setup.Presenter.Top<EVVARIO.ViewModels.WPF.K0.MeasuresListViewModel>();
-            Assert.Equal(moved, ((MITEVEX.Lang.EnumTrans<ANALYSIS_LIST_ENUM>)list.LoadedMeasures[0]).Enum);
+            Assert.Equal(moved, ((MITEVEX.Lang.EnumTrans<K0Analysis>)list.LoadedMeasures[0]).Enum);
+            Assert.Equal(K0Analysis.ANALYSIS_LIST_Lambda, list.LoadedMeasures.Cast<MITEVEX.Lang.EnumTrans<K0Analysis>>().Last().Enum);
+            Assert.Equal(K0Report.REPORT_LIST_Lambda, list.LoadedMeasuresReport.Cast<MITEVEX.Lang.EnumTrans<K0Report>>().Last().Enum);
             Assert.Equal("Heating Ltd", await Until(() => list.Scontrino1, r => r == "Heating Ltd"));
         }
     }

@@ -90,6 +90,38 @@ namespace Tests
         }
 
         [Fact]
+        public async Task K0Paired_ThePanelListsItsFuels_AndStartOpensTheAnalysisAtTheFirstPress()
+        {
+            var main = await _screens.Pair(e_AnalyzerType.K0, settled: false);
+
+            // the panel appears while the bootstrap still downloads the fuels
+            int fuels = _screens._device.Analyzer.Fuels.Count(f => f != null);
+            Assert.Equal(fuels, await Until(() => main.SettingsVM.Fuels.Count, c => c == fuels));
+            Assert.NotNull(main.SettingsVM.FuelSelected);
+            await main.StartAnalysisCommand.ExecuteAsync();
+            Assert.NotNull(await Until(() => Top<AnalysisViewModel>(), a => a != null, 10));
+        }
+
+        [Fact]
+        public async Task SensorSwitchedOff_IsShownOffAfterTheReboot()
+        {
+            await _screens.Pair(e_AnalyzerType.K0);
+            await ScreenTests.Nav.Navigate<SensorsViewModel>();
+            var sensors = Top<SensorsViewModel>();
+            Assert.Equal(new[] { true, true, true }, sensors.Sensors.Select(s => s.Enabled));
+
+            var device = Session.PairedDevice;
+            sensors.Sensors[2].Enabled = false;
+            await sensors.SaveCommand.ExecuteAsync(true);
+
+            Assert.Null(Top<SensorsViewModel>());
+            Assert.False(Session.IsPaired); // the reboot unpairs: the analyzer is paired again
+            await _screens.PairScreen(device);
+            await ScreenTests.Nav.Navigate<SensorsViewModel>();
+            Assert.Equal(new[] { true, true, false }, Top<SensorsViewModel>().Sensors.Select(s => s.Enabled));
+        }
+
+        [Fact]
         public async Task K2OperatorsAndAlarms_ListWhatTheAnalyzerHolds()
         {
             await _screens.Pair();

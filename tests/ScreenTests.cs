@@ -93,7 +93,13 @@ namespace Tests
             _device.Start(_pty.Device);
             Session.IdToken = "id"; // logged in, as Find (the way to the pair screen) is only reached so
             Session.RefreshToken = "refresh";
-            await Nav.Navigate<PairViewModel, Device>(Device.CreateFromScanInfo(_pty.Program));
+            return await PairScreen(Device.CreateFromScanInfo(_pty.Program), settled);
+        }
+
+        /// <summary>The pair screen, as the scan screen hands the analyzer over, until the main screen shows.</summary>
+        internal async Task<MainDetailViewModel> PairScreen(Device device, bool settled = true)
+        {
+            await Nav.Navigate<PairViewModel, Device>(device);
             var pair = _setup.Presenter.Top<PairViewModel>();
             Assert.True(await Until(() => pair.Bootstrapped, b => b), "bootstrap");
 

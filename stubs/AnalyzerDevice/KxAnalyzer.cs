@@ -374,7 +374,8 @@ namespace AnalyzerDevice
 			MEAS_TYPE_ENUM type = GasTypes[slot];
 			int present = Array.IndexOf(SENSOR_TYPES, type);
 			s.type = type;
-			if (present < 0)
+			// a sensor switched off in the dealer page (2) answers absent
+			if (present < 0 || (Convert.ToInt32(Page(2).Get("gas_position")) & 1 << slot) == 0)
 			{
 				s.status = SENS_STATUS_ENUM.SENS_ABSENT;
 				return Utility.ToRawByte(s);
@@ -580,13 +581,15 @@ namespace AnalyzerDevice
 						p.SetAt("type_gas", slot, slot < SENSOR_TYPES.Length ? SENSOR_TYPES[slot] : MEAS_TYPE_ENUM.TYPE_DUMMY);
 					break;
 				case 6:
-					var analyses = new[] { ANALYSIS_LIST_ENUM.ANALYSIS_LIST_GasO2, ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Gas2, ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Gas3,
-						ANALYSIS_LIST_ENUM.ANALYSIS_LIST_GasCO2, ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Tflue, ANALYSIS_LIST_ENUM.ANALYSIS_LIST_Tair, ANALYSIS_LIST_ENUM.ANALYSIS_LIST_dT };
-					var reports = new[] { REPORT_LIST_ENUM.REPORT_LIST_GasO2, REPORT_LIST_ENUM.REPORT_LIST_Gas2, REPORT_LIST_ENUM.REPORT_LIST_Gas3 };
+					// the same entries for each family, in its own numbering (a K0 numbers its entries its own way)
+					string[] analyses = { "GasO2", "Gas2", "Gas3", "GasCO2", "Tflue", "Tair", "dT" }, reports = { "GasO2", "Gas2", "Gas3" };
+					bool k0 = Family == e_AnalyzerType.K0;
+					Type analysisList = k0 ? typeof(AASW08_Lib.Core.K0.Data.Analyzer.ANALYSIS_LIST_ENUM) : typeof(AASW08_Lib.Core.Data.Analyzer.ANALYSIS_LIST_ENUM);
+					Type reportList = k0 ? typeof(AASW08_Lib.Core.K0.Data.Analyzer.REPORT_LIST_ENUM) : typeof(AASW08_Lib.Core.Data.Analyzer.REPORT_LIST_ENUM);
 					for (int i = 0; i < analyses.Length; i++)
-						p.SetAt("analysis_list", i, analyses[i]);
+						p.SetAt("analysis_list", i, Enum.Parse(analysisList, "ANALYSIS_LIST_" + analyses[i]));
 					for (int i = 0; i < reports.Length; i++)
-						p.SetAt("report_list", i, reports[i]);
+						p.SetAt("report_list", i, Enum.Parse(reportList, "REPORT_LIST_" + reports[i]));
 					break;
 			}
 			return p.ToRawByte(PAGE_SIZE);

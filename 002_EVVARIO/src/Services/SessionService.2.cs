@@ -304,6 +304,8 @@ namespace EVVARIO.Services
                         return;
                     }
                 }
+                else
+                    _messenger.Publish(new MessagePrefsChanged(this, MessagePrefsChanged.e_PrefStatus.FuelsLoaded, $""));
 
                 if (_utilInfo.RuntimePlatform == e_RuntimePlatform.Windows)
                 {

@@ -1,6 +1,8 @@
 using EVVARIO.Functions;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
+using ANALYSIS_LIST_ENUM = AASW08_Lib.Core.K0.Data.Analyzer.ANALYSIS_LIST_ENUM;
+using REPORT_LIST_ENUM = AASW08_Lib.Core.K0.Data.Analyzer.REPORT_LIST_ENUM;
 using AASW08_Lib.Core.K0.Report;
 using EVVARIO.Interfaces;
 using EVVARIO.Messages;

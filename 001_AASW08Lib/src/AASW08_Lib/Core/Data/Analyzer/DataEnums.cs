@@ -136,7 +136,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
     }
 
     /// <summary>
-    /// Entry of the analysis list of configuration 6 (one byte each).
+    /// Entry of the analysis list of configuration 6 (one byte each) of a K2 or K6; the K0 numbers its own (K0DataEnums).
     /// </summary>
     public enum ANALYSIS_LIST_ENUM : byte
     {
@@ -224,13 +224,10 @@ namespace AASW08_Lib.Core.Data.Analyzer
         ANALYSIS_LIST_VPitot,
         ANALYSIS_LIST_MAX,
         ANALYSIS_LIST_DUMMY = 0xFF,
-
-        // The names the K0 files give the same entries.
-        ANALYSIS_LIST_Empty = ANALYSIS_LIST_EMPTY,
     }
 
     /// <summary>
-    /// Entry of the report list of configuration 6 (one byte each).
+    /// Entry of the report list of configuration 6 (one byte each) of a K2 or K6; the K0 numbers its own (K0DataEnums).
     /// </summary>
     public enum REPORT_LIST_ENUM : byte
     {
@@ -321,15 +318,13 @@ namespace AASW08_Lib.Core.Data.Analyzer
         REPORT_LIST_Tflow,
         REPORT_LIST_ThermalPower,
         REPORT_LIST_Ventilation,
-        // K0 entries after the K2 ones: the K2 XML saver exports the entries 1..85, each one a K2 measure with its tag.
+        // The K6 external CO after the K2 entries: the K2 XML saver exports the entries 1..85, each one a K2 measure with its tag.
         REPORT_LIST_CO_EXT,
         REPORT_LIST_MAX,
         REPORT_LIST_DUMMY = 0xFF,
 
-        // The names the K0 files give the same entries.
+        // The name the K6 files give the same entry.
         REPORT_LIST_Empty = REPORT_LIST_EMPTY,
-        REPORT_DUMMY = REPORT_LIST_DUMMY,
-        REPORT_PTOT = REPORT_LIST_MAX + 1,
     }
 
     public enum MEAS_STATUS_ENUM : byte

@@ -5,6 +5,7 @@ using MITEVEX.Lang.Core;
 using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.K1.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
+using REPORT_LIST_ENUM = AASW08_Lib.Core.K0.Data.Analyzer.REPORT_LIST_ENUM;
 using System.Globalization;
 using AASW08_Lib.Core.Data.Analyzer;
 using static MITEVEX.Lang.Core.LangConsts;

@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.K0.Data.Analyzer;
+using REPORT_LIST_ENUM = AASW08_Lib.Core.K0.Data.Analyzer.REPORT_LIST_ENUM;
 using MITEVEX.Lang.Core;
 
 namespace AASW08_Lib.Core.K0.Report

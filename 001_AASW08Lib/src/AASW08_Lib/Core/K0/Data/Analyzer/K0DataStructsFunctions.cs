@@ -363,7 +363,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
             return ret;
         }
 
-        public static Core.Data.Analyzer.REPORT_LIST_ENUM Analysis2Report(Core.Data.Analyzer.ANALYSIS_LIST_ENUM analysis)
+        public static Analyzer.REPORT_LIST_ENUM Analysis2Report(Analyzer.ANALYSIS_LIST_ENUM analysis)
         {
             switch (analysis)
             {
