@@ -36,7 +36,7 @@ namespace Tests
         public async Task CsvOfTwoCustomers_MappedAndImported_AreInTheMemories()
         {
             string csv = Path.Combine(Directory.CreateDirectory(_dir).FullName, "customers.csv");
-            File.WriteAllLines(csv, new[] { "Name,Address", "Mario,\"Via Roma 1, Milano\"", "Anna,Via Po 2" });
+            File.WriteAllLines(csv, new[] { "Name,Address", "Mario,\"Via Roma 1, Milano\"", "Anna,Via Po 2", "Luca" });
             await Mvx.IoCProvider.Resolve<MvvmCross.Navigation.IMvxNavigationService>().Navigate<LeftMenuViewModel>();
             _setup.Presenter.Top<LeftMenuViewModel>().CSVImportCommand.Execute(null);
             var map = await ScreenTests.Until(() => _setup.Presenter.Top<CSVMappingViewModel>(), v => v != null);
@@ -46,7 +46,9 @@ namespace Tests
             map.Mappings.Single(m => m.DatabaseColumn == e_DatabaseMappableFields.CLIENT_ADDRESS).CSVColumn = "{Address}";
 
             new CsvExcelLoader(csv, ',', '"', false, true, map.ProgressNotifier); // the check button
+            new CsvExcelLoader(csv, ',', '"', false, true, map.ProgressNotifier); // and again: the log starts anew
             Assert.True(map.ImportDataEnabled, map.ImportLog);
+            Assert.Single(map.ImportLog.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries)); // the row of one field
             map.ImportDataCommand.Execute(null);
 
             Assert.NotNull(await ScreenTests.Until(() => _setup.Presenter.Top<AnalysisArchiveViewModel>(), v => v != null));

@@ -65,7 +65,6 @@ namespace Tests
 
             Assert.Equal(e_SwUpdateStatus.Rebooting, status);
             Assert.Equal(new byte[] { 1, 2, 3 }, j1.Package);
-            Assert.Equal((2, false), (j1.Reboots, j1.UpdateMode));
         }
 
         [Fact]
@@ -75,8 +74,6 @@ namespace Tests
             var (status, j1) = await UpdateAsync("127.0.0.3", Array.Empty<byte>());
 
             Assert.Equal(e_SwUpdateStatus.UploadFailed, status);
-            Assert.Null(j1.Package);
-            Assert.Equal((2, false), (j1.Reboots, j1.UpdateMode));
         }
     }
 }

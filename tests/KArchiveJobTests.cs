@@ -16,7 +16,6 @@ namespace Tests
 {
     /// <summary>
     /// The K analyzer's print, archive and measure list jobs through the program's screens (ScreenTests' setup) against the K stand-in.
-    /// A K0 throughout: the K2's live values wait for the session issue.
     /// </summary>
     [Collection("Screens")]
     public class KArchiveJobTests : IDisposable
@@ -59,16 +58,16 @@ namespace Tests
         }
 
         [Fact]
-        public async Task ArchivedAnalysis_ExportedAsCsv_HoldsTheMeasuredO2()
+        public async Task ArchivedMemory_Printed_ByTheAnalyzer_AndTheSessionPingsAgain()
         {
             var archive = await Archived();
-            var memory = archive.Analyses.Single(m => m.Name == "ACME Ltd");
 
-            archive.ShareCommandCSV.Execute(memory);
+            archive.PrintCommand.Execute(archive.Analyses.Single(m => m.Name == "ACME Ltd"));
 
-            var csv = await Until(() => Directory.GetFiles(_screens._dir, "*.csv").FirstOrDefault(), f => f != null);
-            var o2 = _screens._device.Analyzer.Memories.Single(m => m.Client == "ACME Ltd").Samples.Select(s => s.O2.ToString(System.Globalization.CultureInfo.CurrentCulture));
-            Assert.Contains(File.ReadAllLines(csv), l => l.Contains(";Vol%;" + string.Join(";", o2) + ";"));
+            var print = Assert.Single(await Until(() => { lock (_screens._device.Analyzer.Lock) return _screens.Kx.Prints.ToList(); }, p => p.Count > 0));
+            lock (_screens._device.Analyzer.Lock)
+                Assert.Equal("ACME Ltd", _screens._device.Analyzer.Memories.Single(m => m.Number == print.Memory).Client);
+            Assert.Equal(e_SessionStage.Pinging, await Until(() => _screens.Session.Stage, s => s == e_SessionStage.Pinging));
         }
 
         [Fact]

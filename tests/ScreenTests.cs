@@ -248,7 +248,8 @@ namespace Tests
             archive.ShareCommandCSV.Execute(archive.Analyses[0]);
             var csv = await Until(() => Directory.GetFiles(_dir, "*.csv").FirstOrDefault(), f => f != null);
             Assert.NotNull(csv);
-            Assert.NotEmpty(File.ReadAllLines(csv));
+            var o2 = _device.Analyzer.Memories.Single(m => m.Client == archive.Analyses[0].Name).Samples.Select(s => s.O2.ToString(System.Globalization.CultureInfo.CurrentCulture));
+            Assert.Contains(File.ReadAllLines(csv), l => l.Contains(";" + string.Join(";", o2) + ";")); // the measured O2
         }
 
         [Fact]

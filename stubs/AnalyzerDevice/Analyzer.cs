@@ -157,8 +157,7 @@ namespace AnalyzerDevice
 			switch (command)
 			{
 				case e_AnalysisDataloggerCmd.Start:
-				case e_AnalysisDataloggerCmd.Resume:
-					DataloggerOn = DataloggerOn || command == e_AnalysisDataloggerCmd.Start;
+					DataloggerOn = true;
 					DataloggerPaused = false;
 					return true;
 				case e_AnalysisDataloggerCmd.Pause:

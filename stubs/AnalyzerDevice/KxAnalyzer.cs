@@ -141,11 +141,6 @@ namespace AnalyzerDevice
 		public List<(byte Ticket, ushort Memory, ushort Sample)> Prints { get; } = new List<(byte, ushort, ushort)>();
 
 		/// <summary>
-		/// The state of the printer, which the print answer gives.
-		/// </summary>
-		public CommandConstants.e_PrintStatus PrinterStatus { get; set; } = CommandConstants.e_PrintStatus.STATUS_READY;
-
-		/// <summary>
 		/// Configuration page as stored (<paramref name="page"/> 0-7).
 		/// </summary>
 		private Box Page(int page) => _pageLayout[page](_pages[page]);
@@ -224,9 +219,8 @@ namespace AnalyzerDevice
 					Array.Copy(payload, 0, _headers, (arg2 - 1) * PAGE_SIZE, payload.Length);
 					return One(function);
 				case PRINT_FUNCTION:
-					if (PrinterStatus == CommandConstants.e_PrintStatus.STATUS_READY)
-						Prints.Add((arg1, BitConverter.ToUInt16(payload, 2), BitConverter.ToUInt16(payload, 4)));
-					return One(function, BitConverter.GetBytes((ushort)PrinterStatus));
+					Prints.Add((arg1, BitConverter.ToUInt16(payload, 2), BitConverter.ToUInt16(payload, 4)));
+					return One(function, BitConverter.GetBytes((ushort)CommandConstants.e_PrintStatus.STATUS_READY));
 				case REBOOT_FUNCTION:
 					// What an H2 RAM write changed is lost.
 					Array.Clear(_ramPages);

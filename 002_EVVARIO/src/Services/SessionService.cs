@@ -350,13 +350,16 @@ namespace EVVARIO.Services
         /// </summary>
         internal bool IsTetheringSupported { get; set; }
 
+        private Task<bool> _anaPing = Task.FromResult(false);
+
         /// <summary>
-        /// After a bootstrap (KAnalyzerService.Bootstrap): the analyzer is ready, the session pings it from now on.
+        /// After a bootstrap (KAnalyzerService.Bootstrap): the analyzer is ready, the session pings it from now on (one ping loop at a time).
         /// </summary>
         internal Task<bool> Prepare()
         {
             Stage = e_SessionStage.Pinging;
-            _ = AnaPing();
+            if (_anaPing.IsCompleted)
+                _anaPing = AnaPing();
             return Task.FromResult(true);
         }
 

@@ -66,10 +66,11 @@ namespace MITEVEX.WPF.CSV
                     errors++;
                     rowError = new InvalidDataException($"{rows[r].Count} fields, {rows[0].Count} expected");
                 }
-                Table.Rows.Add(new object[] { rowError == null, r + 1 }.Concat(rows[r]).ToArray());
-                progress?.Invoke(previewMode, r + 1, rowError, (int)(100L * (r + 1) / Math.Max(1, last)), null, errors, false, cts);
+                // rows numbered from 1 without the header, as the caller counts them (it starts its log at row 1)
+                Table.Rows.Add(new object[] { rowError == null, r - first + 1 }.Concat(rows[r]).ToArray());
+                progress?.Invoke(previewMode, r - first + 1, rowError, (int)(100L * (r + 1) / Math.Max(1, last)), null, errors, false, cts);
             }
-            progress?.Invoke(previewMode, last, null, 100, Table, errors, true, cts);
+            progress?.Invoke(previewMode, last - first, null, 100, Table, errors, true, cts);
         }
 
         private static char DetectSeparator(string path)
