@@ -32,6 +32,13 @@ namespace SYBENO.Views
         public RootView()
         {
             this.InitializeComponent();
+            // Back to the frame's empty first page (its own back button too): the frame hides and the page shows again.
+            this.FullScreenContent.Navigating += (s, e) => {
+                if (e.NavigationMode == System.Windows.Navigation.NavigationMode.Back && e.Content?.GetType() == typeof(Page)) {
+                    this.FullScreenContent.Visibility = System.Windows.Visibility.Hidden;
+                    this.PageContent.Visibility = System.Windows.Visibility.Visible;
+                }
+            };
         }
 
         public void PopToRoot()
