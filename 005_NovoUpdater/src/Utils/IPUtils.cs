@@ -196,7 +196,7 @@ namespace NovoUpdater.Utils
                 if (!Directory.Exists(path))
                     Directory.CreateDirectory(path);
 
-                string cur = DateTime.Now.ToString("yyyyyMMddhhmmss");
+                string cur = DateTime.Now.ToString("yyyyyMMddHHmmss");
                 string resExt = Path.Combine(path, $"{cur}{sfx}.ext");
                 string resInt = Path.Combine(path, $"{cur}{sfx}.int");
                 string csPath = Path.Combine(path, $"{cur}{sfx}.cs");
