@@ -19,12 +19,12 @@ namespace NovoUpdater.Utils
             Closing += Window_Closing;
         }
         /// <summary>
-        /// No null check here, so a DataContext that is not a BaseViewModel throws at load time,
-        /// unlike the closing handler.
+        /// A DataContext that is not a BaseViewModel is ignored at load time,
+        /// like the closing handler.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as BaseViewModel).ViewLoaded();
+            (DataContext as BaseViewModel)?.ViewLoaded();
         }
 
         /// <summary>
