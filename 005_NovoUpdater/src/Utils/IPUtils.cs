@@ -24,7 +24,7 @@ namespace NovoUpdater.Utils
         {
             try
             {
-                var ips = GetCurrentRsdsdsNDISIPs();
+                var ips = GetCurrentRNDISIPs();
                 foreach (var ip in ips)
                 {
                     // Link-local addresses mean the adapter got no address from the device, so
@@ -49,8 +49,8 @@ namespace NovoUpdater.Utils
         {
             try
             {
-                MITEVEX.Utility.Core.Logger.I($"GRPC run software update to {ip}:{50051}");
-                var grpcChannel = new Channel(ip, 50051, ChannelCredentials.Insecure);
+                MITEVEX.Utility.Core.Logger.I($"GRPC run software update to {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT}");
+                var grpcChannel = new Channel(ip, mitevex.j1grpc.Core.Constants.J1_PORT, ChannelCredentials.Insecure);
                 var timeout = DateTime.UtcNow;
                 await grpcChannel.ConnectAsync(timeout.AddSeconds(GRPC_TIMEOUT_S));
                 if (grpcChannel.State != ChannelState.Ready)
@@ -84,13 +84,13 @@ namespace NovoUpdater.Utils
                 }
                 // Fixed pause between the end of autozero and the reboot request.
                 await Task.Delay(2000);
-                MITEVEX.Utility.Core.Logger.I($"GRPC RebootSet {ip}:{50051} {grpcChannel.State}");
+                MITEVEX.Utility.Core.Logger.I($"GRPC RebootSet {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT} {grpcChannel.State}");
                 var rebRequest = new mitevex.j1grpc.RebootRequest() { Update = true, Timeout = 2 };
 
                 // Synchronous call with no deadline; the device may drop the connection while
                 // rebooting, which surfaces as the RpcException handled below.
                 analyzer.RebootSet(rebRequest);
-                MITEVEX.Utility.Core.Logger.I($"GRPC Reboot sent to {ip}:{50051} {grpcChannel.State}");
+                MITEVEX.Utility.Core.Logger.I($"GRPC Reboot sent to {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT} {grpcChannel.State}");
                 await grpcChannel.ShutdownAsync();
                 return true;
             }
@@ -100,7 +100,7 @@ namespace NovoUpdater.Utils
                 // accepting the reboot, so it counts as success.
                 if (rex.Status.Detail == "Stream removed" || rex.StatusCode == StatusCode.Unknown)//opposite still can happend, not worth checking.
                 {
-                    MITEVEX.Utility.Core.Logger.I($"GRPC Reboot sent to {ip}:{50051}");
+                    MITEVEX.Utility.Core.Logger.I($"GRPC Reboot sent to {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT}");
                     return true;
                 }
                 MITEVEX.Utility.Core.Logger.E("GRPC reboot rex " + ip, rex);
@@ -122,7 +122,7 @@ namespace NovoUpdater.Utils
             bool testOk = false;
             try
             {
-                var grpcChannel = new Channel(ip, 50051, ChannelCredentials.Insecure);
+                var grpcChannel = new Channel(ip, mitevex.j1grpc.Core.Constants.J1_PORT, ChannelCredentials.Insecure);
                 var timeout = DateTime.UtcNow;
                 await grpcChannel.ConnectAsync(timeout.AddSeconds(GRPC_TIMEOUT_S));
                 if (grpcChannel.State == ChannelState.Ready)
@@ -161,8 +161,8 @@ namespace NovoUpdater.Utils
             string sfx = "xxx";
             try
             {
-                MITEVEX.Utility.Core.Logger.I($"GRPC backupping settings from {ip}:{50051}");
-                var grpcChannel = new Channel(ip, 50051, ChannelCredentials.Insecure);
+                MITEVEX.Utility.Core.Logger.I($"GRPC backupping settings from {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT}");
+                var grpcChannel = new Channel(ip, mitevex.j1grpc.Core.Constants.J1_PORT, ChannelCredentials.Insecure);
                 var timeout = DateTime.UtcNow;
                 await grpcChannel.ConnectAsync(timeout.AddSeconds(GRPC_TIMEOUT_S));
                 if (grpcChannel.State != ChannelState.Ready)
@@ -173,13 +173,13 @@ namespace NovoUpdater.Utils
                 var analyzer = new mitevex.j1grpc.Analyzer.AnalyzerClient(grpcChannel);
                 var details = await analyzer.InfoServiceModelGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
                 // The result is not used further in this method.
-                var kk = SkdInfoVersionGet(details);
+                var sdkInfo = SdkInfoVersionGet(details);
 
                 var extConf = await analyzer.ExternalConfigGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
                 // The suffix starts as "xxx" so an error before this point is still logged with a
                 // marker instead of a serial.
                 sfx = "_SN" + extConf.Serialnumber;
-                MITEVEX.Utility.Core.Logger.I($"GRPC backupping extCfg from {ip}:{50051} {grpcChannel.State} {sfx}");
+                MITEVEX.Utility.Core.Logger.I($"GRPC backupping extCfg from {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT} {grpcChannel.State} {sfx}");
 
                 var intConf = await analyzer.InternalConfigGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
 
@@ -187,10 +187,10 @@ namespace NovoUpdater.Utils
                 // otherwise the stem carries only "_SN123".
                 if (!string.IsNullOrWhiteSpace(intConf.Serialnumberboard))
                     sfx += "_BOARD" + intConf.Serialnumberboard;
-                MITEVEX.Utility.Core.Logger.I($"GRPC backupping intCfg from {ip}:{50051} {grpcChannel.State} {sfx}");
+                MITEVEX.Utility.Core.Logger.I($"GRPC backupping intCfg from {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT} {grpcChannel.State} {sfx}");
 
                 var countryCfg = await analyzer.CountriesSettingsGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
-                MITEVEX.Utility.Core.Logger.I($"GRPC backupping countries settings from {ip}:{50051} {grpcChannel.State} {sfx}");
+                MITEVEX.Utility.Core.Logger.I($"GRPC backupping countries settings from {ip}:{mitevex.j1grpc.Core.Constants.J1_PORT} {grpcChannel.State} {sfx}");
 
                 var path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "NovoUpdater", "Backup");
                 if (!Directory.Exists(path))
@@ -299,67 +299,67 @@ namespace NovoUpdater.Utils
         /// only if that finds nothing, by description containing NDIS, dumping every property to
         /// the log.
         /// </summary>
-        private static List<string> GetCurrentRsdsdsNDISIPs()
+        private static List<string> GetCurrentRNDISIPs()
         {
-            List<string> ap = new List<string>();
+            List<string> addresses = new List<string>();
 
             ManagementClass managementClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
             var objects = managementClass.GetInstances();
 
-            foreach (ManagementObject objForReject in objects)
+            foreach (ManagementObject adapter in objects)
             {
-                if ((bool)objForReject["IPEnabled"])
+                if ((bool)adapter["IPEnabled"])
                 {
-                    string? Caption = objForReject["Caption"]?.ToString();
-                    string? Description = objForReject["Description"]?.ToString();
-                    string? ServiceName = objForReject["ServiceName"]?.ToString();
+                    string? Caption = adapter["Caption"]?.ToString();
+                    string? Description = adapter["Description"]?.ToString();
+                    string? ServiceName = adapter["ServiceName"]?.ToString();
                     // An adapter with no service name is not skipped, since the comparison with
                     // false needs a non-null value.
                     if (ServiceName?.ToUpperInvariant()?.Contains("RNDIS") == false)
                         continue;
 
-                    var ips = objForReject["IPAddress"] as string[];
+                    var ips = adapter["IPAddress"] as string[];
                     // Only the first address of each adapter is used; on typical adapters that is
                     // the IPv4 one.
                     var ipAddress = ips?.FirstOrDefault();
                     if (!string.IsNullOrWhiteSpace(ipAddress))
                     {
                         MITEVEX.Utility.Core.Logger.I($"GRPC fine found Ip-ed srv:{ServiceName} {Caption}:{Description} to {ipAddress}");
-                        ap.Add(ipAddress);
+                        addresses.Add(ipAddress);
                     }
                 }
             }
-            if (ap.Count > 0)
-                return ap;
+            if (addresses.Count > 0)
+                return addresses;
 
             int idx = 0;
             MITEVEX.Utility.Core.Logger.W("GRPC fine not found, going old...");
-            foreach (ManagementObject objForReject in objects)
+            foreach (ManagementObject adapter in objects)
             {
-                if ((bool)objForReject["IPEnabled"])
+                if ((bool)adapter["IPEnabled"])
                 {
-                    string? Caption = objForReject["Caption"]?.ToString();
-                    string? Description = objForReject["Description"]?.ToString();
-                    string? ServiceName = objForReject["ServiceName"]?.ToString();
+                    string? Caption = adapter["Caption"]?.ToString();
+                    string? Description = adapter["Description"]?.ToString();
+                    string? ServiceName = adapter["ServiceName"]?.ToString();
                     if (Description?.Contains("NDIS") == false)
                         continue;
 
                     idx++;
-                    foreach (PropertyData l in objForReject.Properties)
+                    foreach (PropertyData l in adapter.Properties)
                     {
                         MITEVEX.Utility.Core.Logger.I($"Obj[{idx}]prop {l.Name}:{l.Type} --> {l.Value}");
                     }
 
-                    var ips = objForReject["IPAddress"] as string[];
+                    var ips = adapter["IPAddress"] as string[];
                     var ipAddress = ips?.FirstOrDefault();
                     if (!string.IsNullOrWhiteSpace(ipAddress))
                     {
                         MITEVEX.Utility.Core.Logger.I($"GRPC found Ip-ed {Caption}:{Description} to {ipAddress}");
-                        ap.Add(ipAddress);
+                        addresses.Add(ipAddress);
                     }
                 }
             }
-            return ap;
+            return addresses;
         }
 
         private static string RNDISIPtoJ1IP(string rndisip)
@@ -389,80 +389,80 @@ namespace NovoUpdater.Utils
         /// Collects the info items into one object; numeric fields are set only when the value
         /// parses as uint, otherwise they keep their defaults.
         /// </summary>
-        private static mitevex.j1grpc.SdkSysInfo SkdInfoVersionGet(mitevex.j1grpc.ModelDetails details)
+        private static mitevex.j1grpc.SdkSysInfo SdkInfoVersionGet(mitevex.j1grpc.ModelDetails details)
         {
-            mitevex.j1grpc.SdkSysInfo skdInfoVersions = new mitevex.j1grpc.SdkSysInfo();
+            mitevex.j1grpc.SdkSysInfo sdkInfoVersions = new mitevex.j1grpc.SdkSysInfo();
             foreach (var item in details.List)
             {
                 switch ((mitevex.j1grpc.TipoSystemInfo)item.TipoSystemInfo)
                 {
                     case mitevex.j1grpc.TipoSystemInfo.Model:
-                        skdInfoVersions.Model = item.Value ?? "";
-                        MITEVEX.Utility.Core.Logger.I("SdkInfo Model=" + skdInfoVersions.Model);
+                        sdkInfoVersions.Model = item.Value ?? "";
+                        MITEVEX.Utility.Core.Logger.I("SdkInfo Model=" + sdkInfoVersions.Model);
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.Serial:
-                        skdInfoVersions.SerialNumber = item.Value ?? "";
-                        MITEVEX.Utility.Core.Logger.I("SdkInfo S/N=" + skdInfoVersions.SerialNumber);
+                        sdkInfoVersions.SerialNumber = item.Value ?? "";
+                        MITEVEX.Utility.Core.Logger.I("SdkInfo S/N=" + sdkInfoVersions.SerialNumber);
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.FwVersion:
                         // Drops leading "v" characters and turns "rc" into a dot, e.g. "v1.2rc3"
                         // becomes "1.2.3".
-                        skdInfoVersions.VersionFw = item.Value?.TrimStart('v').Replace("rc", ".") ?? "";
-                        MITEVEX.Utility.Core.Logger.I("SdkInfo FW=" + skdInfoVersions.VersionFw);
+                        sdkInfoVersions.VersionFw = item.Value?.TrimStart('v').Replace("rc", ".") ?? "";
+                        MITEVEX.Utility.Core.Logger.I("SdkInfo FW=" + sdkInfoVersions.VersionFw);
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.DbVersion:
                         if (uint.TryParse(item.Value ?? "", out var db))
                         {
-                            skdInfoVersions.VersionDb = db;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version db={skdInfoVersions.VersionDb}");
+                            sdkInfoVersions.VersionDb = db;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version db={sdkInfoVersions.VersionDb}");
                         }
                         break;
 
                     case mitevex.j1grpc.TipoSystemInfo.ScreenHwRevision:
                         if (uint.TryParse(item.Value ?? "", out var lcd))
                         {
-                            skdInfoVersions.HwRevisionLcd = lcd;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version LCD={skdInfoVersions.HwRevisionLcd}");
+                            sdkInfoVersions.HwRevisionLcd = lcd;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version LCD={sdkInfoVersions.HwRevisionLcd}");
                         }
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.BatteryHwRevision:
                         if (uint.TryParse(item.Value ?? "", out var batt))
                         {
-                            skdInfoVersions.HwRevisionBattery = batt;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version batt={skdInfoVersions.HwRevisionBattery}");
+                            sdkInfoVersions.HwRevisionBattery = batt;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version batt={sdkInfoVersions.HwRevisionBattery}");
                         }
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.InternalConfigVersion:
                         if (uint.TryParse(item.Value ?? "", out var cfgInternal))
                         {
-                            skdInfoVersions.VersionInternalCfg = cfgInternal;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version intCfg={skdInfoVersions.VersionInternalCfg}");
+                            sdkInfoVersions.VersionInternalCfg = cfgInternal;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version intCfg={sdkInfoVersions.VersionInternalCfg}");
                         }
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.CountryVersion:
                         if (uint.TryParse(item.Value ?? "", out var countryVer))
                         {
-                            skdInfoVersions.VersionCountry = countryVer;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version country={skdInfoVersions.VersionCountry}");
+                            sdkInfoVersions.VersionCountry = countryVer;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version country={sdkInfoVersions.VersionCountry}");
                         }
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.ExternalConfigVersion:
                         if (uint.TryParse(item.Value ?? "", out var cfgExternal))
                         {
-                            skdInfoVersions.VersionExternalCfg = cfgExternal;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version extCfg={skdInfoVersions.VersionExternalCfg}");
+                            sdkInfoVersions.VersionExternalCfg = cfgExternal;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version extCfg={sdkInfoVersions.VersionExternalCfg}");
                         }
                         break;
                     case mitevex.j1grpc.TipoSystemInfo.SdkVersion:
                         if (uint.TryParse(item.Value ?? "", out var sdk))
                         {
-                            skdInfoVersions.VersionSdk = sdk;
-                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version sdk={skdInfoVersions.VersionSdk}");
+                            sdkInfoVersions.VersionSdk = sdk;
+                            MITEVEX.Utility.Core.Logger.I($"SdkInfo version sdk={sdkInfoVersions.VersionSdk}");
                         }
                         break;
                 }
             }
-            return skdInfoVersions;
+            return sdkInfoVersions;
         }
 
     }

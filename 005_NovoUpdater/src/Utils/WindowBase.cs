@@ -41,11 +41,9 @@ namespace NovoUpdater.Utils
         /// </summary>
         public void Focus(string controlName)
         {
-            object dobj;
             bool focused;
 
-            dobj = FindName(controlName);
-            var ctrl = dobj as Control;
+            var ctrl = FindName(controlName) as Control;
 
             if (ctrl is not null)
             {

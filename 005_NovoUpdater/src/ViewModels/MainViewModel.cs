@@ -160,9 +160,9 @@ namespace NovoUpdater.ViewModels
 
                         try
                         {
-                            var bo = await IPUtils.BackupSettings(_Ip, _CancelToken.Token);
+                            var backup = await IPUtils.BackupSettings(_Ip, _CancelToken.Token);
 
-                            if (bo.Item1)
+                            if (backup.ok)
                             {
                                 Logger.I($"GRPC backup ok for {_Ip}");
                             }
@@ -265,12 +265,11 @@ namespace NovoUpdater.ViewModels
                                 Messages = Lang.T("SLG_AJS_COMPLETED"); ;
                                 if (ajs_res == 0)
                                 {
-                                    var dwdw = ssh_download("/tmp/fw.log");
-                                    if (dwdw != null)
+                                    var fwLog = ssh_download("/tmp/fw.log");
+                                    if (fwLog != null)
                                     {
-                                        var dwdw1 = dwdw;
                                         var notifs = new List<string>();
-                                        var lines = dwdw1.Split("\n");
+                                        var lines = fwLog.Split("\n");
                                         foreach (var line in lines)
                                         {
                                             Logger.I(line);
@@ -852,27 +851,27 @@ namespace NovoUpdater.ViewModels
                 foreach (var file in sn)
                 {
                     var dir = Path.GetDirectoryName(file);
-                    var sersernumber = Path.GetFileNameWithoutExtension(file);
+                    var pathNoExt = Path.GetFileNameWithoutExtension(file);
 
-                    var (result, intConfig, extconfog) = await IPUtils.RestoreSettings(Path.Combine(dir, sersernumber), _CancelToken.Token);
+                    var (result, intConfig, extConfig) = await IPUtils.RestoreSettings(Path.Combine(dir, pathNoExt), _CancelToken.Token);
                     if (!result) { MessageBox.Show($"errore su {file}"); continue; } 
-                    if (!string.IsNullOrWhiteSpace(SerialNumberFilter) && extconfog.Serialnumber.Trim() != SerialNumberFilter.Trim() && intConfig.Serialnumberboard.Trim() != SerialNumberFilter.Trim())
+                    if (!string.IsNullOrWhiteSpace(SerialNumberFilter) && extConfig.Serialnumber.Trim() != SerialNumberFilter.Trim() && intConfig.Serialnumberboard.Trim() != SerialNumberFilter.Trim())
                     {
 
                        
-                        Logger.I($"Test:Skipping filtered {SerialNumberFilter}. Ext:{extconfog.Serialnumber} Int:{intConfig.Serialnumberboard}");
+                        Logger.I($"Test:Skipping filtered {SerialNumberFilter}. Ext:{extConfig.Serialnumber} Int:{intConfig.Serialnumberboard}");
                         continue;
                     }
                     Logger.I($"INTERNAL "+intConfig.Serialnumberboard);
                     Logger.I($"Test:" + ObjectDumper.Dump(intConfig,false,true));
-                    Logger.I($"EXTERNAL " + extconfog.Serialnumber);
-                    Logger.I($"Test:" + ObjectDumper.Dump(extconfog, false, true));
+                    Logger.I($"EXTERNAL " + extConfig.Serialnumber);
+                    Logger.I($"Test:" + ObjectDumper.Dump(extConfig, false, true));
 
 
 
 
                     MessageBox.Show(ObjectDumper.Dump(intConfig, false, true), "INTERNAL "+intConfig.Serialnumberboard);
-                    MessageBox.Show(ObjectDumper.Dump(extconfog, false, true),"EXTERNAL "+extconfog.Serialnumber);
+                    MessageBox.Show(ObjectDumper.Dump(extConfig, false, true),"EXTERNAL "+extConfig.Serialnumber);
                 }
             }
             catch (Exception ex)
@@ -887,12 +886,12 @@ namespace NovoUpdater.ViewModels
         {
 
             Logger.I($"Ssh[{u}@{_Ip}]: connecting...");
-            using var sshtest = new SshClient(new ConnectionInfo(_Ip, "root", new PasswordAuthenticationMethod(u.Log(), log.Log())));
-            sshtest.HostKeyReceived += (object? sender, Renci.SshNet.Common.HostKeyEventArgs e) => { Logger.I($"Ssh[{u}@{_Ip}]: trusting everything..."); e.CanTrust = true; };
-            sshtest.Connect();
+            using var ssh = new SshClient(new ConnectionInfo(_Ip, "root", new PasswordAuthenticationMethod(u.Log(), log.Log())));
+            ssh.HostKeyReceived += (object? sender, Renci.SshNet.Common.HostKeyEventArgs e) => { Logger.I($"Ssh[{u}@{_Ip}]: trusting everything..."); e.CanTrust = true; };
+            ssh.Connect();
             Logger.I($"Ssh[{u}@{_Ip}]: connected");
             Logger.I($"Ssh[{u}@{_Ip}]: executing {command}...");
-            var res = sshtest.RunCommand(command);
+            var res = ssh.RunCommand(command);
             Logger.I($"Ssh[{u}@{_Ip}]: executed {command}: {res.Result}");
 
 
@@ -901,15 +900,15 @@ namespace NovoUpdater.ViewModels
         private void ssh_copy(List<(byte[], String)> files)
         {
             Logger.I($"Scp[{u}@{_Ip}]: connecting...");
-            using var sshtest = new ScpClient(new ConnectionInfo(_Ip, "root", new PasswordAuthenticationMethod(u.Log(), log.Log())));
-            sshtest.HostKeyReceived += (object? sender, Renci.SshNet.Common.HostKeyEventArgs e) => { Logger.I($"Scp[{u}@{_Ip}]: trusting everything..."); e.CanTrust = true; };
-            sshtest.Connect();
+            using var scp = new ScpClient(new ConnectionInfo(_Ip, "root", new PasswordAuthenticationMethod(u.Log(), log.Log())));
+            scp.HostKeyReceived += (object? sender, Renci.SshNet.Common.HostKeyEventArgs e) => { Logger.I($"Scp[{u}@{_Ip}]: trusting everything..."); e.CanTrust = true; };
+            scp.Connect();
             Logger.I($"Scp[{u}@{_Ip}]: connected");
             foreach (var x in files)
             {
                 Logger.I($"Scp[{u}@{_Ip}]: uploading '{x.Item2}'...");
                 using var ms = new MemoryStream(x.Item1);
-                sshtest.Upload(ms, x.Item2);
+                scp.Upload(ms, x.Item2);
                 Logger.I($"Scp[{u}@{_Ip}]: upload OK '{x.Item2}'...");
             }
             Logger.I($"Scp[{u}@{_Ip}]: upload ALL OK ");
@@ -921,15 +920,15 @@ namespace NovoUpdater.ViewModels
             try
             {
                 Logger.I($"Scp[{u}@{_Ip}]: connecting...");
-                using var sshtest = new ScpClient(new ConnectionInfo(_Ip, "root", new PasswordAuthenticationMethod(u.Log(), log.Log())));
-                sshtest.HostKeyReceived += (object? sender, Renci.SshNet.Common.HostKeyEventArgs e) => { Logger.I($"Scp[{u}@{_Ip}]: trusting everything..."); e.CanTrust = true; };
-                sshtest.Connect();
+                using var scp = new ScpClient(new ConnectionInfo(_Ip, "root", new PasswordAuthenticationMethod(u.Log(), log.Log())));
+                scp.HostKeyReceived += (object? sender, Renci.SshNet.Common.HostKeyEventArgs e) => { Logger.I($"Scp[{u}@{_Ip}]: trusting everything..."); e.CanTrust = true; };
+                scp.Connect();
                 Logger.I($"Scp[{u}@{_Ip}]: connected");
                 Logger.I($"Scp[{u}@{_Ip}]: downloading '{file}'...");
 
                 using (var fs = new MemoryStream())
                 {
-                    sshtest.Download(file, fs);
+                    scp.Download(file, fs);
                     Logger.I($"Scp[{u}@{_Ip}]: download OK '{file}'...");
                     var by = fs.ToArray();
                     var dw = Encoding.UTF8.GetString(by);
