@@ -30,7 +30,7 @@ namespace ApiService
                     token = userToken;
                 }
 
-                var ret = await hi.GetAsync<ApiGatewayList>(uriBuilder.ToString(), token, true);
+                var ret = await _provider.GetAsync<ApiGatewayList>(uriBuilder.ToString(), token, true);
                 ret.IdToken = token;
                 return ret;
             }
@@ -62,7 +62,7 @@ namespace ApiService
                     token = userToken;
                 }
 
-                var ret = await hi.GetAsync<ApiGatewayRealTimeStatus>(uriBuilder.ToString(), token, true);
+                var ret = await _provider.GetAsync<ApiGatewayRealTimeStatus>(uriBuilder.ToString(), token, true);
                 ret.IdToken = token;
                 return ret;
             }
@@ -93,7 +93,7 @@ namespace ApiService
                     }, $"{nameof(portGroup)}={portGroup}"),
                 $"{nameof(regIndex)}={regIndex}");
 
-            var ret = await hi.GetAsync<ApiGateway>(uriBuilder.ToString(), token, true);
+            var ret = await _provider.GetAsync<ApiGateway>(uriBuilder.ToString(), token, true);
             ret.IdToken = token;
             return ret;
         }
@@ -117,7 +117,7 @@ namespace ApiService
                     token = userToken;
                 }
 
-                var ret = await hi.PostAsync<ApiGateway>(uriBuilder.ToString(), addParam, token, true);
+                var ret = await _provider.PostAsync<ApiGateway>(uriBuilder.ToString(), addParam, token, true);
                 ret.IdToken = token;
                 return ret;
             }
@@ -146,7 +146,7 @@ namespace ApiService
                     token = userToken;
                 }
 
-                var ret = await hi.PostAsync<ApiGateway>(uriBuilder.ToString(), editParam, token, true);
+                var ret = await _provider.PostAsync<ApiGateway>(uriBuilder.ToString(), editParam, token, true);
                 ret.IdToken = token;
                 return ret;
             }
@@ -175,7 +175,7 @@ namespace ApiService
                     token = userToken;
                 }
 
-                var ret = await hi.PostAsync<ApiGateway>(uriBuilder.ToString(), deleteParam, token, true);
+                var ret = await _provider.PostAsync<ApiGateway>(uriBuilder.ToString(), deleteParam, token, true);
                 ret.IdToken = token;
                 return ret;
             }
@@ -204,7 +204,7 @@ namespace ApiService
                     token = userToken;
                 }
 
-                var ret = await hi.PostAsync<ApiGateway>(uriBuilder.ToString(), disassociateParam, token, true);
+                var ret = await _provider.PostAsync<ApiGateway>(uriBuilder.ToString(), disassociateParam, token, true);
                 ret.IdToken = token;
                 return ret;
             }

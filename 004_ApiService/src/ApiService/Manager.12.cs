@@ -12,13 +12,13 @@ namespace ApiService
     {
         
                 #region REFRESH TOKEN
-        public async Task<ApiAnalyzerStatistics> UploadStatsAsyncV2(ApiAnalyzerStatistics ApiPsz, string jwt, string id_token)
+        public async Task<ApiAnalyzerStatistics> UploadStatsAsyncV2(ApiAnalyzerStatistics statistics, string jwt, string refreshToken)
         {
             string token;
-            // An invalid or expired jwt is renewed with id_token before the request is sent.
+            // An invalid or expired jwt is renewed with refreshToken before the request is sent.
             if(JwtUtility.Instance.JwtIsValid(jwt)==false)
             {
-                token = await RefreshTokenAsyncV1(id_token, jwt);
+                token = await RefreshTokenAsyncV1(refreshToken, jwt);
             }
             else
             {
@@ -29,7 +29,7 @@ namespace ApiService
                 Path = ApiConstants.API_UPLOAD(ApiConstants.API_V1)
             }.ToString();
 
-            var apiDeviceResponse = await hi.PostAsync<ApiAnalyzerStatistics>(fixEndpoint, ApiPsz,token);
+            var apiDeviceResponse = await _provider.PostAsync<ApiAnalyzerStatistics>(fixEndpoint, statistics,token);
 
             // Reference comparison on strings in C# is value equality, so this is true only when a
             // refresh produced a different token; the caller stores IdToken in that case.
@@ -47,14 +47,14 @@ namespace ApiService
         #endregion
 
         #region LIST - Minimal
-        public async Task<ApiBeagleAlarmList> DeleteBeagleAlarmListTransaction(string jwt, string id_token, ApiBeagleAlarmList list)
+        public async Task<ApiBeagleAlarmList> DeleteBeagleAlarmListTransaction(string jwt, string refreshToken, ApiBeagleAlarmList list)
         {
             string token;
             if (JwtUtility.Instance.JwtIsValid(jwt) == false)
             {
                 // This call renews through the V2 refresh path, matching the V2 delete endpoint;
                 // the upload above uses V1.
-                token = await RefreshTokenAsyncV2(id_token, jwt);
+                token = await RefreshTokenAsyncV2(refreshToken, jwt);
             }
             else
             {
@@ -67,7 +67,7 @@ namespace ApiService
             }.ToString();
 
             var apiDeviceResponse =
-                await hi.PostAsync<ApiBeagleAlarmList>(fixEndpoint, list, token);
+                await _provider.PostAsync<ApiBeagleAlarmList>(fixEndpoint, list, token);
 
             // Unlike the statistics upload, the token is always returned in IdToken, renewed or
             // not, so the caller can keep it unconditionally.
@@ -91,7 +91,7 @@ namespace ApiService
 
 
             // No token is passed because this endpoint is called without authentication.
-            var apiDeviceResponse = await hi.GetAsync<ApiPublicIP>(fixEndpoint,"");
+            var apiDeviceResponse = await _provider.GetAsync<ApiPublicIP>(fixEndpoint,"");
 
             return apiDeviceResponse;
 

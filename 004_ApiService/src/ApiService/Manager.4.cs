@@ -75,7 +75,7 @@ namespace ApiService
             UriBuilder uri = new UriBuilder(ApiConstants.API_ROOT_GALRELIA);
             uri.Path = ApiConstants.API_USER_EXCHANGE_TOKEN(ApiConstants.API_V1);
 
-            ret = await hi.PostAsync<string, FireAccount>(uri.ToString(), new FireAccount()
+            ret = await _provider.PostAsync<string, FireAccount>(uri.ToString(), new FireAccount()
             {
                 refreshToken = token
             }, apiKey, true, false);
@@ -92,7 +92,7 @@ namespace ApiService
 
             // Sent without an id token or api key, because the user recovering a password is not
             // logged in.
-            ret = await hi.PostAsync<ApiAccount>(uri.ToString(), user, "", true, false);
+            ret = await _provider.PostAsync<ApiAccount>(uri.ToString(), user, "", true, false);
 
             return ret;
         }
@@ -115,7 +115,7 @@ namespace ApiService
             UriBuilder uri = new UriBuilder(ApiConstants.API_ROOT_GALRELIA);
             uri.Path = ApiConstants.API_USER_SET_FCM_TOKEN(ApiConstants.API_V1);
 
-            var response = await hi.PostAsync<PhoneInfo>(uri.ToString(), phone, refreshToken, true, false);
+            var response = await _provider.PostAsync<PhoneInfo>(uri.ToString(), phone, refreshToken, true, false);
             // As with the user calls, the token that was used is returned so the caller can store
             // a refreshed one.
             response.IdToken = refreshToken;
@@ -139,7 +139,7 @@ namespace ApiService
             UriBuilder uri = new UriBuilder(baseUri);
             uri.Path = ApiConstants.API_THERMO_LIST(ApiConstants.API_V1);
 
-            ret = await hi.GetAsync<ApiGatewayList>(uri.ToString(), token, true, false);
+            ret = await _provider.GetAsync<ApiGatewayList>(uri.ToString(), token, true, false);
 
             return ret;
         }
@@ -165,7 +165,7 @@ namespace ApiService
             }
             uri.Path = ApiConstants.API_USER_EDIT(ApiConstants.API_V1);
 
-            ret = await hi.PostAsync<ApiAccount>(uri.ToString(), user, userToken, true, false);
+            ret = await _provider.PostAsync<ApiAccount>(uri.ToString(), user, userToken, true, false);
 
             return ret;
         }
@@ -180,7 +180,7 @@ namespace ApiService
             string userToken = isGalreliaApi ? idToken : uid;
             uri.Path = ApiConstants.API_USER_DELETE(ApiConstants.API_V1);
 
-            return await hi.PostAsync<ApiAccount>(uri.ToString(), new ApiAccount() { localid = uid }, userToken, toApiException, false);
+            return await _provider.PostAsync<ApiAccount>(uri.ToString(), new ApiAccount() { localid = uid }, userToken, toApiException, false);
         }
         #endregion
         #endregion

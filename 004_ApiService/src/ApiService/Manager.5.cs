@@ -39,7 +39,7 @@ namespace ApiService
             {
                 Path = ApiConstants.API_THERMO_ADD(ApiConstants.API_V1)
             };
-            var response = await hi.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
+            var response = await _provider.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
             return response;
         }
 
@@ -92,7 +92,7 @@ namespace ApiService
                 .BuildQuery(ApiConstants.PAGE + page)
                 .BuildQuery(ApiConstants.PAGE_SIZE + pagesize)
                 .ToString();
-            var response = await hi.GetAsync<ApiGateway>(url, (isGalrelia ? galreliaSession : idToken), true, false);
+            var response = await _provider.GetAsync<ApiGateway>(url, (isGalrelia ? galreliaSession : idToken), true, false);
             return response;
         }
 
@@ -143,7 +143,7 @@ namespace ApiService
             {
                 Path = ApiConstants.API_THERMO_EDIT(ApiConstants.API_V1)
             };
-            var response = await hi.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
+            var response = await _provider.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
             return response;
         }
 

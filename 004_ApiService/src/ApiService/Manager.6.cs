@@ -13,7 +13,7 @@ namespace ApiService
 			{
 				Path = ApiService.Utility.ApiConstants.API_THERMO_DELETE(ApiService.Utility.ApiConstants.API_V1)
 			}.ToString();
-			return await this.hi.PostAsync<Models.ApiGateway>(url, apiGateway, value, true, false);
+			return await this._provider.PostAsync<Models.ApiGateway>(url, apiGateway, value, true, false);
 		}
 		
 		public async System.Threading.Tasks.Task<Models.ApiGateway> Delete(Models.ApiGateway apiGateway, string accessTokenGalreliaOrVelrevex)
@@ -47,7 +47,7 @@ namespace ApiService
 			{
 				Path = ApiService.Utility.ApiConstants.API_THERMO_DISASSOC(ApiService.Utility.ApiConstants.API_V1)
 			}.ToString();
-			return await this.hi.PostAsync<Models.ApiGateway>(url, apiGateway, value, true, false);
+			return await this._provider.PostAsync<Models.ApiGateway>(url, apiGateway, value, true, false);
 		}
 		
 		public async System.Threading.Tasks.Task<Models.ApiGateway> Disassoc(Models.ApiGateway apiGateway, string accessTokenGalreliaOrVelrevex)
@@ -80,7 +80,7 @@ namespace ApiService
 			UriBuilder uri_RT = new UriBuilder(text);
 			uri_RT.Path = ApiService.Utility.ApiConstants.API_THERMO_RT_STATUS(ApiService.Utility.ApiConstants.API_V1) + deviceId;
 			string url = ApiService.Utility.ApiUtility.BuildQuery(ApiService.Utility.ApiUtility.BuildQuery(uri_RT, global::d.a("", 62199) + dataType.ToString()), global::d.a("", 60085) + index.ToString()).ToString();
-			return await this.hi.GetAsync<Models.ApiGatewayRealTimeStatus>(url, value, true, false);
+			return await this._provider.GetAsync<Models.ApiGatewayRealTimeStatus>(url, value, true, false);
 		}
 		
 		public async System.Threading.Tasks.Task<Models.ApiGatewayRealTimeStatus> GetLastRealTimeStatus(string deviceId, string accessTokenGalreliaOrVelrevex, byte dataType, byte index)
@@ -113,7 +113,7 @@ namespace ApiService
 			UriBuilder uri_HS = new UriBuilder(text);
 			uri_HS.Path = ApiService.Utility.ApiConstants.API_THERMO_HISTORY_STATUS(ApiService.Utility.ApiConstants.API_V1) + deviceId;
 			string url = ApiService.Utility.ApiUtility.BuildQuery(ApiService.Utility.ApiUtility.BuildQuery(uri_HS, global::d.a("", 57454) + dataType.ToString()), global::d.a("", 63334) + index.ToString()).ToString();
-			return await this.hi.GetAsync<Models.ApiGatewayHistoryStatus>(url, value, true, false);
+			return await this._provider.GetAsync<Models.ApiGatewayHistoryStatus>(url, value, true, false);
 		}
 	}
 }

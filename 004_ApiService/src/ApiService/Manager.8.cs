@@ -36,7 +36,7 @@ namespace ApiService
             string root = useGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT;
             string authToken = useGalrelia ? galreliaToken : token;
             string url = new UriBuilder(root) { Path = ApiConstants.API_GUEST_REQUEST_LIST(ApiConstants.API_V1) }.ToString();
-            return await hi.GetAsync<ApiGuestInviteList>(url, authToken, true, false);
+            return await _provider.GetAsync<ApiGuestInviteList>(url, authToken, true, false);
         }
 
         public async Task<ApiGuestInviteList> GetGuestRequestListAsyncV1(string token)
@@ -62,7 +62,7 @@ namespace ApiService
             string root = useGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT;
             string authToken = useGalrelia ? galreliaToken : token;
             string url = new UriBuilder(root) { Path = ApiConstants.API_GUEST_REQUEST(ApiConstants.API_V1) }.ToString();
-            return await hi.PostAsync<ApiGuestInvite>(url, invite, authToken, true, false);
+            return await _provider.PostAsync<ApiGuestInvite>(url, invite, authToken, true, false);
         }
 
         public async Task<ApiGuestInvite> SendGuestRequestAsyncV1(ApiGuestInvite invite, string token)
@@ -88,7 +88,7 @@ namespace ApiService
             string root = useGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT;
             string authToken = useGalrelia ? galreliaToken : token;
             string url = new UriBuilder(root) { Path = ApiConstants.API_GUEST_RESPONSE(ApiConstants.API_V1) }.ToString();
-            return await hi.PostAsync<ApiGuestInvite>(url, invite, authToken, true, false);
+            return await _provider.PostAsync<ApiGuestInvite>(url, invite, authToken, true, false);
         }
 
         public async Task<ApiGuestInvite> SendGuestResponseAsyncV1(ApiGuestInvite invite, string token)

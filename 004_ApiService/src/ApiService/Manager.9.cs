@@ -29,10 +29,10 @@ namespace ApiService
             else
                 idToken = refreshToken;
 
-            // The argument order is the same as at other call sites of q, with true and null
+            // The argument order is the same as at other call sites of PostGuestInviteAsync, with true and null
             // passed where this method takes useUserFire and an ApiAccount, so the useUserFire
             // parameter has no effect on this call.
-            var account = await q(true, guestUserCreate, null, idToken);
+            var account = await PostGuestInviteAsync(true, guestUserCreate, null, idToken);
 
             // The token that was actually used is written back so the caller can store it; when a
             // refresh happened, this is the only way the caller learns the new token.
@@ -56,7 +56,7 @@ namespace ApiService
 
             }.ToString();
 
-            return await hi.PostAsync<ApiAccount>(resource, login);
+            return await _provider.PostAsync<ApiAccount>(resource, login);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace ApiService
                 apiVersion: ApiConstants.API_V2,
                 customer: key);
             }
-            return await hi.PostAsync<ApiAccount>(
+            return await _provider.PostAsync<ApiAccount>(
                 resource.ToString(),
                 data: login);
         }
@@ -127,7 +127,7 @@ namespace ApiService
 
             // account and useUserFire are not used when building this request; the profile is
             // selected only by the bearer token and the isAna route.
-            var result = await hi.GetAsync<ApiAccount>(
+            var result = await _provider.GetAsync<ApiAccount>(
                 uri: resource.ToString(),
                 token: idToken);
 
@@ -157,9 +157,8 @@ namespace ApiService
 
             }.ToString();
 
-            // resource is already a string, so the extra ToString returns it unchanged.
-            var result = await hi.PostAsync<ApiAccount>(
-                uri: resource.ToString(),
+            var result = await _provider.PostAsync<ApiAccount>(
+                uri: resource,
                 data: account,
 
                 token: idToken
@@ -182,7 +181,7 @@ namespace ApiService
 
             }.ToString();
 
-            return await hi.PostAsync<ApiAccount>(resource, login);
+            return await _provider.PostAsync<ApiAccount>(resource, login);
         }
 
         public async Task<PhoneInfo> PhoneInfoSaveAsync(string refreshToken, PhoneInfo info, string key)
@@ -205,14 +204,14 @@ namespace ApiService
 
             }.ToString();
 
-            var result = await hi.PostAsync<PhoneInfo>(resource, info, token: idToken);
+            var result = await _provider.PostAsync<PhoneInfo>(resource, info, token: idToken);
 
             result.IdToken = idToken;
 
             return result;
         }
 
-        public async Task<string> FromRefreshToken_ExchangeForIdTokenWithClaims_V2_Async(string refreshToken, string host)
+        public async Task<string> FromRefreshToken_ExchangeForIdTokenWithClaims_V2_Async(string refreshToken, string expiredTokenId)
         {
             string resource = new UriBuilder(
                 uri: ApiConstants.API_ROOT_GALRELIA)
@@ -227,9 +226,9 @@ namespace ApiService
                 refreshToken = refreshToken
             };
 
-            // Returns the raw token string from the exchange endpoint; host is forwarded to the
+            // Returns the raw token string from the exchange endpoint; expiredTokenId is forwarded to the
             // HTTP helper, and no token check or refresh happens here.
-            return await hi.PostAsync<string, FireAccount>(resource, body, host);
+            return await _provider.PostAsync<string, FireAccount>(resource, body, expiredTokenId);
         }
 
         #endregion #V2, #ANA, #THERMO

@@ -22,7 +22,7 @@ namespace ApiService
             string url = builder.ToString();
 
             //Do request:
-            return await hi.PostAsync<ApiAccount>(url, account, "", true, false);
+            return await _provider.PostAsync<ApiAccount>(url, account, "", true, false);
         }
         private async Task<ApiAccount> LoginAsync(string customerName, bool galrelia, bool ana, ApiAccount account)
         {
@@ -42,7 +42,7 @@ namespace ApiService
             string url = builder.ToString();
 
             // Request server:
-            return await hi.PostAsync<ApiAccount>(url, account, "", true, false);
+            return await _provider.PostAsync<ApiAccount>(url, account, "", true, false);
         }
 
         /*
@@ -79,7 +79,7 @@ namespace ApiService
 
             var url = builder.ToString();
 
-            return await hi.GetAsync<ApiAccount>(url, id, true, false);
+            return await _provider.GetAsync<ApiAccount>(url, id, true, false);
             #endregion
         }
 

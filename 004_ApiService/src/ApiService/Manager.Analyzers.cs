@@ -62,12 +62,12 @@ namespace ApiService
         /// Guest invite post of GuestInviteCreateAsync (Manager.9.cs); the same body as
         /// PostGuestRequestAsync in Manager.8.cs, which stays out of the build.
         /// </summary>
-        private async Task<ApiGuestInvite> q(bool useGalrelia, ApiGuestInvite invite, string token, string galreliaToken)
+        private async Task<ApiGuestInvite> PostGuestInviteAsync(bool useGalrelia, ApiGuestInvite invite, string token, string galreliaToken)
         {
             string root = useGalrelia ? ApiConstants.API_ROOT_GALRELIA : ApiConstants.API_ROOT;
             string authToken = useGalrelia ? galreliaToken : token;
             string url = new System.UriBuilder(root) { Path = ApiConstants.API_GUEST_REQUEST(ApiConstants.API_V1) }.ToString();
-            return await hi.PostAsync<ApiGuestInvite>(url, invite, authToken, true, false);
+            return await _provider.PostAsync<ApiGuestInvite>(url, invite, authToken, true, false);
         }
     }
 }

@@ -7,10 +7,10 @@ namespace ApiService
 {
     public partial class Manager
     {
-        private static Manager hh;
+        private static Manager _instance;
 
-        IRequestProvider hi;
-        string hj;
+        IRequestProvider _provider;
+        string _projectId;
         /// <summary>
         /// ProjectId starts as the constructor's value. URLs that embed it are built from that
         /// value until Init replaces it.
@@ -18,7 +18,7 @@ namespace ApiService
         private Manager()
         {
             ProjectId = "";
-            hi = new RequestProvider();
+            _provider = new RequestProvider();
         }
 
         /// <summary>
@@ -29,11 +29,11 @@ namespace ApiService
         {
             get
             {
-                if (hh == null)
+                if (_instance == null)
                 {
-                    hh = new Manager();
+                    _instance = new Manager();
                 }
-                return hh;
+                return _instance;
             }
         }
 
@@ -47,11 +47,11 @@ namespace ApiService
 
         public string ProjectId
         {
-            get => hj;
-            private set => hj = value;
+            get => _projectId;
+            private set => _projectId = value;
         }
 
-        public IRequestProvider Provider => hi;
+        public IRequestProvider Provider => _provider;
 
         #region API IOT
         #region Account
@@ -59,49 +59,49 @@ namespace ApiService
         public Task<ApiAccount> CreateMelnonexAccountAsyncV1(ApiAccount account, string key)
         {
             // Query arguments come in name, value pairs, here the KEY name followed by the key.
-            string url = this.hi.AppendOptionalQuery(ApiConstants.CreateAccountUrl(),
+            string url = this._provider.AppendOptionalQuery(ApiConstants.CreateAccountUrl(),
                 ApiConstants.KEY, key);
-            return this.hi.PostAsync<ApiAccount>(url, account);
+            return this._provider.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> CreateGalreliaAccountAsyncV1(string customer, ApiAccount account, string key)
         {
-            string url = this.hi.AppendOptionalQuery(ApiConstants.CreateGalreliaAccountUrl(customer, ProjectId),
+            string url = this._provider.AppendOptionalQuery(ApiConstants.CreateGalreliaAccountUrl(customer, ProjectId),
                 ApiConstants.KEY, key);
-            return this.hi.PostAsync<ApiAccount>(url, account);
+            return this._provider.PostAsync<ApiAccount>(url, account);
         }
         #endregion
 
         #region Login
         public Task<ApiAccount> LoginMelnonexIotAsyncV1(ApiAccount account)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexLoginUrl(ProjectId));
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexLoginUrl(ProjectId));
 
             // Only this login sends the Melnonex client key and secret; the other logins rely on
             // the provider's defaults.
-            return hi.PostAsync<ApiAccount>(url, account,
+            return _provider.PostAsync<ApiAccount>(url, account,
                 clientKey: ApiConstants.MELNONEX_CLIENT_KEY, clientSecret: ApiConstants.MELNONEX_SECRET_KEY);
         }
 
         public Task<ApiAccount> LoginMelnonexAnalyzersAsyncV1(ApiAccount account)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexAnalyzersLoginUrl(ProjectId));
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexAnalyzersLoginUrl(ProjectId));
 
-            return hi.PostAsync<ApiAccount>(url, account);
+            return _provider.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> LoginGalreliaIotAsyncV1(string customer, ApiAccount account)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaLoginUrl(customer));
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaLoginUrl(customer));
 
-            return hi.PostAsync<ApiAccount>(url, account);
+            return _provider.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> LoginGalreliaAnalyzersAsyncV1(ApiAccount account)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaAnalyzersLoginUrl());
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaAnalyzersLoginUrl());
 
-            return hi.PostAsync<ApiAccount>(url, account);
+            return _provider.PostAsync<ApiAccount>(url, account);
         }
         #endregion
 
@@ -111,33 +111,33 @@ namespace ApiService
         /// </summary>
         public Task<ApiAccount> LoadMelnonexAccountAsyncV1(string iToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexLoadUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexLoadUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
 
-            return hi.GetAsync<ApiAccount>(url);
+            return _provider.GetAsync<ApiAccount>(url);
         }
 
         public Task<ApiAccount> LoadGalreliaAccountAsyncV1(bool analyzers, string idToken, string refreshToken)
         {
             // Galrelia requests authenticate with an idToken plus refreshToken pair, while Melnonex
             // requests carry a single iToken.
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaLoadUrl(analyzers, ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaLoadUrl(analyzers, ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
 
-            return hi.GetAsync<ApiAccount>(url);
+            return _provider.GetAsync<ApiAccount>(url);
         }
 
         /// <summary>
         /// The first argument is used only on the Galrelia branch. Account server decides the
-        /// backend: t becomes the iToken for Melnonex or the idToken for Galrelia, and u is dropped on
+        /// backend: token becomes the iToken for Melnonex or the idToken for Galrelia, and refreshToken is dropped on
         /// the Melnonex path.
         /// </summary>
-        Task<ApiAccount> LoadGatewayAccountAsyncV1(bool r, ApiAccount s, string t = null, string u = null)
+        Task<ApiAccount> LoadGatewayAccountAsyncV1(bool analyzers, ApiAccount account, string token = null, string refreshToken = null)
         {
-            if (s.Server == e_UserServer.GalreliaIot)
-                return LoadGalreliaAccountAsyncV1(r, idToken: t, refreshToken: u);
+            if (account.Server == e_UserServer.GalreliaIot)
+                return LoadGalreliaAccountAsyncV1(analyzers, idToken: token, refreshToken: refreshToken);
 
-            return LoadMelnonexAccountAsyncV1(iToken: t);
+            return LoadMelnonexAccountAsyncV1(iToken: token);
         }
         #endregion
 
@@ -147,32 +147,32 @@ namespace ApiService
         /// </summary>
         public Task<ApiAccount> EditMelnonexAccountAsyncV1(ApiAccount account, string iToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexEditUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexEditUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.PutAsync<ApiAccount>(url, account);
+            return _provider.PutAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> EditGalreliaAccountAsyncV1(ApiAccount account, string idToken, string refreshToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaEditUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaEditUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.PutAsync<ApiAccount>(url, account);
+            return _provider.PutAsync<ApiAccount>(url, account);
         }
         #endregion
 
         #region Password
         public Task<ApiAccount> RecoverMelnonexPasswordAsyncV1(ApiAccount account)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexRecoverPasswordUrl(ProjectId));
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexRecoverPasswordUrl(ProjectId));
 
-            return hi.PostAsync<ApiAccount>(url, account);
+            return _provider.PostAsync<ApiAccount>(url, account);
         }
 
         public Task<ApiAccount> RecoverGalreliaPasswordAsyncV1(string customer, ApiAccount account)
         {
             // The URL is used exactly as built, with no query string appended.
             var uri = ApiConstants.GetGalreliaRecoverPasswordUrl(customer);
-            return hi.PostAsync<ApiAccount>(uri, account);
+            return _provider.PostAsync<ApiAccount>(uri, account);
         }
         #endregion
 
@@ -181,10 +181,10 @@ namespace ApiService
         {
             // The expired token id travels under a literal parameter name rather than an
             // ApiConstants field.
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaRefreshTokenUrl(),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaRefreshTokenUrl(),
                 ApiConstants.REFRESH_TOKEN, refreshToken, "expiredTokenId", expiredTokenId);
 
-            return hi.GetAsync<string>(url);
+            return _provider.GetAsync<string>(url);
         }
         #endregion
         #endregion
@@ -196,9 +196,9 @@ namespace ApiService
         /// </summary>
         public Task<PhoneInfo> SetFcmTokenAsyncV1(PhoneInfo account, string idToken, string refreshToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaSetFcmUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaSetFcmUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.PutAsync<PhoneInfo>(url, account);
+            return _provider.PutAsync<PhoneInfo>(url, account);
         }
         #endregion
         #endregion
@@ -206,68 +206,68 @@ namespace ApiService
         #region IOT device
         #region Gateway list
         /// <summary>
-        /// True selects Galrelia. z is the iToken or the idToken depending on the branch, and aa
+        /// True selects Galrelia. token is the iToken or the idToken depending on the branch, and refreshToken
         /// reaches only the Galrelia call.
         /// </summary>
-        Task<ApiGatewayList> GetDeviceListAsyncV1(bool y, string z = null, string aa = null)
+        Task<ApiGatewayList> GetDeviceListAsyncV1(bool galrelia, string token = null, string refreshToken = null)
         {
-            if (y)
-                return GetGalreliaIotDeviceListAsyncV1(idToken: z, refreshToken: aa);
-            return GetMelnonexIotDeviceListAsyncV1(iToken: z);
+            if (galrelia)
+                return GetGalreliaIotDeviceListAsyncV1(idToken: token, refreshToken: refreshToken);
+            return GetMelnonexIotDeviceListAsyncV1(iToken: token);
         }
 
         public Task<ApiGatewayList> GetMelnonexIotDeviceListAsyncV1(string iToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexGatewayListUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexGatewayListUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.GetAsync<ApiGatewayList>(url);
+            return _provider.GetAsync<ApiGatewayList>(url);
         }
 
         public Task<ApiGatewayList> GetGalreliaIotDeviceListAsyncV1(string idToken, string refreshToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaGatewayListUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaGatewayListUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.GetAsync<ApiGatewayList>(url);
+            return _provider.GetAsync<ApiGatewayList>(url);
         }
         #endregion
 
         #region Create device
         /// <summary>
-        /// True selects Galrelia. ad is the iToken or the idToken depending on the branch, and ae is
+        /// True selects Galrelia. token is the iToken or the idToken depending on the branch, and refreshToken is
         /// forwarded only to Galrelia.
         /// </summary>
-        Task<ApiGateway> CreateGatewayAsV1(bool ab, ApiGateway ac, string ad = null, string ae = null)
+        Task<ApiGateway> CreateGatewayAsV1(bool galrelia, ApiGateway gateway, string token = null, string refreshToken = null)
         {
-            if (ab)
-                return CreateGalreliaGatewayAsyncV1(ac, idToken: ad, refreshToken: ae);
-            return CreateMelnonexGatewayAsyncV1(ac, iToken: ad);
+            if (galrelia)
+                return CreateGalreliaGatewayAsyncV1(gateway, idToken: token, refreshToken: refreshToken);
+            return CreateMelnonexGatewayAsyncV1(gateway, iToken: token);
         }
 
         public Task<ApiGateway> CreateMelnonexGatewayAsyncV1(ApiGateway gateway, string iToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexCreateGatewayUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexCreateGatewayUrl(ProjectId),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.PostAsync<ApiGateway>(url, gateway);
+            return _provider.PostAsync<ApiGateway>(url, gateway);
         }
 
         public Task<ApiGateway> CreateGalreliaGatewayAsyncV1(ApiGateway gateway, string idToken, string refreshToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaCreateGatewayUrl(ProjectId),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaCreateGatewayUrl(ProjectId),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.PostAsync<ApiGateway>(url, gateway);
+            return _provider.PostAsync<ApiGateway>(url, gateway);
         }
         #endregion
 
         #region Get device
         /// <summary>
-        /// True selects Galrelia. aj is the iToken or the idToken depending on the branch, and ak is
+        /// True selects Galrelia. token is the iToken or the idToken depending on the branch, and refreshToken is
         /// forwarded only to Galrelia.
         /// </summary>
-        Task<ApiGateway> GetGatewayAsV1(bool af, string ag, byte ah, byte ai, string aj = null, string ak = null)
+        Task<ApiGateway> GetGatewayAsV1(bool galrelia, string macAddress, byte type, byte number, string token = null, string refreshToken = null)
         {
-            if (af)
-                return GetGalreliaIotDeviceAsyncV1(ag, ah, ai, idToken: aj, refreshToken: ak);
-            return GetMelnonexGatewayAsyncV1(ag, ah, ai, iToken: aj);
+            if (galrelia)
+                return GetGalreliaIotDeviceAsyncV1(macAddress, type, number, idToken: token, refreshToken: refreshToken);
+            return GetMelnonexGatewayAsyncV1(macAddress, type, number, iToken: token);
         }
 
         /// <summary>
@@ -275,16 +275,16 @@ namespace ApiService
         /// </summary>
         public Task<ApiGateway> GetMelnonexGatewayAsyncV1(string macAddress, byte type, byte number, string iToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetMelnonexGatewayUrl(ProjectId, macAddress, type, number),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetMelnonexGatewayUrl(ProjectId, macAddress, type, number),
                 ApiConstants.I_TOKEN, iToken);
-            return hi.GetAsync<ApiGateway>(url);
+            return _provider.GetAsync<ApiGateway>(url);
         }
 
         public Task<ApiGateway> GetGalreliaIotDeviceAsyncV1(string macAddress, byte type, byte number, string idToken, string refreshToken)
         {
-            string url = hi.AppendOptionalQuery(ApiConstants.GetGalreliaGatewayUrl(ProjectId, macAddress, type, number),
+            string url = _provider.AppendOptionalQuery(ApiConstants.GetGalreliaGatewayUrl(ProjectId, macAddress, type, number),
                 ApiConstants.ID_TOKEN, idToken, ApiConstants.REFRESH_TOKEN, refreshToken);
-            return hi.GetAsync<ApiGateway>(url);
+            return _provider.GetAsync<ApiGateway>(url);
         }
         #endregion
         #endregion

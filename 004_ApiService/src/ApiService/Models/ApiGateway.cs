@@ -68,17 +68,17 @@ namespace ApiService.Models
         public string subgroup { get => _subgroup; set => _subgroup = value; }
         public e_DevId? type
         {
-            get => _type == null ? ((e_DevId)3) : _type;
+            get => _type == null ? e_DevId.GIW01MR_CHRONO : _type;
             set => _type = value;
         }
         public byte? number
         {
-            get => _number == null ? ((byte)1) : _number;
+            get => _number == null ? ApiConstants.API_DEF_DEV_NUMBER : _number;
             set => _number = value;
         }
         public e_DeviceRight? rights
         {
-            get => _rights == null ? ((e_DeviceRight)255) : _rights;
+            get => _rights == null ? e_DeviceRight.Admin : _rights;
             set => _rights = value;
         }
         public string timezone { get => _timezone; set => _timezone = value; }

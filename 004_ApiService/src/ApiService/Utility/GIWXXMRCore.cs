@@ -15,15 +15,15 @@ namespace ApiService.Utility
                 return true;
             }
 
-            if (fastMode && setpoint + 10 <= 400)
+            if (fastMode && setpoint + GIWXXMRConstants.TEMP_VALUE_FAST_STEP <= GIWXXMRConstants.TEMP_VALUE_MAX)
             {
-                setpointUpdated = (short)(setpoint + 10);
+                setpointUpdated = (short)(setpoint + GIWXXMRConstants.TEMP_VALUE_FAST_STEP);
                 return true;
             }
 
-            if (setpoint + 1 <= 400)
+            if (setpoint + GIWXXMRConstants.TEMP_VALUE_SLOW_STEP <= GIWXXMRConstants.TEMP_VALUE_MAX)
             {
-                setpointUpdated = (short)(setpoint + 1);
+                setpointUpdated = (short)(setpoint + GIWXXMRConstants.TEMP_VALUE_SLOW_STEP);
                 return true;
             }
 
@@ -44,15 +44,15 @@ namespace ApiService.Utility
                 setpoint = maxTempLimit;
             }
 
-            if (fastMode && setpoint - 10 >= minTempLimit)
+            if (fastMode && setpoint - GIWXXMRConstants.TEMP_VALUE_FAST_STEP >= minTempLimit)
             {
-                setpointUpdated = (short)(setpoint - 10);
+                setpointUpdated = (short)(setpoint - GIWXXMRConstants.TEMP_VALUE_FAST_STEP);
                 return true;
             }
 
-            if (setpoint - 1 >= minTempLimit)
+            if (setpoint - GIWXXMRConstants.TEMP_VALUE_SLOW_STEP >= minTempLimit)
             {
-                setpointUpdated = (short)(setpoint - 1);
+                setpointUpdated = (short)(setpoint - GIWXXMRConstants.TEMP_VALUE_SLOW_STEP);
                 return true;
             }
 
@@ -60,6 +60,6 @@ namespace ApiService.Utility
             return false;
         }
 
-        public static bool ValidTemperature(short temperature) => temperature >= 50 && temperature <= 400;
+        public static bool ValidTemperature(short temperature) => temperature >= GIWXXMRConstants.TEMP_DEFROST_DEF && temperature <= GIWXXMRConstants.TEMP_VALUE_MAX;
     }
 }

@@ -64,7 +64,7 @@ namespace ApiService.Utility
         /// <param name="kid"></param>
         /// <param name="logger"></param>
         /// <returns></returns>
-        private async Task<Dictionary<string, byte[]>> GoogleDonwloadCertificadesAsync(string kid, Action<string> logger)
+        private async Task<Dictionary<string, byte[]>> GoogleDownloadCertificatesAsync(string kid, Action<string> logger)
         {
             if (_GoogleCert == null || _GoogleCert.ContainsKey(kid) == false)
             {
@@ -97,8 +97,7 @@ namespace ApiService.Utility
                 else
                     logger?.Invoke($"Non trovo la scadenza!");
 
-                Dictionary<string, string> tempDizionario = MITEVEX.Utility.Core.Utility.DeserializeObject<Dictionary<string, string>>(json);
-                _GoogleCert = FixCertificatesPubKeysContent(tempDizionario);
+                _GoogleCert = FixCertificatesPubKeysContent(MITEVEX.Utility.Core.Utility.DeserializeObject<Dictionary<string, string>>(json));
                 logger?.Invoke($"Lette o aggiornate {_GoogleCert.Count} pubKey Google, keys [{string.Join(" ; ", _GoogleCert.Keys)}] la loro scadenza è {_GoogleCertExpiry}");
 
                 return _GoogleCert; //ritorno la lista aggiornata
@@ -109,14 +108,14 @@ namespace ApiService.Utility
         {
             try
             {
-                var escapedToke = new JwtBuilder();
+                var jwtBuilder = new JwtBuilder();
 
-                var unverifiedHeader = escapedToke.DecodeHeader<JwtHeader>(jwt);
-                var algorithm = unverifiedHeader.Type;
-                var encr = unverifiedHeader.Algorithm;
+                var unverifiedHeader = jwtBuilder.DecodeHeader<JwtHeader>(jwt);
+                var type = unverifiedHeader.Type;
+                var algorithm = unverifiedHeader.Algorithm;
                 var kid = unverifiedHeader.KeyId;
 
-                var googleCert = GoogleDonwloadCertificadesAsync(kid, logger).GetAwaiter().GetResult();
+                var googleCert = GoogleDownloadCertificatesAsync(kid, logger).GetAwaiter().GetResult();
 
                 if (googleCert.Count == 0)
                 {
@@ -146,12 +145,12 @@ namespace ApiService.Utility
                 {
                     throw new Exception(@"Unable to deserialize iat or exp.");
                 }
-                if (!SNTPProvider.SNTPCurrentTimestampUnixSeconds(out uint unixTmMilsSinceEpoch, null, null))
+                if (!SNTPProvider.SNTPCurrentTimestampUnixSeconds(out uint unixSecondsNow, null, null))
                 {
                     throw new Exception(@"Unable to get SNTPCurrentTimestampUnixSeconds.");
                 }
                 
-                return (unixTmMilsSinceEpoch + (ApiConstants.FIRE_IDTOKEN_SAFE_MARGIN_TIME)) < tokExp;
+                return (unixSecondsNow + (ApiConstants.FIRE_IDTOKEN_SAFE_MARGIN_TIME)) < tokExp;
             }
             catch (Exception ex)
             {
@@ -187,8 +186,8 @@ namespace ApiService.Utility
         {
             try
             {
-                var escapedToke = new JwtBuilder();
-                var decodedPayload = escapedToke.DoNotVerifySignature().Decode<FireCx509>(jwt);
+                var jwtBuilder = new JwtBuilder();
+                var decodedPayload = jwtBuilder.DoNotVerifySignature().Decode<FireCx509>(jwt);
                 
                 localId = decodedPayload?.user_id;
                 email = decodedPayload?.email;
@@ -208,12 +207,12 @@ namespace ApiService.Utility
         /// <summary>
         /// Converte il dizionario...
         /// </summary>
-        /// <param name="puBkEys"></param>
+        /// <param name="publicKeys"></param>
         /// <returns></returns>
-        private Dictionary<string, byte[]> FixCertificatesPubKeysContent(Dictionary<string, string> puBkEys)
+        private Dictionary<string, byte[]> FixCertificatesPubKeysContent(Dictionary<string, string> publicKeys)
         {
             Dictionary<string, byte[]> certificates = new Dictionary<string, byte[]>();
-            foreach (KeyValuePair<string, string> pair in puBkEys)
+            foreach (KeyValuePair<string, string> pair in publicKeys)
             {
                 if (string.IsNullOrEmpty(pair.Key))
                 {

@@ -14,10 +14,10 @@ namespace ApiService.Utility
         /// <returns>TRUE - setting was received OR has been cached - FALSE - not received or unsuccessful</returns>
         public static bool SNTPCurrentTimestampUnixSeconds(out uint secondsOut, Action<string>? I = null, Action<string>? E = null)
         {
-            bool r = false;
+            bool locked = false;
             try
             {
-                r = MITEVEX.Utility.Core.Utility.SafeLocker(_lock, 1000, () =>
+                locked = MITEVEX.Utility.Core.Utility.SafeLocker(_lock, 1000, () =>
                  {
                      I?.Invoke("SNTP: Time Requested - checking cache status.");
                      if ((((_utc == 0) || (_utc_cached?.ElapsedMilliseconds >= 60000)) || _utc_cached == null))
@@ -36,13 +36,13 @@ namespace ApiService.Utility
             }
             if ((_utc > 0) && (_utc_cached != null))
             {
-                secondsOut = ((uint)_utc + (uint)(_utc_cached.ElapsedMilliseconds / 1000));
+                secondsOut = (_utc + (uint)(_utc_cached.ElapsedMilliseconds / 1000));
                 I?.Invoke(string.Format("NTP QUERY: _utc set to {0} and startup elapsed in seconds at this number {1}", _utc, (uint)(_utc_cached.ElapsedMilliseconds / 1000)));
                 return true;
             }
             else
             {
-                E?.Invoke("SNTP ERROR: being unable to obtain NTP server timestamp value. ERR_Status" + r.ToString() + "Timestamps: " + _utc.ToString() + "| cache:" + _utc_cached?.ToString());
+                E?.Invoke("SNTP ERROR: being unable to obtain NTP server timestamp value. ERR_Status" + locked.ToString() + "Timestamps: " + _utc.ToString() + "| cache:" + _utc_cached?.ToString());
             }
 
             secondsOut = 0;
@@ -75,9 +75,9 @@ namespace ApiService.Utility
             ulong intpart = BitConverter.ToUInt32(data, 40);
             if (intpart == 0) throw new Exception("SNTP_ERROR: Server send 0!" + intpart.ToString());
             ulong seconds = SwapEndianness(intpart);
-            DateTime start19001 = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            DateTime start1900 = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             ulong unix1970starttime =
-                (ulong)(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc) - start19001).TotalSeconds;
+                (ulong)(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc) - start1900).TotalSeconds;
             var unixtimestamp_seconds = (seconds - unix1970starttime);
 
             _utc = ((uint)unixtimestamp_seconds);
