@@ -30,9 +30,9 @@ namespace MITEVEX.BLE.W10
                 LogWarning("No GATT session to read the MTU from");
                 return;
             }
-            session.MaxPduSizeChanged -= CourGattCallback;
-            session.MaxPduSizeChanged += CourGattCallback;
-            CourGattCallback(session, null);
+            session.MaxPduSizeChanged -= OnMaxPduSizeChanged;
+            session.MaxPduSizeChanged += OnMaxPduSizeChanged;
+            OnMaxPduSizeChanged(session, null);
         }
     }
 

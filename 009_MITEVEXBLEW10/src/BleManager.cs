@@ -342,7 +342,7 @@ namespace MITEVEX.BLE.W10
                 var guidList = new List<string>{
                     GattServiceUuids.GenericAttribute.ToString(),
                     GattServiceUuids.GenericAccess.ToString(),
-                    MITEVEX.BLE.Core.Utility.Constants.UUID_SERVICE_DATA.ToString()
+                    MITEVEX.BLE.Core.Utility.Constants.UUID_SERVICE_DATA
                 };
 
                 var result = new List<DeviceInformation>();
@@ -448,19 +448,18 @@ namespace MITEVEX.BLE.W10
             return false;
         }
 
-        private void CourGattCallback(GattSession sender, object args)
+        private void OnMaxPduSizeChanged(GattSession sender, object args)
         {
             try
             {
                 // попытка определить размер MTU в пересчете на сырые данные
                 ushort localMTUs = sender.MaxPduSize;
-                const int MIN_PTU = 23;
 
-                while(localMTUs >= MIN_PTU)
+                while(localMTUs >= MITEVEX.BLE.Core.Constants.ATT_MTU_SIZE_MIN)
                 {
                     LogInfo("MaxPduSize=" + sender.MaxPduSize.ToString());
                         
-                    MTU = sender.MaxPduSize - 3;
+                    MTU = sender.MaxPduSize - Constants.ATT_HEADER_SIZE;
                     break;
                 }
             }

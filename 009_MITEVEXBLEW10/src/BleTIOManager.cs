@@ -346,7 +346,7 @@ namespace MITEVEX.BLE.W10
             LogDebug($"{stepToLog}, Crx characteristic: {_CachedTIODevice.ChCrx.Characteristics[0]}");
             await Task.Delay(300);
 
-            var gattWriteResult = await _CachedTIODevice.ChCrx.Characteristics[0].WriteValueWithResultAsync(new byte[] { 100 }.AsBuffer());
+            var gattWriteResult = await _CachedTIODevice.ChCrx.Characteristics[0].WriteValueWithResultAsync(new byte[] { MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE }.AsBuffer());
             if (gattWriteResult == null || gattWriteResult.ProtocolError.HasValue ||
                 gattWriteResult.Status != GattCommunicationStatus.Success)
             {
@@ -354,7 +354,7 @@ namespace MITEVEX.BLE.W10
 
                 await Task.Delay(300);
 
-                gattWriteResult = await _CachedTIODevice.ChCrx.Characteristics[0].WriteValueWithResultAsync(new byte[] { 100 }.AsBuffer());
+                gattWriteResult = await _CachedTIODevice.ChCrx.Characteristics[0].WriteValueWithResultAsync(new byte[] { MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE }.AsBuffer());
                 if (gattWriteResult == null || gattWriteResult.ProtocolError.HasValue ||
                     gattWriteResult.Status != GattCommunicationStatus.Success)
                 {

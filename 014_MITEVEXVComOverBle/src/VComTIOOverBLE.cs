@@ -125,7 +125,7 @@ namespace MITEVEX.VComOverBle
 		private void resetConfiguration()
 		{
 			_Manager.CreditForSend = 0;
-			_CreditForRead = 100;
+			_CreditForRead = MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE;
 		}
 
 		protected override void BleDataReceived(byte[] data)
@@ -137,7 +137,7 @@ namespace MITEVEX.VComOverBle
 
 			base.BleDataReceived(data);
 
-			if (_CreditForRead > 50)
+			if (_CreditForRead > MITEVEX.BLE.Core.Constants.TIO_TRIGGER_CREDITS_FOR_RECEIVE)
 				return;
 
 			if (_creditForReadPending)
@@ -149,18 +149,18 @@ namespace MITEVEX.VComOverBle
 			{
 				try
 				{
-					VCOM_D($"pushing {100} Credit for Read");
-					var code = _Manager.WriteCredits(100);
+					VCOM_D($"pushing {MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE} Credit for Read");
+					var code = _Manager.WriteCredits(MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE);
 					if (code != 0)
 						throw new Exception($"Failed to write Credit for Read, error {code}");
 
-					VCOM_D($"pushed {100} Credit for Read by keep alive");
-					_CreditForRead += 100;
+					VCOM_D($"pushed {MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE} Credit for Read by keep alive");
+					_CreditForRead += MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE;
 					return;
 				}
 				catch (Exception ex)
 				{
-					VCOM_E($"failed to send credit for Read {100}", ex);
+					VCOM_E($"failed to send credit for Read {MITEVEX.BLE.Core.Constants.TIO_INITIAL_CREDITS_FOR_RECEIVE}", ex);
 				}
 				finally
 				{

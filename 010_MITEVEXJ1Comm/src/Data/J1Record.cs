@@ -123,8 +123,7 @@ namespace MITEVEX.J1Comm.Data
 		public override MemorySlotLib Copy()
 		{
 			//Alcune parti non sono valorizzate, quindi non è un copia completa: Campionamenti e combustibili.
-			var record = new J1Record(VersionStruct, Customer, Site, Intervento);
-			return record;
+			return new J1Record(VersionStruct, Customer, Site, Intervento);
 		}
 
 		/// <summary>

@@ -162,12 +162,12 @@ namespace MITEVEX.Lang.Core
         /// <summary>
         /// Restictuisce una traduzione della lingua corrente
         /// </summary>
-        internal String FindString(Int32 String)
+        internal String FindString(Int32 id)
         {
-            if (_LanguageStrings.ContainsKey(String))
-                return _LanguageStrings[String];
+            if (_LanguageStrings.ContainsKey(id))
+                return _LanguageStrings[id];
 
-            return "ToTranslate-" + String.ToString();
+            return "ToTranslate-" + id.ToString();
         }
 
         #endregion
