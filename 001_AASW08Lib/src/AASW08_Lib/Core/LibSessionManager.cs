@@ -81,7 +81,7 @@ namespace AASW08_Lib.Core
         // Test runs (true if the device is in test loop)
         private bool brIsTesting = false;
 
-        private byte[] brM123DataS;
+        private byte[] brSystemInfoData;
 
         #endregion
 
@@ -455,10 +455,10 @@ namespace AASW08_Lib.Core
                     LogInfo("GET DRP DATA");
 
                     int dataLength = p2response.Length - CommandConstants.HEADER_LENGTH;
-                    brM123DataS = new byte[dataLength];
-                    Array.Copy(p2response, CommandConstants.HEADER_LENGTH, brM123DataS, 0, brM123DataS.Length);
+                    brSystemInfoData = new byte[dataLength];
+                    Array.Copy(p2response, CommandConstants.HEADER_LENGTH, brSystemInfoData, 0, brSystemInfoData.Length);
 
-                    VComVersionSystemT vcomSystem = new VComVersionSystemT(brM123DataS);
+                    VComVersionSystemT vcomSystem = new VComVersionSystemT(brSystemInfoData);
 
                     if (vcomSystem.ProductCodeS.StartsWith(K0VComVersionDataT.PRODUCT_CODE))
                     {

@@ -316,8 +316,7 @@ namespace AASW08_Lib.Core.Communication
                         {
                             if (FramesOriginal[0].Length > index + 1)
                             {
-                                int val = value;
-                                var valAsBytes = BitConverter.GetBytes(val);
+                                var valAsBytes = BitConverter.GetBytes(value);
                                 FramesOriginal[0][index] = valAsBytes[0];
                                 FramesOriginal[0][index + 1] = valAsBytes[1];
                             }
@@ -380,7 +379,7 @@ namespace AASW08_Lib.Core.Communication
 
             Logger.I($"Set ack #{(int?)this._iSerial + 1}/{this.Frames.Count}");
 
-            if ((int?)_iSerial >= (int)Frames.Count)
+            if ((int?)_iSerial >= Frames.Count)
             {
                 Logger.W($"Overflow: {_iSerial}");
             }

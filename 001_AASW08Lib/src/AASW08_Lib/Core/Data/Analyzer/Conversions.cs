@@ -6,7 +6,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 	{
 		public static bool[] combDep = { false, false, true, true, false, true, false, true, true }; // Dependance de la combustion
 		public static bool[] efficiencyDependant = { false, false, false, false, false, false, false, false, true }; // Dependance de l'efficacité
-		// APN-072 Ajout de la dépendence efficacité
+		// Ajout de la dépendence efficacité
 		public static class Unit_O2
 		{
 			public static int[] resol = { 0, 0, 0, 0, 0, 0, -1, 0, -1 }; // Résolution

@@ -74,8 +74,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
 		}
 		public virtual uint DataLoggerSamplesAcquiredCount { get { return DataloggerSample.number; } }
 		public virtual uint DataLoggerSamplesToAcquireCount { get { return DataloggerSample.sample; } }
-		public virtual uint DataLoggerCountdownSeconds { get { return (uint)DataloggerSample.time; } }
-		public virtual uint DataLoggerPeriodSeconds { get { return (uint)DataloggerSample.period_s; } }
+		public virtual uint DataLoggerCountdownSeconds { get { return DataloggerSample.time; } }
+		public virtual uint DataLoggerPeriodSeconds { get { return DataloggerSample.period_s; } }
 
 		#endregion Properties
 

@@ -559,8 +559,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 
         case MEAS_TYPE_ENUM.TYPE_CO_H2:
           // For reports donw lable for selected reserve gas
-          byte var = gasIndex1Based;
-          if (var == 2)
+          if (gasIndex1Based == 2)
             // For reports administrated by DataTable sum unit in measure label
             result = LanguageManager.Instance[602];
           else
@@ -594,40 +593,40 @@ namespace AASW08_Lib.Core.Data.Analyzer
           return "";
         case MEAS_TYPE_ENUM.TYPE_CO_LOW:
         case MEAS_TYPE_ENUM.TYPE_CO_LOW_DIL:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_CO_20000:
         case MEAS_TYPE_ENUM.TYPE_CO_20000_DIL:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_HIGH"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_HIGH");
         case MEAS_TYPE_ENUM.TYPE_CO_100000:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_ULTRA"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_ULTRA");
         case MEAS_TYPE_ENUM.TYPE_CO_AUTO:
           return "";
         case MEAS_TYPE_ENUM.TYPE_NO:
           return "";
         case MEAS_TYPE_ENUM.TYPE_NO_LOW:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_NO2:
           return "";
         case MEAS_TYPE_ENUM.TYPE_NO2_LOW:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_NOx_CALC:
         case MEAS_TYPE_ENUM.TYPE_NOx_TRUE:
           return "";
         case MEAS_TYPE_ENUM.TYPE_NOx_CALC_LOW:
         case MEAS_TYPE_ENUM.TYPE_NOx_TRUE_LOW:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_SO2:
           return "";
         case MEAS_TYPE_ENUM.TYPE_SO2_LOW:
         case MEAS_TYPE_ENUM.TYPE_SO2_200_LOW:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_CxHy:
         case MEAS_TYPE_ENUM.TYPE_CH4IR_PEL:
           return "";
         case MEAS_TYPE_ENUM.TYPE_H2S:
           return "";
         case MEAS_TYPE_ENUM.TYPE_H2S_LOW:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_CO2IR_20:
         case MEAS_TYPE_ENUM.TYPE_CO2IR_LUM:
         case MEAS_TYPE_ENUM.TYPE_CO2IR_50:
@@ -639,9 +638,9 @@ namespace AASW08_Lib.Core.Data.Analyzer
         case MEAS_TYPE_ENUM.TYPE_SNIFFER:
           return "";
         case MEAS_TYPE_ENUM.TYPE_CO_H2:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_H2_LOW:
-          return (string) ('\x0003' + LanguageManager.Instance.GetTranslation("L_LOW"));
+          return '\x0003' + LanguageManager.Instance.GetTranslation("L_LOW");
         case MEAS_TYPE_ENUM.TYPE_DUMMY:
           return "";
         default:
@@ -753,7 +752,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_CO.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_CO.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_CO.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -814,7 +813,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_NO.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_NO.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_NO.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -906,7 +905,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_SO2.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_SO2.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_SO2.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -971,7 +970,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_H2S.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_H2S.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_H2S.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -1010,7 +1009,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_NH3.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_NH3.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_NH3.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -1048,7 +1047,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_H2.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_H2.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_H2.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -1092,7 +1091,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_CO2IR.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_CO2IR.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_CO2IR.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -1124,7 +1123,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               resol = resol*new decimal(3600)*Conversions.Unit_HCIR.conv[1]*fuel.VgasDry/fuel.LHV;
             }
 
-            if (Conversions.Unit_HCIR.EfficiencyDependant((UNIT_GAS_ENUM) muID))
+            if (Conversions.Unit_HCIR.EfficiencyDependant(muID))
             {
               resol /= (engineEfficiency);
             }
@@ -1160,7 +1159,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
               case MEAS_TYPE_ENUM.TYPE_COIR:
               case MEAS_TYPE_ENUM.TYPE_CO_AUTO:
               case MEAS_TYPE_ENUM.TYPE_CO_EXT:
-                meas = UnitConv_CO(meas, fuel, (meas.Type != MEAS_TYPE_ENUM.TYPE_COIR) ? cfg5.UnitCO : ((K2Configuration5) cfg5).UnitCOIR, ((Configuration5)cfg5).EngineEfficiency);
+                meas = UnitConv_CO(meas, fuel, (meas.Type != MEAS_TYPE_ENUM.TYPE_COIR) ? cfg5.UnitCO : ((K2Configuration5) cfg5).UnitCOIR, cfg5.EngineEfficiency);
                 break;
               case MEAS_TYPE_ENUM.TYPE_NO:
               case MEAS_TYPE_ENUM.TYPE_NO_LOW:

@@ -18,7 +18,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         {
             var ret = new byte[Data.Length + CommandConstants.GET_CALCULATION_HEADER_LENGTH];
 
-            ret[0] = 1;
+            ret[CommandConstants.FRAME_START_INDEX] = CommandConstants.FRAME_START;
             ret[CommandConstants.WRITE_FUNCTION_CODE_INDEX] = WriteFunction;
 
             Array.Copy(CommandConstants.VOID_HEADER, 0, ret, CommandConstants.VOID_INDEX, CommandConstants.VOID_HEADER.Length);

@@ -44,7 +44,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         private bool downloadRegistryOnly;
         protected int currFuelRequest;
         protected List<FuelLib> _TemporaryFuels;
-        private int MTOT;
+        private int _FuelFramesTotal;
         protected byte _CurrSensorRequest1Based;
 
         protected Action<LibSessionManager.ExitCode, Request> _DownloadRecordSingleResponse;
@@ -354,7 +354,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             switch (sessionPath)
             {
                 case e_AnalyzerSessionPath.SerialNumber:
-                    ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 70, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                    ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 70, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                     break;
             }
             Request request = Request.New(CommandConstants.CONFIG_PAGE_2_REQ, "", sessionPath).SetPrivilege(e_CommandPrivilege.OPERATOR, e_DeviceFamily.Analyzer, AnalyzerLayer);
@@ -579,10 +579,10 @@ namespace AASW08_Lib.Core.Data.Analyzer
                 }
                 SSM("Fuels page 1 request: ", data);
                 ushort remainingFrames = data.GetRemainingFrames(_Comm.Family, _Comm.Layer);
-                if (MTOT == 0)
-                    MTOT = remainingFrames;
-                if (MTOT > 0)
-                    ProgressUpdater?.Invoke(e_ProgressType.Fuels, (int)(50.0 - 50.0 / MTOT * remainingFrames), LanguageManager.Instance[42, false], LanguageManager.Instance[42, false]);
+                if (_FuelFramesTotal == 0)
+                    _FuelFramesTotal = remainingFrames;
+                if (_FuelFramesTotal > 0)
+                    ProgressUpdater?.Invoke(e_ProgressType.Fuels, (int)(50.0 - 50.0 / _FuelFramesTotal * remainingFrames), LanguageManager.Instance[42, false], LanguageManager.Instance[42, false]);
                 if (remainingFrames > 15)
                 {
                     protocolActionFailed("Fuels Page 1 command length is wrong", callerRequest);
@@ -623,7 +623,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             lastCopiedBytes = 0;
             currFuelRequest = 1;
             _TemporaryFuels = new List<FuelLib>();
-            MTOT = 0;
+            _FuelFramesTotal = 0;
             AddRequest(request);
         }
 
@@ -647,10 +647,10 @@ namespace AASW08_Lib.Core.Data.Analyzer
                 }
                 SSM("Fuels page 2 request: ", data);
                 ushort remainingFrames = data.GetRemainingFrames(_Comm.Family, _Comm.Layer);
-                if (MTOT == 0)
-                    MTOT = remainingFrames;
-                if (MTOT > 0)
-                    ProgressUpdater?.Invoke(e_ProgressType.Fuels, (int)(100.0 - 50.0 / MTOT * remainingFrames), LanguageManager.Instance[42, false], LanguageManager.Instance[42, false]);
+                if (_FuelFramesTotal == 0)
+                    _FuelFramesTotal = remainingFrames;
+                if (_FuelFramesTotal > 0)
+                    ProgressUpdater?.Invoke(e_ProgressType.Fuels, (int)(100.0 - 50.0 / _FuelFramesTotal * remainingFrames), LanguageManager.Instance[42, false], LanguageManager.Instance[42, false]);
                 if (remainingFrames > 15)
                 {
                     protocolActionFailed("Fuels Page 2 command length is wrong", callerRequest);
@@ -709,7 +709,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
             lastCopiedBytes = 0;
             Thread.Sleep(1000);
             SSM_W("Fuels page 2 request: ", request.GetNextFrame());
-            MTOT = 0;
+            _FuelFramesTotal = 0;
             AddRequest(request);
         }
 
@@ -717,8 +717,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
         {
             if (_CancelTokenBootstrap.IsCancellationRequested)
                 return;
-            byte num = (byte)(AnalyzerDataProvider.AnalyzerData.Configuration4.Combustible + 1);
-            Request request = Request.New(CommandConstants.FUEL_REQ(e_CommandPrivilege.OPERATOR, num > 32, num > 32 ? (byte)(num - 32) : num), "", sessionPath);
+            byte fuelNumber1Based = (byte)(AnalyzerDataProvider.AnalyzerData.Configuration4.Combustible + 1);
+            Request request = Request.New(CommandConstants.FUEL_REQ(e_CommandPrivilege.OPERATOR, fuelNumber1Based > 32, fuelNumber1Based > 32 ? (byte)(fuelNumber1Based - 32) : fuelNumber1Based), "", sessionPath);
             request.Action = CurrentFuelResponse;
             request.ActionFail = protocolActionFailed;
             lastCopiedBytes = 0;
@@ -734,7 +734,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
                 protocolActionFailed("Current Fuel command: data is null", callerRequest);
                 return;
             }
-            ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 80, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+            ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 80, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
             SSM("Current fuel: ", rawData);
             ushort remainingFrames = rawData.GetRemainingFrames(_Comm.Family, _Comm.Layer);
             if (remainingFrames != 0)
@@ -743,15 +743,15 @@ namespace AASW08_Lib.Core.Data.Analyzer
                 return;
             }
             int length = CommandConstants.HEADER_LENGTH;
-            int num = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
-            while (num + lastCopiedBytes >= 256)
+            int dataLength = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
+            while (dataLength + lastCopiedBytes >= 256)
             {
                 if (lastCopiedBytes == 0)
                     buffer = new byte[256];
                 Array.Copy(rawData, length, buffer, lastCopiedBytes, buffer.Length - lastCopiedBytes);
-                num -= buffer.Length - lastCopiedBytes;
+                dataLength -= buffer.Length - lastCopiedBytes;
                 lastCopiedBytes = 0;
-                length = rawData.Length - num;
+                length = rawData.Length - dataLength;
                 Fuel fuel = new Fuel(buffer);
                 fuel.Number = AnalyzerDataProvider.AnalyzerData.Configuration4.Combustible;
                 AnalyzerDataProvider.AnalyzerData.FuelsAddCurrent(fuel);

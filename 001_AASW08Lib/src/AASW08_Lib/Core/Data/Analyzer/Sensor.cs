@@ -75,8 +75,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 			}
 			set
 			{
-				byte[] array = Utility.ToRawByte<DataStructs.SENSOR_CALIB_tab_4_gas>(value, 0, 0);
-				byte[] rawData = array;
+				byte[] rawData = Utility.ToRawByte<DataStructs.SENSOR_CALIB_tab_4_gas>(value, 0, 0);
 				CommunicationUtils.CalcCRC(CommunicationUtils.FLEX_CAL_PSW, ref rawData, false);
 				SensorCalib = Utility.FromRawByte<DataStructs.SENSOR_CALIB>(rawData);
 			}
@@ -280,8 +279,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
 			get
 			{
 				bool result = false;
-				SENS_NAME_ENUM sENS_NAME_ENUM = sensorID.SensorName;
-				switch (sENS_NAME_ENUM)
+				SENS_NAME_ENUM sensorName = sensorID.SensorName;
+				switch (sensorName)
 				{
 				case SENS_NAME_ENUM.SENS_AACSE12:
 				case SENS_NAME_ENUM.SENS_AACSE20:
@@ -426,8 +425,8 @@ namespace AASW08_Lib.Core.Data.Analyzer
 		{
 			get
 			{
-				SENS_NAME_ENUM sENS_NAME_ENUM = sensorID.SensorName;
-				if ((uint)(sENS_NAME_ENUM - 16)<= 2u || (uint)(sENS_NAME_ENUM - 40)<= 2u)
+				SENS_NAME_ENUM sensorName = sensorID.SensorName;
+				if ((uint)(sensorName - 16)<= 2u || (uint)(sensorName - 40)<= 2u)
 				{
 					return true;
 				}

@@ -38,25 +38,24 @@ namespace AASW08_Lib.Core.Data.Analyzer
         public virtual byte[] GetWriteCommand()
 		{
 			byte[] array = new byte[Data.Length + CommandConstants.WRITE_HEADER_LENGTH];
-			array[0] = 1;
+			array[CommandConstants.FRAME_START_INDEX] = CommandConstants.FRAME_START;
 			array[CommandConstants.WRITE_FUNCTION_CODE_INDEX] = WriteFunction;
-			byte[] sourceArray = CommandConstants.VOID_HEADER;
-			Array.Copy(sourceArray, 0, array, CommandConstants.VOID_INDEX, CommandConstants.VOID_HEADER.Length);
+			Array.Copy(CommandConstants.VOID_HEADER, 0, array, CommandConstants.VOID_INDEX, CommandConstants.VOID_HEADER.Length);
 			array[CommandConstants.PROTOCOL_MINOR_INDEX] = CommandConstants.PROTOCOL_MINOR;
 			array[CommandConstants.PROTOCOL_MAJOR_INDEX] = CommandConstants.PROTOCOL_MAJOR;
-			byte result = 0;
-			byte result2 = 0;
+			byte lengthHigh = 0;
+			byte lengthLow = 0;
             try
             {
                 string value = Data.Length.ToString("X4");
-                result = byte.Parse(value[0].ToString() + value[1], NumberStyles.HexNumber);
-                result2 = byte.Parse(value[2].ToString() + value[3], NumberStyles.HexNumber);
+                lengthHigh = byte.Parse(value[0].ToString() + value[1], NumberStyles.HexNumber);
+                lengthLow = byte.Parse(value[2].ToString() + value[3], NumberStyles.HexNumber);
             }
             catch
             {
             }
-            array[CommandConstants.PAYLOAD_LENGTH_INDEX] = result2;
-			array[CommandConstants.PAYLOAD_LENGTH_INDEX + 1] = result;
+            array[CommandConstants.PAYLOAD_LENGTH_INDEX] = lengthLow;
+			array[CommandConstants.PAYLOAD_LENGTH_INDEX + 1] = lengthHigh;
             array[CommandConstants.WRITE_ARG1_INDEX] = argument1;
             array[CommandConstants.WRITE_ARG2_INDEX] = argument2;
             if (privilegeLevel.HasValue)

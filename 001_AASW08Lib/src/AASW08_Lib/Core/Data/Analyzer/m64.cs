@@ -344,19 +344,18 @@ namespace AASW08_Lib.Core.Data.Analyzer
             return (MEAS_TYPE_ENUM) ((m64Value.flags >> 24) & 0xFF);
         }
 
-        private decimal round(decimal oo, int op)
+        private decimal round(decimal value, int digits)
         {
-            decimal vratenie = oo * Convert.ToDecimal(Math.Pow(10, op + 1));
-            oo = vratenie;
+            value = value * Convert.ToDecimal(Math.Pow(10, digits + 1));
 
-            int cislo = Convert.ToInt32(decimal.Floor(oo) - decimal.Floor(oo / 10) * 10);
-            oo = decimal.Floor(oo / 10);
+            int roundingDigit = Convert.ToInt32(decimal.Floor(value) - decimal.Floor(value / 10) * 10);
+            value = decimal.Floor(value / 10);
 
-            if (cislo >= 5)
-                oo = oo + decimal.One;
+            if (roundingDigit >= 5)
+                value = value + decimal.One;
 
-            oo = oo / Convert.ToDecimal(Math.Pow(10, op));
-            return oo;
+            value = value / Convert.ToDecimal(Math.Pow(10, digits));
+            return value;
         }
 
         #endregion

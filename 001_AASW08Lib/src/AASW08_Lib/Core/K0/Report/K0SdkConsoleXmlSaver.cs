@@ -174,7 +174,7 @@ namespace AASW08_Lib.Core.K0.Report
             recordNode.AppendChild(combAir);
 
             XmlNode fuel = xmlDoc.CreateElement("fuel");
-            Fuel f = ((AnalyzerData)analyzerData).FuelByNumber(memoryslot.FuelIndex) as Fuel;
+            Fuel f = analyzerData.FuelByNumber(memoryslot.FuelIndex) as Fuel;
             if (f != null) { fuel.AppendChild(xmlDoc.CreateTextNode(f.Name)); }
             XmlAttribute fuelA = xmlDoc.CreateAttribute("label"); fuelA.Value = LanguageManager.Instance[264, false];
             fuel.Attributes.SetNamedItem(fuelA);

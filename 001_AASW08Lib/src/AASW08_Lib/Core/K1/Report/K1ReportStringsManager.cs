@@ -376,9 +376,7 @@ namespace AASW08_Lib.Core.K1.Report
 
             var memory = (K1Memory) aData.FromEmpty();
 
-            var memoryK1 = memory;
-
-            memoryK1.FuelIndex = (byte) aData.FuelCurrent.Number;
+            memory.FuelIndex = (byte) aData.FuelCurrent.Number;
 
             memory.SetDate(sampleDate);
 

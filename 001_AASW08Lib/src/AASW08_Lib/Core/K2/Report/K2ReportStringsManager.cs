@@ -445,7 +445,7 @@ namespace AASW08_Lib.Core.K2.Report
                         str = GetGasLabel(Configuration5.NDIR_COIR_INDEX, false, cfg5, sensors);
                         if (reportListEnum == (byte)REPORT_LIST_ENUM.REPORT_LIST_NDIR_CO_ppm)
                         {
-                            str += " [" + GetMU((byte)reportListEnum, cfg5);
+                            str += " [" + GetMU(reportListEnum, cfg5);
                         }
                         break;
                     case REPORT_LIST_ENUM.REPORT_LIST_NDIR_HC:
@@ -1199,11 +1199,11 @@ namespace AASW08_Lib.Core.K2.Report
                         #region COmax
                         case REPORT_LIST_ENUM.REPORT_LIST_COmax:
                             valueStr = LangConsts.DEFAULT_VALUE;
-                            m64 m65StGasCOmax = new m64(analysis.AmbientGas.COmax);
-                            if (m65StGasCOmax.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
+                            m64 mCOmax = new m64(analysis.AmbientGas.COmax);
+                            if (mCOmax.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
                             {
-                                alarmed = m65StGasCOmax.Alarm;
-                                valueStr = m65StGasCOmax.ToString();
+                                alarmed = mCOmax.Alarm;
+                                valueStr = mCOmax.ToString();
                             }
                             break;
                         #endregion
@@ -1489,7 +1489,7 @@ namespace AASW08_Lib.Core.K2.Report
                 {
                     m64 mTflow = new m64(sampleData.Analysis.Temperature.Tflow);
                     m64 mTcoll = new m64(sampleData.Analysis.Temperature.Treturn);
-                    m64 mTUX = new m64(sampleData.Analysis.Temperature.Tdiff);
+                    m64 mTdiff = new m64(sampleData.Analysis.Temperature.Tdiff);
 
                     string[,] termoValues = new string[4, 4];
                     int j = 0;
@@ -1517,12 +1517,12 @@ namespace AASW08_Lib.Core.K2.Report
 
                             j++;
                         }
-                        if (mTUX.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
+                        if (mTdiff.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
                         {
                             termoValues[j, ReportData.TAG_COLUMN_INDEX] = "Tdiff";
                             termoValues[j, ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("Delta T");
                             termoValues[j, ReportData.MU_COLUMN_INDEX] = K2DataStructsFunctions.F24GetMUGas(MEAS_TYPE_ENUM.TYPE_T_TcK, cfg5);
-                            termoValues[j, ReportData.MU_COLUMN_INDEX + 1] = DataStructsFunctions.UnitConv_T(mTUX, cfg5.UnitT).ToString();
+                            termoValues[j, ReportData.MU_COLUMN_INDEX + 1] = DataStructsFunctions.UnitConv_T(mTdiff, cfg5.UnitT).ToString();
                         }
                         rd.PlantMeasures.Add(termoValues);
                     }

@@ -70,7 +70,7 @@ namespace AASW08_Lib.Core.K2.Report
 
             XmlNode sampleElement = CreateSampleNode(xmlDoc, currentSample, AnalyzerDataProvider.AnalyzerData.FuelCurrent as Fuel, AnalyzerDataProvider.AnalyzerData, true);
 
-            root.AppendChild((XmlNode)sampleElement);
+            root.AppendChild(sampleElement);
             return (outputFilename) =>
             {
                 if (!string.IsNullOrWhiteSpace(outputFilename))

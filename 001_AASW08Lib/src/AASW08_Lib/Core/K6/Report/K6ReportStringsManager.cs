@@ -877,12 +877,11 @@ namespace AASW08_Lib.Core.K6.Report
             if (s != null && rd != null)
             {
                 m64 m64P = new m64(s.Analysis.Draft.P), m64T = new m64(s.Analysis.Draft.T), m64PComp = new m64(s.Analysis.Draft.Pcomp);
-                int k2, k;
+                int k;
                 string[,] arrItem = new string[4, 4];
                 if (m64P.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
                 {
-                    k2 = 0;
-                    k = k2;
+                    k = 0;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = "3";
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("1082");
                     k++;
@@ -936,12 +935,11 @@ namespace AASW08_Lib.Core.K6.Report
             if (s != null && rd != null)
             {
                 m64 m64TFlow = new m64(s.Analysis.Temperature.Tflow), m64TReturn = new m64(s.Analysis.Temperature.Treturn), m64TDiff = new m64(s.Analysis.Temperature.Tdiff);
-                int k2, k;
+                int k;
                 string[,] arrItem = new string[4,4];
                 if (m64TFlow.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
                 {
-                    k2 = 0;
-                    k = k2;
+                    k = 0;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = AASW08_Lib.Core.Report.ReportStringsManager.TAG_T_FLOW;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("1478");
                     k++;
@@ -975,12 +973,11 @@ namespace AASW08_Lib.Core.K6.Report
             if (s != null && rd != null)
             {
                 m64 m64P = new m64(s.Analysis.Pressure.P);
-                int k2, k;
+                int k;
                 string[,] arrItem = new string[2, 4];
                 if (m64P.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
                 {
-                    k2 = 0;
-                    k = k2;
+                    k = 0;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = AASW08_Lib.Core.Report.ReportStringsManager.TAG_P;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("1517");
                     k++;
@@ -1000,13 +997,12 @@ namespace AASW08_Lib.Core.K6.Report
                 m64 m64V = new m64(s.Analysis.Pitot.v);
                 m64 m64RhoD = new m64(s.Analysis.Pitot.Rho);
                 m64 m64Td = new m64(s.Analysis.Pitot.T);
-                int k2, k;
-                ushort num2;
+                int k;
+                ushort altitude;
                 string[,] arrItem = new string[7, 4];
                 if (m64V.Status != MEAS_STATUS_ENUM.MEAS_ABSENT && cfg5 != null)
                 {
-                    k2 = 0;
-                    k = k2;
+                    k = 0;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = AASW08_Lib.Core.Report.ReportStringsManager.TAG_PITOT;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("1062");
                     k++;
@@ -1034,19 +1030,19 @@ namespace AASW08_Lib.Core.K6.Report
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = AASW08_Lib.Core.Report.ReportStringsManager.TAG_ALTITUDE;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("1220");
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.MU_COLUMN_INDEX] = DataStructsFunctions.AltitudeUnitS(altitudeMu);
-                    num2 = 0;
+                    altitude = 0;
                     try
                     {
-                        num2 = (ushort)((decimal)s.Analysis.Pitot.altitude * AASW08_Lib.Core.Data.Analyzer.Conversions.Unit_Altitude.conv[(int)altitudeMu]);
+                        altitude = (ushort)((decimal)s.Analysis.Pitot.altitude * AASW08_Lib.Core.Data.Analyzer.Conversions.Unit_Altitude.conv[(int)altitudeMu]);
                         if (altitudeMu == 1)
                         {
-                            num2 = (ushort)(Math.Round(num2 / 100d, 0) * 100.0);
+                            altitude = (ushort)(Math.Round(altitude / 100d, 0) * 100.0);
                         }
                     }
                     catch (Exception er)
                     {
                     }
-                    arrItem[k, AASW08_Lib.Core.Report.ReportData.MU_COLUMN_INDEX + 1] = num2.ToString();
+                    arrItem[k, AASW08_Lib.Core.Report.ReportData.MU_COLUMN_INDEX + 1] = altitude.ToString();
                     k++;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = AASW08_Lib.Core.Report.ReportStringsManager.TAG_T_COMP;
                     if (s.Analysis.Pitot.gas == 0)
@@ -1075,12 +1071,11 @@ namespace AASW08_Lib.Core.K6.Report
             {
                 DataStructs.TIGHTNESS tig = s.Analysis.Tightness;
                 Tightness t = new Tightness(ref tig);
-                int k2, k;
+                int k;
                 string[,] arrItem = new string[16, 4];
                 if (t.M64P1.Status != MEAS_STATUS_ENUM.MEAS_ABSENT)
                 {
-                    k2 = 0;
-                    k = k2;
+                    k = 0;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.TAG_COLUMN_INDEX] = AASW08_Lib.Core.Report.ReportStringsManager.TAG_TIGHTNESS_DESCRIPTION;
                     arrItem[k, AASW08_Lib.Core.Report.ReportData.LABEL_COLUMN_INDEX] = LanguageManager.Instance.GetTranslation("1578");
                     k++;

@@ -214,12 +214,12 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
 				configuration4 = this.configuration4.Copy(),
                 configuration5 = this.configuration5.Copy(),
                 configuration6 = this.configuration6.Copy(),
-                configuration7 = (Configuration7)this.configuration7.Copy(),
+                configuration7 = this.configuration7.Copy(),
 
-				_Alarms = (Alarms)this._Alarms.Copy(),
-				headers = (Headers)this.headers.Copy(),
+				_Alarms = this._Alarms.Copy(),
+				headers = this.headers.Copy(),
 				operators = ((Operators)this.operators).Copy(),
-				infoService = (InfoService)this.infoService.Copy(),
+				infoService = this.infoService.Copy(),
 
 				maintenance = this.maintenance.Copy()
 			};

@@ -40,7 +40,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
             switch (sessionPath)
             {
                 case CommunicationEnums.e_AnalyzerSessionPath.Bootstrap:
-                    ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 50, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                    ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 50, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                     break;
             }
 
@@ -181,7 +181,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                 switch (remainingFrames)
                 {
                     case 0:
-                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 60, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 60, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                         
                         dataLength = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
 
@@ -216,7 +216,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                         break;
 
                     case 1:
-                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 50, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 50, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                         
                         dataLength = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
 
@@ -241,7 +241,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                         break;
 
                     case 2:
-                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 40, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 40, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                         
                         dataLength = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
 
@@ -265,7 +265,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                         break;
 
                     case 3:
-                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 30, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        ProgressUpdater?.Invoke(e_ProgressType.Bootstrap, 30, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                         
                         dataLength = rawData.GetDataLength(_Comm.Family, _Comm.Layer);
 
@@ -334,7 +334,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
                     if (this._DownloadRecordsFramesTotal > 0)
                     {
                         ///Progress Updater to update progress bar
-                        ProgressUpdater?.Invoke(e_ProgressType.MemoriesDownloadAll, (100 * (this._DownloadRecordsFramesTotal - remainingFrames)) / this._DownloadRecordsFramesTotal, LanguageManager.Instance[252, false], LanguageManager.Instance[252, false]);
+                        ProgressUpdater?.Invoke(e_ProgressType.MemoriesDownloadAll, (100 * (this._DownloadRecordsFramesTotal - remainingFrames)) / this._DownloadRecordsFramesTotal, LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING, false], LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING, false]);
                     }
 
                     if (rawData.Length == CommandConstants.HEADER_LENGTH) // End of download records.

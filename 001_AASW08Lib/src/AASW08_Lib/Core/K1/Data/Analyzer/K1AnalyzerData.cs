@@ -48,7 +48,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 
 		public override UInt16 DataLoggerSamples => 3;
 
-		public override FuelLib FuelCurrent => FuelByNumber((Byte)K1Configuration.Instance.analysisUser.combustible);
+		public override FuelLib FuelCurrent => FuelByNumber(K1Configuration.Instance.analysisUser.combustible);
 
 		public override Boolean BluetoothPrinter { get { return true; } }
 
@@ -169,7 +169,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 			get {
 				var data = new Byte[K1Configuration.Instance.analysisUser.analysis_list.Length];
 				for(Int32 index = 0; index < data.Length; index++) {
-					data[index] = (Byte)K1Configuration.Instance.analysisUser.analysis_list[index];
+					data[index] = K1Configuration.Instance.analysisUser.analysis_list[index];
 				}
 
 				return data;

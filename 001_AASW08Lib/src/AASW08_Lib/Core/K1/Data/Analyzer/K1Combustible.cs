@@ -7,28 +7,28 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 {
     public class K1Combustible : FuelLib
     {
-        private COMBUSTIBLE d;
+        private COMBUSTIBLE _Instance;
         public COMBUSTIBLE Instance {
             get {
-                return d;
+                return _Instance;
             }
         }
         public override string Name
         {
-            get => d.name.GetString4Class();
+            get => _Instance.name.GetString4Class();
             // Writes the text into the fixed name field with a limit of 255.
-            set => value.SetString4Class(d.name, 255);
+            set => value.SetString4Class(_Instance.name, 255);
         }
         public override uint Number
         {
             // The number is stored in one byte, so values above 255 keep only their low byte (for
             // example, 300 is stored as 44).
-            get => (byte)d.number; set => d.number = (byte)value;
+            get => _Instance.number; set => _Instance.number = (byte)value;
         }
 
         public override COMB_PHASE_ENUM Phase
         {
-            get => d.phase; set => d.phase = value;
+            get => _Instance.phase; set => _Instance.phase = value;
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 
         public K1Combustible(byte[] rawData)
         {
-            d = FromRawByte<COMBUSTIBLE>(rawData);
+            _Instance = FromRawByte<COMBUSTIBLE>(rawData);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 
         public override byte[] ToRawByte()
         {
-            return ToRawByte(d);
+            return ToRawByte(_Instance);
         }
 
         /// <summary>

@@ -46,12 +46,12 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
 
                 if (rawData != null
                     && rawData.Length > 1
-                    && rawData[1] == 0x37)
+                    && rawData[1] == CommandConstants.AUTOZERO_FUNCTION)
                 {
                     ushort autozeroTime = pendingConfig.AutozeroTimeSec;
                     dlSwAllsteps = Stopwatch.StartNew();
                     V("H2Periodic datalogger started.");
-                    _H2DataloggerPCResponse.Invoke(AZFilenameBacktick, autozeroTime, LibSessionManager.ExitCode.Success, callerRequest);
+                    _H2DataloggerPCResponse.Invoke(skipAutozero, autozeroTime, LibSessionManager.ExitCode.Success, callerRequest);
                 }
                 else
                 {
@@ -157,7 +157,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     workingConfig = new K2Configuration4(buffer);
                     pendingConfig = new K2Configuration4(buffer);
 
-                    workingConfig.AutozeroTimeSec = (ushort)(autozeroTimeSec * 60);
+                    workingConfig.AutozeroTimeSec = (ushort)(autozeroTimeMinutes * 60);
                     workingConfig.AutozeroAuto = false;
                     workingConfig.DataloggerAutocleanTime = 3;
                     workingConfig.GasLineSwitchMode = GAS_LINE_ENUM.GAS_LINE_DATALOGGER;
@@ -191,7 +191,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 V("H2PeriodicPresetCfg4WriteResponse0Clean: {0}", Stringify(rawData));
 
-                if (rawData != null && rawData.Length > 1 && rawData[1] == 0x29)
+                if (rawData != null && rawData.Length > 1 && rawData[1] == CommandConstants.H2_WRITE_CONFIGURATION_RAM_FUNCTION)
                 {
                     AnalyzerDataProvider.AnalyzerData.Configuration4 = workingConfig;  // Update configuration with shadow variables.
 
@@ -228,7 +228,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 // This ack came without data.
                 if (rawData != null
                     && rawData.Length > 1
-                    && rawData[1] == 0x38)
+                    && rawData[1] == CommandConstants.CLEAN_FUNCTION)
                 {
                     V("Setting datalogger clean.");
 

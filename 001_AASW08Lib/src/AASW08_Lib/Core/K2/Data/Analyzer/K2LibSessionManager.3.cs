@@ -94,10 +94,10 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                         #region T2: Datalogger
                         case H2Steps.Datalogger:
                             SupressLogging($"STEP3: Start datalogger. past[{periodicStats.Minutes}m{periodicStats.Seconds}s curcyc[{periodicStats.CurrentCycle}/{periodicStats.TotalCycles}], totalSmps={periodicStats.Samples}, {azStr}, {cleanStr}");
-                            Request reqQRQQQ = Request.New(AUTOZERO_SET(true), "", callerRequest.SessionPath);
-                            reqQRQQQ.Action = RecordSample;
-                            reqQRQQQ.ActionFail = protocolActionFailed;
-                            AddRequest(reqQRQQQ);
+                            Request dataloggerReq = Request.New(AUTOZERO_SET(true), "", callerRequest.SessionPath);
+                            dataloggerReq.Action = RecordSample;
+                            dataloggerReq.ActionFail = protocolActionFailed;
+                            AddRequest(dataloggerReq);
                             break;
                         #endregion
                         #region T3: Clean
@@ -147,10 +147,10 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                         #region Idle Clean Pause Done
                         case H2Steps.Pause:
                             SupressLogging($"STEP5: Pause immediately finish execution (set idle). past[{periodicStats.Minutes}m{periodicStats.Seconds}s curcyc[{periodicStats.CurrentCycle}/{periodicStats.TotalCycles}], totalSmps={periodicStats.Samples}, {azStr}, {cleanStr}");
-                            Request reqCPWQEWQWEWQ2 = Request.New(PUMP_OFF, "", callerRequest.SessionPath).SetPrivilege(e_CommandPrivilege.OPERATOR, e_DeviceFamily.Analyzer, e_VComLayer.WINHID);
-                            reqCPWQEWQWEWQ2.Action = H2PeriodicPumpOffResponse;
-                            reqCPWQEWQWEWQ2.ActionFail = protocolActionFailed;
-                            AddRequest(reqCPWQEWQWEWQ2);
+                            Request pumpOffReq = Request.New(PUMP_OFF, "", callerRequest.SessionPath).SetPrivilege(e_CommandPrivilege.OPERATOR, e_DeviceFamily.Analyzer, e_VComLayer.WINHID);
+                            pumpOffReq.Action = H2PeriodicPumpOffResponse;
+                            pumpOffReq.ActionFail = protocolActionFailed;
+                            AddRequest(pumpOffReq);
                             break;
                         case H2Steps.Idle:
                             SupressLogging($"STEP5: Idle mode, stop nothing. past[{periodicStats.Minutes}m{periodicStats.Seconds}s curcyc[{periodicStats.CurrentCycle}/{periodicStats.TotalCycles}], totalSmps={periodicStats.Samples}, {azStr}, {cleanStr}");
@@ -159,10 +159,10 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                         case H2Steps.Done:
                             SupressLogging($"STEP5: Finalize. past[{periodicStats.Minutes}m{periodicStats.Seconds}s curcyc[{periodicStats.CurrentCycle}/{periodicStats.TotalCycles}], totalSmps={periodicStats.Samples}, {azStr}, {cleanStr}");
                             autozeroStopwatch.Stop();
-                            Request reqCPWQEWQWEWQ23 = Request.New(SWITCH_LINE(), "", callerRequest.SessionPath);
-                            reqCPWQEWQWEWQ23.Action = H2PeriodicFinalSwitchOffResponse;
-                            reqCPWQEWQWEWQ23.ActionFail = protocolActionFailed;
-                            AddRequest(reqCPWQEWQWEWQ23);
+                            Request finalSwitchOffReq = Request.New(SWITCH_LINE(), "", callerRequest.SessionPath);
+                            finalSwitchOffReq.Action = H2PeriodicFinalSwitchOffResponse;
+                            finalSwitchOffReq.ActionFail = protocolActionFailed;
+                            AddRequest(finalSwitchOffReq);
                             break;
                         #endregion
                         default:

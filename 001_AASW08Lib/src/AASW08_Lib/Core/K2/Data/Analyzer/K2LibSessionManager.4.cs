@@ -15,7 +15,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 V("H2PeriodicPumpOffResponse", Stringify(rawData));
 
-                if (rawData == null || rawData.Length < 2 || rawData[1] != 53)
+                if (rawData == null || rawData.Length < 2 || rawData[1] != CommandConstants.PUMP_FUNCTION)
                     E(null, "END_AUTOMATIC_ACQUISITION", Stringify(rawData));
 
                 H2PeriodicNextStep(callerRequest);

@@ -13,9 +13,9 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
     {
         #region H2 periodic settings (minutes, except the sampling interval in seconds)
 
-        private ushort autozeroTimeSec;
-        private ushort aut0_zero_manual;
-        private ushort idleTimeSec;
+        private ushort autozeroTimeMinutes;
+        private ushort autozeroPhaseMinutes;
+        private ushort idleMinutes;
         private GAS_LINE_ENUM gasLineMode;
         private ushort gasLineOneTime;
         private ushort gasLineTwoTime;
@@ -31,7 +31,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         private Stopwatch dlSwAllsteps;
         private int m_autoZeroNext;
         private bool dlDataloggerStopRequest;
-        private bool AZFilenameBacktick;
+        private bool skipAutozero;
 
         /// <summary>
         /// Called when the H2 periodic test is done.

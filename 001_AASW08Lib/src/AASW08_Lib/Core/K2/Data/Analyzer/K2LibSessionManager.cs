@@ -339,7 +339,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             }
 
             if (_DownloadRecordsFramesTotal > 0)
-                ProgressUpdater?.Invoke(e_ProgressType.MemoriesDownloadAll, 100 * (_DownloadRecordsFramesTotal - remaining) / (int)_DownloadRecordsFramesTotal, LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING], LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING]);
+                ProgressUpdater?.Invoke(e_ProgressType.MemoriesDownloadAll, 100 * (_DownloadRecordsFramesTotal - remaining) / _DownloadRecordsFramesTotal, LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING], LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING]);
 
             // protocol tell me what is the ending frame, double check with remaining too...
             if (rawData.Length == CommandConstants.HEADER_LENGTH || remaining == 0)

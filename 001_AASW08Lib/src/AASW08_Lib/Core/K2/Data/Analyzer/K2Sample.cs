@@ -17,17 +17,17 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         /// </summary>
         public override byte Version { get { return data.version; } }
 
-        private bool hs1;
-        private bool hs2;
+        private bool probeSwitchLine1;
+        private bool probeSwitchLine2;
         public bool ProbeSwitchLine1
         {
-            get { return hs1; }
-            set { hs1 = value; }
+            get { return probeSwitchLine1; }
+            set { probeSwitchLine1 = value; }
         }
         public bool ProbeSwitchLine2
         {
-            get { return hs2; }
-            set { hs2 = value; }
+            get { return probeSwitchLine2; }
+            set { probeSwitchLine2 = value; }
         }
 
         /// <summary>

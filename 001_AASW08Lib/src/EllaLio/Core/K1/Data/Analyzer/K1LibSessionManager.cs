@@ -15,7 +15,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
     /// abstractly from <see cref="LibSessionManager.DoBootStrap"/></remarks>.
     public class K1LibSessionManager : KxSessionManager
     {
-        private K1AnalyzerData b_
+        private K1AnalyzerData K1Data
         {
             get { return AnalyzerDataProvider.AnalyzerData as K1AnalyzerData; }
         }
@@ -40,7 +40,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                     return;
 
                 if (sessionPath == AASW08_Lib.Core.Communication.CommunicationEnums.e_AnalyzerSessionPath.SerialNumber)
-                    ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.Bootstrap, 50, LanguageManager.Instance[3115], LanguageManager.Instance[3115]);
+                    ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.Bootstrap, 50, LanguageManager.Instance[Core.Utils.LanguageMessages.CONNECTION_RETRIEVING_DATA], LanguageManager.Instance[Core.Utils.LanguageMessages.CONNECTION_RETRIEVING_DATA]);
 
                 r = Request.New(CommandConstants.VERSION, "", sessionPath)
                     .SetPrivilege(Communication.CommunicationEnums.e_CommandPrivilege.OPERATOR, Communication.CommunicationEnums.e_DeviceFamily.Analyzer, MITEVEX.VCom.e_VComLayer.J1939_CONN);
@@ -61,7 +61,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                 if (_CancelTokenBootstrap.IsCancellationRequested)
                     return;
 
-                if (rawData == null || b_ == null)
+                if (rawData == null || K1Data == null)
                     protocolActionFailed(Constants.NO_RESPONSE_DATA, callerRequest, null, null);
                 else if (rawData.GetDataLength(_Comm.Family, _Comm.Layer) >= 139)
                 {
@@ -72,7 +72,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                     {
                         case e_VersionDataValidation.NO_ERROR:
                             {
-                                b_.VComVersionDataT = versionData;
+                                K1Data.VComVersionDataT = versionData;
                                 break;
                             }
                         case e_VersionDataValidation.DATA:
@@ -102,7 +102,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                             }
                     }
 
-                    _ReportManager = new K1.Report.K1ReportManager(b_.VComVersionDataT.Dealer);
+                    _ReportManager = new K1.Report.K1ReportManager(K1Data.VComVersionDataT.Dealer);
 
                     switch (callerRequest.SessionPath)
                     {
@@ -148,7 +148,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                     return;
 
                 if (sessionPath == CommunicationEnums.e_AnalyzerSessionPath.SerialNumber)
-                    ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.Bootstrap, 70, LanguageManager.Instance[3115], LanguageManager.Instance[3115]);
+                    ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.Bootstrap, 70, LanguageManager.Instance[Core.Utils.LanguageMessages.CONNECTION_RETRIEVING_DATA], LanguageManager.Instance[Core.Utils.LanguageMessages.CONNECTION_RETRIEVING_DATA]);
 
 
                 r = Request.New(CommandConstants.K1_CONFIG_READ_SN(Communication.CommunicationEnums.e_CommandPrivilege.OPERATOR, true), "", sessionPath);
@@ -240,7 +240,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                         if (remainingFrames == 0)
                         {
                             Array.Copy(rawData, offset, buffer, lastCopiedBytes, dataLength);
-                            b_.K1UpdateConfiguration(new EEpConfiguration(buffer));
+                            K1Data.K1UpdateConfiguration(new EEpConfiguration(buffer));
                             Array.Resize(ref buffer, 0);
                             lastCopiedBytes = 0;
                             buffer = null;
@@ -337,7 +337,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                         return;
                     }
 
-                    b_.FuelsAdd(_TemporaryFuels);
+                    K1Data.FuelsAdd(_TemporaryFuels);
                     _TemporaryFuels.Clear();
 
 
@@ -403,7 +403,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                         }
                     }
                     if (_DownloadRecordsFramesTotal > 0)
-                        ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.MemoriesDownloadAll, 100 * (_DownloadRecordsFramesTotal - remainingFrames) / _DownloadRecordsFramesTotal, LanguageManager.Instance[252], LanguageManager.Instance[252]);
+                        ProgressUpdater?.Invoke(Core.Utils.e_ProgressType.MemoriesDownloadAll, 100 * (_DownloadRecordsFramesTotal - remainingFrames) / _DownloadRecordsFramesTotal, LanguageManager.Instance[Core.Utils.LanguageMessages.SELECTION_DOWNLOADING], LanguageManager.Instance[Core.Utils.LanguageMessages.SELECTION_DOWNLOADING]);
 
                     compileRecords(remainingFrames, rawData, callerRequest);
                     if (remainingFrames == 0)
@@ -411,7 +411,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                         if (callerRequest.SessionPath == CommunicationEnums.e_AnalyzerSessionPath.DownloadSingleRecord)
                             downloadSingleRecordCompleted(callerRequest);
                         else
-                            downloadRecordsActionCompleted(b_.MemorySlots.Count, callerRequest);
+                            downloadRecordsActionCompleted(K1Data.MemorySlots.Count, callerRequest);
                     }
                 }
                 else
@@ -459,7 +459,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                 }
                 else
                 {
-                    rec = b_.MemorySlots.LastOrDefault() as K1Memory;
+                    rec = K1Data.MemorySlots.LastOrDefault() as K1Memory;
                 }
 
                 switch (recFrameIdx)
@@ -473,8 +473,8 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                             }
                             else
                             {
-                                rec = new K1Memory((ushort)(b_.MemorySlots.Count + 1));
-                                b_.MemorySlots.Add(rec);
+                                rec = new K1Memory((ushort)(K1Data.MemorySlots.Count + 1));
+                                K1Data.MemorySlots.Add(rec);
                             }
 
                             rec.SetConditions(paramRawData);
@@ -546,14 +546,14 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                             switch (callerRequest.SessionPath)
                             {
                                 case CommunicationEnums.e_AnalyzerSessionPath.Xml:
-                                    Func<string, string> funct = Report.K1SdkConsoleXmlSaver.GetBodyFun(b_.VComVersionDataT.Dealer, data);
+                                    Func<string, string> funct = Report.K1SdkConsoleXmlSaver.GetBodyFun(K1Data.VComVersionDataT.Dealer, data);
                                     checkFile(funct, callerRequest);
                                     break;
                                 case CommunicationEnums.e_AnalyzerSessionPath.Snap:
                                     AASW08_Lib.Core.Data.Analyzer.MemorySlotLib mem = _ReportManager.ConvertSnapToMemory(data, DateTime.Now, null, AnalyzerDataProvider.AnalyzerData);
 
                                     ANALYSIS_AVAIL_ENUM descent = ANALYSIS_AVAIL_ENUM.ANALYSIS_NOT_AVAILABLE;
-                                    if ((b_.K1Configuration.Instance.manuf.CfgEnable.enMenu & EEpEnableMenu.bEnaMenu10389) != 0)
+                                    if ((K1Data.K1Configuration.Instance.manuf.CfgEnable.enMenu & EEpEnableMenu.bEnaMenu10389) != 0)
                                         descent = ANALYSIS_AVAIL_ENUM.ANALYSIS_AVAIL_ITA;
 
                                     data.PrintReportData = _ReportManager.GetReportData(
@@ -565,7 +565,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
                                                                     AnalyzerDataProvider.AnalyzerData.Configuration5,
                                                                     AnalyzerDataProvider.AnalyzerData.FuelCurrent,
                                                                     AnalyzerDataProvider.AnalyzerData.AltitudeUnit,
-                                                                    descent, false, b_, null, null, null);
+                                                                    descent, false, K1Data, null, null, null);
 
                                     callerRequest.UserState = data;
                                     StatusChanged(ExitCode.Success, callerRequest, callerRequest.SessionPath, null, null);

@@ -23,7 +23,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             try
             {
                 V($"{Stringify(rawData)}");
-                if (rawData != null && rawData.Length > 1 && rawData[1] == 0x29)
+                if (rawData != null && rawData.Length > 1 && rawData[1] == CommandConstants.H2_WRITE_CONFIGURATION_RAM_FUNCTION)
                 {
                     AnalyzerDataProvider.AnalyzerData.Configuration4 = workingConfig;
                     // send next message

@@ -36,7 +36,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             periodicStats.Minutes = min.ToString().PadLeft(2, '0');
             periodicStats.Seconds = (elapsed - (min * 60)).ToString().PadLeft(2, '0');
 
-            if (min >= (aut0_zero_manual + idleTimeSec + (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO ? gasLineOneTime + gasLineTwoTime : 0) + cleanMinutes + pauseMinutes))
+            if (min >= (autozeroPhaseMinutes + idleMinutes + (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO ? gasLineOneTime + gasLineTwoTime : 0) + cleanMinutes + pauseMinutes))
             {
                 if (periodicStats.CurrentCycle >= periodicStats.TotalCycles)
                     return H2Steps.Done;
@@ -45,27 +45,27 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             }
             if (pauseMinutes > 0)
             {
-                if (min >= (aut0_zero_manual + idleTimeSec + (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO ? gasLineOneTime + gasLineTwoTime : 0) + cleanMinutes))
+                if (min >= (autozeroPhaseMinutes + idleMinutes + (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO ? gasLineOneTime + gasLineTwoTime : 0) + cleanMinutes))
                     return H2Steps.Pause;
             }
             if (cleanMinutes > 0)
             {
-                if (min >= (aut0_zero_manual + idleTimeSec + (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO ? gasLineOneTime + gasLineTwoTime : 0)))
+                if (min >= (autozeroPhaseMinutes + idleMinutes + (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO ? gasLineOneTime + gasLineTwoTime : 0)))
                     return H2Steps.Clean;
             }
             if (gasLineMode == GAS_LINE_ENUM.GAS_LINE_AUTO)
             {
-                if (min >= (aut0_zero_manual + idleTimeSec + gasLineOneTime))
+                if (min >= (autozeroPhaseMinutes + idleMinutes + gasLineOneTime))
                     return H2Steps.L2;
-                else if ((gasLineOneTime > 0) && (min >= (aut0_zero_manual + idleTimeSec)))
+                else if ((gasLineOneTime > 0) && (min >= (autozeroPhaseMinutes + idleMinutes)))
                     return H2Steps.CleanL1L2;
             }
 
-            if (min < (autozeroTimeSec * 3))
+            if (min < (autozeroTimeMinutes * 3))
             {
-                if (min < (autozeroTimeSec * 2))
+                if (min < (autozeroTimeMinutes * 2))
                 {
-                    if (min < autozeroTimeSec)
+                    if (min < autozeroTimeMinutes)
                     {
                         return H2Steps.autozero1;
                     }
@@ -105,7 +105,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 {
                     E(null, "Expected ACK but was {0}", Stringify(rawData));
                 }
-                else if (rawData[1] != 57)
+                else if (rawData[1] != CommandConstants.SWITCH_FUNCTION)
                 {
                     E(null, "Expected ACK but was {0}", Stringify(rawData));
                 }
@@ -150,7 +150,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 V("Rawdata = {0}",
                 new object[] { Stringify(rawData) });
 
-                if (rawData == null || rawData.Length < 2 || rawData[1] != 41)
+                if (rawData == null || rawData.Length < 2 || rawData[1] != CommandConstants.H2_WRITE_CONFIGURATION_RAM_FUNCTION)
                 {
                     E(null, "Expected ACK but was {0}", Stringify(rawData));
                 }
@@ -208,7 +208,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             {
                 V("Rawdata = {0}",
               new object[] { Stringify(rawData) });
-                if (rawData == null || rawData.Length < 2 || rawData[1] != 57)
+                if (rawData == null || rawData.Length < 2 || rawData[1] != CommandConstants.SWITCH_FUNCTION)
                 {
                     E(null, "Expected ACKbut was {0}", Stringify(rawData));
                 }

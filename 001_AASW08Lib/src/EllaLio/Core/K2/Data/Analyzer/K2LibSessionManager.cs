@@ -117,10 +117,10 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                 "",
                 0, false, false, false, false, csvFilePath);
             _H2PeriodicResponse = H2PeriodicResponse;
-            autozeroTimeSec = aut0_zero_manual = autoZeroMinutes;
+            autozeroTimeMinutes = autozeroPhaseMinutes = autoZeroMinutes;
             gasLineMode = inputMode;
             m_h2PeriodicSensoryElapsedTime = autoZeroIntervalSec;
-            idleTimeSec = l1Duration;
+            idleMinutes = l1Duration;
             gasLineOneTime = l1LeakDuration;
             gasLineTwoTime = l2Duration;
             cleanMinutes = l2LeakDuration;
@@ -128,7 +128,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             workingConfig = null;
             pendingConfig = null;
             autozeroStopwatch = new Stopwatch();
-            V("AutozeroTimeSec-AutozeroIntermediateLine-AutozeroConcentrationFrom1to2: {0}-{1}-{2}", autozeroTimeSec, gasLineMode, m_h2PeriodicSensoryElapsedTime);
+            V("AutozeroTimeSec-AutozeroIntermediateLine-AutozeroConcentrationFrom1to2: {0}-{1}-{2}", autozeroTimeMinutes, gasLineMode, m_h2PeriodicSensoryElapsedTime);
             H2PeriodicStopRequest(e_AnalyzerSessionPath.H2Periodic);
         }
 
@@ -147,7 +147,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         public void StartH2DataloggerPC(bool skipAz, Action<bool, ushort, ExitCode, Request> H2DlPcResponse, Action stopSessionServiceCsv)
         {
             Status = ExitCode.Running;
-            AZFilenameBacktick = skipAz;
+            skipAutozero = skipAz;
             _H2DataloggerPCResponse = H2DlPcResponse;
             workingConfig = null;
             pendingConfig = null;
@@ -253,12 +253,12 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     throw new Exception(Literal.STOP_REQUESTED_BY_USER);
                 if (data != null && data.Length > 1 && data[1] == (byte)e_AnswerCommand.H2_AZ_SET)
                 {
-                    if (AZFilenameBacktick)
+                    if (skipAutozero)
                     {
                         ushort autoZeroTime = pendingConfig.AutozeroTimeSec;
                         dlSwAllsteps = Stopwatch.StartNew();
                         V($"k2H2AZSHandlerResp: {Literal.indicates_autozero_success}");
-                        _H2DataloggerPCResponse(AZFilenameBacktick, autoZeroTime, ExitCode.Success, request);
+                        _H2DataloggerPCResponse(skipAutozero, autoZeroTime, ExitCode.Success, request);
                         return;
                     }
                     V("k2H2AZSHandlerResp: retry AUTOZERO_SET");

@@ -36,8 +36,8 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                     {
                         (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap,
                             50,
-                            LanguageManager.Instance[3115, false],
-                            LanguageManager.Instance[3115, false]);
+                            LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false],
+                            LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
                         break;
                     }
             }
@@ -176,7 +176,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                 {
    
                     case 0:
-                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 60, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 60, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
 
                         dataLength = CommandExtensions.GetDataLength(rawData, this._Comm.Family, this._Comm.Layer);
 
@@ -208,7 +208,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                             }
                         return;
                     case 1:
-                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 50, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 50, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
 
                         dataLength = CommandExtensions.GetDataLength(rawData, this._Comm.Family, this._Comm.Layer);
 
@@ -230,7 +230,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                         break;
 
                     case 2:
-                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 40, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 40, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
 
                         dataLength = CommandExtensions.GetDataLength(rawData, this._Comm.Family, this._Comm.Layer);
 
@@ -250,7 +250,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                         break;
 
                     case 3:
-                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 30, LanguageManager.Instance[3115, false], LanguageManager.Instance[3115, false]);
+                        (ProgressUpdater)?.Invoke(e_ProgressType.Bootstrap, 30, LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false], LanguageManager.Instance[LanguageMessages.CONNECTION_RETRIEVING_DATA, false]);
 
                         dataLength = CommandExtensions.GetDataLength(rawData, this._Comm.Family, this._Comm.Layer);
 
@@ -320,7 +320,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             int _frames = _DownloadRecordsFramesTotal;
 
             if (_frames > 0)
-                ProgressUpdater?.Invoke(e_ProgressType.MemoriesDownloadAll, (100 * (_DownloadRecordsFramesTotal - remainingFrames)) / (_DownloadRecordsFramesTotal), LanguageManager.Instance[252, false], LanguageManager.Instance[252, false]);
+                ProgressUpdater?.Invoke(e_ProgressType.MemoriesDownloadAll, (100 * (_DownloadRecordsFramesTotal - remainingFrames)) / (_DownloadRecordsFramesTotal), LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING, false], LanguageManager.Instance[LanguageMessages.SELECTION_DOWNLOADING, false]);
 
             if (rawData.Length == CommandConstants.HEADER_LENGTH)
             {
@@ -385,33 +385,32 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             if (rawData == null)
                 return;
 
-            byte[] tmpContent1 = new byte[LibSessionManager.NODE_SIZE / 2];
-            byte[] tmpContent2 = tmpContent1;
+            byte[] nodePart = new byte[LibSessionManager.NODE_SIZE / 2];
 
 
-            System.Array.Copy(rawData, CommandConstants.HEADER_LENGTH, tmpContent2, 0, rawData.Length - CommandConstants.DOWNLOAD_RECORDS_DATA_INDEX);
+            System.Array.Copy(rawData, CommandConstants.HEADER_LENGTH, nodePart, 0, rawData.Length - CommandConstants.DOWNLOAD_RECORDS_DATA_INDEX);
 
 
             if (this.tmpNode == null)
             {
-                if (tmpContent2[0] == 0x00)
+                if (nodePart[0] == TYPE_CYCLE)
                 {
                     this.tmpNode = new byte[LibSessionManager.NODE_SIZE];
-                    System.Array.Copy(tmpContent2, this.tmpNode, tmpContent2.Length);
+                    System.Array.Copy(nodePart, this.tmpNode, nodePart.Length);
 
                     return;
                 }
-                else if (tmpContent2[0] == 0x01)
+                else if (nodePart[0] == TYPE_SAMPLE)
                 {
                     this.tmpNode = new byte[LibSessionManager.NODE_SIZE];
-                    System.Array.Copy(tmpContent2, this.tmpNode, tmpContent2.Length);
+                    System.Array.Copy(nodePart, this.tmpNode, nodePart.Length);
 
                     return;
                 }
-                else if (tmpContent2[0] == 0x02)
+                else if (nodePart[0] == TYPE_CALCULATION)
                 {
                     this.tmpNode = new byte[LibSessionManager.NODE_SIZE];
-                    System.Array.Copy(tmpContent2, this.tmpNode, tmpContent2.Length);
+                    System.Array.Copy(nodePart, this.tmpNode, nodePart.Length);
 
                     return;
                 }
@@ -425,7 +424,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
 
                 if (this.tmpNode[0] == TYPE_CYCLE)
                 {
-                    System.Array.Copy(tmpContent2, 0, this.tmpNode, tmpContent2.Length, tmpContent2.Length);
+                    System.Array.Copy(nodePart, 0, this.tmpNode, nodePart.Length, nodePart.Length);
                     var cycle = new K6Record(this.tmpNode);
 
                     callerRequest.UserState = cycle;
@@ -436,7 +435,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                 }
                 else if (this.tmpNode[0] == TYPE_SAMPLE)
                 {
-                    System.Array.Copy(tmpContent2, 0, this.tmpNode, tmpContent2.Length, tmpContent2.Length);
+                    System.Array.Copy(nodePart, 0, this.tmpNode, nodePart.Length, nodePart.Length);
                     var sample = new K6Sample(this.tmpNode);
 
                     if( callerRequest.SessionPath == CommunicationEnums.e_AnalyzerSessionPath.DownloadSingleRecord)
@@ -449,7 +448,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                 }
                 else if (this.tmpNode[0] == TYPE_CALCULATION)
                 {
-                    System.Array.Copy(tmpContent2, 0, this.tmpNode, tmpContent2.Length, tmpContent2.Length);
+                    System.Array.Copy(nodePart, 0, this.tmpNode, nodePart.Length, nodePart.Length);
                     var calculation = new K6Calculation(this.tmpNode);
 
                     if( callerRequest.SessionPath == CommunicationEnums.e_AnalyzerSessionPath.DownloadSingleRecord)
@@ -807,9 +806,9 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
                 return;
             }
 
-            var buffer1 = AnalyzerDataProvider.AnalyzerData;
+            var analyzerData = AnalyzerDataProvider.AnalyzerData;
 
-            if (buffer1 is null)
+            if (analyzerData is null)
             {
                 return;
             }
