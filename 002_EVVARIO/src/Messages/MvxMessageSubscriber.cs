@@ -13,12 +13,12 @@ namespace EVVARIO.Messages
 
         public string Message { get; private set; }
 
-        public MvxMessageSubscriber(MvxSubscriptionToken us, bool tr, string tm, string msg)
+        public MvxMessageSubscriber(MvxSubscriptionToken publishMessageToken, bool subscribed, string tokenMsg, string message)
         {
-            PublishMessageToken = us;
-            Subscribed = tr;
-            TokenMsg = tm;
-            Message = msg;
+            PublishMessageToken = publishMessageToken;
+            Subscribed = subscribed;
+            TokenMsg = tokenMsg;
+            Message = message;
         }
 
         public void Unsubscribe()

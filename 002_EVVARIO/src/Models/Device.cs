@@ -38,7 +38,7 @@ namespace EVVARIO.Models
             EmptyPlaceHolder = empty;
             _ConnectionId = scanName;
             _IconHexId = Constants.GetIconFromScanName(_ConnectionId, out var name, false);
-            _IconValid = Constants.GetIconFromScanName(_ConnectionId, out var name2, true);
+            _IconValid = Constants.GetIconFromScanName(_ConnectionId, out _, true);
             _IconName = name;
         }
 

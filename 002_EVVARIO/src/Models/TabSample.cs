@@ -92,7 +92,7 @@ namespace EVVARIO.Models
             {
                 // ritorna la libreria salvata per la sample, se non c'è la classe libreria ritorna la versione non convertita
                 if (SampleLib != null)
-                    return ((MemorySlotSampleLib)SampleLib).ToRawByte();
+                    return SampleLib.ToRawByte();
 
                 return _rawSample;
             }
@@ -211,7 +211,7 @@ namespace EVVARIO.Models
                         return J1Type;
                     default:
                         return SampleLib != null
-                            ? ((MemorySlotSampleLib)SampleLib).Type
+                            ? SampleLib.Type
                             : (mitevex.j1grpc.AnalysisType?)null;
                 }
             }

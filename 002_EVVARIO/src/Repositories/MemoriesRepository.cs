@@ -163,7 +163,7 @@ namespace EVVARIO.Repositories
                     // "Convert measure list into J1AnalysisElementList object in Customer table(internal ETL process)."
                     {
                         List<TabCustomer> customerList = _connection.GetConnection().Table<TabCustomer>()
-                            .Where(x => x.Family == (AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType)7).ToList();
+                            .Where(x => x.Family == AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.J1).ToList();
 
                         Logger.I($"Founded {customerList?.Count} memory to migrate measures to J1AnalysesList.");
                         foreach (TabCustomer customer in customerList)

@@ -20,8 +20,7 @@ namespace EVVARIO.Services
     {
         public override async Task<FuelLib> FuelSet(FuelLib editOrNewOrDelFuel, CancellationToken cancelToken)
         {
-            var fuelApply = editOrNewOrDelFuel;
-            return fuelApply;
+            return editOrNewOrDelFuel;
         }
 
         public override Task<(bool, string)> AnaDataStats(string crcAddon, CancellationToken cancelToken)
@@ -68,7 +67,7 @@ namespace EVVARIO.Services
             }
             AS_W("Can't have a null operator", "ANA OPERATORS");
             _operatorCurrentIndex = null;
-            ((OperatorsLib)_operators)?.List?.Clear();
+            _operators?.List?.Clear();
             _originalOperators = null;
             return false;
         }
@@ -92,45 +91,45 @@ namespace EVVARIO.Services
                         AS_I("New FirmwareRelease: " + ret.VersionFw);
                         break;
                     case TipoSystemInfo.SdkVersion:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham1))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint sdkVersion))
                             continue; // dont break, can be undefined repres.
-                        ret.VersionSdk = (uint)ham1;
+                        ret.VersionSdk = sdkVersion;
                         AS_I("New Sdk: " + ret.VersionSdk);
                         break;
                     case TipoSystemInfo.DbVersion:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham2))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint dbVersion))
                             continue;
-                        ret.VersionDb = (uint)ham2;
+                        ret.VersionDb = dbVersion;
                         AS_I("New Db: " + ret.VersionDb);
                         break;
                     case TipoSystemInfo.ScreenHwRevision:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham3))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint screenHwRevision))
                             continue;
-                        ret.HwRevisionLcd = (uint)ham3;
+                        ret.HwRevisionLcd = screenHwRevision;
                         AS_I("New LcdHw: " + ret.HwRevisionLcd);
                         break;
                     case TipoSystemInfo.BatteryHwRevision:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham4))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint batteryHwRevision))
                             continue;
-                        ret.HwRevisionBattery = (uint)ham4;
+                        ret.HwRevisionBattery = batteryHwRevision;
                         AS_I("New BatteryHw: " + ret.HwRevisionBattery);
                         break;
                     case TipoSystemInfo.InternalConfigVersion:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham5))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint internalConfigVersion))
                             continue;
-                        ret.VersionInternalCfg = (uint)ham5;
+                        ret.VersionInternalCfg = internalConfigVersion;
                         AS_I("New InternalCfg: " + ret.VersionInternalCfg);
                         break;
                     case TipoSystemInfo.CountryVersion:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham6))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint countryVersion))
                             continue;
-                        ret.VersionCountry = (uint)ham6;
+                        ret.VersionCountry = countryVersion;
                         AS_I("New CountryCfg: " + ret.VersionCountry);
                         break;
                     case TipoSystemInfo.ExternalConfigVersion:
-                        if (!uint.TryParse(itemVer.Value ?? "", out uint ham7))
+                        if (!uint.TryParse(itemVer.Value ?? "", out uint externalConfigVersion))
                             continue;
-                        ret.VersionExternalCfg = (uint)ham7;
+                        ret.VersionExternalCfg = externalConfigVersion;
                         AS_I("New AnalyzerCfg: " + ret.VersionExternalCfg);
                         break;
                     default:
@@ -141,8 +140,7 @@ namespace EVVARIO.Services
         }
         protected J1Sample SampleGetFromSnap(AnalysisDataElements analysis)
         {
-            var ret = new J1Sample(1, 0, DateTime.Now, 1, AnalysisType.Analysis, analysis.List.ToList(), null);
-            return ret;
+            return new J1Sample(1, 0, DateTime.Now, 1, AnalysisType.Analysis, analysis.List.ToList(), null);
         }
         protected void InfoserviceGet(AddressDetails infos)
         {

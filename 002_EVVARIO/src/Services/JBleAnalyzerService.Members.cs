@@ -259,7 +259,7 @@ namespace EVVARIO.Services
             if (analysis == null) return (null, null);
             var tabIntervento = new Intervento { InterventoId = analysis.InterventoId, Dataora = analysis.Dataora }.ToTabIntervento(AltitudeMU);
             var sample = analysis.ToTabSample();
-            if (sampleNotes1Based?.TryGetValue((uint)sample.Number, out var note) ?? false) sample.Notes = note;
+            if (sampleNotes1Based?.TryGetValue(sample.Number, out var note) ?? false) sample.Notes = note;
             tabIntervento.Samples.Add(sample);
             j1SiteToAttach?.Interventi.Add(tabIntervento);
             return (j1CustomerToAttach, tabIntervento);

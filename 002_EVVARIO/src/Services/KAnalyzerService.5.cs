@@ -36,11 +36,11 @@ namespace EVVARIO.Services
 
 				if (req.FirstResponse != null)
 				{
-					var h_t = new byte[512];
-					if (req.FirstResponse.Length >= h_t.Length)
+					var rawData = new byte[512];
+					if (req.FirstResponse.Length >= rawData.Length)
 					{
-						Array.Copy(req.FirstResponse, CommandConstants.HEADER_LENGTH, h_t, 0, h_t.Length);
-						CurrentData.Headers = new Headers(h_t);
+						Array.Copy(req.FirstResponse, CommandConstants.HEADER_LENGTH, rawData, 0, rawData.Length);
+						CurrentData.Headers = new Headers(rawData);
 						return true;
 					}
 

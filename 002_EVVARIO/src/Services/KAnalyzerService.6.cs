@@ -140,12 +140,12 @@ namespace EVVARIO.Services
 			return (null, null);
 		}
 
-		public override async Task<bool> AnalysisDownloadAll(bool retrieveSensors, CancellationToken cancellationToken)
+		public override async Task<bool> AnalysisDownloadAll(bool registryOnly, CancellationToken cancellationToken)
 		{
 			try
 			{
 				this.AS_I("GetMemoriesSlots", "EcgTrace");
-				KxSession.StartDownloadRecordsAll(retrieveSensors,
+				KxSession.StartDownloadRecordsAll(registryOnly,
 				                               this.SessionSrv.AnalysisMemoriesAllResponse,
 				                               this.LibProgressChanged);
 
@@ -212,7 +212,7 @@ namespace EVVARIO.Services
 		#region helper
 
 		private async Task<bool> StartRecordDownloadAllAsync(EVVARIO.Models.Device device,
-		                                     bool getSensors,
+		                                     bool registryOnly,
 		                                     CancellationToken cancellationToken)
 		{
 			const string logRegion = "EcgTrace";
@@ -222,9 +222,9 @@ namespace EVVARIO.Services
 				this.AS_I(LanguageManager.Instance[594], logRegion);
 
 				this.AS_I(device?.ToString(), logRegion);
-				this.AS_I("retrieveSensors: " + getSensors, logRegion);
+				this.AS_I("retrieveSensors: " + registryOnly, logRegion);
 
-				KxSession.StartDownloadRecordsAll(getSensors,
+				KxSession.StartDownloadRecordsAll(registryOnly,
 				                               this.SessionSrv.AnalysisMemoriesAllResponse,
 				                               this.LibProgressChanged);
 

@@ -19,7 +19,7 @@ using e_ProgressType = EVVARIO.Functions.e_ProgressType;
 namespace EVVARIO.Services;
 public sealed partial class KAnalyzerService : AnalyzerService
 {
-    public override async Task<bool> Bootstrap(Device analyzer, int router, bool onlyConnect, CancellationToken cancellationTokenSrc)
+    public override async Task<bool> Bootstrap(Device analyzer, int timeoutMs, bool onlyConnect, CancellationToken cancelToken)
     {
         KxSession = null;
 
@@ -34,7 +34,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 5, LanguageManager.Instance[3115], nameof(KAnalyzerService)));
 
-            int li_Return = await Connect(analyzer, router, cancellationTokenSrc);
+            int li_Return = await Connect(analyzer, timeoutMs, cancelToken);
 
             if(li_Return != 0)
                 throw new Exception($"VComErrorCode: {li_Return}");
@@ -52,7 +52,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             #region Stop the server
 
-            if(await AnaStop(cancellationTokenSrc) == false)
+            if(await AnaStop(cancelToken) == false)
                 throw new Exception("AnaStop");
 
             #endregion
@@ -63,7 +63,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             Request lc_Request = Request.NewAsync(CommandConstants.SYS_INFO).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR);
 
-            if (await LibComm.AddRequestAsync(lc_Request, cancellationTokenSrc).ConfigureAwait(false) == false)
+            if (await LibComm.AddRequestAsync(lc_Request, cancelToken).ConfigureAwait(false) == false)
                 throw new Exception($"Request: {Utility.Stringify(lc_Request?.FirstResponse)}");
 
             if (string.IsNullOrEmpty(lc_Request.Error) == false)
@@ -97,7 +97,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
             {
                 lc_Request = Request.NewAsync(CommandConstants.REMOTE_LOCK).SetPrivilege(CommunicationEnums.e_CommandPrivilege.OPERATOR);
 
-                if (await LibComm.AddRequestAsync(lc_Request, cancellationTokenSrc).ConfigureAwait(false) == false)
+                if (await LibComm.AddRequestAsync(lc_Request, cancelToken).ConfigureAwait(false) == false)
                     throw new Exception($"Request: {Utility.Stringify(lc_Request?.FirstResponse)}");
 
                 if (string.IsNullOrEmpty(lc_Request.Error) == false)
@@ -114,7 +114,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
 
             Messenger.Publish(new MessageProgress(this, e_ProgressType.Bootstrap, 40, LanguageManager.Instance[4168], nameof(KAnalyzerService)));
 
-            if(await KxSession.StartBootstrap(router, onlyConnect, LibProgressChanged, cancellationTokenSrc) == false)
+            if(await KxSession.StartBootstrap(timeoutMs, onlyConnect, LibProgressChanged, cancelToken) == false)
             {
                 AS_E($"{NAMESPACE}Bootstrap: StartBootstrap return false!{(onlyConnect ? "v" : "")} Status: {KxSession?.Status}",null);
 
@@ -145,7 +145,7 @@ public sealed partial class KAnalyzerService : AnalyzerService
                     }
                 }
 
-                throw new Exception($"{NAMESPACE}NOT CONNECTED, ROUTER: {router}");
+                throw new Exception($"{NAMESPACE}NOT CONNECTED, ROUTER: {timeoutMs}");
             }
 
             if (RuntimePlatform != e_RuntimePlatform.Windows && H2AnyKind)

@@ -21,14 +21,14 @@ namespace EVVARIO.Services
         /// Verbindet sich mit dem Gerät
         /// </summary>
         /// <param name="device">Einzelnes Gerät</param>
-        /// <param name="retries"></param>
+        /// <param name="timeoutMs"></param>
         /// <param name="token"></param>
         /// <returns>Gibt den Fehlercode der Verbindung zurück</returns>
-        public override async Task<int> Connect(Device device, int retries, CancellationToken token)
+        public override async Task<int> Connect(Device device, int timeoutMs, CancellationToken token)
         {
             try
             {
-                return await LibComm.Connect(device.ConnectionId, LayerUtility.ScanTimeoutMS(LibComm.Layer), retries, 1000, 3, 3000, token);
+                return await LibComm.Connect(device.ConnectionId, LayerUtility.ScanTimeoutMS(LibComm.Layer), timeoutMs, 1000, 3, 3000, token);
             }
             catch (Exception e)
             {
@@ -87,7 +87,7 @@ namespace EVVARIO.Services
         /// </summary>
         /// <param name="ct"></param>
         /// <returns>Returns a bool if the writing was successful</returns>
-        public override async Task<bool> MaintenanceReminderWrite(bool reminder, byte year, byte month, byte day, byte notic, CancellationToken ct)
+        public override async Task<bool> MaintenanceReminderWrite(bool reminder, byte year, byte month, byte day, byte notice, CancellationToken ct)
         {
             try
             {
@@ -96,7 +96,7 @@ namespace EVVARIO.Services
                 maintenance.Year = year;
                 maintenance.Month = month;
                 maintenance.Day = day;
-                maintenance.Notice = notic;
+                maintenance.Notice = notice;
                 var req = AASW08_Lib.Core.Communication.Request.NewAsync(CommandConstants.MAINTENANCE_WRITE(maintenance.ToRawByte()), string.Empty, e_DeviceFamily.Analyzer).SetPrivilege(e_CommandPrivilege.Manufacturer, e_DeviceFamily.Analyzer, LibComm.Layer);
                 if (!await LibComm.AddRequestAsync(req, ct).ConfigureAwait(false))
                 {

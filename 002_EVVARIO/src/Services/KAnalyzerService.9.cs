@@ -23,7 +23,7 @@ namespace EVVARIO.Services
     {
         #region Systems
         #region Upload
-        public override async Task<AnalyzerService.UploadReturn> MemoriesUpload(IEnumerable<TabCustomer> customers, uint? sampleOrNullForAverage, uint? counter, bool uploadForPrinting, bool plant, uint? j1InterventoId, bool skipPositions, CancellationToken ct)
+        public override async Task<AnalyzerService.UploadReturn> MemoriesUpload(IEnumerable<TabCustomer> customers, uint? sampleOrNullForAverage, uint? counter, bool uploadForPrinting, bool surnameFirst, uint? j1InterventoId, bool skipPositions, CancellationToken ct)
         {
             bool updateCounter = false;
             ushort retries = 0;
@@ -78,7 +78,7 @@ namespace EVVARIO.Services
                                 CurrentData.VComVersionDataT.RecordVersion,
                                 CurrentData.VComVersionDataT.PlantVersion,
                                 (byte?)FuelCurrent?.Number ?? 0,
-                                plant,
+                                surnameFirst,
                                 updateCounter);
 
                             if (record == null)

@@ -201,7 +201,7 @@ namespace EVVARIO.Services
 
             Logger.I(string.Format("create new customer and slot id:{0} customer->Name:{1} surname:{2}",
                 cust.Id, name, surname), "Analisi Acqua");
-            MemorySlotLib memSlt = (MemorySlotLib)record;
+            MemorySlotLib memSlt = record;
 
             foreach (MemorySlotSampleLib s in memSlt?.Samples)
             {

@@ -33,35 +33,35 @@ namespace EVVARIO.Services
 				this.LogInfo(global::f.a("", 60740) + PrefProvider.Instance.DealerLast.ToString(), global::f.a("", 59637));
 				return true;
 			}
-			bool b2;
+			bool deleted;
 			try
 			{
 				this.LogInfo(string.Format(global::f.a("", 62129), records, src), global::f.a("", 59637));
 				AASW08_Lib.Core.Communication.Request request = AASW08_Lib.Core.Communication.Request.NewAsync(AASW08_Lib.Core.Communication.CommandConstants.DELETE_RECORDS(AASW08_Lib.Core.Communication.CommunicationEnums.e_CommandPrivilege.OPERATOR, (ushort)records), "");
 				request.TimeoutMs = 8000;
-				b2 = await this.AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token, false, null);
+				deleted = await this.AnaSrv.LibComm.AddRequestAsync(request, _analysisCts.Token, false, null);
 				ValueTuple<bool, byte> valueTuple = request.Success(this.AnaSrv.LibComm.Family, this.AnaSrv.LibComm.Layer);
-				this.LogInfo(global::f.a("", 62558) + b2.ToString() + global::f.a("", 59687) + valueTuple.Item2.ToString(), global::f.a("", 59637));
+				this.LogInfo(global::f.a("", 62558) + deleted.ToString() + global::f.a("", 59687) + valueTuple.Item2.ToString(), global::f.a("", 59637));
 				if (valueTuple.Item2 == 35 || valueTuple.Item2 == 163)
 				{
-					b2 = true;
+					deleted = true;
 				}
 			}
 			catch (Exception ex)
 			{
 				this.LogError(global::f.a("", 63647), ex, global::f.a("", 59637));
-				b2 = false;
+				deleted = false;
 			}
-			return b2;
+			return deleted;
 		}
 
-		public async Task<ValueTuple<bool, bool>> Bootstrap(Device d, bool m, bool skip_wd_task)
+		public async Task<ValueTuple<bool, bool>> Bootstrap(Device analyzer, bool pairModeFast, bool skip_wd_task)
 		{
 			try
 			{
-				if (d == null)
+				if (analyzer == null)
 				{
-					this.LogInfo(string.Format(global::f.a("", 60786), m), global::f.a("", 60030));
+					this.LogInfo(string.Format(global::f.a("", 60786), pairModeFast), global::f.a("", 60030));
 					return new ValueTuple<bool, bool>(false, false);
 				}
 				if (this.Stage == e_SessionStage.SerialNumber || (this.Stage == e_SessionStage.BootStrap && !skip_wd_task))
@@ -73,14 +73,14 @@ namespace EVVARIO.Services
 				Busy = false; // a fuel download of an earlier connection ends with it
 				_candidateDevice = null;
 				_pairedDevice = null;
-				if (m)
+				if (pairModeFast)
 				{
-					_candidateDevice = d;
+					_candidateDevice = analyzer;
 					this.Stage = e_SessionStage.SerialNumber;
 				}
 				else
 				{
-					_pairedDevice = d;
+					_pairedDevice = analyzer;
 					if (this.Stage != e_SessionStage.Print)
 					{
 						this.Stage = e_SessionStage.BootStrap;
@@ -90,28 +90,28 @@ namespace EVVARIO.Services
 						_bootstrapTask = Task.Run(() => this.BootstrapSignal(Environment.CurrentManagedThreadId));
 					}
 				}
-				await this.UpdateConnectionLayer(global::f.a("", 60030), d.ConnectionId).ConfigureAwait(false);
-				bool flag2 = false;
+				await this.UpdateConnectionLayer(global::f.a("", 60030), analyzer.ConnectionId).ConfigureAwait(false);
+				bool analyzerBooted = false;
 				if (this.AnaSrv != null)
 				{
 					this.AnaSrv.MemorySlotsDownloaded = false;
-					flag2 = await this.AnaSrv.Bootstrap(d, this.OperationTimeMS(m, d.ConnectionId), m, _analysisCts.Token).ConfigureAwait(false);
+					analyzerBooted = await this.AnaSrv.Bootstrap(analyzer, this.OperationTimeMS(pairModeFast, analyzer.ConnectionId), pairModeFast, _analysisCts.Token).ConfigureAwait(false);
 				}
-				if (!flag2)
+				if (!analyzerBooted)
 				{
 					if (this.Stage != e_SessionStage.Print)
 					{
 						IVCom vcom = _vcomService.VCom;
-						bool flag3;
+						bool poweredOff;
 						if (vcom == null)
 						{
-							flag3 = false;
+							poweredOff = false;
 						}
 						else
 						{
-							flag3 = (vcom.Status == default(e_VComStatus));
+							poweredOff = (vcom.Status == e_VComStatus.PowerOff);
 						}
-						if (flag3)
+						if (poweredOff)
 						{
 							this.Stage = e_SessionStage.PowerOff;
 						}
@@ -122,7 +122,7 @@ namespace EVVARIO.Services
 					}
 					this.LogInfo(string.Format(global::f.a("", 63546), this.Stage), global::f.a("", 60030));
 				}
-				return new ValueTuple<bool, bool>(true, flag2);
+				return new ValueTuple<bool, bool>(true, analyzerBooted);
 			}
 			catch (Exception ex)
 			{

@@ -108,8 +108,8 @@ namespace EVVARIO.Services
                             AnaSrv?.Stop($@"{nameof(SessionService)}.{nameof(BootstrapSignal)}");
                             await Task.Delay(500);
 
-                            var (j, k) = await Bootstrap(_pairedDevice, false, true).ConfigureAwait(false);
-                            if (j && k)
+                            var (booted, loggedCorrectly) = await Bootstrap(_pairedDevice, false, true).ConfigureAwait(false);
+                            if (booted && loggedCorrectly)
                             {
                                 LogI($@"[{_bootstrapAttempts}] Forced bootstrap success! Reset counter");
                                 _bootstrapAttempts=0;

@@ -16,16 +16,15 @@ namespace EVVARIO.Services
     // Service to handle session
     public sealed partial class SessionService : ISessionService
     {
-        public async Task<bool> Sleep(bool userInteraction)
+        public async Task<bool> Sleep(bool toSleep)
         {
-            LogI(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, userInteraction), nameof(Sleep));
-            this.Sleeping = userInteraction;
-            if (userInteraction)
+            LogI(String.Format("{0} : True, User Interaction:{1} ", this.Sleeping, toSleep), nameof(Sleep));
+            this.Sleeping = toSleep;
+            if (toSleep)
             {
                 LogI("User Interaction, Clearning Cache", nameof(Sleep));
                 ClearCache();
-                var R = this.Stop(nameof(Sleep), false);
-                return R;
+                return this.Stop(nameof(Sleep), false);
             }
             else
             {
@@ -43,11 +42,9 @@ namespace EVVARIO.Services
             try
             {
                 LogD("Updating Analyzer Configuration", nameof(SetConfigurationParamterSets));
-                bool UpdateSucceded = false;
                 var result = await this.AnaSrv.ConfigSet(config, _analysisCts.Token);
                 _messenger.Publish(new MessagePrefsChanged(this,result?MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed,"Configuration Changed"));
-                UpdateSucceded = result;
-                return UpdateSucceded;
+                return result;
 
             }
             catch (Exception ex)
@@ -62,11 +59,9 @@ namespace EVVARIO.Services
             try
             {
                 LogD("Updating Analyzer Configuration Measurements", nameof(SetMeasurements));
-                bool UpdateSucceded = false;
                 var result = await this.AnaSrv.ConfigMeasListSet(config, _analysisCts.Token);
                 _messenger.Publish(new MessagePrefsChanged(this,result? MessagePrefsChanged.e_PrefStatus.ConfigParameterCHanged: MessagePrefsChanged.e_PrefStatus.ConfigParameterCHangedFailed, "Measurement Changed"));
-                UpdateSucceded = result;
-                return UpdateSucceded;
+                return result;
             }
             catch (Exception ex)
             {

@@ -20,9 +20,9 @@ namespace EVVARIO.Services
     /// </summary>
     public sealed partial class SessionService : ISessionService
     {
-        public async Task<int> UpdateConnectionLayer(string startup, string portName)
+        public async Task<int> UpdateConnectionLayer(string caller, string portName)
         {
-            Trace.WriteLine(startup + $"Detect layer for port {portName}", "EVVARIO");
+            Trace.WriteLine(caller + $"Detect layer for port {portName}", "EVVARIO");
 
             var vcomLayer = LayerUtility.Detect(portName);
             var ret = await _vcomService.AnalyzerServiceFactory(vcomLayer, _vcomFactory, this);
@@ -30,7 +30,7 @@ namespace EVVARIO.Services
             if(AnaSrv.IsAlive)
                 _vcomService.VCom.StatusChanged += VCom_OnWilLoseConnection;
             
-            Trace.WriteLine(string.Format("{0} Connection result : {1} {2}", startup, _vcomService.VCom?.Layer,
+            Trace.WriteLine(string.Format("{0} Connection result : {1} {2}", caller, _vcomService.VCom?.Layer,
                 ret), "EVVARIO");
 
             return ret;
@@ -133,7 +133,7 @@ namespace EVVARIO.Services
         #region Fuel
 
         public async Task<bool> SaveFuel(FuelLib fuel
-                                       , byte pa = 255) // 255 selet current pattern always
+                                       , byte pattern = 255) // 255 selet current pattern always
         {
             bool bRet = false;
             try
@@ -143,7 +143,7 @@ namespace EVVARIO.Services
                 var result = await AnaSrv.FuelSet(fuel, _analysisCts.Token);
                 if (result != null)
                 {
-                    if (pa == 255)
+                    if (pattern == 255)
                         result.Pattern = 255;
 
                     Trace.WriteLine($"Update Fuel {result.Number} - {result.Name} - {result.Pattern} - Display: ", "EVVARIO");

@@ -23,11 +23,11 @@ namespace EVVARIO.Services
 	public sealed partial class SessionService: ISessionService
 	{
 		///<summary>Process the callback at the end of snap cycle to produce extra for next snap/tlq</summary>
-		internal void SnapResponseCallback_EXTRA(ExitCode rt, AASW08_Lib.Core.Data.Models.H2PeriodicStats h2Stats, AASW08_Lib.Core.Communication.Request rq)
+		internal void SnapResponseCallback_EXTRA(ExitCode exitCode, AASW08_Lib.Core.Data.Models.H2PeriodicStats h2Stats, AASW08_Lib.Core.Communication.Request rq)
 		{
 			try
 			{
-				LogD($"rt:{rt}");
+				LogD($"exitCode:{exitCode}");
 
 				// Retrieve App Preference H2PeriodicEnabled Status
 				// Don't make an H2Periodic if any H2 Types is enabled and Bypass is not enabled
@@ -72,7 +72,7 @@ namespace EVVARIO.Services
 						else nextTest = "";
 				}
 
-				if ( rt == ExitCode.Success )
+				if ( exitCode == ExitCode.Success )
 				{
 					if (rq?.UserState is AASW08_Lib.Core.Data.Analyzer.DataOutput dataOut)
 					{
@@ -276,10 +276,10 @@ namespace EVVARIO.Services
 			bool analIsInApp = AnaSrv?.Family == AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2;
             
 			// we can proceed only when status is either UpdateAvailable or Ready
-			bool jk = _softwareUpdate?.Status == e_SwUpdateStatus.Available;
-			bool jr = _softwareUpdate?.Status != e_SwUpdateStatus.Ready;
+			bool updateAvailable = _softwareUpdate?.Status == e_SwUpdateStatus.Available;
+			bool updateNotReady = _softwareUpdate?.Status != e_SwUpdateStatus.Ready;
 
-			if(analIsInApp && !jk && !jr)
+			if(analIsInApp && !updateAvailable && !updateNotReady)
 			{
 				// we are in app mode and update is not available but ready
 				return true;

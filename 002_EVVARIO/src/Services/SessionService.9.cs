@@ -43,16 +43,16 @@ namespace EVVARIO.Services
         }
     
 
-        public async Task<ulong> AnalysisStart(string ridType, bool resume, AnalysisViewModelParameter param)
+        public async Task<ulong> AnalysisStart(string caller, bool resume, AnalysisViewModelParameter param)
         {
             LastState = param;
             try
             {
-                LogI(f.a("", 58943)+ridType + (resume ? f.a("", 62371) : ""));
+                LogI(f.a("", 58943)+caller + (resume ? f.a("", 62371) : ""));
                 if (Stage != e_SessionStage.Pinging && Stage != e_SessionStage.Print)
                 {
                     LogE(String.Format(f.a("", 61793), Stage, 1ul)); 
-                    return 1;
+                    return (ulong)e_SSReturnCodes.AnalysisStartWrongStage;
                 }
                 Stage = e_SessionStage.Snap;
 
@@ -61,16 +61,16 @@ namespace EVVARIO.Services
                 if (PrefProvider.Instance.DataLoggerPc)
                 {
                     _reportSettings = PrefProvider.Instance.ReportSettings(_utilInfo);
-                    bool h2a = PrefProvider.Instance.H2Periodic(AnaSrv.H2AnyKind);
-                    if (h2a)
+                    bool h2Periodic = PrefProvider.Instance.H2Periodic(AnaSrv.H2AnyKind);
+                    if (h2Periodic)
                     {
-                        var hy = H2PeriodicCalculator.Load(_prefs.Get<APP_H2_PERIODIC>("", true), null);
-                        _reportSettings.SamplesPerFile = hy.CSVSamplesPerFile;
-                        _reportSettings.ReportDataSeparator = hy.CSVSeparator;
+                        var h2Calculator = H2PeriodicCalculator.Load(_prefs.Get<APP_H2_PERIODIC>("", true), null);
+                        _reportSettings.SamplesPerFile = h2Calculator.CSVSamplesPerFile;
+                        _reportSettings.ReportDataSeparator = h2Calculator.CSVSeparator;
                     }
 
-                    var lrt = _realTimeReport?.Family;
-                    if (lrt != null && lrt == AnaSrv.Family)
+                    var realTimeReportFamily = _realTimeReport?.Family;
+                    if (realTimeReportFamily != null && realTimeReportFamily == AnaSrv.Family)
                     {
                         LogI(f.a("", 59347));
                         _realTimeReport.Update(_reportSettings, 100, AnaSrv.FuelsValid);
@@ -81,15 +81,15 @@ namespace EVVARIO.Services
                         if (AnaSrv.Family == e_AnalyzerType.J1)
                             _realTimeReport = new J1RealTimeReportManager(PrefProvider.Instance.J1CountryLastRemember, _reportSettings, 100);
                         else
-                            _realTimeReport = RealTimeReportManager.Factory(AnaSrv.Family, PrefProvider.Instance.DealerLastRemember, _reportSettings, 100, h2a);
+                            _realTimeReport = RealTimeReportManager.Factory(AnaSrv.Family, PrefProvider.Instance.DealerLastRemember, _reportSettings, 100, h2Periodic);
                     }
 
-                    if (AnaSrv.H2AnyKind && !h2a)
+                    if (AnaSrv.H2AnyKind && !h2Periodic)
                     {
                         LogI(f.a("", 58161));
                         force2dScreenReinit = 3;
                         ((K2LibSessionManager)AnaSrv.KxSession).StartH2DataloggerPC(!_autoZeroH2Forced && _reportSettings.H2AutoZeroSkip, OnH2DataloggerPCReady, StopRealTimeReport);
-                        return 0;
+                        return (ulong)e_SSReturnCodes.Success;
                     }
                 }
 
@@ -102,10 +102,10 @@ namespace EVVARIO.Services
 
                 LogI(String.Format(f.a("", 59470), AnaSrv.DataLoggerMode));
                 AnaSrv.AnalysisStart(f.a("", 57975), _analysisCts.Token);
-                return 0;
+                return (ulong)e_SSReturnCodes.Success;
             }
             catch (Exception e) { LogE(f.a("", 59357), e); }
-            return 2;
+            return (ulong)e_SSReturnCodes.AnalysisStartException;
         }
         
         public async Task Stop()

@@ -6,7 +6,7 @@ using Device = EVVARIO.Models.Device;
 namespace EVVARIO.Services
 {
     /// <summary>
-    /// The part of SessionService.cs that opens the analyzer's main screen (MainDetailViewModel), kept apart while the view models wait for their issue.
+    /// The part of SessionService.cs that opens the analyzer's main screen (MainDetailViewModel).
     /// </summary>
     public sealed partial class SessionService
     {

@@ -205,7 +205,7 @@ namespace EVVARIO.Services
 
                 e_SessionStage stage = e_SessionStage.Idle;
                 IVCom vcom = _vcomService.VCom;
-                if (vcom != null && vcom.Status == default(e_VComStatus))
+                if (vcom != null && vcom.Status == e_VComStatus.PowerOff)
                     stage = e_SessionStage.PowerOff;
 
                 LogInfo("" + caller + "" + stage.ToString(), "");

@@ -449,17 +449,17 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        void PrintingProgressPopup(MessageProgressPrinting ad)
+        void PrintingProgressPopup(MessageProgressPrinting message)
         {
             try
             {
-                Logger_I("Progress: " + ad + ", Session stage: " + _SessionService.Stage);
+                Logger_I("Progress: " + message + ", Session stage: " + _SessionService.Stage);
 
                 if (
-                       (_SessionService.Stage == e_SessionStage.Print && ad.Progress >= 0 && ad.Progress <= 100) // full printing with download first
-                    || (ad.Progress == 100)
+                       (_SessionService.Stage == e_SessionStage.Print && message.Progress >= 0 && message.Progress <= 100) // full printing with download first
+                    || (message.Progress == 100)
                     )
-                    PromptForProgress(ad.Progress, ad.MemoryDatabaseId);
+                    PromptForProgress(message.Progress, message.MemoryDatabaseId);
             }
             catch (Exception exc)
             {
@@ -489,15 +489,15 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        void MemoryUploadProgressPopup(MessageProgressMemory ae)
+        void MemoryUploadProgressPopup(MessageProgressMemory message)
         {
             try
             {
                 if (
                        (_SessionService.Stage != e_SessionStage.Print) // not during full printing with download first
-                    && (ae.Type != e_ProgressType.Download)
+                    && (message.Type != e_ProgressType.Download)
                     )
-                    Progress = ae.Progress;
+                    Progress = message.Progress;
             }
             catch (Exception exc)
             {
@@ -690,35 +690,35 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        async Task ShareCommand_Async(TabCustomer ac)
+        async Task ShareCommand_Async(TabCustomer customer)
         {
             // format from preferences
             var repoType = (AnalyzerReportType)Enum.Parse(typeof(AnalyzerReportType), _Prefs.Get<APP_REPORT_FORMAT>(AnalyzerReportType.PDF.ToString(), true));
-            await ShareMemories(new List<TabCustomer>() { ac }, repoType);
+            await ShareMemories(new List<TabCustomer>() { customer }, repoType);
         }
         
-        async Task ShareCommand_PDF_Async(TabCustomer ac)
+        async Task ShareCommand_PDF_Async(TabCustomer customer)
         {
             // PDF
-            await ShareMemories(new List<TabCustomer>() { ac }, AnalyzerReportType.PDF);
+            await ShareMemories(new List<TabCustomer>() { customer }, AnalyzerReportType.PDF);
         }
         
-        async Task ShareCommand_CSV_Async(TabCustomer ac)
+        async Task ShareCommand_CSV_Async(TabCustomer customer)
         {
             // CSV
-            await ShareMemories(new List<TabCustomer>() { ac }, AnalyzerReportType.CSV);
+            await ShareMemories(new List<TabCustomer>() { customer }, AnalyzerReportType.CSV);
         }
 
-        async Task ShareCommand_XML_Async(TabCustomer ac)
+        async Task ShareCommand_XML_Async(TabCustomer customer)
         {
             // XML
-            await ShareMemories(new List<TabCustomer>() { ac }, AnalyzerReportType.XML);
+            await ShareMemories(new List<TabCustomer>() { customer }, AnalyzerReportType.XML);
         }
 
-        async Task ShareCommand_AdE_Async(TabCustomer ac)
+        async Task ShareCommand_AdE_Async(TabCustomer customer)
         {
             // AdE
-            await ShareMemories(new List<TabCustomer>() { ac }, AnalyzerReportType.AdE);
+            await ShareMemories(new List<TabCustomer>() { customer }, AnalyzerReportType.AdE);
         }
 
         void PrintCommand_Exec(TabCustomer param)
@@ -737,7 +737,7 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        async Task UploadCommand_Async(TabCustomer ac)
+        async Task UploadCommand_Async(TabCustomer customer)
         {
             try
             {
@@ -750,7 +750,7 @@ namespace EVVARIO.ViewModels
                     return;
                 }
 
-                MemoriesSelected.Add(ac);
+                MemoriesSelected.Add(customer);
 
                 if (_SessionService.AnaSrv != null)
                 {
@@ -768,14 +768,14 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        async Task DeleteCommand_Async(TabCustomer ac)
+        async Task DeleteCommand_Async(TabCustomer customer)
         {
             try
             {
-                await DeleteMemory(ac);
+                await DeleteMemory(customer);
 
                 for (int i = 0; i < _MemoriesList.Count; i++)
-                    if (_MemoriesList[i].Id == ac.Id)
+                    if (_MemoriesList[i].Id == customer.Id)
                         _MemoriesList.RemoveAt(i);
 
                 ReloadItems();

@@ -24,32 +24,32 @@ namespace EVVARIO.ViewModels
 {
     public partial class AnalysisViewModel : BaseContentViewModel<AnalysisViewModelParameter>
     {
-        string GetStepDescription(K2LibSessionManager.H2Steps df)
+        string GetStepDescription(K2LibSessionManager.H2Steps step)
         {
-            switch (df)
+            switch (step)
             {
                 case K2LibSessionManager.H2Steps.autozero3:
-                    return LanguageManager.Instance[e__Sd.ANA_EXIT_FLOW_ADJUST, false];
+                    return LanguageManager.Instance[H2StepTexts.ANA_EXIT_FLOW_ADJUST, false];
 
                 case K2LibSessionManager.H2Steps.autozero1:
-                    return LanguageManager.Instance[e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - autozero";
+                    return LanguageManager.Instance[H2StepTexts.ANA_EXIT_FLOW_ADJUST, false] + " - autozero";
 
                 case K2LibSessionManager.H2Steps.autozero2:
-                    return LanguageManager.Instance[e__Sd.ANA_EXIT_FLOW_ADJUST, false] + " - forced autozero";
+                    return LanguageManager.Instance[H2StepTexts.ANA_EXIT_FLOW_ADJUST, false] + " - forced autozero";
 
                 case K2LibSessionManager.H2Steps.Datalogger:
                 case K2LibSessionManager.H2Steps.Done:
-                    return LanguageManager.Instance[e__Sd.ANA_READY, false];
+                    return LanguageManager.Instance[H2StepTexts.ANA_READY, false];
 
                 case K2LibSessionManager.H2Steps.Pause:
                 case K2LibSessionManager.H2Steps.L2:
-                    return LanguageManager.Instance[e__Sd.ANA_FLOWING, false];
+                    return LanguageManager.Instance[H2StepTexts.ANA_FLOWING, false];
 
                 case K2LibSessionManager.H2Steps.CleanL1L2:
-                    return LanguageManager.Instance[e__Sd.ANA_VENT, false];
+                    return LanguageManager.Instance[H2StepTexts.ANA_VENT, false];
 
                 case K2LibSessionManager.H2Steps.Clean:
-                    return LanguageManager.Instance[e__Sd.ANA_SAMPLE_PREP, false];
+                    return LanguageManager.Instance[H2StepTexts.ANA_SAMPLE_PREP, false];
 
                 default:
                     return "";

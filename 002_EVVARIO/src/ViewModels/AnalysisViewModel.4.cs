@@ -115,19 +115,19 @@ namespace EVVARIO.ViewModels
 
                         if (_parameter?.Customer == null || _parameter?.Sito == null)
                         {
-                            var o_c1 = CustIntPum.Item1;
-                            var o_s1 = o_c1?.Sites?.FirstOrDefault();
-                            var o_i1 = o_s1?.Interventi?.FirstOrDefault();
+                            var firstCustomer = CustIntPum.Item1;
+                            var firstSite = firstCustomer?.Sites?.FirstOrDefault();
+                            var firstIntervento = firstSite?.Interventi?.FirstOrDefault();
 							
                             I(
                                 $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)} NoCustSitInt Args.1sts:"
-                                + $" {o_i1?.Id}-{CustIntPum.Item1?.Id}-{o_s1?.Id}" 
+                                + $" {firstIntervento?.Id}-{CustIntPum.Item1?.Id}-{firstSite?.Id}" 
                                 , 
                                 $"{nameof(AnalysisViewModel)}.{nameof(TapToSaveAnalysis)}");
                             info = new CustomerEditInfo(
                                 CustIntPum.Item1?.Id,
-                                o_s1?.Id,
-                                o_i1?.Id,
+                                firstSite?.Id,
+                                firstIntervento?.Id,
                                 false,
                                 true,
                                 true,
@@ -195,7 +195,7 @@ namespace EVVARIO.ViewModels
 
                 if ( _SessionService?.Stage == EVVARIO.Services.e_SessionStage.Snap && _parameter.ManualAnalysisSaved  )
                 {
-                    if( Dealer == ( DEALER_ENUM )14 || Dealer == ( DEALER_ENUM )2 )
+                    if( Dealer == DEALER_ENUM.I_AUTO || Dealer == DEALER_ENUM.DEALER_GALRELIA_AMERICAS )
                     {
                         e_Ticket = ( CommandConstants.e_PrintTicket )0x80; 
                     }

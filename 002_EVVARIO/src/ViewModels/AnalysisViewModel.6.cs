@@ -96,7 +96,7 @@ namespace EVVARIO.ViewModels
            
     ulong iReturn = await _SessionService.AnalysisStart("'AnalysisViewModel'", _parameter.Recovering, _parameter);
         
-    if( iReturn != (ulong) 0 )
+    if( iReturn != (ulong)e_SSReturnCodes.Success )
     {
      DL_E($"{iCaller}.Source stop unsuccessful: {_parameter.Recovering}, {(e_SSReturnCodes) iReturn}, {DebugState}");
 

@@ -55,7 +55,7 @@ namespace EVVARIO.ViewModels
                     try
                     {
                         I("OnStageChanged=" + m.Stage.ToString());
-                        if (m is Functions.MessageSessionStageChanged && ((Functions.MessageSessionStageChanged)m).Stage == Services.e_SessionStage.Pinging)
+                        if (m is Functions.MessageSessionStageChanged && m.Stage == Services.e_SessionStage.Pinging)
                         {
                             Busy = false;
                         }

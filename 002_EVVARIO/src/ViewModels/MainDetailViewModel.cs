@@ -572,13 +572,13 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        private void ProgressMemory(MessageProgressMemory erP)
+        private void ProgressMemory(MessageProgressMemory message)
         {
             try
             {
-                var progress = erP.Progress;
+                var progress = message.Progress;
                 Progress = progress;
-                ProgressUnspecified = erP.Type == e_ProgressType.Query || erP.Type == e_ProgressType.Analyzer_Synch_Clients_Queue; // no percentage
+                ProgressUnspecified = message.Type == e_ProgressType.Query || message.Type == e_ProgressType.Analyzer_Synch_Clients_Queue; // no percentage
 
                 RaisePropertyChanged(() => ProgressUnspecified);
             }
@@ -650,13 +650,13 @@ namespace EVVARIO.ViewModels
             }
         }
 
-        private void AsyncVoid_OnAnalysisRecover(MessageAnalysisRecover ew)
+        private void AsyncVoid_OnAnalysisRecover(MessageAnalysisRecover message)
         {
             try
             {
                 Log($"=====================================> Preparing recover... will execute Analysis-Command ..", "MainOnRecover");
 
-                StartAnalysisCommand.ExecuteAsync(ew);
+                StartAnalysisCommand.ExecuteAsync(message);
             }
             catch (Exception e)
             {
@@ -666,14 +666,14 @@ namespace EVVARIO.ViewModels
 
         #endregion *************************************************************
 
-        private void Log(string ann, [System.Runtime.CompilerServices.CallerMemberName] string mname = "MAIN_I")
+        private void Log(string message, [System.Runtime.CompilerServices.CallerMemberName] string caller = "MAIN_I")
         {
-            Logger.I($"{mname}.({OBJECTID}) => {ann}");
+            Logger.I($"{caller}.({OBJECTID}) => {message}");
         }
 
-        private void LogW(string anx, Exception ax = null, [System.Runtime.CompilerServices.CallerMemberName] string mname = "MAIN_E")
+        private void LogW(string message, Exception exception = null, [System.Runtime.CompilerServices.CallerMemberName] string caller = "MAIN_E")
         {
-            Logger.E($"{mname}.({OBJECTID}) => {anx}", ax);
+            Logger.E($"{caller}.({OBJECTID}) => {message}", exception);
         }
 
         #region ASYNC/AWAIT ***************************************************
@@ -688,9 +688,9 @@ namespace EVVARIO.ViewModels
                 @this._isBootstrapping = true;
 
                 //The boostrap task might take some time before completed
-                var yp = (await _SessionService.Bootstrap(@this._analyzer, false, false).ConfigureAwait(false));
+                var bootstrap = (await _SessionService.Bootstrap(@this._analyzer, false, false).ConfigureAwait(false));
 
-                if (yp.Item1 && !yp.Item2 && @this._UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows && (@this._VComService?.VCom?.Layer == e_VComLayer.Grpc || @this._VComService?.VCom?.Layer == e_VComLayer.Usb))
+                if (bootstrap.Item1 && !bootstrap.Item2 && @this._UtilInfo.RuntimePlatform == e_RuntimePlatform.Windows && (@this._VComService?.VCom?.Layer == e_VComLayer.Grpc || @this._VComService?.VCom?.Layer == e_VComLayer.Usb))
                 {
                     await Task.Delay(2000);
 

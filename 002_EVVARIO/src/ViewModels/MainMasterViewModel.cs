@@ -291,11 +291,11 @@ namespace EVVARIO.ViewModels
         }
         bool LogReport()
         {
-            var lgd = _SessionService.IsLogged ? true : false;
-            var pd = _SessionService.IsPaired;
+            var logged = _SessionService.IsLogged;
+            var paired = _SessionService.IsPaired;
             var wifi = this._VComService?.VCom?.Layer == e_VComLayer.Grpc;
             
-            if (lgd && pd && wifi)
+            if (logged && paired && wifi)
                 return (Family == e_AnalyzerType.J1);
             
             return false;
@@ -360,11 +360,11 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                bool lfd = LogReport();
+                bool frontDoorEnabled = LogReport();
                 
-                V("Front communications enabled: "+lfd.ToString());
+                V("Front communications enabled: "+frontDoorEnabled.ToString());
                 
-                if(lfd)
+                if(frontDoorEnabled)
                     AppCenterUtils.TrackEvent("Windows_Software_Update_Via_WiFi");
                 else
                     AppCenterUtils.TrackEvent(nameof(SwUpdateCommandExecute));

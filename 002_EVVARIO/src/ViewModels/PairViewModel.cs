@@ -187,25 +187,25 @@ namespace EVVARIO.ViewModels
         #region Private Methods
 
         // Methods
-        private async void OnErrors(MessageErrors eSaz)
+        private async void OnErrors(MessageErrors message)
         {
             try
             {
-                switch (eSaz.ErrorStage)
+                switch (message.ErrorStage)
                 {
                     case MessageErrors.e_ErrorStage.BluetoothPairedAndroid:
                         if (this.bootstrapTry < bootstrapTries) return;
-                        await PromptDisplayOnMainThread(eSaz.GetAlertMessage(180, -1));
+                        await PromptDisplayOnMainThread(message.GetAlertMessage(180, -1));
                         break;
                     case MessageErrors.e_ErrorStage.BootstrapFailed:
                         if (this.bootstrapTry < bootstrapTries) return;
-                        this.Errors = eSaz.ErrorTranslated;
+                        this.Errors = message.ErrorTranslated;
                         break;
                     case MessageErrors.e_ErrorStage.FirmwareIncompatible: // fall through
                     case MessageErrors.e_ErrorStage.DeviceNotCompatible:
                         this.bootstrapTry = 4;
-                        await PromptDisplayOnMainThread(eSaz.GetAlertMessage(180, -1));
-                        this.Errors = eSaz.ErrorTranslated;
+                        await PromptDisplayOnMainThread(message.GetAlertMessage(180, -1));
+                        this.Errors = message.ErrorTranslated;
                         break;
                 }
             }

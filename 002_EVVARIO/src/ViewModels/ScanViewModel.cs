@@ -170,10 +170,10 @@ namespace EVVARIO.ViewModels
       public List<MainMasterPageMenuItem> TroubleShootings {
          get {
             var ret = new List<MainMasterPageMenuItem>();
-            var sn = 0;
-            var ti = LanguageManager.Instance[3230].Split('|');
-            foreach (var tln in ti) {
-               ret.Add(new MainMasterPageMenuItem(sn++, sn + ". ", tln));
+            var order = 0;
+            var lines = LanguageManager.Instance[3230].Split('|');
+            foreach (var line in lines) {
+               ret.Add(new MainMasterPageMenuItem(order++, order + ". ", line));
             }
 
             return ret;
@@ -271,9 +271,9 @@ namespace EVVARIO.ViewModels
             LogInfo(string.Format("RTR 1st {0} {1}", scanTimeouts, _VComService.VCom?.Layer));
             scanTimeouts++;
             if (_VComService.VCom != null) {                     
-               var sasc = _VComService.VCom.ScanStart(20000);
-               if(sasc == 0 || _VComService.VCom.Status == e_VComStatus.Scanning)
-                  LogWarning(string.Format("Scanner error:{0}. {1}", sasc, _VComService.VCom.Status));
+               var scanResult = _VComService.VCom.ScanStart(20000);
+               if(scanResult == 0 || _VComService.VCom.Status == e_VComStatus.Scanning)
+                  LogWarning(string.Format("Scanner error:{0}. {1}", scanResult, _VComService.VCom.Status));
                else 
                { 
                   Busy = false;
@@ -288,7 +288,7 @@ namespace EVVARIO.ViewModels
                         scanTriesCounter++;
                      }
                   }else{
-                     await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[3194],LanguageManager.Instance[3137] + "." + sasc, LanguageManager.Instance[180],false));
+                     await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[3194],LanguageManager.Instance[3137] + "." + scanResult, LanguageManager.Instance[180],false));
                   }
                }
             }

@@ -119,7 +119,7 @@ namespace EVVARIO.ViewModels.WPF.H2
 
 namespace EVVARIO.ViewModels
 {
-    internal static class e__Sd
+    internal static class H2StepTexts
     {
         // the steps of an H2 periodic test (AnalysisViewModel.GetStepDescription)
         public const int ANA_EXIT_FLOW_ADJUST = 70060;

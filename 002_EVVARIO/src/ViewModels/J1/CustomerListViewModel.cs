@@ -90,9 +90,9 @@ namespace EVVARIO.ViewModels.J1
 
                 var l = (await memoriesService.GetAllMemories()).J1Customers();
 
-                var idd = pars?.CustomerId;
-                if (idd != null)
-                    l = l.Where(x => x.Id.Value != idd.Value);
+                var excludedCustomerId = pars?.CustomerId;
+                if (excludedCustomerId != null)
+                    l = l.Where(x => x.Id.Value != excludedCustomerId.Value);
 
                 customersL.Clear();
                 customersL.AddRange(l);
@@ -133,7 +133,7 @@ namespace EVVARIO.ViewModels.J1
             get { return curSearchTerm; }
             set
             {
-                var z = SetProperty(ref curSearchTerm, value);
+                SetProperty(ref curSearchTerm, value);
 
                 if (value == null)
                     return;
@@ -143,11 +143,11 @@ namespace EVVARIO.ViewModels.J1
 
         public ObservableCollection<TabCustomer> Customers => customers;
 
-        private void FillEntry(string me, e_AnalysisArchiveOrder mf)
+        private void FillEntry(string searchTerm, e_AnalysisArchiveOrder archiveOrder)
         {
             try
             {
-                var l = customersL.ToOrderedItems(me, mf);
+                var l = customersL.ToOrderedItems(searchTerm, archiveOrder);
                 Customers.Clear();
                 foreach (var p in l)
                 {
@@ -170,11 +170,11 @@ namespace EVVARIO.ViewModels.J1
                 {
                     if (SetProperty(ref customerSelected, value))
                     { 
-                        var l = customerSelected?.Id;
-                        if (l != null)
+                        var id = customerSelected?.Id;
+                        if (id != null)
                         {
                             NavigationService.Close(this, 
-                                new CustomerListViewModelParameterOut(l.Value));
+                                new CustomerListViewModelParameterOut(id.Value));
                         }
                     }
                 } catch (Exception exc) {
@@ -211,18 +211,18 @@ namespace EVVARIO.ViewModels.J1
         #endregion Pages
         #region Private methods
 
-        private void I(string mg, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_I") =>
+        private void I(string message, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_I") =>
             Logger.I(memberName + " | " +
-                     mg);
+                     message);
 
-        private void W(string mi, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_W") =>
+        private void W(string message, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_W") =>
             Logger.W(memberName + " | " +
-                     mi);
+                     message);
 
-        private void E(string mk, Exception ml = null, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_E") =>
+        private void E(string message, Exception exception = null, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "CST_LIST_E") =>
             Logger.E(memberName + " | " +
-                     mk,
-                     ml);
+                     message,
+                     exception);
         #endregion Private methods
     }
 }

@@ -291,9 +291,9 @@ namespace EVVARIO.ViewModels.J1
             {
                 LogInfo($"Si prova a salvare ID:{_info.Intervento.Id}", "[CheckForSave]");
 
-                var task = await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900], string.Format(LanguageManager.Instance[3716], LanguageManager.Instance[3710]), LanguageManager.Instance[47], LanguageManager.Instance[3143], false));
+                var confirmed = await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900], string.Format(LanguageManager.Instance[3716], LanguageManager.Instance[3710]), LanguageManager.Instance[47], LanguageManager.Instance[3143], false));
 
-                if (task)
+                if (confirmed)
                 {
                     LogInfo("RISPOSTA: SI", "[CheckForSave]");
 
@@ -459,9 +459,9 @@ namespace EVVARIO.ViewModels.J1
 
                 await CheckForSave();
 
-                var task = await _Dialog.PromptDisplayOnMainThread(AlertMessage.YesCancelQuestion(LanguageManager.Instance[2931] + Environment.NewLine + LanguageManager.Instance[2824]));
+                var confirmed = await _Dialog.PromptDisplayOnMainThread(AlertMessage.YesCancelQuestion(LanguageManager.Instance[2931] + Environment.NewLine + LanguageManager.Instance[2824]));
 
-                if (!task)
+                if (!confirmed)
                 {
                     LogWarning($"DB: {sample?.Id} RISPOSTA - NO", "[DS]");
 

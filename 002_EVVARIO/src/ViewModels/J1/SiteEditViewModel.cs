@@ -446,9 +446,9 @@ namespace EVVARIO.ViewModels.J1
         {
             get => new MvxCommand<TabIntervento>(async aIntervento =>
             {
-                AnalyzerReportType _d = AnalyzerReportType.XML; // Default
-                AnalyzerReportType _F = (AnalyzerReportType)Enum.Parse(typeof(AnalyzerReportType), _Prefs.Get<APP_REPORT_FORMAT>(_d.ToString(), true));
-                await CreateAndShareReport(new List<TabIntervento> { aIntervento }, _F);
+                AnalyzerReportType defaultFormat = AnalyzerReportType.XML; // Default
+                AnalyzerReportType reportFormat = (AnalyzerReportType)Enum.Parse(typeof(AnalyzerReportType), _Prefs.Get<APP_REPORT_FORMAT>(defaultFormat.ToString(), true));
+                await CreateAndShareReport(new List<TabIntervento> { aIntervento }, reportFormat);
             }
             );
         }
@@ -857,8 +857,7 @@ namespace EVVARIO.ViewModels.J1
 
             if (!_info.GotoArchive)
             {
-                int? _n = aSito?.Interventi?.Count;
-                if (_n > 0)
+                if (aSito?.Interventi?.Count > 0)
                     foreach (TabIntervento i in aSito.Interventi.ToOrderedItems(e_AnalysisArchiveOrder.DateDes))
                     {
                         i.ProgressUpdate(100);

@@ -265,18 +265,18 @@ namespace EVVARIO.ViewModels.WPF
         /// <summary>
         /// Prepare the preview table (and mapped data for import) from the source data table
         /// </summary>
-        /// <param name="io">Source data</param>
-        /// <param name="ip">Preview mode</param>
-        private void UdpateExampleTable(DataTable io, bool ip)
+        /// <param name="source">Source data</param>
+        /// <param name="previewMode">Preview mode</param>
+        private void UdpateExampleTable(DataTable source, bool previewMode)
         {
             this.UISafe(this.ClearExamples, true);
             Logger.I(Tr.map, Tr.map_job);
-            if (!ip)
+            if (!previewMode)
             {
                 Progress = 0;
             }
             int i = 0;
-            foreach (DataRow row in io.Rows)
+            foreach (DataRow row in source.Rows)
             {
                 if (cancellationTokenSource.IsCancellationRequested) throw new OperationCanceledException();
                 var erow = ++i;
@@ -288,10 +288,10 @@ namespace EVVARIO.ViewModels.WPF
                 rownew = Examples.NewRow();
                 rownew[0] = row[0];
                 rownew[1] = row[1];
-                if (!ip)
+                if (!previewMode)
                 {
                     // Update progress (if not preview)
-                    int percent = (int)(100d * i) / (io.Rows.Count);
+                    int percent = (int)(100d * i) / (source.Rows.Count);
                     if (percent != this.Progress)
                     {
                         this.Progress = percent;
@@ -303,7 +303,7 @@ namespace EVVARIO.ViewModels.WPF
                 {
                     CSVMap cm = Examples.Columns[col].ExtendedProperties["CSVMap"] as CSVMap;
                     string ciccio = cm?.CSVColumn;
-                    foreach (DataColumn item in io.Columns)
+                    foreach (DataColumn item in source.Columns)
                     {
                         ciccio = ciccio?.Replace(this.CSVTokenizerOpen + item.ColumnName + this.CSVTokenizerClose, row[item].ToString());
                     }

@@ -238,9 +238,9 @@ namespace EVVARIO.ViewModels.WPF
                 if (Path.GetExtension(fwFile).ToUpperInvariant() == ".ZIP")
                 {
                     // Load and locate .bin and .sha512 files
-                    using (var zF = ZipFile.OpenRead(fwFile))
+                    using (var zip = ZipFile.OpenRead(fwFile))
                     {
-                        foreach (var zipEntry in zF.Entries)
+                        foreach (var zipEntry in zip.Entries)
                         {
                             if (Path.GetExtension(zipEntry.FullName).ToUpperInvariant() == ".BIN")
                             {
@@ -276,22 +276,22 @@ namespace EVVARIO.ViewModels.WPF
                 if (!File.Exists(binFile))
                     throw new Exception("No .bin file found with fullpath: " + binFile);
 
-                var this_fw_bin_f = new FileInfo(binFile);
-                if (this_fw_bin_f.Length < 50000000)
+                var binFileInfo = new FileInfo(binFile);
+                if (binFileInfo.Length < 50000000)
                     throw new Exception("No 50M .bin file found with fullpath: " + binFile);
 
-                var sha512_fi = new FileInfo(shaFile);
-                if (sha512_fi.Length > 0)
+                var shaFileInfo = new FileInfo(shaFile);
+                if (shaFileInfo.Length > 0)
                 {
                     await Task.Delay(100);
                     this.LogInfo($"DEBUG ISWU_I IsValidOfflineFwFile #10: Verify SHA512, P: {binFile} : start");
                     using (var hash_sha = System.Security.Cryptography.SHA256.Create())
                     {
-                        using (var stm = this_fw_bin_f.Open(FileMode.Open))
+                        using (var stm = binFileInfo.Open(FileMode.Open))
                         {
                             stm.Position = 0;
                             byte[] calcThisVersionSha512 = hash_sha.ComputeHash(stm);
-                            this.LogInfo($"DEBUG ISWU_I IsValidOfflineFwFile #11: TempPath: {this_fw_bin_f?.Name} : {Utility.Stringify(calcThisVersionSha512)}");
+                            this.LogInfo($"DEBUG ISWU_I IsValidOfflineFwFile #11: TempPath: {binFileInfo?.Name} : {Utility.Stringify(calcThisVersionSha512)}");
                             string convertedThisVersionSha512 = Utility.Stringify(calcThisVersionSha512).ToLowerInvariant().Replace(@"-", "");
                             // Skip the leading characters of the stringified hash
                             convertedThisVersionSha512 = convertedThisVersionSha512.Substring(4, convertedThisVersionSha512.Length - 4);

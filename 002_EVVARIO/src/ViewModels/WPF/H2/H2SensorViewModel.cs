@@ -23,7 +23,7 @@ namespace EVVARIO.ViewModels.WPF.H2
     public class H2SensorViewModel : BaseContentViewModel<H2SensorEditInfo>
     {
         //普通完整
-        private Sensor att;
+        private Sensor _sensor;
 
         string linearPath;
         public string LinearPath
@@ -84,11 +84,11 @@ namespace EVVARIO.ViewModels.WPF.H2
             try
             {
                 Busy = true;
-                HeaderText = LanguageManager.Instance[STRID.IDS_CALIB] + "- " + att.Name;
-                if (((SensorLib)att).IR)
+                HeaderText = LanguageManager.Instance[STRID.IDS_CALIB] + "- " + _sensor.Name;
+                if (_sensor.IR)
                 {
-                    Logger.I($"{att.Gas}");
-                    if (att.Gas == SENS_GAS_TYPE_ENUM.CO2_VOL)
+                    Logger.I($"{_sensor.Gas}");
+                    if (_sensor.Gas == SENS_GAS_TYPE_ENUM.CO2_VOL)
                     {
                         if (!(AnalyzerDataProvider.AnalyzerData.Configuration0 is K2Configuration0 k02))
                             throw new Exception("k2config0 is not valid");
@@ -106,7 +106,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                         }
                         linearCoords = k02.IRLinearCO2Coordinates0015.Concat(k02.IRLinearCO2Coordinates1631).ToArray();
                     }
-                    else if (att.Gas == SENS_GAS_TYPE_ENUM.CH4_LEL)
+                    else if (_sensor.Gas == SENS_GAS_TYPE_ENUM.CH4_LEL)
                     {
                         if (!(AnalyzerDataProvider.AnalyzerData.Configuration2 is K2Configuration2 k22))
                             throw new Exception("k2config2 is not valid");
@@ -124,7 +124,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                         }
                         linearCoords = k22.IRLinearHCCoordinates;
                     }
-                    else if (att.Gas == SENS_GAS_TYPE_ENUM.CO_VOL)
+                    else if (_sensor.Gas == SENS_GAS_TYPE_ENUM.CO_VOL)
                     {
                         if (!(AnalyzerDataProvider.AnalyzerData.Configuration2 is K2Configuration2 k22))
                             throw new Exception("k2config2 is not valid");
@@ -145,7 +145,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                 }
                 else//有灵敏度项的
                 {
-                    SENSOR_CORRECTION s = await _SessionService.SensorLinearizationRead(((SensorLib)att).PositionVolatile1Based);
+                    SENSOR_CORRECTION s = await _SessionService.SensorLinearizationRead(_sensor.PositionVolatile1Based);
                     linearSource = s;
 
                     Log($"№ of coordinates {linearSource.correctionCoordinates.Length}");
@@ -170,7 +170,7 @@ namespace EVVARIO.ViewModels.WPF.H2
             try
             {
                 Log("prepare: " + parameter?.Sensor.Name);
-                att = parameter.Sensor;
+                _sensor = parameter.Sensor;
             }
             catch (Exception ex) { LogE("prepare 出错", ex); }
         }
@@ -198,9 +198,9 @@ namespace EVVARIO.ViewModels.WPF.H2
                     return;
                 Busy = true;
                 bool res = false;
-                if (((SensorLib)att).IR)
+                if (_sensor.IR)
                 {
-                    if (att.Gas == SENS_GAS_TYPE_ENUM.CO2_VOL)
+                    if (_sensor.Gas == SENS_GAS_TYPE_ENUM.CO2_VOL)
                     {
                         var k02 = AnalyzerDataProvider.AnalyzerData.Configuration0.Copy() as K2Configuration0;
                         k02.IRLinearCO2Enabled = LinearEnabled;
@@ -209,7 +209,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                                 k02.IRLinearCO2Coordinates0015[i] = LinearCoords[i];
                             else k02.IRLinearCO2Coordinates1631[i - 16] = LinearCoords[i];
                         res = await _SessionService.UpdateManuf(k02);
-                    }else if (att.Gas == SENS_GAS_TYPE_ENUM.CH4_LEL)
+                    }else if (_sensor.Gas == SENS_GAS_TYPE_ENUM.CH4_LEL)
                     {
                         Configuration02 k22cfg = AnalyzerDataProvider.AnalyzerData.Configuration2.Copy();
                         var k22 = k22cfg as K2Configuration2;
@@ -218,7 +218,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                             k22.IRLinearHCCoordinates[i] = LinearCoords[i];
                         res = await _SessionService.UpdateRetailer(k22cfg, null);
                     }
-                    else if (att.Gas == SENS_GAS_TYPE_ENUM.CO_VOL)
+                    else if (_sensor.Gas == SENS_GAS_TYPE_ENUM.CO_VOL)
                     {
                         Configuration02 k22cfg = AnalyzerDataProvider.AnalyzerData.Configuration2.Copy();
                         var k22 = k22cfg as K2Configuration2;
@@ -233,7 +233,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                     Logger.E("LinearSave is false");
                     throw new Exception("set IRLinearCO2 err");
                 }
-                PromptToast(string.Format(LanguageManager.Instance[STRID.IDS_SAVED], att.Name));
+                PromptToast(string.Format(LanguageManager.Instance[STRID.IDS_SAVED], _sensor.Name));
                 if (shouldClose)
                     await NavigationService.Close(this);
             }

@@ -58,11 +58,11 @@ namespace EVVARIO.ViewModels.WPF.J1
 			{
 				foreach (var m in analyzerConfiguration6AnalysisList)
 				{
-					var ko = AvailableMeasures
+					var measure = AvailableMeasures
 						.J1EnumFind(m.Id, (short)m.Pos);
-					if (ko != null)
+					if (measure != null)
 					{
-						_LoadedMeasures.Add(ko);
+						_LoadedMeasures.Add(measure);
 					}
 				}
 			}
@@ -72,11 +72,11 @@ namespace EVVARIO.ViewModels.WPF.J1
 			{
 				foreach (var m in analyzerConfiguration6ReportList)
 				{
-					var ko = AvailableMeasuresReport
+					var measure = AvailableMeasuresReport
 						.J1EnumFind(m.Id, (short)m.Pos);
-					if (ko != null)
+					if (measure != null)
 					{
-						_LoadedMeasuresReport.Add(ko);
+						_LoadedMeasuresReport.Add(measure);
 					}
 				}
 			}
@@ -112,8 +112,8 @@ namespace EVVARIO.ViewModels.WPF.J1
 		{
 			try
 			{
-				var kt = AvailableMeasureSelected as J1EnumTrans;
-				switch (kt)
+				var selected = AvailableMeasureSelected as J1EnumTrans;
+				switch (selected)
 				{
 					case J1EnumTrans j1trans when j1trans != null:
 						if (!LoadedMeasures.J1EnumAny(j1trans) && LoadedMeasures.Count < MaxSizeMeasures)
@@ -133,8 +133,8 @@ namespace EVVARIO.ViewModels.WPF.J1
 		{
 			try
 			{
-				var kt = AvailableMeasureReportSelected as J1EnumTrans;
-				switch (kt)
+				var selected = AvailableMeasureReportSelected as J1EnumTrans;
+				switch (selected)
 				{
 					case J1EnumTrans j1trans when j1trans != null:
 						if (!LoadedMeasuresReport.J1EnumAny(j1trans) && LoadedMeasuresReport.Count < MaxSizeReport)

@@ -67,13 +67,13 @@ namespace EVVARIO.ViewModels.WPF.K0
             var analyzerConfiguration6AnalysisList = analyzer?.Configuration6?.AnalysisList;
             if (analyzerConfiguration6AnalysisList != null && analyzerConfiguration6AnalysisList.Length != 0)
             {
-                foreach (var kov in analyzerConfiguration6AnalysisList)
+                foreach (var measureId in analyzerConfiguration6AnalysisList)
                 {
-                    var ko = AvailableMeasures
-                        .FirstOrDefault(item => (byte)(int)((EnumTrans<ANALYSIS_LIST_ENUM>)item).Enum == kov) as EnumTrans<ANALYSIS_LIST_ENUM>;
-                    if (ko != null)
+                    var measure = AvailableMeasures
+                        .FirstOrDefault(item => (byte)(int)((EnumTrans<ANALYSIS_LIST_ENUM>)item).Enum == measureId) as EnumTrans<ANALYSIS_LIST_ENUM>;
+                    if (measure != null)
                     {
-                        _LoadedMeasures.Add(ko);
+                        _LoadedMeasures.Add(measure);
                     }
                 }
             }
@@ -81,13 +81,13 @@ namespace EVVARIO.ViewModels.WPF.K0
             var analyzerConfiguration6ReportList = AnalyzerDataProvider.AnalyzerData?.Configuration6?.ReportList;
             if (analyzerConfiguration6ReportList != null && analyzerConfiguration6ReportList.Length != 0)
             {
-                foreach (var kov in analyzerConfiguration6ReportList)
+                foreach (var measureId in analyzerConfiguration6ReportList)
                 {
-                    var ko = AvailableMeasuresReport
-                        .FirstOrDefault(item => (byte)(int)((EnumTrans<REPORT_LIST_ENUM>)item).Enum == kov) as EnumTrans<REPORT_LIST_ENUM>;
-                    if (ko != null)
+                    var measure = AvailableMeasuresReport
+                        .FirstOrDefault(item => (byte)(int)((EnumTrans<REPORT_LIST_ENUM>)item).Enum == measureId) as EnumTrans<REPORT_LIST_ENUM>;
+                    if (measure != null)
                     {
-                        _LoadedMeasuresReport.Add(ko);
+                        _LoadedMeasuresReport.Add(measure);
                     }
                 }
             }

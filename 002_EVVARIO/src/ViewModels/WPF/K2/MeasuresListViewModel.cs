@@ -22,13 +22,13 @@ namespace EVVARIO.ViewModels.WPF.K2
         public override int MaxSizeMeasures => 0x40;
 		public override int MaxSizeReport => 0x40;
 
-        private List<object> em;
+        private List<object> _availableMeasures;
 
         public override List<object> AvailableMeasures
         {
             get
             {
-                return em;
+                return _availableMeasures;
             }
         }
 
@@ -57,7 +57,7 @@ namespace EVVARIO.ViewModels.WPF.K2
             , IVComService vcomService)
             : base(logP, util, messenger, prefs, dialog, navigation, vcomService)
         {
-            em = K2Configuration6.AnalysisListTrans(
+            _availableMeasures = K2Configuration6.AnalysisListTrans(
                 PrefProvider.Instance.DealerLastRemember
                 , new K2ReportStringsManager(PrefProvider.Instance.DealerLastRemember)
 

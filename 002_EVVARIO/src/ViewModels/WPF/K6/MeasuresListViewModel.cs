@@ -26,19 +26,19 @@ namespace EVVARIO.ViewModels.WPF.K6
 
 			foreach (byte measure in _data?.Configuration6?.AnalysisList ?? new byte[0])
 			{
-				EnumTrans<ANALYSIS_LIST_ENUM> vv = AvailableMeasures.FirstOrDefault(km =>  (byte) ((EnumTrans<ANALYSIS_LIST_ENUM>) km).Enum == measure) as EnumTrans<ANALYSIS_LIST_ENUM>;
-				if (vv != null)
+				EnumTrans<ANALYSIS_LIST_ENUM> loaded = AvailableMeasures.FirstOrDefault(item =>  (byte) ((EnumTrans<ANALYSIS_LIST_ENUM>) item).Enum == measure) as EnumTrans<ANALYSIS_LIST_ENUM>;
+				if (loaded != null)
 				{
-					_LoadedMeasures.Add(vv);
+					_LoadedMeasures.Add(loaded);
 				}
 			}
 
 			foreach (byte measure in AnalyzerDataProvider.AnalyzerData?.Configuration6?.ReportList ?? new byte[0])
 			{
-				EnumTrans<REPORT_LIST_ENUM> vv = AvailableMeasuresReport.FirstOrDefault(kn => (byte) ((EnumTrans<REPORT_LIST_ENUM>) kn).Enum == measure) as EnumTrans<REPORT_LIST_ENUM>;
-				if (vv != null)
+				EnumTrans<REPORT_LIST_ENUM> loaded = AvailableMeasuresReport.FirstOrDefault(item => (byte) ((EnumTrans<REPORT_LIST_ENUM>) item).Enum == measure) as EnumTrans<REPORT_LIST_ENUM>;
+				if (loaded != null)
 				{
-					_LoadedMeasuresReport.Add(vv);
+					_LoadedMeasuresReport.Add(loaded);
 				}
 			}
 
