@@ -37,7 +37,7 @@ namespace MITEVEX.VCom
         BLE_SPP = BleSPP, edgeBt = BleSPP, eVC_Over_Ble = BleSPP,
         SERIAL = Usb, VComLayerCobs = Usb, Protocol = Usb, Driver = Usb, NetworkNoPing = BleSPP,
         Serial = Usb, WINHID = Usb, MiddleLayerV2 = Usb, LAYER_TIMEOUT_NORMAL = Usb, J1939_CONN = Usb,
-        // Layers of other products that the session's print steps name (SessionService.6/.7): no transport here has them.
+        // Layers of other products that the session's print steps name (SessionService.PrintCurrent/.PrintDb): no transport here has them.
         J1939 = 6, Integra = 7, BleGenericForComputer = 8,
     }
 

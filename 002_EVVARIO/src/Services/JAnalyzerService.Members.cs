@@ -118,7 +118,7 @@ namespace EVVARIO.Services
             => customerToUpload?.J1IdCliente > 0 && await AnaJ1ClienteGet(customerToUpload.J1IdCliente, cancelToken) != null;
 
         /// <summary>
-        /// The customers of the J1 as memory slots (as JAnalyzerService.3's AnalysisMemoriesAll3Async).
+        /// The customers of the J1 as memory slots (as AnalysisMemoriesAll3Async in JAnalyzerService.Level3Memories.cs).
         /// </summary>
         public override async Task<bool> AnalysisDownloadAll(bool registryOnly, CancellationToken cancelToken)
         {
@@ -133,7 +133,7 @@ namespace EVVARIO.Services
 
         /// <summary>
         /// Writes the memories into the J1's database: customers, sites, interventions and (unless registryOnly) their analyses,
-        /// created or updated (as JAnalyzerService.7's MemoriesUpload of another version).
+        /// created or updated (as the MemoriesUpload of another version in JAnalyzerService.OtherMemoriesUpload.cs).
         /// </summary>
         public override async Task<UploadReturn> MemoriesUpload(IEnumerable<TabCustomer> memories, uint? sampleOrNullForAverage, uint? chemistUploadPositionOrNullForFirstFree, bool uploadForPrinting, bool surnameFirst, uint? j1InterventoId, bool registryOnly, CancellationToken cancelToken)
         {

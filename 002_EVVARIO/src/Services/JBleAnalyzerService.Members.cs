@@ -20,7 +20,7 @@ using Fuel = mitevex.j1grpc.Fuel;
 namespace EVVARIO.Services
 {
     /// <summary>
-    /// Members of AnalyzerService that no kept JBleAnalyzerService file holds (their bodies in JBleAnalyzerService.Unresolved.cs and the
+    /// Members of AnalyzerService that no kept JBleAnalyzerService file holds (their bodies in JBleAnalyzerService.UnresolvedOtherProduct.cs and the
     /// files of other versions talk through layers written nowhere), written from their callers, the J1 rpcs of 003's JGrpcAnalyzerService
     /// and the K files beside them, through the J1 command layer (CommandsJ1) the kept bodies use.
     /// </summary>
@@ -54,7 +54,7 @@ namespace EVVARIO.Services
         }
 
         /// <summary>
-        /// Connects, stops the pump, reads versions, configuration, fuels, operators and sensors (the steps of JAnalyzerService.5's BootstrapSession).
+        /// Connects, stops the pump, reads versions, configuration, fuels, operators and sensors (the steps of the BootstrapSession in JAnalyzerService.OtherBootstrapSession.cs).
         /// </summary>
         public override async Task<bool> Bootstrap(Device analyzer, int timeoutMs, bool pairModeFast, CancellationToken cancelToken)
         {
@@ -267,7 +267,7 @@ namespace EVVARIO.Services
 
         #endregion
 
-        #region BackupArchive (as JBleAnalyzerService.2: a J1 over BLE keeps no backup archive)
+        #region BackupArchive (as JBleAnalyzerService.DatabaseRequests.cs: a J1 over BLE keeps no backup archive)
         public override Task<BackupArchiveErrors> BackupArchiveFull(string backupFolder, Action<int> progressDelegate, CancellationToken cancelToken)
         {
             return Task.FromResult(BackupArchiveErrors.FunctionNotAvailable);

@@ -6,7 +6,7 @@ namespace ApiService
 {
     /// <summary>
     /// The account calls of the analyzer program (EVVARIO/SYBENO), under the names it calls them by.
-    /// Manager.3.cs holds the same V2 calls under their Galrelia names, over helpers that were not
+    /// Manager.GalreliaV2.cs holds the same V2 calls under their Galrelia names, over helpers that were not
     /// shipped and next to IoT calls that need the IoT models; here they go to the bodies that exist.
     /// </summary>
     public partial class Manager
@@ -59,8 +59,8 @@ namespace ApiService
         }
 
         /// <summary>
-        /// Guest invite post of GuestInviteCreateAsync (Manager.9.cs); the same body as
-        /// PostGuestRequestAsync in Manager.8.cs, which stays out of the build.
+        /// Guest invite post of GuestInviteCreateAsync (Manager.AccountFlows.cs); the same body as
+        /// PostGuestRequestAsync in Manager.GuestRequests.cs, which stays out of the build.
         /// </summary>
         private async Task<ApiGuestInvite> PostGuestInviteAsync(bool useGalrelia, ApiGuestInvite invite, string token, string galreliaToken)
         {

@@ -20,7 +20,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         K6,
         K1,
         J1,
-        // Another product's analyzer, which the session's print step turns away (SessionService.7.cs); no memory here is one.
+        // Another product's analyzer, which the session's print step turns away (SessionService.PrintDb.cs); no memory here is one.
         Cl200,
     }
 

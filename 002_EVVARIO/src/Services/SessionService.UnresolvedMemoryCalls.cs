@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace EVVARIO.Services
 {
     /// <summary>
-    /// Members of SessionService.3.cs that nothing calls and whose bodies call obfuscated members of the analyzer
+    /// Members of SessionService.PrintAndToggles.cs that nothing calls and whose bodies call obfuscated members of the analyzer
     /// service (AnaSrv.i.u, .v, .t) that stand for nothing written anywhere; kept apart, out of the build.
     /// </summary>
     public sealed partial class SessionService

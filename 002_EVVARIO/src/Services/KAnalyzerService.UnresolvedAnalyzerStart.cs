@@ -20,9 +20,9 @@ using System.Threading.Tasks;
 namespace EVVARIO.Services
 {
 	/// <summary>
-	/// StartAnalyzerAsync and UpdateDateAndTime of KAnalyzerService.6.cs: nothing calls them, and SessionService.DeviceControllerSrv,
+	/// StartAnalyzerAsync and UpdateDateAndTime of KAnalyzerService.SnapAndDownload.cs: nothing calls them, and SessionService.DeviceControllerSrv,
 	/// CmdDateTimeSetAsync and their text numbers (ALARM_CAND_FILE_MEMORY, ALARM_FILE_IS_CORRUPT, LibUartFunctionsLanguage) are
-	/// written nowhere; kept apart, out of the build. Bootstrap (KAnalyzerService.7.cs) is the start the program calls.
+	/// written nowhere; kept apart, out of the build. Bootstrap (KAnalyzerService.Bootstrap.cs) is the start the program calls.
 	/// </summary>
 	public sealed partial class KAnalyzerService
 	{

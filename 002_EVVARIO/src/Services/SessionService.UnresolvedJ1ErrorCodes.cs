@@ -16,7 +16,7 @@ using AASW08_Lib.Core.Data.Analyzer;
 namespace EVVARIO.Services
 {
 	/// <summary>
-	/// A member of SessionService.7.cs that nothing calls and whose helper (_J1ErrorCodes) is written nowhere;
+	/// A member of SessionService.PrintDb.cs that nothing calls and whose helper (_J1ErrorCodes) is written nowhere;
 	/// kept apart, out of the build.
 	/// </summary>
 	public sealed partial class SessionService

@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 namespace EVVARIO.Services
 {
 	/// <summary>
-	/// InitClient of SessionService.10.cs (daily upload of the analyzer statistics): nothing calls it, and
+	/// InitClient of SessionService.Bootstrap.cs (daily upload of the analyzer statistics): nothing calls it, and
 	/// GetStatsFilter, BaseViewModel and BaseContentViewModel.LogoutToRefreshSession are written nowhere; kept apart, out of the build.
 	/// </summary>
 	public sealed partial class SessionService

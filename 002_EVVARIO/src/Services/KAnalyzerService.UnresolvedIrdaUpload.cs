@@ -13,7 +13,7 @@ using MITEVEX.VCom;
 namespace EVVARIO.Services
 {
     /// <summary>
-    /// UploadAsync of KAnalyzerService.8.cs: another product's IrDA upload (OAnalyzerData, MemorySlotSummaryLib, TabRecord, RemovedRecord, its frames) that nothing calls and nothing else writes; kept apart, out of the build. MemoriesUpload (KAnalyzerService.9.cs) is the upload the program calls.
+    /// UploadAsync of KAnalyzerService.MaintenanceReminder.cs: another product's IrDA upload (OAnalyzerData, MemorySlotSummaryLib, TabRecord, RemovedRecord, its frames) that nothing calls and nothing else writes; kept apart, out of the build. MemoriesUpload (KAnalyzerService.MemoriesUpload.cs) is the upload the program calls.
     /// </summary>
     public sealed partial class KAnalyzerService
     {
