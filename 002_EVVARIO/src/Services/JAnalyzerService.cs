@@ -71,7 +71,7 @@ namespace EVVARIO.Services
             _originalOperators = null;
             return false;
         }
-        protected SdkSysInfo SkdInfoVersionGet(ModelDetails details)
+        protected SdkSysInfo SdkInfoVersionGet(ModelDetails details)
         {
             var ret = new SdkSysInfo();
             foreach (var itemVer in details.List)

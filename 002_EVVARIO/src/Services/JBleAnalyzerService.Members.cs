@@ -110,7 +110,7 @@ namespace EVVARIO.Services
         public override async Task<SdkSysInfo> AnaVersionSystem(CancellationToken cancelToken)
         {
             var details = await Handler.Run(nameof(AnaVersionSystem), async () => await Handler.AnaClient.InfoServiceModelGetAsync(new Empty(), cancellationToken: cancelToken));
-            return details == null ? null : _sysInfo = SkdInfoVersionGet(details);
+            return details == null ? null : _sysInfo = SdkInfoVersionGet(details);
         }
 
         public override async Task<bool> AnaInfoservice(CancellationToken cancelToken)

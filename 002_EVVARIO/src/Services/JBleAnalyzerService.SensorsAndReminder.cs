@@ -98,7 +98,7 @@ namespace EVVARIO.Services
                 AS_D($"Reading Key Maps OK {MITEVEX.Utility.Core.Utility.Stringify(rp)}", GLogCategory);
 
                 var sdk_model = ModelDetails.Parser.ParseFrom(rp);
-                res = SkdInfoVersionGet(sdk_model);
+                res = SdkInfoVersionGet(sdk_model);
             }
             catch (Exception ex)
             {

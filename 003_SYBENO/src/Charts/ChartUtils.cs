@@ -25,15 +25,15 @@ namespace SYBENO.Charts
             return new Font(fontFamily + ":" + fontWeight, (float)(fontSize * 72 / 96));
         }
 
-        public static void ChartConfigApplyYAxis(YAxisRangeConfig fy, Axis axe)
+        public static void ChartConfigApplyYAxis(YAxisRangeConfig yConfig, Axis axis)
         {
 
-            axe.Interval = (double)fy.Interval;
-            axe.Minimum = (double)fy.Minimum;
-            axe.Maximum = (double)fy.Maximum;
-            axe.MinorGrid.Enabled = fy.MinorGridEnabled;
-            axe.MinorGrid.Interval = (double)fy.MinorGridInterval;
-            axe.MinorGrid.LineColor = fy.MinorGridColor;
+            axis.Interval = (double)yConfig.Interval;
+            axis.Minimum = (double)yConfig.Minimum;
+            axis.Maximum = (double)yConfig.Maximum;
+            axis.MinorGrid.Enabled = yConfig.MinorGridEnabled;
+            axis.MinorGrid.Interval = (double)yConfig.MinorGridInterval;
+            axis.MinorGrid.LineColor = yConfig.MinorGridColor;
         }
 
         public static void ChartConfigApply(Chart chart, ChartConfig config, System.Windows.Media.FontFamily fontFamily, System.Windows.FontWeight fontWeight, double fontSize)
@@ -154,7 +154,7 @@ namespace SYBENO.Charts
             {
                 return;
             }
-            bool pointAdded = false;
+            bool yAxisChanged = false;
             serie.Enabled = sConfig.Enabled;
             serie.Name = sConfig.Tag;
             if (System.Enum.TryParse(sConfig.ChartTypeString, out SeriesChartType typeOut))
@@ -164,7 +164,7 @@ namespace SYBENO.Charts
             serie.BorderWidth = sConfig.LineThickness;
             if (serie.YAxisType != (sConfig.SecondaryYAxe ? AxisType.Secondary : AxisType.Primary))
             {
-                pointAdded = true;
+                yAxisChanged = true;
             }
             serie.YAxisType = sConfig.SecondaryYAxe ? AxisType.Secondary : AxisType.Primary;
 
@@ -188,7 +188,7 @@ namespace SYBENO.Charts
             serie.LabelBorderColor = Color.Gray;
             serie.LabelBorderWidth = 1;
             serie.MarkerStyle = MarkerStyle.None;
-            if (pointAdded)
+            if (yAxisChanged)
             {
                 if (serie.Points.Count > 0)
                 {

@@ -128,9 +128,9 @@ namespace SYBENO.DesignData
 			this.Bootstrapped = true;
 		}
 
-		public PairViewModelDD(string devvice)
+		public PairViewModelDD(string scanInfo)
 		{
-			this.device = Device.CreateFromScanInfo(devvice);
+			this.device = Device.CreateFromScanInfo(scanInfo);
 		}
 	}
 }

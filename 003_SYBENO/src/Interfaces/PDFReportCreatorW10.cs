@@ -26,7 +26,7 @@ namespace SYBENO.Interfaces
         private static PDFReportCreatorW10 m_Instance;
 
         // sample columns per data page
-        private static int ROWS_PER_PAGE = 4;
+        private static int SAMPLE_COLUMNS_PER_PAGE = 4;
         // header col formatter
         private static int COLUMNS_PER_PAGE = 6;
 
@@ -509,18 +509,18 @@ namespace SYBENO.Interfaces
             document.LastSection.LastParagraph.Format.SpaceAfter = Unit.FromPoint(5);
             document.LastSection.PageSetup.RightMargin = 30;
             
-            Table tableAlwaysAnalyzerHeader = document.LastSection.AddTable();
-            tableAlwaysAnalyzerHeader.Borders.Visible = true;
-            tableAlwaysAnalyzerHeader.Borders.Color = Colors.Gainsboro;
-            tableAlwaysAnalyzerHeader.Borders.DistanceFromTop = 10;
+            Table plantTable = document.LastSection.AddTable();
+            plantTable.Borders.Visible = true;
+            plantTable.Borders.Color = Colors.Gainsboro;
+            plantTable.Borders.DistanceFromTop = 10;
 
-            tableAlwaysAnalyzerHeader.TopPadding = 2;
-            tableAlwaysAnalyzerHeader.BottomPadding = 2;
-            tableAlwaysAnalyzerHeader.Columns.Width = 87;
+            plantTable.TopPadding = 2;
+            plantTable.BottomPadding = 2;
+            plantTable.Columns.Width = 87;
 
             for (int column = 0; column < COLUMNS_PER_PAGE; column++)
             {
-                Column c = tableAlwaysAnalyzerHeader.AddColumn();
+                Column c = plantTable.AddColumn();
                 c.Format.Alignment = ParagraphAlignment.Left;
             }
 
@@ -533,8 +533,8 @@ namespace SYBENO.Interfaces
                     entranceCounter < (accumSpace + ReportData.HEADER_SERIAL_NUMBER_ROW_INDEX + 1);
                     entranceCounter++)
                 {
-                    Row row = tableAlwaysAnalyzerHeader.AddRow();
-                    for (position = 0; position < tableAlwaysAnalyzerHeader.Columns.Count 
+                    Row row = plantTable.AddRow();
+                    for (position = 0; position < plantTable.Columns.Count 
                                        && entranceCounter + ((position / 2) * accumSpace) < ReportData.HEADER_ROWS_TOTAL; 
                                        position++)
                     {
@@ -614,7 +614,7 @@ namespace SYBENO.Interfaces
         /// </summary>
         /// <param name="document"></param>
         /// <param name="reportData"></param>
-        private void FillDataSection(Document document, ReportData reportData, int currentColumn,
+        private void FillDataSection(Document document, ReportData reportData, int pageIndex,
             ReportSettings settings)
         {
             bool printSampleData = settings.ReportAnalyzerExportSamples;
@@ -674,10 +674,10 @@ namespace SYBENO.Interfaces
                     row.Cells[position++].AddParagraph(reportData.DataMatrix[entranceCounter, ReportData.LABEL_COLUMN_INDEX]);
                     row.Cells[position++].AddParagraph(reportData.DataMatrix[entranceCounter, ReportData.MU_COLUMN_INDEX].ToString());
 
-                    for (int subindex = (currentColumn * ROWS_PER_PAGE) +
+                    for (int subindex = (pageIndex * SAMPLE_COLUMNS_PER_PAGE) +
                                         (ReportData.MU_COLUMN_INDEX + 1);
-                        subindex < (currentColumn * ROWS_PER_PAGE) +
-                        (ReportData.MU_COLUMN_INDEX + 1) + ROWS_PER_PAGE;
+                        subindex < (pageIndex * SAMPLE_COLUMNS_PER_PAGE) +
+                        (ReportData.MU_COLUMN_INDEX + 1) + SAMPLE_COLUMNS_PER_PAGE;
                         subindex++)
                     {
                         if (subindex < (ReportData.MU_COLUMN_INDEX + 1) + samplesToPrint)
@@ -906,12 +906,12 @@ namespace SYBENO.Interfaces
 
                     numPages += (colsInFile>0)?1:0;
                     numPagesFrac =
-                        ((float) colsInFile / (float) ROWS_PER_PAGE);
+                        ((float) colsInFile / (float) SAMPLE_COLUMNS_PER_PAGE);
                     while (numPagesFrac - numPages > 0)
                     {
                         numPages++;
                         numPagesFrac =
-                            ((float) colsInFile / (float) ROWS_PER_PAGE);
+                            ((float) colsInFile / (float) SAMPLE_COLUMNS_PER_PAGE);
                     }
                 }
             }

@@ -206,14 +206,14 @@ namespace SYBENO.Interfaces
             return null;
         }
 
-        private void Log(String text, [System.Runtime.CompilerServices.CallerMemberName] String codeFileName = "SHAREW_I")
+        private void Log(String text, [System.Runtime.CompilerServices.CallerMemberName] String callerName = "SHAREW_I")
         {
-            Logger.I(codeFileName + Constants.SPACE + text, Constants.APP_LOG_TAG);
+            Logger.I(callerName + Constants.SPACE + text, Constants.APP_LOG_TAG);
         }
 
-        private void LogError(String text, [System.Runtime.CompilerServices.CallerMemberName] String codeFileName = "SHAREW_I")
+        private void LogError(String text, [System.Runtime.CompilerServices.CallerMemberName] String callerName = "SHAREW_I")
         {
-            Logger.E(codeFileName + Constants.SPACE + text, null, Constants.APP_LOG_TAG);
+            Logger.E(callerName + Constants.SPACE + text, null, Constants.APP_LOG_TAG);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Management;
-using Winx64 = Microsoft.Win32;
 
 namespace SYBENO.Interfaces
 {

@@ -31,8 +31,7 @@ namespace SYBENO.Interfaces
         public String GetBuildNumber()
         {
 			Version version = Assembly.GetExecutingAssembly().GetName().Version;
-			var _version = version.Major + "." + version.Minor + "." + version.Build;
-			return _version;
+			return version.Major + "." + version.Minor + "." + version.Build;
 		}
 
 		public String GetVersionNumber()

@@ -29,20 +29,20 @@ namespace SYBENO.Mvvm
 {
     public class MvxMultiRegionWpfViewPresenter : MvxWpfViewPresenter
     {
-        private readonly ContentControl me;
+        private readonly ContentControl _contentControl;
 
         public MvxMultiRegionWpfViewPresenter(ContentControl contentControl) : base(contentControl)
         {
-            me = contentControl;
+            _contentControl = contentControl;
         }
 
         public async override Task<bool> Show(MvxViewModelRequest request)
         {
             var viewType = GetViewType(request);
 
-            var hhint = new MvxHamburgerTogglePresentationHint();
-            hhint.SetPresentationHints(e_MvxAction.ToggleMasterMenu, 0, (bool.FalseString));
-            await ChangePresentation(hhint);
+            var hamburgerHint = new MvxHamburgerTogglePresentationHint();
+            hamburgerHint.SetPresentationHints(e_MvxAction.ToggleMasterMenu, 0, (bool.FalseString));
+            await ChangePresentation(hamburgerHint);
 
             if (viewType.HasRegionAttribute())
             {
@@ -60,8 +60,8 @@ namespace SYBENO.Mvvm
                 {
                     view = loader.CreateView(request);
 
-                    var region = FindChild<Frame>(me, regionName);
-                    var content = FindChild<Frame>(me, "PageContent");
+                    var region = FindChild<Frame>(_contentControl, regionName);
+                    var content = FindChild<Frame>(_contentControl, "PageContent");
                     if (regionName != "PageContent")
                     {
                         content.Visibility = Visibility.Hidden;
@@ -72,7 +72,7 @@ namespace SYBENO.Mvvm
                     }
                     else
                     {
-                        var fullscreen = FindChild<Frame>(me, "FullScreenContent");
+                        var fullscreen = FindChild<Frame>(_contentControl, "FullScreenContent");
                         while (fullscreen.CanGoBack)
                             fullscreen.NavigationService.GoBack();
                         fullscreen.Visibility = Visibility.Hidden;
@@ -102,9 +102,9 @@ namespace SYBENO.Mvvm
             for (int i = 0; i < childrenCount; i++)
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
-                var childType = child as T;
+                var typedChild = child as T;
 
-                if (childType == null)
+                if (typedChild == null)
                 {
                     foundChild = FindChild<T>(child, childName);
                     // If the child is found, break so we do not overwrite the found child. 
@@ -148,7 +148,7 @@ namespace SYBENO.Mvvm
 
         public async override Task<bool> Close(IMvxViewModel toClose)
         {
-            if (me.Content is RootView root)
+            if (_contentControl.Content is RootView root)
             {
                 root.GoBackFullScreen();
                 root.GoBackContentPage(null);
@@ -160,7 +160,7 @@ namespace SYBENO.Mvvm
         {
             if (hint is MvxPanelPopToRootPresentationHint popToRootHint)
             {
-                if (me.Content is RootView root)
+                if (_contentControl.Content is RootView root)
                     root?.PopToRoot();
             }
             else if (hint is MvxHamburgerTogglePresentationHint toggleHint)
@@ -172,25 +172,25 @@ namespace SYBENO.Mvvm
                 bool isPopToRoot = !string.IsNullOrWhiteSpace(popToRootHintBodyStringValue);
                 if (isPopToRoot)
                 {
-                    if (me.Content is RootView root)
+                    if (_contentControl.Content is RootView root)
                         root?.PopToRoot();
                 }
                 else
                 {
                     if (!string.IsNullOrWhiteSpace(goBackToFullscreenHintBodyStringValue))
                     {
-                        if (me.Content is RootView root)
+                        if (_contentControl.Content is RootView root)
                             root?.GoBackFullScreen();
                     }
                     else if (!string.IsNullOrWhiteSpace(goBackToContentPageBodyStringValue))
                     {
-                        if (me.Content is RootView root)
+                        if (_contentControl.Content is RootView root)
                             root?.GoBackContentPage(goBackToContentPageDepthBodyStringValue);
                     }
                     else
                     {
-                        var region = FindChild<Frame>(me, "FullscreenRegion");
-                        var image = FindChild<Image>(me, "MenuTag");
+                        var region = FindChild<Frame>(_contentControl, "FullscreenRegion");
+                        var image = FindChild<Image>(_contentControl, "MenuTag");
                         if (region != null && image != null)
                         {
                             string isEnableFullScreenMaster = hint.Body.Data[MvvmExtension.MVVM_MASTER_ENABLE_HINT_KEY];

@@ -28,7 +28,7 @@ namespace SYBENO.Services
 
                 AS_D($"Read fuel for Id: {this._configExt.Fuel}", nameof(JGrpcAnalyzerService));
 
-                var fuel =  await mk.DbClient.FuelGetRecordAsync(new mitevex.j1grpc.FuelQuery() { FuelId = this._configExt.Fuel});
+                var fuel =  await vcom.DbClient.FuelGetRecordAsync(new mitevex.j1grpc.FuelQuery() { FuelId = this._configExt.Fuel});
 
                 AS_D($"==> Name: {fuel.Nome} Id: {fuel.FuelId}", nameof(JGrpcAnalyzerService));
 
@@ -53,11 +53,11 @@ namespace SYBENO.Services
         {
             try
             {
-                var pgs = await mk.AnaClient.PumpGasSetAsync(new mitevex.j1grpc.PumpGasState() { Enabled = enable }, cancellationToken: cancellation);
+                var pumpState = await vcom.AnaClient.PumpGasSetAsync(new mitevex.j1grpc.PumpGasState() { Enabled = enable }, cancellationToken: cancellation);
 
-                AS_I($"Response: {pgs?.Enabled}", nameof(JGrpcAnalyzerService));
+                AS_I($"Response: {pumpState?.Enabled}", nameof(JGrpcAnalyzerService));
 
-                return (pgs.Enabled == enable);
+                return (pumpState.Enabled == enable);
             }
             catch (Exception exc)
             {
@@ -74,9 +74,9 @@ namespace SYBENO.Services
         {
             try
             {
-                var add = await mk.AnaClient.InfoServiceAddressGetAsync(new Empty());
-                InfoserviceGet(add);
-                AS_I($"ok {add != null}", nameof(JGrpcAnalyzerService));
+                var address = await vcom.AnaClient.InfoServiceAddressGetAsync(new Empty());
+                InfoserviceGet(address);
+                AS_I($"ok {address != null}", nameof(JGrpcAnalyzerService));
                 return true;
             }
             catch (Exception exc)
@@ -95,7 +95,7 @@ namespace SYBENO.Services
         {
             try
             {
-                await mk.AnaClient.AnalysisDoneExitAsync(new Empty());
+                await vcom.AnaClient.AnalysisDoneExitAsync(new Empty());
                 AS_I("done!!", nameof(JGrpcAnalyzerService));
                 return true;
             }
@@ -114,7 +114,7 @@ namespace SYBENO.Services
         {
             try
             {
-                var lisOperatore = await mk.DbClient.ListOperatoreAsync(new mitevex.j1grpc.OperatoreQuery() { Query = "" });
+                var lisOperatore = await vcom.DbClient.ListOperatoreAsync(new mitevex.j1grpc.OperatoreQuery() { Query = "" });
 
                 var ok = AnaOperatorsGet(lisOperatore);
 
@@ -130,15 +130,15 @@ namespace SYBENO.Services
         }
 
         /// <summary>
-        /// SkdInfoVersionGetAsync
+        /// SdkInfoVersionGetAsync
         /// </summary>
-        public async Task<mitevex.j1grpc.SdkSysInfo> SkdInfoVersionGetAsync()
+        public async Task<mitevex.j1grpc.SdkSysInfo> SdkInfoVersionGetAsync()
         {
             try
             {
-                var ris = await mk.AnaClient.InfoServiceModelGetAsync(new Empty());
+                var details = await vcom.AnaClient.InfoServiceModelGetAsync(new Empty());
 
-                return SkdInfoVersionGet(ris);
+                return SdkInfoVersionGet(details);
             }
             catch (Exception exc)
             {
@@ -161,7 +161,7 @@ namespace SYBENO.Services
                     return (false, (byte)this._ReminderDate.Year, (byte)this._ReminderDate.Month, (byte)this._ReminderDate.Day, 0);
                 }
 
-                var date = await mk.AnaClient.InfoReminderGetAsync(new Empty());
+                var date = await vcom.AnaClient.InfoReminderGetAsync(new Empty());
 
                 return (false, (byte)date.Year, (byte)date.Month, (byte)date.Day, 0);
             }
@@ -178,7 +178,7 @@ namespace SYBENO.Services
         /// </summary>
         public async Task<mitevex.j1grpc.Clienti> ClientsGetAsync()
         {
-            return await mk.DbClient.ListClienteAsync(new mitevex.j1grpc.ClienteQuery() { Query = "" });
+            return await vcom.DbClient.ListClienteAsync(new mitevex.j1grpc.ClienteQuery() { Query = "" });
         }
     }
 }

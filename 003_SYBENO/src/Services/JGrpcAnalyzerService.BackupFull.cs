@@ -38,7 +38,7 @@ namespace SYBENO.Services
             try
             {
                 // get all the Client
-                var clients = await mk.DbClient.ListClienteAsync(
+                var clients = await vcom.DbClient.ListClienteAsync(
                         new ClienteQuery { Query = "" }, cancellationToken: ct);
                 AS_I($"{clients.Clienti_.Count} clients in {(int)watch.ElapsedMilliseconds} msec");
 
@@ -57,13 +57,13 @@ namespace SYBENO.Services
                 }
 
                 // get all the Site
-                var siteFile = MITEVEX.Utility.Core.Utility.SafeFileName($"{Family} {SerialNumber}" +
+                var backupFile = MITEVEX.Utility.Core.Utility.SafeFileName($"{Family} {SerialNumber}" +
                                                                     $" Clients {DateTime.Now} {clients.Clienti_.Count}.SYBENO");
-                siteFile = Path.Combine(backupFolder, siteFile);
-                AS_I($"{siteFile} start");
+                backupFile = Path.Combine(backupFolder, backupFile);
+                AS_I($"{backupFile} start");
 
                 watch.Restart();
-                var sites = await mk.DbClient.ListSitoAsync(
+                var sites = await vcom.DbClient.ListSitoAsync(
                         new SitoQuery { Query = "" }, cancellationToken: ct);
                 AS_I($"{sites.Siti_.Count} sites in {(int)watch.ElapsedMilliseconds} msec");
 
@@ -83,7 +83,7 @@ namespace SYBENO.Services
 
                 // get all the interventi
                 watch.Restart();
-                var visits = await mk.DbClient.ListInterventoAsync(
+                var visits = await vcom.DbClient.ListInterventoAsync(
                         new InterventoQuery { Query = "" }, cancellationToken: ct);
                 AS_I($"{visits.Interventi_.Count} interventi in {(int)watch.ElapsedMilliseconds} msec");
 
@@ -115,19 +115,19 @@ namespace SYBENO.Services
 
                     percentEachVisit++;
                     watch.Restart();
-                    var f1 = await mk.DbClient.ListAnalysisAsync(new AnalysisQuery
+                    var analyses = await vcom.DbClient.ListAnalysisAsync(new AnalysisQuery
                     {
                         InterventoId = vis.InterventoId
                     }, cancellationToken: ct);
-                    vis.AnalysesForBackup = f1;
-                    AS_I($"{f1.Analyses_.Count} analyses in" +
+                    vis.AnalysesForBackup = analyses;
+                    AS_I($"{analyses.Analyses_.Count} analyses in" +
                          $" {(int)watch.ElapsedMilliseconds} msec");
                     percent = percentStart + percentEachVisit * percentDelta / visits.Interventi_.Count;
                     progress?.Invoke(percent);
-                    foreach (var f2 in f1.Analyses_)
+                    foreach (var f2 in analyses.Analyses_)
                     {
                         AS_D($"    {vis.InterventoId} {vis.Note}" +
-                             $" {f1.Analyses_.Count} analyses");
+                             $" {analyses.Analyses_.Count} analyses");
                     }
                 }
 
@@ -143,11 +143,11 @@ namespace SYBENO.Services
                     Siti = sites,
                     Interventi = visits
                 };
-                var backup_ = backup.ToByteArray();
+                var backupBytes = backup.ToByteArray();
 
                 // compress everything
-                LogZipper.Zip(backup_, siteFile);
-                AS_I($"Written {backup_.Length} bytes in {siteFile}");
+                LogZipper.Zip(backupBytes, backupFile);
+                AS_I($"Written {backupBytes.Length} bytes in {backupFile}");
 
                 return BackupArchiveErrors.None;
             }

@@ -20,9 +20,9 @@ namespace SYBENO.Services
         {
             try
             {
-                int pk = 0;
-                int id;
-                Stopwatch views = Stopwatch.StartNew();
+                int recordsDone = 0;
+                int recordsTotal;
+                Stopwatch watch = Stopwatch.StartNew();
 
                 onProgressUpdated?.Invoke(0);
 
@@ -30,15 +30,15 @@ namespace SYBENO.Services
 
                 var bytes = File.ReadAllBytes(Directory.GetFiles(LogZipper.UnZip(zipPath))[0]);
                 var parsed = BackupFull.Parser.ParseFrom(bytes);
-                id = parsed.Clienti.Clienti_.Count + parsed.Siti.Siti_.Count + parsed.Interventi.Interventi_.Count;
+                recordsTotal = parsed.Clienti.Clienti_.Count + parsed.Siti.Siti_.Count + parsed.Interventi.Interventi_.Count;
 
                 #region How many analyses?
                 foreach (var i in parsed.Interventi.Interventi_)
                     foreach (var a in i.AnalysesForBackup.Analyses_)
-                        id++;
+                        recordsTotal++;
                 #endregion
 
-                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_counts, id, views.ElapsedMilliseconds), TAG);
+                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_counts, recordsTotal, watch.ElapsedMilliseconds), TAG);
 
                 if (cancellationToken.IsCancellationRequested)
                     throw new System.Threading.Tasks.TaskCanceledException();
@@ -50,11 +50,11 @@ namespace SYBENO.Services
                     if (cancellationToken.IsCancellationRequested)
                         throw new System.Threading.Tasks.TaskCanceledException();
 
-                    onProgressUpdated?.Invoke(++pk * 100 / id);
+                    onProgressUpdated?.Invoke(++recordsDone * 100 / recordsTotal);
 
                     AS_D(string.Format(aasw.Resources.BackupArchiveProcessAsync_client_read_id, c.ClienteId, c.Ragionesociale), TAG);
 
-                    var clientCreated = await mk.DbClient.CreateClienteAsync(c);
+                    var clientCreated = await vcom.DbClient.CreateClienteAsync(c);
 
                     AS_D(string.Format(aasw.Resources.BackupArchiveProcessAsync_client_inserted, c.ClienteId, c.Ragionesociale, clientCreated.ClienteId, clientCreated.Ragionesociale), TAG);
 
@@ -64,9 +64,9 @@ namespace SYBENO.Services
                     #endregion
                 }
 
-                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_client_insertions, parsed.Clienti.Clienti_.Count, views.ElapsedMilliseconds), TAG);
+                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_client_insertions, parsed.Clienti.Clienti_.Count, watch.ElapsedMilliseconds), TAG);
                 #region Restart for Sito table
-                views.Restart();
+                watch.Restart();
                 #endregion
 
                 var interventionsBySite = parsed.Interventi.Interventi_.ToLookup(i => i.SitoId);
@@ -76,51 +76,51 @@ namespace SYBENO.Services
                     if (cancellationToken.IsCancellationRequested)
                         throw new System.Threading.Tasks.TaskCanceledException();
 
-                    onProgressUpdated?.Invoke(++pk * 100 / id);
+                    onProgressUpdated?.Invoke(++recordsDone * 100 / recordsTotal);
 
-                    var siteCreated = await mk.DbClient.CreateSitoAsync(s);
+                    var siteCreated = await vcom.DbClient.CreateSitoAsync(s);
 
                     foreach (var i in interventionsBySite[s.SitoId])
                         i.SitoId = siteCreated.SitoId;
 
                 }
 
-                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_site_insertions, parsed.Siti.Siti_.Count, views.ElapsedMilliseconds), TAG);
+                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_site_insertions, parsed.Siti.Siti_.Count, watch.ElapsedMilliseconds), TAG);
 
                 #region Restart for Intervento table
-                views.Restart();
+                watch.Restart();
                 #endregion
 
-                int pk2 = 0;
+                int interventionsAndAnalyses = 0;
                 foreach (var i in parsed.Interventi.Interventi_.OrderBy(i => i.InterventoId))
                 {
                     if (cancellationToken.IsCancellationRequested)
                         throw new System.Threading.Tasks.TaskCanceledException();
 
-                    onProgressUpdated?.Invoke(++pk * 100 / id);
-                    pk2++;
+                    onProgressUpdated?.Invoke(++recordsDone * 100 / recordsTotal);
+                    interventionsAndAnalyses++;
 
-                    var interventoCreated = await mk.DbClient.CreateInterventoAsync(i);
+                    var interventoCreated = await vcom.DbClient.CreateInterventoAsync(i);
 
                     foreach (var a in i.AnalysesForBackup.Analyses_.OrderBy(a => a.AnalysisId))
                     {
                         if (cancellationToken.IsCancellationRequested)
                             throw new System.Threading.Tasks.TaskCanceledException();
 
-                        onProgressUpdated?.Invoke(++pk * 100 / id);
-                        pk2++;
+                        onProgressUpdated?.Invoke(++recordsDone * 100 / recordsTotal);
+                        interventionsAndAnalyses++;
 
                         #region Update old intervention corresponding foreign key
                         a.InterventoId = interventoCreated.InterventoId;
                         #endregion
 
                         #region Insert new
-                        await mk.DbClient.CreateAnalysisAsync(a);
+                        await vcom.DbClient.CreateAnalysisAsync(a);
                         #endregion
                     }
                 }
 
-                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_intervention_insertions, pk2, views.ElapsedMilliseconds), TAG);
+                AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_intervention_insertions, interventionsAndAnalyses, watch.ElapsedMilliseconds), TAG);
 
                 AS_I(string.Format(aasw.Resources.BackupArchiveProcessAsync_last_info, parsed.Clienti.Clienti_.Count), TAG);
 
@@ -144,7 +144,7 @@ namespace SYBENO.Services
         {
             try
             {
-                return await Task.FromResult(mk.ConnectStart(device.ConnectionId, LayerUtility.ScanTimeoutMS(mk.Layer), dynamicPH));
+                return await Task.FromResult(vcom.ConnectStart(device.ConnectionId, LayerUtility.ScanTimeoutMS(vcom.Layer), dynamicPH));
             }
             catch (Exception ex)
             {

@@ -19,11 +19,11 @@ namespace SYBENO.Services
         {
             try
             {
-                _configExt = await mk.AnaClient.ExternalConfigGetAsync(new Empty(), cancellationToken: cancellationToken);
+                _configExt = await vcom.AnaClient.ExternalConfigGetAsync(new Empty(), cancellationToken: cancellationToken);
                 AS_I($"_configExt != null: {_configExt != null}");
-                _MeasuresListAvailable = await mk.AnaClient.AnalysisMeasureListGetAsync(new Empty());
+                _MeasuresListAvailable = await vcom.AnaClient.AnalysisMeasureListGetAsync(new Empty());
                 AS_I($"Misure disponibili [lunghezza Lista] = {_MeasuresListAvailable?.List?.Count}");
-                _ReportsListAvailable = await mk.PrintClient.PrintMeasureListGetAsync(new Empty());
+                _ReportsListAvailable = await vcom.PrintClient.PrintMeasureListGetAsync(new Empty());
                 AS_I($"Report disponibili [lunghezza Lista] = {_ReportsListAvailable?.List?.Count}");
                 return true;
             }
@@ -37,20 +37,20 @@ namespace SYBENO.Services
         public async Task<Boolean> UpdateAnalizzatoreOperatoriAsync(ObservableCollection<JSL.Operator> newList)
         {
             var err = false;
-            Operatore ope;
+            Operatore created;
             for (var i = 0; i < newList.Count; i++)
             {
-                var ana = newList[i];
-                if (ana.Id == 0)
+                var op = newList[i];
+                if (op.Id == 0)
                 {
                     // nuovo -> Insert
-                    ope = await mk.DbClient.CreateOperatoreAsync(
-                        new Operatore { Attivo = true, Nome = ana.Name ?? "", Ordine = ana.Order > 0 ? ana.Order : i + 1, Avatar = ana.Avatar ?? "" });
-                    AS_D($"Operatore inserito {ope?.OperatoreId}, Ordine {ope?.Ordine}");
-                    if (ope != null)
+                    created = await vcom.DbClient.CreateOperatoreAsync(
+                        new Operatore { Attivo = true, Nome = op.Name ?? "", Ordine = op.Order > 0 ? op.Order : i + 1, Avatar = op.Avatar ?? "" });
+                    AS_D($"Operatore inserito {created?.OperatoreId}, Ordine {created?.Ordine}");
+                    if (created != null)
                     {
-                        ana.Id = ope.OperatoreId;
-                        ana.Order = ope.Ordine;
+                        op.Id = created.OperatoreId;
+                        op.Order = created.Ordine;
                     }
                     else
                     {
@@ -59,12 +59,12 @@ namespace SYBENO.Services
                 }
                 else
                 {
-                    var o = _originalOperators?.Operatori_?.Where(w => w.OperatoreId == ana.Id)?.FirstOrDefault();
-                    if (o != null && o.Nome != ana.Name)
+                    var o = _originalOperators?.Operatori_?.Where(w => w.OperatoreId == op.Id)?.FirstOrDefault();
+                    if (o != null && o.Nome != op.Name)
                     {
                         // verifica però solo se cambiato il nome, perchè se cambiato l'ordine dovrò riscrivere tutti i record anche se è uno solo che ha cambiato posizione all'interno della lista
-                        o.Nome = ana.Name ?? "";
-                        o = await mk.DbClient.UpdateOperatoreAsync(o);
+                        o.Nome = op.Name ?? "";
+                        o = await vcom.DbClient.UpdateOperatoreAsync(o);
                         AS_D($"Operatore salvato {o?.OperatoreId}, Ordine {o?.Ordine}");
                         if (o == null) err = true;
                     }
@@ -77,15 +77,15 @@ namespace SYBENO.Services
             {
                 foreach (var o in originalList)
                 {
-                    var o1 = await mk.DbClient.DeleteOperatoreAsync(o); // dopo l'eliminazione bisogna NECESSARIAMENTE sostituire la lista degli operatori sul jMix
-                    if (o1 == null)
+                    var deleted = await vcom.DbClient.DeleteOperatoreAsync(o); // dopo l'eliminazione bisogna NECESSARIAMENTE sostituire la lista degli operatori sul jMix
+                    if (deleted == null)
                     {
                         AS_E($"Errore eliminazione Operatore {o?.OperatoreId}, #{originalList.Count()} record", null);
                         err = true;
                     }
                     else
                     {
-                        AS_D($"Operatore eliminato {o1?.OperatoreId}, #{originalList.Count()} record, Ordine {o1?.Ordine}");
+                        AS_D($"Operatore eliminato {deleted?.OperatoreId}, #{originalList.Count()} record, Ordine {deleted?.Ordine}");
                     }
                 }
             }
@@ -95,20 +95,20 @@ namespace SYBENO.Services
         /// <summary>ottiene la lista dei sensori + configurazione dettagli per ogni sensore</summary>
         public async Task<Boolean> GetMeasuringSensorList(CancellationToken cancellationToken = default)
         {
-            using var call = mk.AnaClient.DiagnosticSensorsGet(new DiaSensorMode() { Mode = true });
+            using var call = vcom.AnaClient.DiagnosticSensorsGet(new DiaSensorMode() { Mode = true });
             if (await call.ResponseStream.MoveNext(cancellationToken))
             {
-                var l = call.ResponseStream.Current;
-                if (l?.List is not null)
+                var sensorList = call.ResponseStream.Current;
+                if (sensorList?.List is not null)
                 {
                     Sensors.Clear();
-                    foreach (var item in l.List)
+                    foreach (var item in sensorList.List)
                     {
-                        using var callSensor = mk.AnaClient.DiagnosticSensorIdDetailsGet(new UInt32Value() { Value = item.Id });
+                        using var callSensor = vcom.AnaClient.DiagnosticSensorIdDetailsGet(new UInt32Value() { Value = item.Id });
                         if (await callSensor.ResponseStream.MoveNext(cancellationToken))
                         {
-                            var det = callSensor.ResponseStream.Current;
-                            if (det?.List is not null)
+                            var details = callSensor.ResponseStream.Current;
+                            if (details?.List is not null)
                                 Sensors.Add(new J1C.J1Sensor(new DiaSensorElements { List = { item } }.ToByteArray()));
                         }
                     }

@@ -23,7 +23,7 @@ namespace SYBENO.Services
         /// <returns></returns>
         async Task<Analyses> ReadAnalysisListAsync(uint interventoId)
         {
-            var analyses = await mk.DbClient.ListAnalysisAsync(new AnalysisQuery
+            var analyses = await vcom.DbClient.ListAnalysisAsync(new AnalysisQuery
             {
                 InterventoId = interventoId
             });
@@ -34,13 +34,12 @@ namespace SYBENO.Services
         /// Elenco interventi
         /// </summary>
         /// <returns></returns>
-        async Task<Interventi> ReadInterventiListAsync(uint clienteId)
+        async Task<Interventi> ReadInterventiListAsync(uint sitoId)
         {
-            var interventi = await mk.DbClient.ListInterventoAsync(new InterventoQuery
+            return await vcom.DbClient.ListInterventoAsync(new InterventoQuery
             {
-                SitoId = clienteId
+                SitoId = sitoId
             });
-            return interventi;
         }
         /// <summary>
         /// Elenco siti
@@ -48,11 +47,10 @@ namespace SYBENO.Services
         /// <returns></returns>
         async Task<Siti> ReadSitiListAsync(uint clienteId)
         {
-            var siti = await mk.DbClient.ListSitoAsync(new SitoQuery
+            return await vcom.DbClient.ListSitoAsync(new SitoQuery
             {
                 ClienteId = clienteId
             });
-            return siti;
         }
         /// <summary>
         /// Invio comando al datalogger
@@ -63,16 +61,16 @@ namespace SYBENO.Services
             switch (cmd)
             {
                 case e_AnalysisDataloggerCmd.Start:
-                    await mk.AnaClient.AnalysisPlaySetAsync(new Empty());
+                    await vcom.AnaClient.AnalysisPlaySetAsync(new Empty());
                     break;
                 case e_AnalysisDataloggerCmd.Pause:
-                    await mk.AnaClient.AnalysisPauseSetAsync(new Empty());
+                    await vcom.AnaClient.AnalysisPauseSetAsync(new Empty());
                     break;
                 case e_AnalysisDataloggerCmd.Freeze:
-                    await mk.AnaClient.AnalysisPauseResetSetAsync(new Empty());
+                    await vcom.AnaClient.AnalysisPauseResetSetAsync(new Empty());
                     break;
                 case e_AnalysisDataloggerCmd.Stop:
-                    await mk.AnaClient.AnalysisStopSetAsync(new Empty());
+                    await vcom.AnaClient.AnalysisStopSetAsync(new Empty());
                     break;
             }
             AS_I("Comando eseguito");
@@ -91,12 +89,11 @@ namespace SYBENO.Services
                     Month = month,
                     Day = day,
                 };
-                var reply = await mk.AnaClient.InfoReminderSetAsync(state);
+                var reply = await vcom.AnaClient.InfoReminderSetAsync(state);
                 if (reply != null)
                 {
                     _ReminderDate = reply;
-                    var msg = $"Impostato nuovo promemoria remoto: {state}";
-                    AS_I(msg);
+                    AS_I($"Impostato nuovo promemoria remoto: {state}");
                     return true;
                 }
             }
@@ -115,7 +112,7 @@ namespace SYBENO.Services
                 switch (ticket)
                 {
                     case e_PrintTicket.MeasureList:
-                        using (var stream = mk.PrintClient.PrintMeasureList(new Empty(), cancellationToken: ct))
+                        using (var stream = vcom.PrintClient.PrintMeasureList(new Empty(), cancellationToken: ct))
                         {
                             if (await stream.ResponseStream.MoveNext(ct))
                             {

@@ -51,39 +51,39 @@ namespace SYBENO.Services
 
         async Task<mitevex.j1grpc.Cliente> GetClient(uint id)
         {
-            return await mk.DbClient.GetClienteAsync(new() { ClienteId = id });
+            return await vcom.DbClient.GetClienteAsync(new() { ClienteId = id });
         }
         async Task<mitevex.j1grpc.Cliente> CreateClient(mitevex.j1grpc.Cliente Client)
         {
-            return await mk.DbClient.CreateClienteAsync(Client);
+            return await vcom.DbClient.CreateClienteAsync(Client);
         }
         async Task<mitevex.j1grpc.Cliente> UpdateClient(mitevex.j1grpc.Cliente Client)
         {
-            return await mk.DbClient.UpdateClienteAsync(Client);
+            return await vcom.DbClient.UpdateClienteAsync(Client);
         }
         async Task<mitevex.j1grpc.Sito> GetFacility(uint id)
         {
-            return await mk.DbClient.GetSitoAsync(new() { SitoId = id });
+            return await vcom.DbClient.GetSitoAsync(new() { SitoId = id });
         }
         async Task<mitevex.j1grpc.Sito> CreateFacility(mitevex.j1grpc.Sito Facility)
         {
-            return await mk.DbClient.CreateSitoAsync(Facility);
+            return await vcom.DbClient.CreateSitoAsync(Facility);
         }
         async Task<mitevex.j1grpc.Sito> UpdateFacility(mitevex.j1grpc.Sito Facility)
         {
-            return await mk.DbClient.UpdateSitoAsync(Facility);
+            return await vcom.DbClient.UpdateSitoAsync(Facility);
         }
         async Task<mitevex.j1grpc.Intervento> GetIntervention(uint id)
         {
-            return await mk.DbClient.GetInterventoAsync(new() { InterventoId = id });
+            return await vcom.DbClient.GetInterventoAsync(new() { InterventoId = id });
         }
         async Task<mitevex.j1grpc.Intervento> CreateIntervention(mitevex.j1grpc.Intervento Facility)
         {
-            return await mk.DbClient.CreateInterventoAsync(Facility);
+            return await vcom.DbClient.CreateInterventoAsync(Facility);
         }
         async Task<mitevex.j1grpc.Intervento> UpdateIntervention(mitevex.j1grpc.Intervento Facility)
         {
-            return await mk.DbClient.UpdateInterventoAsync(Facility);
+            return await vcom.DbClient.UpdateInterventoAsync(Facility);
         }
 
         /// <summary>
@@ -92,19 +92,19 @@ namespace SYBENO.Services
         /// <returns>CommandConstants.e_PrintStatus</returns>
         public async Task<CommandConstants.e_PrintStatus> ArchiveSpirometryExaminationInDatabase()
         {
-            if (!mk.mbClient) throw new Exception("mbClient");
+            if (!vcom.mbClient) throw new Exception("mbClient");
             CommandConstants.e_PrintStatus eret = CommandConstants.e_PrintStatus.e_PrintStatus_None;
             try
             {
                 AS_I($"Send archive print request to server (A_id: {mAnalysis.AnalysisId})", Constants.LOG_TRACE_TCP_SERVER);
-                var pc = mk.PrintClient;
+                var pc = vcom.PrintClient;
                 var request = new PrintArchiveElement()
                 {
                     AnalysisId = mAnalysis.AnalysisId
                 };
-                using (var call = pc.ArchiveMeasurePrint(request, cancellationToken: mk.cts_Listen.Token))
+                using (var call = pc.ArchiveMeasurePrint(request, cancellationToken: vcom.cts_Listen.Token))
                 {
-                    while (await call.ResponseStream.MoveNext(mk.cts_Listen.Token))
+                    while (await call.ResponseStream.MoveNext(vcom.cts_Listen.Token))
                     {
                         var curr_print_id = call.ResponseStream.Current;
                         AS_I("Print stream element received: " + curr_print_id?.Status, Constants.LOG_TRACE_TCP_SERVER);

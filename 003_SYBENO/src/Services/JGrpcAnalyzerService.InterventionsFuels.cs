@@ -11,24 +11,24 @@ namespace SYBENO.Services
 {
     public sealed partial class JGrpcAnalyzerService : JAnalyzerService
     {
-        private async Task<Intervento> ProtoSiteAcceptAsync(Intervento stamp)
+        private async Task<Intervento> ProtoInterventoAcceptAsync(Intervento stamp)
         {
-            return await this.mk.DbClient.CreateInterventoAsync(stamp, null, null, default(CancellationToken));
+            return await this.vcom.DbClient.CreateInterventoAsync(stamp, null, null, default(CancellationToken));
         }
 
-        private async Task<Intervento> ProtoSiteUpdateAsync(Intervento stamp)
+        private async Task<Intervento> ProtoInterventoUpdateAsync(Intervento stamp)
         {
-            return await this.mk.DbClient.UpdateInterventoAsync(stamp, null, null, default(CancellationToken));
+            return await this.vcom.DbClient.UpdateInterventoAsync(stamp, null, null, default(CancellationToken));
         }
 
         private async Task<Analysis> ProtoAnalysisAcceptAsync(Analysis stamp)
         {
-            return await this.mk.DbClient.CreateAnalysisAsync(stamp, null, null, default(CancellationToken));
+            return await this.vcom.DbClient.CreateAnalysisAsync(stamp, null, null, default(CancellationToken));
         }
 
         private async Task<Analysis> ProtoAnalysisUpdateAsync(Analysis stamp)
         {
-            return await this.mk.DbClient.UpdateAnalysisAsync(stamp, null, null, default(CancellationToken));
+            return await this.vcom.DbClient.UpdateAnalysisAsync(stamp, null, null, default(CancellationToken));
         }
 
         private static Func<Sito, bool> SitoOfCliente(Cliente cliente)
@@ -45,13 +45,13 @@ namespace SYBENO.Services
         {
             try
             {
-                FuelElements fuels = await this.mk.DbClient.FuelDataGetAsync(new Google.Protobuf.WellKnownTypes.Empty(), cancellationToken: token);
+                FuelElements fuels = await this.vcom.DbClient.FuelDataGetAsync(new Google.Protobuf.WellKnownTypes.Empty(), cancellationToken: token);
 
                 AS_I(string.Format("Getting {0}  FuelIDX", fuels.List.Count), nameof(JGrpcAnalyzerService));
                 FuelsValid.Clear();
                 foreach (FuelElement fuel in fuels.List)
                 {
-                    Fuel fuelCarbon = await this.mk.DbClient.FuelGetRecordAsync(new FuelQuery { FuelId = fuel.Index });
+                    Fuel fuelCarbon = await this.vcom.DbClient.FuelGetRecordAsync(new FuelQuery { FuelId = fuel.Index });
                     AS_D(string.Format("Adding default FuelID={0} Name={1}", fuel.Index, fuelCarbon.Nome), nameof(JGrpcAnalyzerService));
 
                     FuelsValid.Add(new J1Fuel(fuelCarbon));
@@ -69,7 +69,7 @@ namespace SYBENO.Services
         {
             try
             {
-                return await this.mk.DbClient.FuelCreateAsync(fuel);
+                return await this.vcom.DbClient.FuelCreateAsync(fuel);
             }
             catch (Exception e)
             {
@@ -82,7 +82,7 @@ namespace SYBENO.Services
         {
             try
             {
-                return await this.mk.DbClient.FuelUpdateAsync(fuel);
+                return await this.vcom.DbClient.FuelUpdateAsync(fuel);
             }
             catch (Exception e)
             {

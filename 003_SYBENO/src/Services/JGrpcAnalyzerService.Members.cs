@@ -18,7 +18,7 @@ namespace SYBENO.Services
 {
     /// <summary>
     /// Members of AnalyzerService that no JGrpcAnalyzerService file of this version holds, written from their callers, the steps of
-    /// JAnalyzerService.5's BootstrapSession and the J1 service beside it (JBleAnalyzerService.Members), on the members of this class.
+    /// the BootstrapSession of JAnalyzerService.OtherBootstrapSession.cs and the J1 service beside it (JBleAnalyzerService.Members), on the members of this class.
     /// </summary>
     public sealed partial class JGrpcAnalyzerService
     {
@@ -33,7 +33,7 @@ namespace SYBENO.Services
 
         #region Bootstrap and session
         /// <summary>
-        /// Connects, stops the pump, reads versions, configuration, current fuel, operators and sensors (JAnalyzerService.5's BootstrapSession).
+        /// Connects, stops the pump, reads versions, configuration, current fuel, operators and sensors (the BootstrapSession of JAnalyzerService.OtherBootstrapSession.cs).
         /// </summary>
         public override async Task<bool> Bootstrap(Device analyzer, int timeoutMs, bool pairModeFast, CancellationToken cancelToken)
         {
@@ -67,7 +67,7 @@ namespace SYBENO.Services
         public override void Stop(string caller)
         {
             AS_I($"Stop.{caller}");
-            mk?.ConnectStop();
+            vcom?.ConnectStop();
         }
 
         protected override void ProgressChanged(e_ProgressType type, int progress, string message, string description)
@@ -117,7 +117,7 @@ namespace SYBENO.Services
             Analysis analysis;
             try
             {
-                analysis = await mk.DbClient.GetAnalysisAsync(new Analysis { AnalysisId = memorySlotNumber }, cancellationToken: cancelToken);
+                analysis = await vcom.DbClient.GetAnalysisAsync(new Analysis { AnalysisId = memorySlotNumber }, cancellationToken: cancelToken);
             }
             catch (Exception ex)
             {
@@ -126,7 +126,7 @@ namespace SYBENO.Services
             }
             var tabIntervento = new Intervento { InterventoId = analysis.InterventoId, Dataora = analysis.Dataora }.ToTabIntervento(AltitudeMU);
             var sample = analysis.ToTabSample();
-            if (sampleNotes1Based?.TryGetValue((uint)sample.Number, out var note) ?? false) sample.Notes = note;
+            if (sampleNotes1Based?.TryGetValue(sample.Number, out var note) ?? false) sample.Notes = note;
             tabIntervento.Samples.Add(sample);
             j1SiteToAttach?.Interventi.Add(tabIntervento);
             return (j1CustomerToAttach, tabIntervento);

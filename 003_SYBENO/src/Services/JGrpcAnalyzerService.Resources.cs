@@ -1,7 +1,7 @@
 namespace aasw
 {
     /// <summary>
-    /// The log texts JGrpcAnalyzerService.10 reads as aasw.Resources (a resource class shipped nowhere), written from their names and
+    /// The log texts JGrpcAnalyzerService.BackupRestore reads as aasw.Resources (a resource class shipped nowhere), written from their names and
     /// the arguments the callers format into them.
     /// </summary>
     internal static class Resources

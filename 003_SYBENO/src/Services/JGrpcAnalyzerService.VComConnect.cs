@@ -48,7 +48,7 @@ namespace SYBENO.Services
             try
             {
                 AS_I(caller + AS08.Strings.ServiceStop, Strings.TAG);
-                this.mk?.ConnectStop();
+                this.vcom?.ConnectStop();
             }
             catch (Exception ex)
             {
@@ -61,7 +61,7 @@ namespace SYBENO.Services
         {
             try
             {
-                var ret=await this.mk.AnaClient.DiluitionCalibAutozeroAsync(new Google.Protobuf.WellKnownTypes.Empty());
+                var ret=await this.vcom.AnaClient.DiluitionCalibAutozeroAsync(new Google.Protobuf.WellKnownTypes.Empty());
                 AS_D(AS08.Strings.AgDiluitionStat, Strings.TAG);
                 return true;
             }
@@ -75,7 +75,7 @@ namespace SYBENO.Services
         {
             try
             {
-                var ret = await this.mk.AnaClient.AnalysisDeleteAllAsync(new Google.Protobuf.WellKnownTypes.Empty());
+                var ret = await this.vcom.AnaClient.AnalysisDeleteAllAsync(new Google.Protobuf.WellKnownTypes.Empty());
                 AS_I(AS08.Strings.ViewModelAddCode, Strings.TAG);
                 return true;
             }
@@ -90,10 +90,10 @@ namespace SYBENO.Services
         {
             try
             {
-                var r0 = await mk.AnaClient.AnalysisMeasureListSetAsync(this._MeasuresListAvailable);
+                var r0 = await vcom.AnaClient.AnalysisMeasureListSetAsync(this._MeasuresListAvailable);
                 AS_D($"{r0?.List?.Count}/{_MeasuresListAvailable?.List?.Count}", Strings.TAG);
 
-                var resultPrnt = await mk.PrintClient.PrintMeasureListSetAsync(this._ReportsListAvailable);
+                var resultPrnt = await vcom.PrintClient.PrintMeasureListSetAsync(this._ReportsListAvailable);
                 return true;
             }
             catch (Exception ex)
@@ -108,13 +108,13 @@ namespace SYBENO.Services
         {
             try
             {
-                var resultExt =await mk.AnaClient.ExternalConfigSetAsync(this._configExt);
+                var resultExt =await vcom.AnaClient.ExternalConfigSetAsync(this._configExt);
                 AS_I(AS08.Strings.PrinterPulseConversion, Strings.TAG);
                 var op = OperatorGet(OperatorCurrentIndex);
                 if (op != null)
                 {
                     var os = new OperatorElementState() { OperatorId = op.Id, OperatorName = op.Name, OperatorSelected = true };
-                    var state = await mk.DbClient.OperatorCurrentSetAsync(os);
+                    var state = await vcom.DbClient.OperatorCurrentSetAsync(os);
                     AS_D(string.Format(AS08.Strings.DeviceLine, state?.List?.FirstOrDefault(x => x.OperatorSelected == true)), Strings.TAG);
                 }
                 else
@@ -135,7 +135,7 @@ namespace SYBENO.Services
                 ConnectStart(Strings.GrpcControlUrl);
                 await this.fVcomSetAction_Connect_Ble();
 
-                mk = new VComGrpc(Strings.GrpcDataUrl);
+                vcom = new VComGrpc(Strings.GrpcDataUrl);
                 await this.fVcomSetAction_Connect_Request_MeasuredItem_ref();
 
                 await this.fVomSetAction_MeasuredItem_Set_Ref();
@@ -158,7 +158,7 @@ namespace SYBENO.Services
 
         private async Task< Clienti> fVcomDeviceGetversion()
         {
-            return await mk.BaseClient.ClientGetAsync(new Clienti());
+            return await vcom.BaseClient.ClientGetAsync(new Clienti());
 
         }
 
@@ -166,7 +166,7 @@ namespace SYBENO.Services
         {
             try
             {
-                var td = await mk.AnaClient.DataOfTheDeviceGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
+                var td = await vcom.AnaClient.DataOfTheDeviceGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
                 return true;
             }
             catch (Exception ex)
@@ -179,7 +179,7 @@ namespace SYBENO.Services
 
         private async Task<SdkSysInfo> fVomTesto7()
         {
-            var sdk = await mk.BaseClient.SdkSysInfoGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
+            var sdk = await vcom.BaseClient.SdkSysInfoGetAsync(new Google.Protobuf.WellKnownTypes.Empty());
             return sdk;
         }
 

@@ -19,10 +19,6 @@
         public sealed partial class JGrpcAnalyzerService : JAnalyzerService
         {
 			VComGrpc vcom;
-			/// <summary>
-			/// The gRPC clients of the J1 (AnaClient, DbClient, PrintClient) on the VComGrpc, as the .N files call them.
-			/// </summary>
-			VComGrpc mk => vcom;
 
 			public JGrpcAnalyzerService(SessionService sessionService, VComGrpc vcomGrpc) : base(sessionService, new LibCommunicationManager(vcomGrpc, CommunicationEnums.e_DeviceFamily.Analyzer, 0))
 			{
@@ -44,9 +40,8 @@
 
 			public override async Task<bool> AnaStop(CancellationToken cancelToken)
 			{
-				var cr = true;
 				await Task.Delay(0);
-				return cr;
+				return true;
 			}
 
 			public override Task<bool> AnaDownloadFuelsAll(CancellationToken cancelToken)
@@ -89,7 +84,7 @@
 			{
 				return AnalyzerServiceExecutor<Fuel>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.FuelDeleteAsync(new Fuel { FuelId = id }, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.FuelDeleteAsync(new Fuel { FuelId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -255,7 +250,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.AnaClient.ExternalConfigSetAsync(_configExt, cancellationToken: cancelToken) != null;
+					var cr = await vcom.AnaClient.ExternalConfigSetAsync(_configExt, cancellationToken: cancelToken) != null;
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -263,7 +258,7 @@
 			{
 				return AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.AnaClient.AnalysisMeasureListSetAsync(new AnalysisDataElements { List = { J1MeasuresListSelected } }, cancellationToken: cancelToken) != null;
+					var cr = await vcom.AnaClient.AnalysisMeasureListSetAsync(new AnalysisDataElements { List = { J1MeasuresListSelected } }, cancellationToken: cancelToken) != null;
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -280,11 +275,11 @@
 				}, this, false);
 			}
 
-			public override Task<CommandConstants.e_PrintStatus> AnaPrintDb(uint j1DbAnalysisId, uint? bogus, CancellationToken cancelToken)
+			public override Task<CommandConstants.e_PrintStatus> AnaPrintDb(uint j1DbAnalysisId, uint? sampleNumOrNullForAVG, CancellationToken cancelToken)
 			{
 				return AnalyzerServiceExecutor<CommandConstants.e_PrintStatus>.ANATEMPLATE(async () =>
 				{
-					var cr = await CommandsJ1.Printer.AnaPrintDbMemoryAnalysis(Handler, j1DbAnalysisId, bogus, cancelToken);
+					var cr = await CommandsJ1.Printer.AnaPrintDbMemoryAnalysis(Handler, j1DbAnalysisId, sampleNumOrNullForAVG, cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -292,7 +287,6 @@
 			{
 				return await AnalyzerServiceExecutor<bool>.ANATEMPLATE(async () =>
 				{
-					var cr = new Intervento();
 					return await Task.FromResult(true);
 				}, this, false);
 			}
@@ -301,7 +295,7 @@
 			{
 				return AnalyzerServiceExecutor<Cliente>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.GetClienteAsync(new Cliente { ClienteId = id }, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.GetClienteAsync(new Cliente { ClienteId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -310,7 +304,7 @@
 			{
 				return AnalyzerServiceExecutor<Cliente>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.CreateClienteAsync(c, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.CreateClienteAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -319,7 +313,7 @@
 			{
 				return AnalyzerServiceExecutor<Cliente>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.UpdateClienteAsync(c, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.UpdateClienteAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -328,7 +322,7 @@
 			{
 				return AnalyzerServiceExecutor<Sito>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.GetSitoAsync(new Sito { SitoId = id }, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.GetSitoAsync(new Sito { SitoId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -337,7 +331,7 @@
 			{
 				return AnalyzerServiceExecutor<Sito>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.CreateSitoAsync(c, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.CreateSitoAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -346,7 +340,7 @@
 			{
 				return AnalyzerServiceExecutor<Sito>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.UpdateSitoAsync(c, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.UpdateSitoAsync(c, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -355,7 +349,7 @@
 			{
 				return AnalyzerServiceExecutor<Intervento>.ANATEMPLATE(async () =>
 				{
-					var cr = await mk.DbClient.GetInterventoAsync(new Intervento { InterventoId = id }, cancellationToken: cancelToken);
+					var cr = await vcom.DbClient.GetInterventoAsync(new Intervento { InterventoId = id }, cancellationToken: cancelToken);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -364,7 +358,7 @@
 			{
 				return AnalyzerServiceExecutor<Intervento>.ANATEMPLATE(async () =>
 				{
-					var cr = await ProtoSiteAcceptAsync(c);
+					var cr = await ProtoInterventoAcceptAsync(c);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -373,7 +367,7 @@
 			{
 				return AnalyzerServiceExecutor<Intervento>.ANATEMPLATE(async () =>
 				{
-					var cr = await ProtoSiteUpdateAsync(c);
+					var cr = await ProtoInterventoUpdateAsync(c);
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -399,7 +393,7 @@
 			{
 				return AnalyzerServiceExecutor<mitevex.j1grpc.SdkSysInfo>.ANATEMPLATE(async () =>
 				{
-					var cr = _sysInfo = await SkdInfoVersionGetAsync();
+					var cr = _sysInfo = await SdkInfoVersionGetAsync();
 					return await Task.FromResult(cr);
 				}, this, false);
 			}
@@ -443,7 +437,7 @@
 				int CR_OK = 0;
 				int CR_ERR = -1;
 				AS_I($"");
-				var cr = mk.ConnectStart(analyzer.ConnectionId, MITEVEX.VCom.LayerUtility.ScanTimeoutMS(mk.Layer), timeoutMs) == 0;
+				var cr = vcom.ConnectStart(analyzer.ConnectionId, MITEVEX.VCom.LayerUtility.ScanTimeoutMS(vcom.Layer), timeoutMs) == 0;
 				await Task.Delay(0);
 				return cr ? CR_OK : CR_ERR;
 			}

@@ -25,7 +25,7 @@ namespace SYBENO.Views
             this.grdAnalyses.MouseDoubleClick += GrdAnalyses_MouseDoubleClick;
             this.grdAnalyses.MouseLeftButtonDown += GrdAnalyses_MouseLeftButtonDown;
             this.grdAnalyses.Sorting += GrdAnalyses_Sorting;
-            if (!Constants.AdeEnabled) li.Visibility = Visibility.Collapsed;
+            if (!Constants.AdeEnabled) cmdShareAdE.Visibility = Visibility.Collapsed;
         }
 
         // On table element sorting
@@ -34,8 +34,7 @@ namespace SYBENO.Views
             // Column name       
             try
             {
-                String columnn = e.Column.SortMemberPath;
-                switch (columnn)
+                switch (e.Column.SortMemberPath)
                 {
                     case "Name":
                         if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
@@ -82,8 +81,7 @@ namespace SYBENO.Views
         private void GrdAnalyses_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             ViewModelX.MemoriesSelected.Clear();
-            DataGrid grd = grdAnalyses;
-            foreach (TabCustomer row in grd.SelectedItems)
+            foreach (TabCustomer row in grdAnalyses.SelectedItems)
             {
                 ViewModelX.MemoriesSelected.Add(row);
             }

@@ -83,8 +83,7 @@ namespace SYBENO.Views {
     private void Measures_CollectionChanged(object sender,NotifyCollectionChangedEventArgs e) {
       try {
         if(e.Action==NotifyCollectionChangedAction.Add) {
-          var mo=e.NewItems[0];
-          var m=mo as PrintMeasure;
+          var m=e.NewItems[0] as PrintMeasure;
           if(m!=null) {
             Application.Current.Dispatcher.Invoke(delegate {
               var cs=ViewModel.ChartLinesChoosen.Where(l => l.Tag==m.Name).FirstOrDefault();
@@ -114,7 +113,6 @@ namespace SYBENO.Views {
 
     private void CmdChartAddLine_Click(object sender,RoutedEventArgs e) {
       try {
-        var mc=ViewModel.ChartLinesAll;
         if(ViewModel.ChartLinesAll!=null) {
           if(ViewModel.ChartLinesChoosen!=null) {
             var candidates=new ObservableCollection<IBullet>();
@@ -390,23 +388,23 @@ namespace SYBENO.Views {
       catch(Exception ex) { Log("#Eh0043",ex); }
     }
 
-    private void Log(string msg,Exception ex=null,[CallerMemberName] string cmn="ANA_E") {
-      Logger.E(cmn+"-Log:"+msg,ex);
+    private void Log(string msg,Exception ex=null,[CallerMemberName] string callerName="ANA_E") {
+      Logger.E(callerName+"-Log:"+msg,ex);
     }
 
-    private void LogI(string msg,[CallerMemberName] string cmn="ANA_I") {
-      Logger.I(cmn+"-LogInfo"+msg,"technical");
+    private void LogI(string msg,[CallerMemberName] string callerName="ANA_I") {
+      Logger.I(callerName+"-LogInfo"+msg,"technical");
     }
 
-    private void CmdChartZoomM_Click(object sender,RoutedEventArgs e) {
+    private void CmdChartZoomIn_Click(object sender,RoutedEventArgs e) {
       try { ChartUtils.ZoomPlus(DialogChart); } catch(Exception ex) { Log("#Eh0021",ex); }
     }
 
-    private void CmdChartZoomA_Click(object sender,RoutedEventArgs e) {
+    private void CmdChartZoomActual_Click(object sender,RoutedEventArgs e) {
       try { ChartUtils.ZoomReset(DialogChart); } catch(Exception ex) { Log("#Eh0020",ex); }
     }
 
-    private void CmdChartZoomP_Click(object sender,RoutedEventArgs e) {
+    private void CmdChartZoomOut_Click(object sender,RoutedEventArgs e) {
       try { ChartUtils.ZoomMinus(DialogChart); } catch(Exception ex) { Log("#Eh0022",ex); }
     }
 

@@ -34,20 +34,20 @@ namespace SYBENO.Views
 
                 if (_csvMap != null)
                 {
-                    ObservableCollection<EVVARIO.Models.Charts.IBullet> al = new ObservableCollection<EVVARIO.Models.Charts.IBullet>();
-                    foreach (string k in ViewModel.CSVFieldsForBullets)
+                    ObservableCollection<EVVARIO.Models.Charts.IBullet> bullets = new ObservableCollection<EVVARIO.Models.Charts.IBullet>();
+                    foreach (string field in ViewModel.CSVFieldsForBullets)
                     {
-                        al.Add(new EVVARIO.Models.CSVMap(ViewModel.DealerOrLocale, default(EVVARIO.Models.e_DatabaseMappableFields), k));
+                        bullets.Add(new EVVARIO.Models.CSVMap(ViewModel.DealerOrLocale, default(EVVARIO.Models.e_DatabaseMappableFields), field));
                     }
 
-                    frmChartSeriesAdder l = new frmChartSeriesAdder(al, true);
-                    if (l.ShowDialog() == true)
+                    frmChartSeriesAdder adder = new frmChartSeriesAdder(bullets, true);
+                    if (adder.ShowDialog() == true)
                     {
-                        foreach (EVVARIO.Models.Charts.IBullet b in l.AddedBullets)
+                        foreach (EVVARIO.Models.Charts.IBullet bullet in adder.AddedBullets)
                         {
-                            _csvMap.CSVColumn += ViewModel.CSVTokenizerOpen + b.Description + ViewModel.CSVTokenizerClose;
+                            _csvMap.CSVColumn += ViewModel.CSVTokenizerOpen + bullet.Description + ViewModel.CSVTokenizerClose;
                         }
-                        if (l.AddedBullets.Count > 0)
+                        if (adder.AddedBullets.Count > 0)
                         {
                             CsvExcelLoader csvLoader = new CsvExcelLoader(ViewModel.CSVFileCompletePath, ViewModel.CSVSeparator, ViewModel.CSVTextQualifier, true, ViewModel.CSVFirstRowHeader, new CsvExcelLoader.ProgressNotifierDelegate(ViewModel.ProgressNotifier));
                         }
@@ -74,10 +74,10 @@ namespace SYBENO.Views
         }
         private void readCSV(string path)
         {
-            MITEVEX.WPF.UI.frmCsvLoader l_frm = new MITEVEX.WPF.UI.frmCsvLoader(path);
-            if (l_frm.ShowDialog() == true)
+            MITEVEX.WPF.UI.frmCsvLoader loaderForm = new MITEVEX.WPF.UI.frmCsvLoader(path);
+            if (loaderForm.ShowDialog() == true)
             {
-                ViewModel.LoadCSV(l_frm.FileName, l_frm.Separator, l_frm.Textqualifier, l_frm.FirstRowHeader, l_frm.Tokenizer);
+                ViewModel.LoadCSV(loaderForm.FileName, loaderForm.Separator, loaderForm.Textqualifier, loaderForm.FirstRowHeader, loaderForm.Tokenizer);
                 CsvExcelLoader csvLoader = new CsvExcelLoader(ViewModel.CSVFileCompletePath, ViewModel.CSVSeparator, ViewModel.CSVTextQualifier, true, ViewModel.CSVFirstRowHeader, new CsvExcelLoader.ProgressNotifierDelegate(ViewModel.ProgressNotifier));
             }
         }

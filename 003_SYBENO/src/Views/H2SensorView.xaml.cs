@@ -30,7 +30,7 @@ namespace SYBENO.Views
                 {
                     int count;
                     ViewModel.LinearPath = l_DialogOpen.FileName;
-                    DataStructs.CORRECTION_TYPE[] lcoords = LoadCVS(l_DialogOpen.FileName, out count);
+                    DataStructs.CORRECTION_TYPE[] lcoords = LoadCsv(l_DialogOpen.FileName, out count);
                     ViewModel.LinearCount = count;
                     ViewModel.LinearCoords = lcoords;
                 }
@@ -45,7 +45,7 @@ namespace SYBENO.Views
             }
         }
 
-        private DataStructs.CORRECTION_TYPE[] LoadCVS(string path, out int count)
+        private DataStructs.CORRECTION_TYPE[] LoadCsv(string path, out int count)
         {
             var csvPreview = new MITEVEX.WPF.CSV.CsvExcelLoader(path);
             DataStructs.CORRECTION_TYPE[] ans = new DataStructs.CORRECTION_TYPE[ViewModel.LinearCoords.Length];
@@ -68,8 +68,8 @@ namespace SYBENO.Views
                         break;
                     }
 
-                    ans[cntr].x = ((UInt16)DataStructsFunctions.ToThousandthsOfPercentage(pt1Value));
-                    ans[cntr].y = ((UInt16)DataStructsFunctions.ToThousandthsOfPercentage(pt2Value));
+                    ans[cntr].x = DataStructsFunctions.ToThousandthsOfPercentage(pt1Value);
+                    ans[cntr].y = DataStructsFunctions.ToThousandthsOfPercentage(pt2Value);
                 }
             }
             count = cntr;

@@ -32,17 +32,15 @@ namespace SYBENO.Views
         {
             try
             {
-                OpenFileDialog d = new OpenFileDialog()
+                OpenFileDialog dialog = new OpenFileDialog()
                 {
                     FileName = SettingsVM.ReportBannerFile,
                     Filter = EVVARIO.Functions.Constants.DialogImagesFilter,
                     Title = LanguageManager.Instance[3241, false]
                 };
 
-                bool? fd = d.ShowDialog();
-
-                if (fd == true)
-                    SettingsVM.ReportBannerFile = d.FileName;
+                if (dialog.ShowDialog() == true)
+                    SettingsVM.ReportBannerFile = dialog.FileName;
             }
             catch (Exception ex)
             {
@@ -52,10 +50,10 @@ namespace SYBENO.Views
 
         private void cmdBackupPathBrowse_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog d = new System.Windows.Forms.FolderBrowserDialog();
-            if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                SettingsVM.BackupPath = d.SelectedPath;
+                SettingsVM.BackupPath = dialog.SelectedPath;
             }
         }
     }

@@ -50,8 +50,7 @@ namespace MITEVEX.WPF.UI
         {
             get
             {
-                char? v = (cmbQualifier.SelectedItem == null || string.IsNullOrEmpty(cmbQualifier.SelectedItem.ToString())) ? (char?)null : cmbQualifier.SelectedItem.ToString()[0];
-                return v;
+                return (cmbQualifier.SelectedItem == null || string.IsNullOrEmpty(cmbQualifier.SelectedItem.ToString())) ? (char?)null : cmbQualifier.SelectedItem.ToString()[0];
             }
         }
 
@@ -60,20 +59,20 @@ namespace MITEVEX.WPF.UI
         public string Tokenizer { get { return txtTokenizer.Text; } }
         #endregion
         #region PRIVATE FIELDS
-        List<MITEVEX.Lang.EnumTrans<e_CSVSeparator>> ecsv;
+        List<MITEVEX.Lang.EnumTrans<e_CSVSeparator>> separatorChoices;
         #endregion
         public frmCsvLoader(string optionalPreselectedPath)
         {
             InitializeComponent();
 
             #region GET SEPARATOR
-            ecsv = new List<EnumTrans<e_CSVSeparator>>() {
+            separatorChoices = new List<EnumTrans<e_CSVSeparator>>() {
                 new EnumTrans<e_CSVSeparator>(){Enum = e_CSVSeparator.Semicolon, Trans = global::StringResources.LookupString("", 61706)},
                 new EnumTrans<e_CSVSeparator>(){Enum = e_CSVSeparator.Comma, Trans = global::StringResources.LookupString("", 61708)},
                 new EnumTrans<e_CSVSeparator>(){Enum = e_CSVSeparator.Tab, Trans = global::StringResources.LookupString("", 57766)},
                 new EnumTrans<e_CSVSeparator>(){Enum = e_CSVSeparator.Custom, Trans = LanguageManager.Instance[3307]}
             };
-            cmbSeparator.ItemsSource = ecsv;
+            cmbSeparator.ItemsSource = separatorChoices;
             cmbSeparator.SelectedIndex = 0;
             cmbSeparator.SelectionChanged += new SelectionChangedEventHandler(ComboSeparatorChanged);
             #endregion
@@ -108,7 +107,7 @@ namespace MITEVEX.WPF.UI
                 if (dlg.ShowDialog() == true)
                 {
                     lblPath.Text = dlg.FileName;
-                    GetSeparator();
+                    LoadPreview();
                 }
 
                 if ((grdExample != null) && (grdExample.Columns.Count > 0))
@@ -122,10 +121,10 @@ namespace MITEVEX.WPF.UI
         private void ComboSeparatorChanged(object sender, SelectionChangedEventArgs cea)
         {
             lblCustomSeparator.Visibility = txtCustomSeparator.Visibility = (e_CSVSeparator)cmbSeparator.SelectedValue == e_CSVSeparator.Custom ? Visibility.Visible : Visibility.Collapsed;
-            GetSeparator();
+            LoadPreview();
         }
 
-        private void GetSeparator()
+        private void LoadPreview()
         {
             try
             {
@@ -134,14 +133,14 @@ namespace MITEVEX.WPF.UI
                     ((string.IsNullOrWhiteSpace(lblPath.Text))) ||
                     ((Path.GetExtension(lblPath.Text).ToUpperInvariant() != global::StringResources.LookupString("", 63557))))
                     return;
-                char? separatorQualifier = null;
-                separatorQualifier = cmbQualifier.SelectedItem == null || string.IsNullOrEmpty(cmbQualifier.SelectedItem.ToString()) ? (char?)null : cmbQualifier.SelectedItem.ToString()[0];
+                char? textQualifier = null;
+                textQualifier = cmbQualifier.SelectedItem == null || string.IsNullOrEmpty(cmbQualifier.SelectedItem.ToString()) ? (char?)null : cmbQualifier.SelectedItem.ToString()[0];
                 grdExample.ItemsSource = null;
                 grdCSV.Visibility = Visibility.Visible;
                 var sep = ValueSeparator();
                 if (!sep.HasValue)
                     return;
-                grdExample.ItemsSource = new CsvExcelLoader(lblPath.Text, sep.Value, separatorQualifier, true, chkFirstRowHeader.IsChecked == true, OnCsvProgress).Table?.DefaultView;
+                grdExample.ItemsSource = new CsvExcelLoader(lblPath.Text, sep.Value, textQualifier, true, chkFirstRowHeader.IsChecked == true, OnCsvProgress).Table?.DefaultView;
 
             }
             catch (Exception e)
@@ -151,15 +150,15 @@ namespace MITEVEX.WPF.UI
             }
         }
 
-        private void OnCsvProgress(bool finished, int current, Exception exception, int total, DataTable table, int rowCount, bool showErrors, CancellationTokenSource cts)
+        private void OnCsvProgress(bool previewMode, int rowIndex1based, Exception exception, int progressPercent, DataTable table, int rowErrorsCounter, bool done, CancellationTokenSource cancelToken)
         {
-            if ((exception != null) && (showErrors))
+            if ((exception != null) && (done))
                 frmPrompt.DisplayError(global::StringResources.LookupString("", 62232), exception, LanguageManager.Instance[702], true);
         }
 
         private void ChkFirstRowHeader_CheckChanged(object sender, RoutedEventArgs e)
         {
-            GetSeparator();
+            LoadPreview();
         }
 
         private void OnOk(object sender, RoutedEventArgs e)
@@ -189,7 +188,7 @@ namespace MITEVEX.WPF.UI
             grdCSV.Visibility = Visibility.Collapsed;
             if (!string.IsNullOrWhiteSpace(lblPath.Text))
             {
-                GetSeparator();
+                LoadPreview();
                 if ((grdExample != null) && (grdExample.Columns.Count > 0))
                     grdExample.Columns[0].Visibility = Visibility.Hidden;
                 return;
@@ -200,7 +199,7 @@ namespace MITEVEX.WPF.UI
         #region Events
         private void TxtCustomSeparator_TextChanged(object sender, TextChangedEventArgs e)
         {
-            GetSeparator();
+            LoadPreview();
         }
 
         private void GridExample_Loaded(object sender, RoutedEventArgs e)

@@ -65,7 +65,7 @@ namespace MITEVEX.WPF.UI
           Top = workingArea.Bottom - Height - 10;
 
           // 任务线程
-          Task.Run(Closing);
+          Task.Run(CloseAfterLifespan);
         }
       
         catch {}
@@ -80,7 +80,7 @@ namespace MITEVEX.WPF.UI
         catch {}
     }
 
-    private async Task Closing()
+    private async Task CloseAfterLifespan()
     {
       try
       {
