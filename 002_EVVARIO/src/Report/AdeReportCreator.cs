@@ -255,9 +255,7 @@ namespace EVVARIO.Report
         /// </summary>
         private void Replace(MainDocumentPart part, ReportData d, ReportSettings s)
         {
-            MainDocumentPart oldMainDocumentPart = part;
-
-            if (oldMainDocumentPart != null && d != null && d.DataMatrix != null && d.PlantMeasures != null)
+            if (part != null && d != null && d.DataMatrix != null && d.PlantMeasures != null)
             {
                 string html = null;
                 using (StreamReader streamReader = new StreamReader(part.GetStream()))

@@ -152,8 +152,7 @@ namespace EVVARIO.Services
 
         public override async Task<Cliente> AnaJ1ClienteGet(uint id, CancellationToken cancelToken)
         {
-            var result = await CommandsJ1.Database.AnaPrintClienteGetAsync(_sessionService.Analyzer.Handler, id, cancelToken);
-            return result;
+            return await CommandsJ1.Database.AnaPrintClienteGetAsync(_sessionService.Analyzer.Handler, id, cancelToken);
         }
 
         public override async Task<Cliente> AnaJ1ClienteUpdate(Cliente c, CancellationToken cancelToken)

@@ -368,9 +368,7 @@ namespace EVVARIO.ViewModels
 
             try
             {
-                string re = "Force autozero requested";
-
-                I(re, AFA);
+                I("Force autozero requested", AFA);
 
                 ForceAutozeroEnabled = false;
 

@@ -117,9 +117,9 @@ namespace EVVARIO.ViewModels
         public bool LoggedIn => _SessionService.IsLogged;
 
         /// <summary>
-        /// The front communications (the analyzer reached over the network): see LogReport.
+        /// The front communications (the analyzer reached over the network): see FrontDoorAvailable.
         /// </summary>
-        bool FrontDoorEnabled => LogReport();
+        bool FrontDoorEnabled => FrontDoorAvailable();
 
         public bool AnalyzerConnected => _SessionService?.PairedDevice != null;
 
@@ -289,7 +289,7 @@ namespace EVVARIO.ViewModels
                 }
             }
         }
-        bool LogReport()
+        bool FrontDoorAvailable()
         {
             var logged = _SessionService.IsLogged;
             var paired = _SessionService.IsPaired;
@@ -360,7 +360,7 @@ namespace EVVARIO.ViewModels
         {
             try
             {
-                bool frontDoorEnabled = LogReport();
+                bool frontDoorEnabled = FrontDoorAvailable();
                 
                 V("Front communications enabled: "+frontDoorEnabled.ToString());
                 

@@ -233,8 +233,7 @@ namespace EVVARIO.ViewModels
       }
 
       private void ReactToVComStatus(e_VComStatus vcomStatus) {
-         var pm = string.Format("RTVS {0}:{1} Mailer:{4} 2OurLayer:{2} OurLayer:{3}", vcomStatus, scannerIsRefreshing, scanTimeouts, _VComService?.VCom?.Layer, _VComService.VCom?.Layer);
-         LogInfo(pm);
+         LogInfo(string.Format("RTVS {0}:{1} Mailer:{4} 2OurLayer:{2} OurLayer:{3}", vcomStatus, scannerIsRefreshing, scanTimeouts, _VComService?.VCom?.Layer, _VComService.VCom?.Layer));
          switch (vcomStatus) {
             case e_VComStatus.Open:
                if (scannerIsRefreshing && _VComService.VCom != null && (_VComService.VCom.Layer == e_VComLayer.BleSPP || _VComService.VCom.Layer == e_VComLayer.GrpcOverBle)) {

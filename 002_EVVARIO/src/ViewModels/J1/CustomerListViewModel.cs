@@ -70,7 +70,7 @@ namespace EVVARIO.ViewModels.J1
             curSearchTerm = "";
             customersL = new List<TabCustomer>();
             HeaderText = string.Format(LanguageManager.Instance[3714],
-                                       LanguageManager.Instance[262]);
+                                       LanguageManager.Instance[LanguagePhrases.Memory]);
             FooterVisibled = false;
         }
         #endregion Construction
@@ -126,7 +126,7 @@ namespace EVVARIO.ViewModels.J1
 
         public string SearchPlaceholder => string.Format(
            LanguageManager.Instance[3713],
-           LanguageManager.Instance[262]);
+           LanguageManager.Instance[LanguagePhrases.Memory]);
 
         public string SearchTerm
         {
@@ -188,7 +188,7 @@ namespace EVVARIO.ViewModels.J1
         public bool CustomersIsEmpty => Customers.Count == 0;
 
         public string CustomersIsEmptyWarning => string.Format(LanguageManager.Instance[3514],
-                                                               LanguageManager.Instance[262]) +
+                                                               LanguageManager.Instance[LanguagePhrases.Memory]) +
                                                                  "!";
 
         public override IMvxCommand<int?> GoBackContentPageCommand

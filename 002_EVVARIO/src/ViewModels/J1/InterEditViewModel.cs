@@ -195,7 +195,7 @@ namespace EVVARIO.ViewModels.J1
             }
         }
 
-        public string SlotCustomerNav => Logger.Trim(string.IsNullOrWhiteSpace(_info.Customer?.Name) ? LanguageManager.Instance[262] : _info.Customer?.Name, 15);
+        public string SlotCustomerNav => Logger.Trim(string.IsNullOrWhiteSpace(_info.Customer?.Name) ? LanguageManager.Instance[LanguagePhrases.Memory] : _info.Customer?.Name, 15);
 
         public string SiteTagNav => Logger.Trim(string.IsNullOrWhiteSpace(_info.Sito?.Tag) ? LanguageManager.Instance[263] : _info.Sito?.Tag, 15);
 
@@ -291,7 +291,7 @@ namespace EVVARIO.ViewModels.J1
             {
                 LogInfo($"Si prova a salvare ID:{_info.Intervento.Id}", "[CheckForSave]");
 
-                var confirmed = await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900], string.Format(LanguageManager.Instance[3716], LanguageManager.Instance[3710]), LanguageManager.Instance[47], LanguageManager.Instance[3143], false));
+                var confirmed = await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[LanguagePhrases.Attention], string.Format(LanguageManager.Instance[3716], LanguageManager.Instance[3710]), LanguageManager.Instance[LanguagePhrases.Save], LanguageManager.Instance[LanguagePhrases.Discard], false));
 
                 if (confirmed)
                 {
@@ -359,7 +359,7 @@ namespace EVVARIO.ViewModels.J1
             {
                 LogError("ERRORE: Durante il salvataggio", ex, "[V S]");
 
-                PromptToast(LanguageManager.Instance[3359]);
+                PromptToast(LanguageManager.Instance[LanguagePhrases.FailedToSaveMemories]);
             }
             finally
             {

@@ -120,7 +120,7 @@ namespace EVVARIO.ViewModels.J1
         #endregion
 
         #region property
-        public string CustomerTagNav => string.IsNullOrWhiteSpace(_parameter.CustomerName) ? LanguageManager.Instance[262].Trim(15) : _parameter.CustomerName.Trim(15);
+        public string CustomerTagNav => string.IsNullOrWhiteSpace(_parameter.CustomerName) ? LanguageManager.Instance[LanguagePhrases.Memory].Trim(15) : _parameter.CustomerName.Trim(15);
 
         public ObservableCollection<TabSito> Sites => _sites;
 
