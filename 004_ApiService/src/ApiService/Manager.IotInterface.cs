@@ -25,8 +25,7 @@ namespace ApiService
                 refreshToken = idToken;
             else
             {
-                var lastRefresh = await RefreshTokenAsyncV1(apiKey, idToken);
-                refreshToken = lastRefresh;
+                refreshToken = await RefreshTokenAsyncV1(apiKey, idToken);
             }
 
             var ret = await PutUserUpdateAsync(true, userData, null, refreshToken);
@@ -43,8 +42,7 @@ namespace ApiService
                 refreshToken = idToken;
             else
             {
-                var lastRefresh = await RefreshTokenAsyncV1(apiKey, idToken);
-                refreshToken = lastRefresh;
+                refreshToken = await RefreshTokenAsyncV1(apiKey, idToken);
             }
 
             // The isGalreliaApi flag is passed on unchanged, so the caller picks the root of the
@@ -101,15 +99,13 @@ namespace ApiService
         #region API IoT Interface V1 - "Users/FCM tokens"
         public async Task<PhoneInfo> PostFcmTokenAsync(string idToken, string apiKey, PhoneInfo phone)
         {
-            PhoneInfo ret;
 
             string refreshToken;
             if (JwtUtility.Instance.JwtIsValid(idToken))
                 refreshToken = idToken;
             else
             {
-                var lastRefresh = await RefreshTokenAsyncV1(apiKey, idToken);
-                refreshToken = lastRefresh;
+                refreshToken = await RefreshTokenAsyncV1(apiKey, idToken);
             }
 
             UriBuilder uri = new UriBuilder(ApiConstants.API_ROOT_GALRELIA);
@@ -120,9 +116,7 @@ namespace ApiService
             // a refreshed one.
             response.IdToken = refreshToken;
 
-            ret = response;
-
-            return ret;
+            return response;
         }
         #endregion
 

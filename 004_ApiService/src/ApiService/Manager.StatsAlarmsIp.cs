@@ -91,9 +91,7 @@ namespace ApiService
 
 
             // No token is passed because this endpoint is called without authentication.
-            var apiDeviceResponse = await _provider.GetAsync<ApiPublicIP>(fixEndpoint,"");
-
-            return apiDeviceResponse;
+            return await _provider.GetAsync<ApiPublicIP>(fixEndpoint,"");
 
 
         }

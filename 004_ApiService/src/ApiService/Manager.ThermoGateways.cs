@@ -39,8 +39,7 @@ namespace ApiService
             {
                 Path = ApiConstants.API_THERMO_ADD(ApiConstants.API_V1)
             };
-            var response = await _provider.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
-            return response;
+            return await _provider.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
         }
 
         /// <summary>
@@ -51,8 +50,7 @@ namespace ApiService
         /// <returns></returns>
         public async Task<ApiGateway> ThermoAddAsyncV1(ApiGateway gateway, string idToken)
         {
-            var response = await ThermoAddAsync(false, gateway, idToken, null);
-            return response;
+            return await ThermoAddAsync(false, gateway, idToken, null);
         }
 
         /// <summary>
@@ -92,8 +90,7 @@ namespace ApiService
                 .BuildQuery(ApiConstants.PAGE + page)
                 .BuildQuery(ApiConstants.PAGE_SIZE + pagesize)
                 .ToString();
-            var response = await _provider.GetAsync<ApiGateway>(url, (isGalrelia ? galreliaSession : idToken), true, false);
-            return response;
+            return await _provider.GetAsync<ApiGateway>(url, (isGalrelia ? galreliaSession : idToken), true, false);
         }
 
         /// <summary>
@@ -106,8 +103,7 @@ namespace ApiService
         /// <returns></returns>
         public async Task<ApiGateway> ThermoGetAsyncV1(string userid, byte page, byte pagesize, string idToken)
         {
-            var response = await ThermoGetAsync(false, userid, page, pagesize, idToken, null);
-            return response;
+            return await ThermoGetAsync(false, userid, page, pagesize, idToken, null);
         }
 
         /// <summary>
@@ -143,8 +139,7 @@ namespace ApiService
             {
                 Path = ApiConstants.API_THERMO_EDIT(ApiConstants.API_V1)
             };
-            var response = await _provider.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
-            return response;
+            return await _provider.PostAsync<ApiGateway>(builder.ToString(), gateway, (isGalrelia ? galreliaSession : idToken), true, false);
         }
 
         /// <summary>
@@ -155,8 +150,7 @@ namespace ApiService
         /// <returns></returns>
         public async Task<ApiGateway> ThermoEditAsyncV1(ApiGateway gateway, string idToken)
         {
-            var response = await ThermoEditAsync(false, gateway, idToken, null);
-            return response;
+            return await ThermoEditAsync(false, gateway, idToken, null);
         }
 
         /// <summary>

@@ -69,35 +69,31 @@ namespace ApiService.Customers
         {
             get
             {
-                var c = (from entry in this
+                return (from entry in this
                         where entry.Enabled
                          select entry.AuthScheme).ToArray();
-                return c;
             }
         }
 
         public string FireKeyByAudience(string audience)
         {
-            var c = (from entry in this
+            return (from entry in this
                     where entry.Enabled && entry.Audience == audience
                     select entry.FireKey).FirstOrDefault();
-            return c;
         }
 
         public string AudienceByCustomerName(string customerName)
         {
-            var c = (from entry in this
+            return (from entry in this
                     where entry.Enabled && entry.AuthScheme == customerName
                     select entry.Audience).FirstOrDefault();
-            return c;
         }
 
         public string FCMTitleByAudience(string audience)
         {
-            var c = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.Audience == audience
                      select entry.FCMNotificationTitle).FirstOrDefault();
-            return c;
         }
 
 
@@ -105,27 +101,24 @@ namespace ApiService.Customers
         public string CustomerByAudience(string audience)
         {
 
-            var c = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.Audience == audience
                     select entry.AuthScheme).FirstOrDefault();
-            return c;
         }
         public string SkillKeyByCustomer(string customer)
         {
 
-            var c = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.AuthScheme == customer
                     select entry.VolatileGoogleSkillKey).FirstOrDefault();
-            return c;
         }
 
         public bool FotaEnabledForCustomer(string customer)
         {
 
-            var c = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.AuthScheme == customer
                     select entry.FotaEnabled).FirstOrDefault();
-            return c;
         }
         /// <summary>
         /// Favicon by host 
@@ -135,52 +128,46 @@ namespace ApiService.Customers
         public string FaviconByHost(string host)
         {
 
-            var f = (from entry in this
+            return (from entry in this
                       where entry.Enabled && entry.OAuthHost == host
                         select entry.Favicon).FirstOrDefault();
-            return f;
         }
         public string WebsiteByHost(string host)
         {
 
-            var f = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.OAuthHost == host
                         select entry.Website).FirstOrDefault();
-            return f;
         }
 
         public string CompanyByHost(string host)
         {
 
-            var f = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.OAuthHost == host
                      select entry.Company).FirstOrDefault();
-            return f;
         }
 
         public string LwaClientIdByAudience(string audience)
         {
 
-            var f = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.Audience == audience
                      select entry.AlexaLWAClientId).FirstOrDefault();
-            return f;
         }
         public string LwaClientSecretByAudience(string audience)
         {
 
-            var f = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.Audience == audience
                      select entry.AlexaLWAClientSecret).FirstOrDefault();
-            return f;
         }
         public string LwaUriByAudience(string audience)
         {
 
-            var f = (from entry in this
+            return (from entry in this
                      where entry.Enabled && entry.Audience == audience
                      select entry.AlexaLWAUri).FirstOrDefault();
-            return f;
         }
 
     }

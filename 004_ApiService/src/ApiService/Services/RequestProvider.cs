@@ -47,9 +47,7 @@ namespace ApiService.Services
                         return data;
                 }
 
-                var result = MITEVEX.Utility.Core.Utility.DeserializeObject<TResult>(responseDump);
-
-                return result;
+                return MITEVEX.Utility.Core.Utility.DeserializeObject<TResult>(responseDump);
             }
             catch (SessionException)
             {
@@ -92,9 +90,7 @@ namespace ApiService.Services
                     }
                 }
 
-                var result = MITEVEX.Utility.Core.Utility.DeserializeObject<TResult>(responseDump);
-
-                return result;
+                return MITEVEX.Utility.Core.Utility.DeserializeObject<TResult>(responseDump);
             }
             catch (SessionException)
             {
