@@ -34,16 +34,14 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
         {
             get
             {
-                K1DataStructs.MEMORY memory = this.memory;
-                return memory.conditions;
+                return this.memory.conditions;
             }
         }
         public K1DataStructs.EEREP[] AuxiliaryMeasures
         {
             get
             {
-                K1DataStructs.MEMORY memory = this.memory;
-                return memory.analysisAux;
+                return this.memory.analysisAux;
             }
         }
         public K1DataStructs.MEMORY Instance
@@ -57,8 +55,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
         {
             get
             {
-                K1DataStructs.CONDITIONS conditions = this.Conditions;
-                return conditions.timeDate.ToDateTime();
+                return this.Conditions.timeDate.ToDateTime();
             }
         }
         public override uint Number

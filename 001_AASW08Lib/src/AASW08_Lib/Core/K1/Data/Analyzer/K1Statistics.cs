@@ -21,8 +21,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
         {
             get
             {
-                K1DataStructs.EEpDataStats eEpDataStats = this.Instance;
-                return eEpDataStats.last_powerup.ToDateTime();
+                return this.Instance.last_powerup.ToDateTime();
             }
         }
         public uint WorkingDays
