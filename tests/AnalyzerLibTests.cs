@@ -10,7 +10,12 @@ using AASW08_Lib.Core;
 using AASW08_Lib.Core.Communication;
 using AASW08_Lib.Core.Data.Analyzer;
 using AASW08_Lib.Core.K0.Data.Analyzer;
+using AASW08_Lib.Core.K1;
+using AASW08_Lib.Core.K1.Data.Analyzer;
+using AASW08_Lib.Core.K1.Report;
 using AASW08_Lib.Core.K2.Data.Analyzer;
+using AASW08_Lib.Core.K6.Data.Analyzer;
+using MITEVEX.Lang.Core;
 using ANALYSIS_LIST_ENUM = AASW08_Lib.Core.Data.Analyzer.ANALYSIS_LIST_ENUM;
 using AASW08_Lib.Core.Report;
 using AASW08_Lib.Core.Data.Utils;
@@ -170,6 +175,59 @@ namespace Tests
             Assert.Equal(MEAS_TYPE_ENUM.TYPE_CO, co.Type);
             Assert.Equal("1 2 3 (2)", analysis.SmokeToString);
             Assert.Equal(raw, analysis.Copy().ToRawByte());
+        }
+
+        [Fact]
+        public void Copies_AndUpdates_KeepTheirData()
+        {
+            // A user fuel updated while the list holds only the current fuel.
+            var k2 = new K2AnalyzerData();
+            k2.FuelsAddCurrent(k2.FuelFromEmpty(40));
+            FuelLib updated = k2.FuelFromEmpty(40);
+            k2.FuelUpdateUser(updated);
+            Assert.Same(updated, Assert.Single(k2.FuelsAll));
+
+            // An operator renamed through the indexer, then copied.
+            var operators = new Operators(new byte[Marshal.SizeOf<DataStructs.OPERATOR>()]);
+            operators[2] = "Anna";
+            Assert.Equal("Anna", operators.Copy()[2]);
+
+            // A K1 memory copied with its samples and its average.
+            var analysis = new byte[Marshal.SizeOf<K1DataStructs.ANALYSIS>()];
+            var memory = new K1Memory(new byte[1080], 1);
+            memory.SetAnalysis(0, analysis);
+            memory.SetAnalysisAvg(analysis);
+            var copy = (K1Memory)memory.Copy();
+            Assert.Single(copy.Samples);
+            Assert.NotNull(copy.SampleAvg);
+        }
+
+        [Fact]
+        public void AnalyzerData_SerializedAndReadBack_KeepsItsUserFuels()
+        {
+#pragma warning disable SYSLIB0050 // the constructors that ISerializable asks for
+            var context = new System.Runtime.Serialization.StreamingContext();
+            foreach (AnalyzerData data in new AnalyzerData[] { new K0AnalyzerData(), new K2AnalyzerData(), new K6AnalyzerData() })
+            {
+                data.FuelsAddCurrent(data.FuelFromEmpty(40));
+                var info = new System.Runtime.Serialization.SerializationInfo(data.GetType(), new System.Runtime.Serialization.FormatterConverter());
+                ((System.Runtime.Serialization.ISerializable)data).GetObjectData(info, context);
+                var back = (AnalyzerData)Activator.CreateInstance(data.GetType(), info, context);
+                Assert.Equal(40u, Assert.Single(back.FuelsAll).Number);
+            }
+#pragma warning restore SYSLIB0050
+
+            // Before any configuration is read.
+            foreach (AnalyzerData data in new AnalyzerData[] { new K0AnalyzerData(), new K1AnalyzerData(), new K2AnalyzerData(), new K6AnalyzerData() })
+                data.GetSerializationHash();
+        }
+
+        [Fact]
+        public void K1Labels_WithoutAnalyzerData_NeedNoConfiguration()
+        {
+            var strings = new K1ReportStringsManager(null);
+            Assert.Equal(LanguageManager.Instance[1105], strings.GetLabel((byte)AnalysisIndex.T_FLUE, null, null));
+            Assert.Equal("", strings.GetMU((byte)AnalysisIndex.LAMBDA, null));
         }
 
         [Fact]

@@ -67,6 +67,30 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(_dir, Constants.DB_FILE)));
         }
 
+        [Fact]
+        public async Task Memories_WithoutARecord_AndBackupsInAFolderWithUnderscores()
+        {
+            var memories = new MemoriesService(new MemoriesRepository(new SessionDoubles.TestSave(_dir)), _prefs);
+            await memories.SaveCustomer(new TabCustomer(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K2, "K2", "1", "Site", "Rossi", null, null, null, null, null, null, null, null,
+                "Luca", null, null, null, null, null, null, null));
+            Assert.Equal("Luca", Assert.Single(await memories.GetAllMemories()).Operator);
+
+            Assert.Equal(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.UNKNOWN, new BackupItem(Path.Combine("/backup_j1", "old_copy_2", "notes_1.mem")).Family);
+            var backup = new BackupItem(Path.Combine("/backup_j1", "J1_123_240102_030405_7.mem"));
+            Assert.Equal((AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.J1, "123", new DateTime(2024, 1, 2, 3, 4, 5), 7), (backup.Family, backup.SerialNumber, backup.Date, backup.ElementsCount));
+        }
+
+        [Fact]
+        public void H2PeriodicSettings_AutozeroRaisedWithinTheSpareTime_IsKept()
+        {
+            // 20 cycles a day of 30 min autozero, 20 min clean and 10 samples 1 s apart leave 21 min a cycle; with 31 min of autozero, 20.
+            var calculator = new AnalysisSettingsPeriodicCalculator(10, 1, AASW08_Lib.Core.Data.Analyzer.UNIT_TIME_ENUM.Seconds, 20, 72, AASW08_Lib.Core.Data.Analyzer.UNIT_TIME_ENUM.Minutes, 1, 30, 20, default);
+            calculator.Autozero_m = 31;
+            Assert.Equal(31, calculator.Autozero_m);
+            calculator.Clean_m = 500;
+            Assert.Equal(40, calculator.Clean_m);
+        }
+
 
         [Fact]
         public void SessionStop_ChangesTheStage_AndPublishesIt()

@@ -530,7 +530,7 @@ namespace EVVARIO.Functions
             }
 
 
-            if (platform != e_RuntimePlatform.Windows && analysisMode != e_DataLoggerModesU.SNAPSHOT && timeUnit != UNIT_TIME_ENUM.None)
+            if (platform != e_RuntimePlatform.Windows && analysisMode != e_DataLoggerModesU.SNAPSHOT && timeUnit == UNIT_TIME_ENUM.None)
             {
                 Logger.W(analysisMode.ToString() + "  mode needs timeunti to be set but it's:" + timeUnit.ToString(), "Constants.DataLoggerModeOperable2");
                 return true;

@@ -137,13 +137,13 @@ namespace EVVARIO.Models
             set
             {
                 ushort newAutozero;
-                if (value <= MaxAutozeroOrPurgeMin)
+                if (value <= autozero_m + MaxAutozeroOrPurgeMin)
                 {
                     newAutozero = value;
                 }
                 else
                 {
-                    newAutozero = MaxAutozeroOrPurgeMin;
+                    newAutozero = (ushort)(autozero_m + MaxAutozeroOrPurgeMin);
                 }
 
                 if (autozero_m != newAutozero)
@@ -161,13 +161,13 @@ namespace EVVARIO.Models
             set
             {
                 ushort newClean;
-                if (value <= MaxAutozeroOrPurgeMin)
+                if (value <= clean_m + MaxAutozeroOrPurgeMin)
                 {
                     newClean = value;
                 }
                 else
                 {
-                    newClean = MaxAutozeroOrPurgeMin;
+                    newClean = (ushort)(clean_m + MaxAutozeroOrPurgeMin);
                 }
 
                 if (clean_m != newClean)

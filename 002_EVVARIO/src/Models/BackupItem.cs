@@ -32,7 +32,7 @@ namespace EVVARIO.Models
             }
 
             // require at least 4 underscore separators
-            if (fileName.Count(c => c == '_') < 4)
+            if (Path.GetFileNameWithoutExtension(fileName).Count(c => c == '_') < 4)
             {
                 return;
             }

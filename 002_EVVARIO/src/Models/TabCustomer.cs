@@ -517,9 +517,9 @@ namespace EVVARIO.Models
             this.OperatorPhone = operatorPhone;
             this.OperatorEmail = operatorEmail;
             this.PhotoRaw = analysisPhoto;
-            this.Operator = record.Operator;
-            this.VersionRecord = record.Version;
-            this.VersionPlant = record.VersionPlant;
+            this.Operator = record != null ? record.Operator : operatorName;
+            this.VersionRecord = record?.Version ?? 0;
+            this.VersionPlant = record?.VersionPlant ?? 0;
             if (aData != null)
 
                 switch (family)

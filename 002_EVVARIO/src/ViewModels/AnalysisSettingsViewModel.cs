@@ -575,7 +575,7 @@ namespace EVVARIO.ViewModels
 			}
 		}
 
-		public ushort MaximumAutozero => _PeriodicCalculator?.MaxAutozeroOrPurgeMin ?? ushort.MaxValue;
+		public ushort MaximumAutozero => (ushort?)(_PeriodicCalculator?.Autozero_m + _PeriodicCalculator?.MaxAutozeroOrPurgeMin) ?? ushort.MaxValue;
 		public ushort PeriodicCleanMin
 		{
 			get => _PeriodicCalculator?.Clean_m ?? ushort.MaxValue;
@@ -588,7 +588,7 @@ namespace EVVARIO.ViewModels
 				UpdatePeriodicCalculator();
 			}
 		}
-		public ushort MaximumClean => _PeriodicCalculator?.MaxAutozeroOrPurgeMin ?? ushort.MaxValue;
+		public ushort MaximumClean => (ushort?)(_PeriodicCalculator?.Clean_m + _PeriodicCalculator?.MaxAutozeroOrPurgeMin) ?? ushort.MaxValue;
 
 		public bool PeriodicScheduled
 		{

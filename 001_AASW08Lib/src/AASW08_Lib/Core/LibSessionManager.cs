@@ -271,7 +271,7 @@ namespace AASW08_Lib.Core
                 brIsTesting = false;
                 brLogPath = "";
                 brLogFileCallback = null;
-                brWaitStop = true;
+                brWaitStop = false;
 
                 // Check if not closed or quitted !
                 if (AnalyzerDataProvider.AnalyzerData != null)

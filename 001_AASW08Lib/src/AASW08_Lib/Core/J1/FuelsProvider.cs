@@ -697,7 +697,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 8.88f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline,
+                Nomefisso = FuelTrans.Naturalgas,
             };
             yield return new FuelFixed()
             {
@@ -716,7 +716,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 1.33f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline
+                Nomefisso = FuelTrans.Undefined
             };
             yield return new FuelFixed()
             {
@@ -735,7 +735,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 1.93f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline
+                Nomefisso = FuelTrans.Coke
             };
             yield return new FuelFixed()
             {
@@ -754,7 +754,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 4.37f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline
+                Nomefisso = FuelTrans.Carbon
             };
             yield return new FuelFixed()
             {
@@ -773,7 +773,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 6.48f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline
+                Nomefisso = FuelTrans.Diesel2
             };
             yield return new FuelFixed()
             {
@@ -792,7 +792,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 10.64f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline
+                Nomefisso = FuelTrans.Gasoline2
             };
             yield return new FuelFixed()
             {
@@ -811,7 +811,7 @@ namespace AASW08_Lib.Core.J1
                 Vdrygas = 5.82f,
                 Rho = 0,
                 Fisso = true,
-                Nomefisso = FuelTrans.Gasoline
+                Nomefisso = FuelTrans.Charcoal
             };
             yield return new FuelFixed()
             {

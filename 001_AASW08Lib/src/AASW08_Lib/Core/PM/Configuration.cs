@@ -91,25 +91,25 @@ namespace AASW08_Lib.Core.PM
             //TWA
             if (!Single.IsNaN(val.DefaultAlarmTWA))
             {
-                config.alarm[(byte)sensorId].alarmEnable &= e_ALARMENABLE.ALARMENABLE_TWAMASK;
+                config.alarm[(byte)sensorId].alarmEnable |= e_ALARMENABLE.ALARMENABLE_TWAMASK;
                 config.alarm[(byte)sensorId].alarmTwa = val.DefaultAlarmTWA;
             }
             //STEL
             if (!Single.IsNaN(val.DefaultAlarmSTEL))
             {
-                config.alarm[(byte)sensorId].alarmEnable &= e_ALARMENABLE.ALARMENABLE_STELMASK;
+                config.alarm[(byte)sensorId].alarmEnable |= e_ALARMENABLE.ALARMENABLE_STELMASK;
                 config.alarm[(byte)sensorId].alarmStel = val.DefaultAlarmSTEL;
             }
             //High
             if (!Single.IsNaN(val.DefaultAlarmHigh))
             {
-                config.alarm[(byte)sensorId].alarmEnable &= e_ALARMENABLE.ALARMENABLE_HIGHMASK;
+                config.alarm[(byte)sensorId].alarmEnable |= e_ALARMENABLE.ALARMENABLE_HIGHMASK;
                 config.alarm[(byte)sensorId].alarmHighPpm = val.DefaultAlarmHigh;
             }
             //Low
             if (!Single.IsNaN(val.DefaultAlarmLow))
             {
-                config.alarm[(byte)sensorId].alarmEnable &= e_ALARMENABLE.ALARMENABLE_LOWMASK;
+                config.alarm[(byte)sensorId].alarmEnable |= e_ALARMENABLE.ALARMENABLE_LOWMASK;
                 config.alarm[(byte)sensorId].alarmLowPpm = val.DefaultAlarmLow;
             }
 

@@ -54,7 +54,7 @@ namespace AASW08_Lib.Core.PM
             if (rtc.month <= 0) return false;
             if (rtc.month > 12) return false;
             if (rtc.day <= 0) return false;
-            return rtc.day <= 31;
+            return rtc.day <= DateTime.DaysInMonth(rtc.year, rtc.month);
         }
         
         /// <summary>

@@ -280,7 +280,11 @@ namespace AASW08_Lib.Core.Data.Analyzer
         /// <param name="userFuel"></param>
         public void FuelUpdateUser(FuelLib userFuel)
         {
-            _Fuels[(byte)userFuel.Number] = userFuel;
+            int index = _Fuels.FindIndex(f => f.Number == userFuel.Number);
+            if (index >= 0)
+                _Fuels[index] = userFuel;
+            else
+                _Fuels.Add(userFuel);
         }
 
         /// <summary>

@@ -946,7 +946,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
                     Action<LibSessionManager.ExitCode, H2PeriodicStats, Request> snapResponse = _SnapResponse;
                     if (snapResponse == null)
                         break;
-                    snapResponse(exitCode, null, request);
+                    snapResponse(exitCode, h2Stats, request);
                     break;
                 case e_AnalyzerSessionPath.UpdateConfig:
                     Action<LibSessionManager.ExitCode, Request> configurationUpdatedResponse = _ConfigurationUpdatedResponse;

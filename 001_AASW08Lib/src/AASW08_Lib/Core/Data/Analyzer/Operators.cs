@@ -96,49 +96,49 @@ namespace AASW08_Lib.Core.Data.Analyzer
         public string Row0
         {
             get => HexUtils.GetString4Class(raw.row_0);
-            set => HexUtils.SetString4Class(value, raw.row_0, 255);
+            set { HexUtils.SetString4Class(value, raw.row_0, 255); list[0].Name = value; }
         }
 
         public string Row1
         {
             get => HexUtils.GetString4Class(raw.row_1);
-            set => HexUtils.SetString4Class(value, raw.row_1, 255);
+            set { HexUtils.SetString4Class(value, raw.row_1, 255); list[1].Name = value; }
         }
 
         public string Row2
         {
             get => HexUtils.GetString4Class(raw.row_2);
-            set => HexUtils.SetString4Class(value, raw.row_2, 255);
+            set { HexUtils.SetString4Class(value, raw.row_2, 255); list[2].Name = value; }
         }
 
         public string Row3
         {
             get => HexUtils.GetString4Class(raw.row_3);
-            set => HexUtils.SetString4Class(value, raw.row_3, 255);
+            set { HexUtils.SetString4Class(value, raw.row_3, 255); list[3].Name = value; }
         }
 
         public string Row4
         {
             get => HexUtils.GetString4Class(raw.row_4);
-            set => HexUtils.SetString4Class(value, raw.row_4, 255);
+            set { HexUtils.SetString4Class(value, raw.row_4, 255); list[4].Name = value; }
         }
 
         public string Row5
         {
             get => HexUtils.GetString4Class(raw.row_5);
-            set => HexUtils.SetString4Class(value, raw.row_5, 255);
+            set { HexUtils.SetString4Class(value, raw.row_5, 255); list[5].Name = value; }
         }
 
         public string Row6
         {
             get => HexUtils.GetString4Class(raw.row_6);
-            set => HexUtils.SetString4Class(value, raw.row_6, 255);
+            set { HexUtils.SetString4Class(value, raw.row_6, 255); list[6].Name = value; }
         }
 
         public string Row7
         {
             get => HexUtils.GetString4Class(raw.row_7);
-            set => HexUtils.SetString4Class(value, raw.row_7, 255);
+            set { HexUtils.SetString4Class(value, raw.row_7, 255); list[7].Name = value; }
         }
 
         private List<Operator> _CreateOperatorList()

@@ -28,7 +28,7 @@ namespace AASW08_Lib.Core.K1.Report
             K1AnalyzerData k1AData = null, J1MeasLabel j1Meas = null)
         {
             var analysisIndex = (AnalysisIndex) analysisIndexEnum;
-            var analysisUser = k1AData.K1Configuration.Instance.analysisUser;
+            var analysisUser = k1AData?.K1Configuration.Instance.analysisUser ?? default;
 
             switch (analysisIndex)
             {
@@ -168,7 +168,7 @@ namespace AASW08_Lib.Core.K1.Report
         public override string GetMU(byte analysisIndexEnum, Configuration5 cfg5, byte? analysesMUForJ1 = null,
             K1AnalyzerData k1AData = null)
         {
-            var eep = k1AData.K1Configuration.Instance;
+            var eep = k1AData?.K1Configuration.Instance ?? default;
             var analysisIndex = (AnalysisIndex) analysisIndexEnum;
 
             switch (analysisIndex)

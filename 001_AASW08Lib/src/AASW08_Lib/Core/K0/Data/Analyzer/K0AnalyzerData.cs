@@ -37,7 +37,7 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
 			headers = (Headers)info.GetValue("headers", typeof(Headers));
 			operators = (Operators)info.GetValue("operators", typeof(Operators));
 			infoService = (InfoService)info.GetValue("infoService", typeof(InfoService));
-			this._Fuels.AddRange((List<Fuel>)info.GetValue("_Fuels", typeof(List<Fuel>)));
+			this._Fuels.AddRange((List<FuelLib>)info.GetValue("Fuels", typeof(List<FuelLib>)));
 
 			SerializationFlavourAddition(info);
 		}
@@ -207,29 +207,29 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
 		{
 			K0AnalyzerData ret = new K0AnalyzerData()
 			{
-				configuration0 = this.configuration0.Copy(),
-				configuration1 = this.configuration1.Copy(),
-				configuration2 = this.configuration2.Copy(),
-				configuration3 = this.configuration3.Copy(),
-				configuration4 = this.configuration4.Copy(),
-                configuration5 = this.configuration5.Copy(),
-                configuration6 = this.configuration6.Copy(),
-                configuration7 = this.configuration7.Copy(),
+				configuration0 = this.configuration0?.Copy(),
+				configuration1 = this.configuration1?.Copy(),
+				configuration2 = this.configuration2?.Copy(),
+				configuration3 = this.configuration3?.Copy(),
+				configuration4 = this.configuration4?.Copy(),
+                configuration5 = this.configuration5?.Copy(),
+                configuration6 = this.configuration6?.Copy(),
+                configuration7 = this.configuration7?.Copy(),
 
-				_Alarms = this._Alarms.Copy(),
-				headers = this.headers.Copy(),
-				operators = ((Operators)this.operators).Copy(),
-				infoService = this.infoService.Copy(),
+				_Alarms = this._Alarms?.Copy(),
+				headers = this.headers?.Copy(),
+				operators = ((Operators)this.operators)?.Copy(),
+				infoService = this.infoService?.Copy(),
 
-				maintenance = this.maintenance.Copy()
+				maintenance = this.maintenance?.Copy()
 			};
 
 			ret._Fuels.AddRange(this._Fuels);
 
 			ret.sensors = new List<SensorLib>();
-			ret.sensors.AddRange(this.sensors.ToArray());
+			ret.sensors.AddRange(this.sensors?.ToArray() ?? new SensorLib[0]);
 			ret.languages = new List<AnalyzerLanguage>();
-			ret.languages.AddRange(this.languages.ToArray());
+			ret.languages.AddRange(this.languages?.ToArray() ?? new AnalyzerLanguage[0]);
 
 			return ret;
 		}

@@ -80,7 +80,7 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 		K1AnalyzerData GetDataEffectivelyInUse()
 		{
 			return new K1AnalyzerData {
-				configuration = this.configuration.Copy()
+				configuration = this.configuration?.Copy()
 			};
 		}
 

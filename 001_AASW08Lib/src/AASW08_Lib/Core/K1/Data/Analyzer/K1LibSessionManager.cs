@@ -330,10 +330,11 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
 
                     if (remainingFrames != 0)
                     {
-                        // Keep the incomplete fuel for the next frame
-                        buffer = new byte[128];
-                        lastCopiedBytes = rawDataLen;
-                        Array.Copy(rawData, rawData.Length - rawDataLen, buffer, 0, rawDataLen);
+                        // Keep the incomplete fuel for the next frame, after the part that an earlier frame left
+                        if (lastCopiedBytes == 0)
+                            buffer = new byte[128];
+                        Array.Copy(rawData, rawData.Length - rawDataLen, buffer, lastCopiedBytes, rawDataLen);
+                        lastCopiedBytes += rawDataLen;
                         return;
                     }
 

@@ -232,7 +232,10 @@ namespace AASW08_Lib.Core.K1.Data.Analyzer
         }
         public override MemorySlotLib Copy()
         {
-            return new K1Memory(this.ToRawByte(), this.Number);
+            K1Memory copy = new K1Memory(this.ToRawByte(), this.Number) { SampleAvg = (K1MemorySample)this.SampleAvg?.Copy() };
+            foreach (MemorySlotSampleLib sample in this.Samples)
+                copy.Samples.Add(sample.Copy());
+            return copy;
         }
         internal K1Memory(uint number) : this(new byte[1080], number)
         {

@@ -26,7 +26,7 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             this.headers = (Core.Data.Analyzer.Headers)info.GetValue("_Headers", typeof(Core.Data.Analyzer.Headers));
             this.operators = (Core.Data.Analyzer.Operators)info.GetValue("_Operators", typeof(Core.Data.Analyzer.Operators));
             this.infoService = (Core.Data.Analyzer.InfoService)info.GetValue("_InfoService", typeof(Core.Data.Analyzer.InfoService));
-            this._Fuels.AddRange((List<Core.Data.Analyzer.Fuel>)info.GetValue("_Fuels", typeof(List<Core.Data.Analyzer.Fuel>)));
+            this._Fuels.AddRange((List<Core.Data.Analyzer.FuelLib>)info.GetValue("Fuels", typeof(List<Core.Data.Analyzer.FuelLib>)));
             SerializationFlavourAddition(info);
         }
 
@@ -117,25 +117,25 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
         {
             K2AnalyzerData cpy = new K2AnalyzerData()
             {
-                configuration0 = this.configuration0.Copy(),
-                configuration1 = this.configuration1.Copy(),
-                configuration2 = this.configuration2.Copy(),
-                configuration3 = this.configuration3.Copy(),
-                configuration4 = this.configuration4.Copy(),
-                configuration5 = this.configuration5.Copy(),
-                configuration6 = this.configuration6.Copy(),
-                configuration7 = this.configuration7.Copy(),
+                configuration0 = this.configuration0?.Copy(),
+                configuration1 = this.configuration1?.Copy(),
+                configuration2 = this.configuration2?.Copy(),
+                configuration3 = this.configuration3?.Copy(),
+                configuration4 = this.configuration4?.Copy(),
+                configuration5 = this.configuration5?.Copy(),
+                configuration6 = this.configuration6?.Copy(),
+                configuration7 = this.configuration7?.Copy(),
 
-                _Alarms = this._Alarms.Copy(),
-                headers = this.headers.Copy(),
-                operators = ((Core.Data.Analyzer.Operators)this.operators).Copy(),
-                infoService = this.infoService.Copy(),
+                _Alarms = this._Alarms?.Copy(),
+                headers = this.headers?.Copy(),
+                operators = ((Core.Data.Analyzer.Operators)this.operators)?.Copy(),
+                infoService = this.infoService?.Copy(),
 
-                maintenance = this.maintenance.Copy()
+                maintenance = this.maintenance?.Copy()
             };
             cpy._Fuels.AddRange(this._Fuels);
-            cpy.sensors = new List<Core.Data.Analyzer.SensorLib>(); cpy.sensors.AddRange(this.sensors.ToArray());
-            cpy.languages = new List<Core.Data.Analyzer.AnalyzerLanguage>(); cpy.languages.AddRange(this.languages.ToArray());
+            cpy.sensors = new List<Core.Data.Analyzer.SensorLib>(); cpy.sensors.AddRange(this.sensors?.ToArray() ?? new Core.Data.Analyzer.SensorLib[0]);
+            cpy.languages = new List<Core.Data.Analyzer.AnalyzerLanguage>(); cpy.languages.AddRange(this.languages?.ToArray() ?? new Core.Data.Analyzer.AnalyzerLanguage[0]);
 
             return cpy;
         }

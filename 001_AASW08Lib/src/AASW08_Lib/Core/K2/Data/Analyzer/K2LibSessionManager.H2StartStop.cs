@@ -64,17 +64,18 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
                     return;
                 }
                 Array.Copy(data, CommandConstants.HEADER_LENGTH, tmpNode, 0, peakCount);
+                lastCopiedBytes = peakCount;
                 return;
             }
             if (tmpNode != null)
             {
-                if (peakCount > tmpNode.Length - peakCount)
+                if (peakCount > tmpNode.Length - lastCopiedBytes)
                 {
                     tmpNode = null;
                     protocolActionFailed(Literal.PEAK_COUNT_IS_0_INVALID, request);
                     return;
                 }
-                Array.Copy(data, CommandConstants.HEADER_LENGTH, tmpNode, peakCount, peakCount);
+                Array.Copy(data, CommandConstants.HEADER_LENGTH, tmpNode, lastCopiedBytes, peakCount);
                 Calculation calculation = new K2Calculation(tmpNode);
                 _lastNodeSaved.Calculation = calculation;
             }

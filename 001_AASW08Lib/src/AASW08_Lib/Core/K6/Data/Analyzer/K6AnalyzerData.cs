@@ -30,7 +30,7 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
             operators = (Operators)info.GetValue("operators", typeof(Operators));
             infoService = (InfoService)info.GetValue("infoService", typeof(InfoService));
 
-            _Fuels.AddRange((List<Fuel>)info.GetValue("Fuels", typeof(List<Fuel>)));
+            _Fuels.AddRange((List<FuelLib>)info.GetValue("Fuels", typeof(List<FuelLib>)));
 
             SerializationFlavourAddition(info);
         }
@@ -111,27 +111,27 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
         {
             K6AnalyzerData instance = new K6AnalyzerData()
             {
-                configuration0 = this.configuration0.Copy(),
-                configuration1 = this.configuration1.Copy(),
-                configuration2 = this.configuration2.Copy(),
-                configuration3 = this.configuration3.Copy(),
-                configuration4 = this.configuration4.Copy(),
-                configuration5 = this.configuration5.Copy(),
-                configuration6 = this.configuration6.Copy(),
-                configuration7 = this.configuration7.Copy(),
+                configuration0 = this.configuration0?.Copy(),
+                configuration1 = this.configuration1?.Copy(),
+                configuration2 = this.configuration2?.Copy(),
+                configuration3 = this.configuration3?.Copy(),
+                configuration4 = this.configuration4?.Copy(),
+                configuration5 = this.configuration5?.Copy(),
+                configuration6 = this.configuration6?.Copy(),
+                configuration7 = this.configuration7?.Copy(),
 
-                _Alarms = this._Alarms.Copy(),
-                headers = this.headers.Copy(),
-                operators = ((Operators) this.operators).Copy(),
-                infoService = this.infoService.Copy(),
-                maintenance = this.maintenance.Copy()
+                _Alarms = this._Alarms?.Copy(),
+                headers = this.headers?.Copy(),
+                operators = ((Operators) this.operators)?.Copy(),
+                infoService = this.infoService?.Copy(),
+                maintenance = this.maintenance?.Copy()
             };
 
             instance._Fuels.AddRange(_Fuels);
             instance.sensors = new List<SensorLib>();
-            instance.sensors.AddRange(sensors.ToArray());
+            instance.sensors.AddRange(sensors?.ToArray() ?? new SensorLib[0]);
             instance.languages = new List<AnalyzerLanguage>();
-            instance.languages.AddRange(languages.ToArray());
+            instance.languages.AddRange(languages?.ToArray() ?? new AnalyzerLanguage[0]);
 
             return instance;
         }
