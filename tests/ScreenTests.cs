@@ -131,7 +131,7 @@ namespace Tests
             Assert.NotNull(await Until(() => _setup.Presenter.Top<FindViewModel>(), v => v != null));
         }
 
-        private static async Task Register(string email, string password)
+        private static async Task<UserRegisterViewModel> Register(string email, string password, bool closes = true)
         {
             await Nav.Navigate<UserRegisterViewModel, RegisterParameter>(new RegisterParameter { EditingAccount = false });
             var register = ScreenSetup.Current.Presenter.Top<UserRegisterViewModel>();
@@ -143,7 +143,8 @@ namespace Tests
 
             register.RegisterOrUpdateCommand.Execute(null);
 
-            await Until(() => ScreenSetup.Current.Presenter.Top<UserRegisterViewModel>(), v => v == null);
+            await Until(() => ScreenSetup.Current.Presenter.Top<UserRegisterViewModel>(), v => v == null, closes ? 20 : 3);
+            return register;
         }
 
         [Fact]
@@ -156,6 +157,11 @@ namespace Tests
             Assert.Empty(_setup.Dialog.Prompts);
             var user = await ApiService.Manager.Instance.LoginAnalyzersAsyncV2(new ApiService.Models.ApiAccount { email = email, password = "secret-pw1" });
             Assert.False(string.IsNullOrEmpty(user.idToken));
+
+            // the same email again: the server refuses it, and the form stays open after the error
+            var again = await Register(email, "secret-pw1", false);
+            Assert.Single(_setup.Dialog.Prompts);
+            Assert.Same(again, _setup.Presenter.Top<UserRegisterViewModel>());
         }
 
         private async Task<UserLoginViewModel> Login(string email, string password)
@@ -229,6 +235,22 @@ namespace Tests
             var memory = Assert.Single(await memories.GetAllMemories());
             // the memory in use was cleared at the start: the saved sample (and the average of the samples)
             Assert.Single((await memories.GetMemoryAndSamples(memory.Id.Value)).Samples, s => !AASW08_Lib.Core.Data.Analyzer.Record.IsAverage(s.Type));
+        }
+
+        [Fact]
+        public async Task AnalysisSaved_WithNoMemoryReadBack_StaysOnTheAnalysis()
+        {
+            await Pair(AASW08_Lib.Core.Data.Analyzer.e_AnalyzerType.K0);
+            await Nav.Navigate<AnalysisViewModel, AnalysisViewModelParameter>(new AnalysisViewModelParameter());
+            var analysis = _setup.Presenter.Top<AnalysisViewModel>();
+            await Until(() => analysis.Measures.Count, c => c > 0);
+            lock (_device.Analyzer.Lock)
+                _device.Analyzer.Memories.Clear();
+
+            await ((MvvmCross.Commands.IMvxAsyncCommand)analysis.ImportAnalysisCommand).ExecuteAsync();
+
+            Assert.Contains(MITEVEX.Lang.Core.LanguageManager.Instance[61], _setup.Dialog.Toasts);
+            Assert.Null(await Until(() => _setup.Presenter.Top<AnalysisEditViewModel>(), v => v != null, 2));
         }
 
         [Fact]
@@ -399,6 +421,33 @@ namespace Tests
 
             Assert.Equal(separator, _setup.Prefs.Get<Prefs.APP_REPORT_CSV_SEPARATOR>("", true));
             Assert.Null(_setup.Presenter.Top<SettingsViewModel>());
+
+            // a backup without a folder is refused: nothing is stored and the screen stays
+            await Nav.Navigate<SettingsViewModel>();
+            settings = _setup.Presenter.Top<SettingsViewModel>();
+            settings.CSVSeparator = separator == ";" ? "|" : ";";
+            settings.BackupEnabled = true;
+            settings.BackupPath = "";
+            settings.SaveCommand.Execute();
+
+            Assert.Single(_setup.Dialog.Prompts);
+            Assert.False(PrefProvider.Instance.BackupEnabled);
+            Assert.Equal(separator, _setup.Prefs.Get<Prefs.APP_REPORT_CSV_SEPARATOR>("", true));
+            Assert.Same(settings, _setup.Presenter.Top<SettingsViewModel>());
+        }
+
+        [Fact]
+        public async Task SiteEdited_ThenShownAgain_IsStillToBeSaved()
+        {
+            var site = new TabSito { Id = 2, Tag = "Boiler room" };
+            await Nav.Navigate<EVVARIO.ViewModels.J1.SiteEditViewModel, EVVARIO.ViewModels.J1.SiteEditInfo>(new EVVARIO.ViewModels.J1.SiteEditInfo(new TabCustomer { Id = 1 }, site, null, true, false, false, false));
+            var edit = _setup.Presenter.Top<EVVARIO.ViewModels.J1.SiteEditViewModel>();
+            Assert.False(edit.IsChanged);
+
+            edit.SiteTag = "Cellar";
+            edit.ViewAppearing(); // back from another page
+
+            Assert.True(edit.IsChanged);
         }
 
         [Fact]

@@ -69,10 +69,12 @@ namespace MITEVEX.BLE.W10
 
                 ConnectStop();
 
-                _ScanTask?.Dispose();
+                if (_ScanTask?.IsCompleted == true)
+                    _ScanTask.Dispose();
                 _ScanTask = null;
 
-                _ConnectTask?.Dispose();
+                if (_ConnectTask?.IsCompleted == true)
+                    _ConnectTask.Dispose();
                 _ConnectTask = null;
             }
 

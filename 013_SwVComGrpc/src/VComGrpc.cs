@@ -304,7 +304,7 @@ namespace Sw.VComGrpc
 
 		#region private methods
 
-		private async void FindDevicesStart()
+		private async Task FindDevicesStart()
 		{
 			try
 			{

@@ -227,6 +227,8 @@ namespace EVVARIO.Services {
     /// </summary>
     Task<SENSOR_CORRECTION> SensorLinearizationRead(byte sensorPos1Based);
 
+    Task<bool> SensorLinearizationWrite(byte sensorPos1Based, SENSOR_CORRECTION seneCorr);
+
     Task<bool> MemoriesExistsJ1(TabCustomer customerToUpload);
 
     bool MemoriesUploadAllowed(bool registryOnly);

@@ -184,7 +184,7 @@ namespace EVVARIO.Services
                                     continue;
                                 }
 
-                                if (sample.RawData?.Length == 0)
+                                if ((sample.RawData?.Length ?? 0) == 0)
                                 {
                                     uploaded++;
 

@@ -50,7 +50,7 @@ namespace EVVARIO.Services
                             Request updateRequest = Request.NewAsync(updatePacket, "", CommunicationEnums.e_DeviceFamily.ARSW08);
                             var updateParse = await _communicationService.AddRequestAsync(updateRequest, cancellationToken).ConfigureAwait(false);
 
-                            if (!updateParse || IsValidResponseAndParsable(updateRequest))
+                            if (!updateParse || !IsValidResponseAndParsable(updateRequest))
                             {
                                 throw new Exception($"{updateRequest?.Error} - response count: {updateRequest?.Responses?.Count}");
                             }
@@ -78,7 +78,7 @@ namespace EVVARIO.Services
                     Request request = Request.NewAsync(packet, "", CommunicationEnums.e_DeviceFamily.ARSW08);
                     var parse = await _communicationService.AddRequestAsync(request, cancellationToken).ConfigureAwait(false);
 
-                    if (!parse || IsValidResponseAndParsable(request))
+                    if (!parse || !IsValidResponseAndParsable(request))
                     {
                         throw new Exception($"{request?.Error} - response count: {request?.Responses?.Count}");
                     }
@@ -109,7 +109,7 @@ namespace EVVARIO.Services
                         Request deleteRequest = Request.NewAsync(deletePacket, "", CommunicationEnums.e_DeviceFamily.ARSW08);
                         var deleteParse = await _communicationService.AddRequestAsync(deleteRequest, cancellationToken).ConfigureAwait(false);
 
-                        if (!deleteParse || IsValidResponseAndParsable(deleteRequest))
+                        if (!deleteParse || !IsValidResponseAndParsable(deleteRequest))
                         {
                             throw new Exception($"{deleteRequest?.Error} - response count: {deleteRequest?.Responses?.Count}");
                         }
@@ -147,7 +147,7 @@ namespace EVVARIO.Services
                 Request request = Request.NewAsync(packet, "", CommunicationEnums.e_DeviceFamily.ARSW08);
                 var parse = await _communicationService.AddRequestAsync(request, cancellationToken).ConfigureAwait(false);
 
-                if (!parse || IsValidResponseAndParsable(request))
+                if (!parse || !IsValidResponseAndParsable(request))
                 {
                     throw new Exception($"{request?.Error} - response count: {request?.Responses?.Count}");
                 }
@@ -172,7 +172,7 @@ namespace EVVARIO.Services
                 Request request = Request.NewAsync(packet, "", CommunicationEnums.e_DeviceFamily.ARSW08);
                 var parse = await _communicationService.AddRequestAsync(request, token).ConfigureAwait(false);
 
-                if (!parse || IsValidResponseAndParsable(request))
+                if (!parse || !IsValidResponseAndParsable(request))
                 {
                     throw new Exception($"{request?.Error} - response count: {request?.Responses?.Count}");
                 }

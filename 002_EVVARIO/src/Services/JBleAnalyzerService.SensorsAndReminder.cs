@@ -154,13 +154,13 @@ namespace EVVARIO.Services
 
                     var d = Data.Parser.ParseFrom(rp);
 
-                    return (false, (byte)d.Year, (byte)d.Month, (byte)d.Day, 0);
+                    return (true, (byte)d.Year, (byte)d.Month, (byte)d.Day, 0);
                 }
                 else
                 {
                     AS_I("Remainder Data was alreay exist", GLogCategory);
 
-                    return (false, (byte)_ReminderDate.Year, (byte)_ReminderDate.Month, (byte)_ReminderDate.Day, 0);
+                    return (true, (byte)_ReminderDate.Year, (byte)_ReminderDate.Month, (byte)_ReminderDate.Day, 0);
                 }
             }
             finally

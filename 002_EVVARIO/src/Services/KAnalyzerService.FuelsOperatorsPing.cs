@@ -27,8 +27,10 @@ namespace EVVARIO.Services
         {
             try
             {
+                if (KxSession == null)
+                    return false;
                 commandLock = new SemaphoreSlim(0, 1);
-                KxSession?.StartDownloadFuels(GenericCb, LibProgressChanged);
+                KxSession.StartDownloadFuels(GenericCb, LibProgressChanged);
                 await commandLock.WaitAsync(ct);
 
                 return true;
@@ -48,7 +50,9 @@ namespace EVVARIO.Services
 
                 exitCode = ExitCode.GenericError;
                 pendingRequest = null;
-                KxSession?.StartDownloadInfoService(GenericCb);
+                if (KxSession == null)
+                    return false;
+                KxSession.StartDownloadInfoService(GenericCb);
 
                 await commandLock.WaitAsync(ct);
 

@@ -34,7 +34,8 @@ namespace EVVARIO.Services
 
 				commandLock = new SemaphoreSlim(0, 1);
 
-				KxSession?.StartSnap(AlarmMessageDataCb);
+				if (KxSession == null) return null;
+				KxSession.StartSnap(AlarmMessageDataCb);
 
 				await commandLock.WaitAsync(cancellationToken);
 
@@ -80,6 +81,10 @@ namespace EVVARIO.Services
 				if (KxSession != null)
 				{
 					KxSession.StartDownloadRecordSingle(memNum, GenericCb, this.LibProgressChanged);
+				}
+				else
+				{
+					return (null, null);
 				}
 
 				await commandLock.WaitAsync(cancellationToken);

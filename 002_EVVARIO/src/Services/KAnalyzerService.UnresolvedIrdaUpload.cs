@@ -216,7 +216,7 @@ namespace EVVARIO.Services
                         }
 
                         AS_I($"Erstellt ein Backupfile der ausgelesenen Daten:");
-                        byte[] rawdata = null;
+                        byte[] rawdata = new byte[0];
                         // Backup erstellen
                         if (backUpDate)
                         {

@@ -47,8 +47,7 @@ namespace EVVARIO.Services
 
         public async Task<bool> SensorLinearizationWrite(byte sensorPos1Based, SENSOR_CORRECTION seneCorr)
         {
-            await SetSensorCorrections(seneCorr, sensorPos1Based);
-            return true;
+            return await SetSensorCorrections(seneCorr, sensorPos1Based);
         }
 
         public bool PrintCurrentStart(e_PrintTicket ticket)

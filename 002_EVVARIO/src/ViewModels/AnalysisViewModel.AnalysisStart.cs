@@ -62,7 +62,10 @@ namespace EVVARIO.ViewModels
                              false)
            );
        if( !iContinue )
+       {
         NavigationService.Close(this);
+        return;
+       }
       }
      }
      else if( iContinue && !_parameter.Saved )

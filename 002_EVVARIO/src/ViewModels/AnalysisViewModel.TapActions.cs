@@ -108,6 +108,7 @@ namespace EVVARIO.ViewModels
                     if( CustIntPum.Item1 == null )
                     {
                         PromptToast( LanguageManager.Instance[61] );
+                        return;
                     }
                     if (J1)
                     {

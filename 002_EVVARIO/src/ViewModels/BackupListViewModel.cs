@@ -69,6 +69,7 @@ namespace EVVARIO.ViewModels
                         F("ex_ViewAppearing!", e, "E");
                     }
                 });
+                _cts = new CancellationTokenSource();
                 LoadCommand.Execute();
             }
             catch (Exception e)

@@ -333,8 +333,9 @@ namespace EVVARIO.ViewModels
                 }
                 else
                 {
-                    V("_Dialog.LoginOrRegister(): " + _Dialog.LoginOrRegister().ToString());
-                    if(_UtilInfo.RuntimePlatform != e_RuntimePlatform.Windows || !_Dialog.LoginOrRegister())
+                    bool loginOrRegister = _Dialog.LoginOrRegister();
+                    V("_Dialog.LoginOrRegister(): " + loginOrRegister.ToString());
+                    if(_UtilInfo.RuntimePlatform != e_RuntimePlatform.Windows || !loginOrRegister)
                         _Dialog.NavigateFromMaster<UserLoginViewModel>(NavigationService);
                 }
             }

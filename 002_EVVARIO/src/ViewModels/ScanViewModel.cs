@@ -266,9 +266,10 @@ namespace EVVARIO.ViewModels
       private async Task ScanInMainThreadAsync() {
          try {
             Busy = true;
+            var timeouts = scanTimeouts;
             await AnalyzerService(viewLayerSync).ConfigureAwait(false);
-            LogInfo(string.Format("RTR 1st {0} {1}", scanTimeouts, _VComService.VCom?.Layer));
-            scanTimeouts++;
+            LogInfo(string.Format("RTR 1st {0} {1}", timeouts, _VComService.VCom?.Layer));
+            scanTimeouts = timeouts + 1;
             if (_VComService.VCom != null) {                     
                var scanResult = _VComService.VCom.ScanStart(20000);
                if(scanResult == 0 || _VComService.VCom.Status == e_VComStatus.Scanning)

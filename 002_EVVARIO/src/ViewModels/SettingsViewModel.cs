@@ -775,6 +775,12 @@ namespace EVVARIO.ViewModels
                 //Busy
                 Busy = true;
 
+                if (_BackupEnabled && string.IsNullOrWhiteSpace(_BackupPath))
+                {
+                    _Dialog.PromptDisplayOnMainThread(Models.AlertMessage.WarningNotice(MITEVEX.Lang.Core.LanguageManager.Instance[2842]));
+                    return;
+                }
+
                 //Report format
                 if (_ReportFormat != null)
                     _Prefs.Set<Prefs.APP_REPORT_FORMAT>(_ReportFormat.Enum.ToString());
@@ -812,11 +818,6 @@ namespace EVVARIO.ViewModels
                 PrefProvider.Instance.BackupEnabled = _BackupEnabled;
                 PrefProvider.Instance.BackupDays = _BackupDays;
                 PrefProvider.Instance.BackupFullPath = _BackupPath;
-                if (_BackupEnabled && string.IsNullOrWhiteSpace(_BackupPath))
-                {
-                    _Dialog.PromptDisplayOnMainThread(Models.AlertMessage.WarningNotice(MITEVEX.Lang.Core.LanguageManager.Instance[2842]));
-                    return;
-                }
 
                 // Update the selected memory rule
                 archiveUploadRuleSelection = _MemoryUploadRules.FindIndex(x => x == _MemoryUploadRuleSelected);

@@ -236,6 +236,7 @@ namespace EVVARIO.ViewModels
                         Busy = false;
                         await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900],
                             ApiExceptionMessage(ex), LanguageManager.Instance[180]));
+                        return;
                     }
                     catch (Exception ex)
                     {
@@ -243,6 +244,7 @@ namespace EVVARIO.ViewModels
                         Busy = false;
                         await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900],
                             ex.Message, LanguageManager.Instance[180]));
+                        return;
                     }
                 }
                 else
@@ -291,6 +293,7 @@ namespace EVVARIO.ViewModels
                         Busy = false;
                         await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900],
                             ApiExceptionMessage(ex), LanguageManager.Instance[180]));
+                        return;
                     }
                     catch (Exception ex)
                     {
@@ -298,6 +301,7 @@ namespace EVVARIO.ViewModels
                         Busy = false;
                         await PromptDisplayOnMainThread(new AlertMessage(LanguageManager.Instance[2900],
                             ex.Message, LanguageManager.Instance[180]));
+                        return;
                     }
                 }
 

@@ -158,12 +158,12 @@ namespace SYBENO.Services
                 if (this._ReminderDate != null)
                 {
                     AS_I("In cache", nameof(JGrpcAnalyzerService));
-                    return (false, (byte)this._ReminderDate.Year, (byte)this._ReminderDate.Month, (byte)this._ReminderDate.Day, 0);
+                    return (true, (byte)this._ReminderDate.Year, (byte)this._ReminderDate.Month, (byte)this._ReminderDate.Day, 0);
                 }
 
                 var date = await vcom.AnaClient.InfoReminderGetAsync(new Empty());
 
-                return (false, (byte)date.Year, (byte)date.Month, (byte)date.Day, 0);
+                return (true, (byte)date.Year, (byte)date.Month, (byte)date.Day, 0);
             }
             catch (Exception exc)
             {

@@ -71,6 +71,8 @@ namespace SYBENO.Views
                     ans[cntr].x = DataStructsFunctions.ToThousandthsOfPercentage(pt1Value);
                     ans[cntr].y = DataStructsFunctions.ToThousandthsOfPercentage(pt2Value);
                 }
+                else
+                    break;
             }
             count = cntr;
             return ans;

@@ -290,6 +290,7 @@ namespace EVVARIO.ViewModels.J1
                             if (_currentId.Value != _navId.Value)
                             {
                                 _info.Sito = _nav;
+                                IsChanged = true;
                             }
                             else
                                 _info.Sito.UpdateFields(_nav);
@@ -732,7 +733,7 @@ namespace EVVARIO.ViewModels.J1
                 LogInfo(_id);
 
                 FillSite(_info.Sito);
-                IsChanged = _info.ShowNext;
+                IsChanged = IsChanged || _info.ShowNext;
                 RaisePropertyChanged(() => IsChanged);
 
                 // Subscribe per messaggi localizzati

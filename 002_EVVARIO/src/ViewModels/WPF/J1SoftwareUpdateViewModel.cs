@@ -285,7 +285,7 @@ namespace EVVARIO.ViewModels.WPF
                 {
                     await Task.Delay(100);
                     this.LogInfo($"DEBUG ISWU_I IsValidOfflineFwFile #10: Verify SHA512, P: {binFile} : start");
-                    using (var hash_sha = System.Security.Cryptography.SHA256.Create())
+                    using (var hash_sha = System.Security.Cryptography.SHA512.Create())
                     {
                         using (var stm = binFileInfo.Open(FileMode.Open))
                         {

@@ -44,7 +44,7 @@ namespace ApiService.Services
                     }
 
                     if (data is string)
-                        return data;
+                        return (TResult)(object)responseDump;
                 }
 
                 return MITEVEX.Utility.Core.Utility.DeserializeObject<TResult>(responseDump);

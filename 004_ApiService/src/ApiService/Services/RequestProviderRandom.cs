@@ -61,6 +61,8 @@ namespace ApiService.Services
                 {
                     if (gw.DevId == e_DevId.GIW01MR_CHRONO || gw.DevId == e_DevId.GS001M_SWITCH || gw.DevId == e_DevId.GG0315_CONTROLLER || gw.DevId == e_DevId.GDMBX1R_BEAGLE)
                         ClusterTestRtStatusData.Add(gw, RandomizeRealTimeParameterAPI(gw.DevId, gw.DevNum));
+                    if (gw.DevId == e_DevId.GIW01MR_CHRONO)
+                        ClusterTestHistoryStatusData.Add(gw, RandomizeHistoryStatus(gw.DevId, gw.DevNum)!);
                 }
                 catch (Exception ex)
                 {

@@ -45,7 +45,7 @@ namespace ApiService.Utility
             ("Europe/Moscow", "Europe/Moscow"),
             ("Africa/Luanda", "Africa/Luanda"),
             ("Africa/Relizane", "Africa/Luanda"),
-            ("Asia/Dili", "Asia/Dubai"),
+            ("Asia/Dili", "Asia/Tokyo"),
             ("Asia/Muscat", "Asia/Dubai"),
             ("Atlantic/Azores", "Atlantic/Azores"),
             ("Africa/Abidjan", "Atlantic/Azores"),

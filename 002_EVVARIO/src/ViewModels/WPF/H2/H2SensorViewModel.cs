@@ -228,6 +228,12 @@ namespace EVVARIO.ViewModels.WPF.H2
                         res = await _SessionService.UpdateRetailer(k22cfg, null);
                     }
                 }
+                else
+                {
+                    linearSource.enableCorrection = (byte)(LinearEnabled ? 1 : 0);
+                    linearSource.correctionCoordinates = LinearCoords;
+                    res = await _SessionService.SensorLinearizationWrite(_sensor.PositionVolatile1Based, linearSource);
+                }
                 if (!res)
                 {
                     Logger.E("LinearSave is false");
