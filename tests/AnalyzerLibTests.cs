@@ -215,6 +215,10 @@ namespace Tests
                 var back = (AnalyzerData)Activator.CreateInstance(data.GetType(), info, context);
                 Assert.Equal(40u, Assert.Single(back.FuelsAll).Number);
             }
+            // A report header given as text (J1) keeps its text.
+            var headerInfo = new System.Runtime.Serialization.SerializationInfo(typeof(Headers), new System.Runtime.Serialization.FormatterConverter());
+            new Headers("Rossi srl").GetObjectData(headerInfo, context);
+            Assert.Equal("Rossi srl", new Headers(headerInfo, context).FullHeader);
 #pragma warning restore SYSLIB0050
 
             // Before any configuration is read.

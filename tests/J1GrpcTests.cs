@@ -52,6 +52,7 @@ namespace Tests
 		public async Task ConnectAndPing()
 		{
 			IVCom vcom = new VComGrpc();
+			Assert.False(vcom.IsOpen);
 			Assert.Equal(0, vcom.ConnectStart("127.0.0.1", 1000, 1000));
 			Assert.Equal(e_VComStatus.Connected, vcom.Status);
 

@@ -305,6 +305,8 @@ namespace Tests
             await Until(() => scan.Devices.Count, c => c >= ports.Count && !scan.Busy);
             Assert.Equal(ports, scan.Devices.Select(d => d.AnalyzerName).OrderBy(p => p));
             Assert.Empty(_setup.Dialog.Prompts);
+            // an analyzer found under its serial number shows the icon of its model
+            Assert.Equal(Constants.K2(PrefProvider.Instance.DealerLast), Device.CreateFromScanInfo("T6012345").Icon);
         }
 
         [Fact]

@@ -89,6 +89,11 @@ namespace Tests
             Assert.Equal(31, calculator.Autozero_m);
             calculator.Clean_m = 500;
             Assert.Equal(40, calculator.Clean_m);
+
+            // 70 min of autozero and 20 of clean leave no room for a sample in a 72 min cycle
+            var full = new AnalysisSettingsPeriodicCalculator(10, 1, AASW08_Lib.Core.Data.Analyzer.UNIT_TIME_ENUM.Seconds, 1, 72, AASW08_Lib.Core.Data.Analyzer.UNIT_TIME_ENUM.Minutes, 1, 70, 20, default);
+            full.Samples = 20;
+            Assert.Equal(0, full.Samples);
         }
 
 

@@ -381,7 +381,7 @@ namespace MITEVEX.BLE.W10
         protected virtual async Task<bool> ConnectStart(DeviceInformation device)
         {
             var isCached = _CachedDevice != null;
-            if (isCached == false) _DevicesCache.Add(device.Id, new DeviceCache(device) { DataReceivedCD = DataReceivedW10 });
+            if (isCached == false) lock (this) _DevicesCache.Add(device.Id, new DeviceCache(device) { DataReceivedCD = DataReceivedW10 });
             
             LogDebug("\n Devs=" + _DevicesCache.Count.ToString()
                 

@@ -94,7 +94,7 @@ namespace Sw.VComGrpc
 			private set;
 		}
 		public Action<e_VComStatus> StatusChanged { get; set; }
-		public bool IsOpen { get => Channel.State == ChannelState.Ready; }
+		public bool IsOpen { get => Channel?.State == ChannelState.Ready; }
 		public bool IsAlive { get => true; }
 		public bool IsPingable { get => true; }
 

@@ -627,7 +627,6 @@ namespace EVVARIO.Functions
             string code = serial.ToUpperInvariant();
             if (code.StartsWith("T"))
             {
-                code = code.Substring(1);
                 serialDigits = serial.Substring(1);
             }
             else

@@ -220,7 +220,7 @@ namespace EVVARIO.Models
             get
             {
                 var val = ((TCycleNext.DurationSeconds - (Autozero_m * 60) - (Clean_m * 60)) / SampleInterval.DurationSeconds) + 1;
-                return val <= 65535 ? (ushort)val : (ushort)65535;
+                return val < 0 ? (ushort)0 : val <= 65535 ? (ushort)val : (ushort)65535;
             }
         }
 

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Security;
 
 namespace EVVARIO.Report
 {
@@ -267,7 +268,7 @@ namespace EVVARIO.Report
 
                 string ci = d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_CLIENT);
                 ci = string.IsNullOrEmpty(ci) ? "" : ci;
-                html = html.Replace("«CLIENT»", ci);
+                html = html.Replace("«CLIENT»", SecurityElement.Escape(ci));
 
                 string ca = d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_CLIENT_ADDRESS_1) + ", " + d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_CLIENT_ADDRESS_2) + ", " +
                             d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_CLIENT_ADDRESS_3);
@@ -278,7 +279,7 @@ namespace EVVARIO.Report
                     LogD($"client address = \'{ca}\'  replaced by = \'{caForJ1}\'");
                     ca = caForJ1;
                 }
-                html = html.Replace("«CLIENT_ADDRESS»", ca);
+                html = html.Replace("«CLIENT_ADDRESS»", SecurityElement.Escape(ca));
 
                 string ba = d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_BURNER_ADDRESS_1) + ", " + d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_BURNER_ADDRESS_2) + ", " +
                             d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_BURNER_ADDRESS_3);
@@ -289,19 +290,19 @@ namespace EVVARIO.Report
                     LogD($"burner address = \'{ba}\'  replaced by = \'{caForJ1}\'");
                     ba = caForJ1;
                 }
-                html = html.Replace("«BURNER_ADDRESS»", ba);
+                html = html.Replace("«BURNER_ADDRESS»", SecurityElement.Escape(ba));
 
                 string cN = s.Company;
                 cN = string.IsNullOrEmpty(cN) ? "" : cN;
-                html = html.Replace("«PERFORMER_NAME»", cN);
+                html = html.Replace("«PERFORMER_NAME»", SecurityElement.Escape(cN));
 
                 string cP = s.CompanyPhone;
                 cP = string.IsNullOrEmpty(cP) ? "" : cP;
-                html = html.Replace("«PERFORMER_TELEPHONE»", cP);
+                html = html.Replace("«PERFORMER_TELEPHONE»", SecurityElement.Escape(cP));
 
                 string cA = s.CompanyAddress1 + ", " + s.CompanyAddress2 + ", " + s.CompanyAddress3;
                 cA = string.IsNullOrEmpty(cA) ? "" : cA;
-                html = html.Replace("«PERFORMER_ADDRESS»", cA);
+                html = html.Replace("«PERFORMER_ADDRESS»", SecurityElement.Escape(cA));
 
                 string mTf = d.GetValueOfDataMatrix(ReportStringsManager.TAG_T_FLUE, last);
                 mTf = string.IsNullOrEmpty(mTf) ? "" : mTf;
@@ -356,7 +357,7 @@ namespace EVVARIO.Report
 
                 string mod = d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_MODEL);
                 string sn = d.GetValueOfHeaderMatrix(ReportStringsManager.TAG_SERIAL_NUMBER);
-                html = html.Replace("«ANALYZER»", mod + " - " + sn);
+                html = html.Replace("«ANALYZER»", SecurityElement.Escape(mod + " - " + sn));
 
                 string dat = d.GetValueOfDataMatrix(ReportStringsManager.TAG_DATE, last);
                 dat = string.IsNullOrEmpty(dat) ? "" : dat;

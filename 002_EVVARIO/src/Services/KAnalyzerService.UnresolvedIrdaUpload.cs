@@ -376,6 +376,7 @@ namespace EVVARIO.Services
                     catch (Exception e)
                     {
                         AS_E("Memory slot", e, "KAnalyzerService");
+                        upload.ErrorCode = VCom.ErrorCode.UnspecificError;
                     }
 
                     CurrentReadCustomer++;
@@ -436,10 +437,10 @@ namespace EVVARIO.Services
                     AS_I("Der Upload wurde wegen des TestModes nicht mehr in den Interna gespeichert und auch die Patientenproben nicht mehr als verwendet makiert.\nDer Data Pointer wird nicht mehr gesetzt.");
                 }
 
-                // Clear all record files, because they are not needed anymore.
+                // Clear all record files, because they are not needed anymore (kept when a customer failed).
                 foreach (var custm in customer)
                 {
-                    if ((selected.HasValue && custm.UnitID == selected) || !selected.HasValue)
+                    if (upload.ErrorCode == VCom.ErrorCode.ExecuteOk && ((selected.HasValue && custm.UnitID == selected) || !selected.HasValue))
                     {
                         var records = custm.RecordList as List<TabRecord>;
                         if (records != null)

@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using MITEVEX.Lang.Core;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -237,7 +238,7 @@ namespace EVVARIO.ViewModels
                     ForceAutozeroEnabled = true;
                 }
 
-                var measures = message.Snap.PrintReportData?.GetSnapPrintMeasures();
+                var measures = message.Snap.PrintReportData?.GetSnapPrintMeasures() ?? new Dictionary<string, PrintMeasure>();
 
                 foreach (var measure in measures)
                 {

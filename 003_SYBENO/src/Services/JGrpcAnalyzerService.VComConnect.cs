@@ -133,18 +133,18 @@ namespace SYBENO.Services
             try
             {
                 ConnectStart(Strings.GrpcControlUrl);
-                await this.fVcomSetAction_Connect_Ble();
+                bool ok = await this.fVcomSetAction_Connect_Ble();
 
                 vcom = new VComGrpc(Strings.GrpcDataUrl);
-                await this.fVcomSetAction_Connect_Request_MeasuredItem_ref();
+                ok &= await this.fVcomSetAction_Connect_Request_MeasuredItem_ref();
 
-                await this.fVomSetAction_MeasuredItem_Set_Ref();
+                ok &= await this.fVomSetAction_MeasuredItem_Set_Ref();
 
-                await this.fVcomSetAction_Operator_Set_Current();
+                ok &= await this.fVcomSetAction_Operator_Set_Current();
 
                 AS_I(Strings.DataLink, Strings.TAG);
-                Error=null;
-                return true;
+                Error = ok ? null : Strings.InformationObject_Error;
+                return ok;
             }
             catch(Exception ex)
             {

@@ -37,37 +37,37 @@ namespace SYBENO.Views
                 switch (e.Column.SortMemberPath)
                 {
                     case "Name":
-                        if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
+                        if (e.Column.SortDirection == ListSortDirection.Ascending)
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NameDes;
                         else
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NameAsc;
                         break;
                     case "Surname":
-                        if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
+                        if (e.Column.SortDirection == ListSortDirection.Ascending)
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.SurnameDes;
                         else
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.SurnameAsc;
                         break;
                     case "Date":
-                        if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
+                        if (e.Column.SortDirection == ListSortDirection.Ascending)
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DateDes;
                         else
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.DateAsc;
                         break;
                     case "Notes":
-                        if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
+                        if (e.Column.SortDirection == ListSortDirection.Ascending)
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NotesDes;
                         else
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.NotesAsc;
                         break;
                     case "Address":
-                        if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
+                        if (e.Column.SortDirection == ListSortDirection.Ascending)
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AddressDes;
                         else
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.AddressAsc;
                         break;
                     case "Boiler":
-                        if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Descending)
+                        if (e.Column.SortDirection == ListSortDirection.Ascending)
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.BurnerDes;
                         else
                             this.ViewModelX.ItemsOrderWPF = e_AnalysisArchiveOrder.BurnerAsc;

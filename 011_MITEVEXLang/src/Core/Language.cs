@@ -133,7 +133,7 @@ namespace MITEVEX.Lang.Core
 
                 Int32 indexOfSeparator = str.IndexOf(' ');
                 Int32 strID;
-                if (!Int32.TryParse(str.Substring(0, indexOfSeparator), out strID)) continue;
+                if (indexOfSeparator < 0 || !Int32.TryParse(str.Substring(0, indexOfSeparator), out strID)) continue;
                 String strValue = str.Substring(indexOfSeparator + 1, str.Length - indexOfSeparator - 1).Trim();
                 _LanguageStrings.Add(strID, strValue);
             }

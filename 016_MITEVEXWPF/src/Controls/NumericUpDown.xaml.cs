@@ -271,6 +271,13 @@ namespace MITEVEX.WPF.Controls
                 }
                 txtNum.Text = final;
 
+                // the value follows the typed number, so that a listener of NumChanged reads it
+                if (MITEVEX.Lang.NumUtils.ToDecimal(final, MITEVEX.Lang.Core.LanguageManager.Instance.Culture.Name, out decimal typed, out _) && typed >= Minimum && typed <= Maximum)
+                {
+                    this.SetValue(ValueProperty, typed);
+                    txtNum.Text = final;
+                }
+
                 // just move the cursor to the end...and not that complicated left-right arrow movements, as most of us wouldnt be doing it anyway!
                 txtNum.SelectionStart = txtNum.Text.Length;
             }

@@ -15,13 +15,13 @@ namespace ApiService.Utility
                 return true;
             }
 
-            if (fastMode && setpoint + GIWXXMRConstants.TEMP_VALUE_FAST_STEP <= GIWXXMRConstants.TEMP_VALUE_MAX)
+            if (fastMode && setpoint + GIWXXMRConstants.TEMP_VALUE_FAST_STEP <= maxTempLimit)
             {
                 setpointUpdated = (short)(setpoint + GIWXXMRConstants.TEMP_VALUE_FAST_STEP);
                 return true;
             }
 
-            if (setpoint + GIWXXMRConstants.TEMP_VALUE_SLOW_STEP <= GIWXXMRConstants.TEMP_VALUE_MAX)
+            if (setpoint + GIWXXMRConstants.TEMP_VALUE_SLOW_STEP <= maxTempLimit)
             {
                 setpointUpdated = (short)(setpoint + GIWXXMRConstants.TEMP_VALUE_SLOW_STEP);
                 return true;

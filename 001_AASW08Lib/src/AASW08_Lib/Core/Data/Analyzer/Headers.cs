@@ -26,6 +26,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 			byte[] rawData = (byte[])info.GetValue("Headers", typeof(byte[]));
 
 			_headers = FromRawByte<DataStructs.HEADERS>(rawData);
+			jheader = info.GetString("J1Header");
 		}
 
 		public Headers(string j1Header)
@@ -131,7 +132,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 
 		public Headers Copy()
 		{
-			return new Headers(ToRawByte());
+			return new Headers(ToRawByte()) { jheader = jheader };
 		}
 
 		public byte[] ToRawByte()
@@ -142,6 +143,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
 		public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
 		{
 			info.AddValue("Headers", ToRawByte());
+			info.AddValue("J1Header", jheader);
 		}
 	}
 }

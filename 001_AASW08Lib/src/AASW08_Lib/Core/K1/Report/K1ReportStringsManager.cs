@@ -330,6 +330,8 @@ namespace AASW08_Lib.Core.K1.Report
                     return LanguageManager.Instance[1303];
                 case AuxiliaryIndex.T_MEAS_AIR:
                     return LanguageManager.Instance[1304];
+                case AuxiliaryIndex.T_MEAS_DT:
+                    return LanguageManager.Instance[1107];
                 case AuxiliaryIndex.P_MEAS_PRESSURE:
                     return LanguageManager.Instance[482];
                 case AuxiliaryIndex.CNC_CO_MAX:
@@ -353,6 +355,7 @@ namespace AASW08_Lib.Core.K1.Report
             {
                 case AuxiliaryIndex.T_MEAS_FLUE:
                 case AuxiliaryIndex.T_MEAS_AIR:
+                case AuxiliaryIndex.T_MEAS_DT:
                     return eep.analysisUser.unit[(byte) K1AnalysisUnit.DT].MU();
                 case AuxiliaryIndex.P_MEAS_PRESSURE:
                     return eep.analysisUser.unit[(byte) K1AnalysisUnit.H2O].MU();

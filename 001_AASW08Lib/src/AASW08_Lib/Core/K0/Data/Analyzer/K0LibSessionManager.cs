@@ -570,26 +570,31 @@ namespace AASW08_Lib.Core.K0.Data.Analyzer
 
             if (remainingFrames != 0)
             {
-                this.tmpNode = new byte[1024];
-                if (!canCopy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, 0, dataLength))
+                if (this.tmpNode == null)
+                {
+                    this.tmpNode = new byte[1024];
+                    this.lastCopiedBytes = 0;
+                }
+                if (!canCopy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, this.lastCopiedBytes, dataLength))
                 {
                     this.tmpNode = null;
                     protocolActionFailed("Invalid calculation data length", callerRequest);
                     return;
                 }
-                Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, 0, dataLength);
+                Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, this.lastCopiedBytes, dataLength);
+                this.lastCopiedBytes += dataLength;
                 return;
             }
 
             if (this.tmpNode != null)
             {
-                if (!canCopy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, dataLength, dataLength))
+                if (!canCopy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, this.lastCopiedBytes, dataLength))
                 {
                     this.tmpNode = null;
                     protocolActionFailed("Invalid calculation data length", callerRequest);
                     return;
                 }
-                Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, dataLength, dataLength);
+                Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, this.lastCopiedBytes, dataLength);
                 Calculation calculation = new K0Calculation(this.tmpNode);
                 this._CalcSampleContainer.Calculation = calculation;
             }

@@ -56,15 +56,19 @@ namespace AASW08_Lib.Core.K2.Data.Analyzer
             }
             if (remainingFrame != 0)
             {
-                tmpNode = new byte[1024];
-                if (peakCount > tmpNode.Length)
+                if (tmpNode == null)
+                {
+                    tmpNode = new byte[1024];
+                    lastCopiedBytes = 0;
+                }
+                if (peakCount > tmpNode.Length - lastCopiedBytes)
                 {
                     tmpNode = null;
                     protocolActionFailed(Literal.PEAK_COUNT_IS_0_INVALID, request);
                     return;
                 }
-                Array.Copy(data, CommandConstants.HEADER_LENGTH, tmpNode, 0, peakCount);
-                lastCopiedBytes = peakCount;
+                Array.Copy(data, CommandConstants.HEADER_LENGTH, tmpNode, lastCopiedBytes, peakCount);
+                lastCopiedBytes += peakCount;
                 return;
             }
             if (tmpNode != null)

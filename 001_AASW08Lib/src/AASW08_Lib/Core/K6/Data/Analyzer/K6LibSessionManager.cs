@@ -619,14 +619,19 @@ namespace AASW08_Lib.Core.K6.Data.Analyzer
 
             if (remainingFrames != 0)
             {
-                this.tmpNode = new byte[1024];
-                System.Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, 0, dataLength);
+                if (this.tmpNode == null)
+                {
+                    this.tmpNode = new byte[1024];
+                    this.lastCopiedBytes = 0;
+                }
+                System.Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, this.lastCopiedBytes, dataLength);
+                this.lastCopiedBytes += dataLength;
                 return;
             }
 
             if (this.tmpNode != null)
             {
-                System.Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, dataLength, dataLength);
+                System.Array.Copy(rawData, CommandConstants.HEADER_LENGTH, this.tmpNode, this.lastCopiedBytes, dataLength);
                 this.avgSample.Calculation = new K6Calculation(this.tmpNode);
             }
 
