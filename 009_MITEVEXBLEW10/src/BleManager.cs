@@ -342,9 +342,9 @@ namespace MITEVEX.BLE.W10
             try
             {
                 var guidList = new List<string>{
+                    MITEVEX.BLE.Core.Utility.Constants.UUID_SERVICE_DATA,
                     GattServiceUuids.GenericAttribute.ToString(),
-                    GattServiceUuids.GenericAccess.ToString(),
-                    MITEVEX.BLE.Core.Utility.Constants.UUID_SERVICE_DATA
+                    GattServiceUuids.GenericAccess.ToString()
                 };
 
                 var result = new List<DeviceInformation>();

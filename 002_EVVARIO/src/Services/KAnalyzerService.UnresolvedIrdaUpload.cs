@@ -78,14 +78,15 @@ namespace EVVARIO.Services
                 }
 
                 // Get the header from the session
-                if (!await LibComm.AddRequestAsync(AASW08_Lib.Core.Communication.Request.NewAsync(CommandConstants.READ_MEMORYSLOT_HEADER_REQ, string.Empty).SetPrivilege(e_CommandPrivilege.Manufacturer, e_DeviceFamily.EVVARIO, e_VComLayer.IrDA), token))
+                var headerRequest = AASW08_Lib.Core.Communication.Request.NewAsync(CommandConstants.READ_MEMORYSLOT_HEADER_REQ, string.Empty).SetPrivilege(e_CommandPrivilege.Manufacturer, e_DeviceFamily.EVVARIO, e_VComLayer.IrDA);
+                if (!await LibComm.AddRequestAsync(headerRequest, token))
                 {
                     AS_W("Do not read the HEADER:");
                 }
 
                 if (uploadList != null)
                 {
-                    mslot = new MemorySlotLib(new byte[HeaderLength]);
+                    mslot = new MemorySlotLib(headerRequest.FirstResponse ?? new byte[HeaderLength]);
                     if (mslot != null)
                     {
                         uploadList.Header = new MemorySlotSummaryLib(mslot.ParsedData);
@@ -322,11 +323,8 @@ namespace EVVARIO.Services
                             for (int i = 0; i < lastdata?.Length; i++)
                             {
                                 AS_I($"Sector {sectorCount}");
-                                if (i % 4096 != 0)
-                                {
-                                    writeData.Add(lastdata[i]);
-                                }
-                                else
+                                writeData.Add(lastdata[i]);
+                                if (writeData.Count == 4096 || i == lastdata.Length - 1)
                                 {
                                     AS_I($"sectorCount: {sectorCount}\r\n With Data: \r\nMemoryAddress: 0x{currentAdress.ToString("X2")}\r\nData: {(Utility.Stringify(writeData.ToArray(), null, false))}");
                                     var writeRequest = AASW08_Lib.Core.Communication.Request.NewAsync(CommandConstants.LAST_MEMORYSLOTS_WRITE(currentAdress, (uint)writeData?.Count, writeData.ToArray()), string.Empty).SetPrivilege(e_CommandPrivilege.Manufacturer, e_DeviceFamily.EVVARIO, e_VComLayer.IrDA);
@@ -337,7 +335,7 @@ namespace EVVARIO.Services
                                     }
 
                                     AS_V($"Last memory slots send, response length({writeRequest.FirstResponse.Length}): {Utility.Stringify(writeRequest.FirstResponse)}");
-                                    currentAdress = endMeaddress + (uint)writeData.Count;
+                                    currentAdress += (uint)writeData.Count;
                                     writeData.Clear();
                                     sectorCount++;
                                 }
@@ -397,7 +395,7 @@ namespace EVVARIO.Services
                 #region "REMOVE_SAMPLES_REQ"
                 var removeSamples = AASW08_Lib.Core.Communication.Request.NewAsync(CommandConstants.REMOVE_SAMPLES_REQ, string.Empty).SetPrivilege(e_CommandPrivilege.Manufacturer, e_DeviceFamily.EVVARIO, e_VComLayer.IrDA);
                 // Patientenproben im Analyzer entsprechend markieren
-                if (mslot != null)
+                if (mslot != null && !testmode)
                     if (await LibComm.AddRequestAsync(removeSamples, token))
                     {
                         // Erneuter verbingsversuch
@@ -408,7 +406,7 @@ namespace EVVARIO.Services
                         AS_E(removeSamples.Error, null, "KAnalyzerService");
                         throw new Exception("Upload Error:" + removeSamples.Error);
                     }
-                AS_V($"Last REMOVE_SAMPLES_REQ send, response length({removeSamples.FirstResponse.Length}): {Utility.Stringify(removeSamples.FirstResponse)}");
+                AS_V($"Last REMOVE_SAMPLES_REQ send, response length({removeSamples.FirstResponse?.Length}): {Utility.Stringify(removeSamples.FirstResponse)}");
                 #endregion
 
                 if (!testmode)

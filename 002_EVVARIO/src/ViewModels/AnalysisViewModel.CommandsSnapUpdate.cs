@@ -382,7 +382,7 @@ namespace EVVARIO.ViewModels
                     H2Stage = GetStepDescription(message.H2Stats.CurrentStep).ToLowerInvariant();
                     H2Cycles = message.H2Stats.CurrentCycle + "/" + message.H2Stats.TotalCycles;
 
-                    if (message.H2Stats.CurrentStep == K2LibSessionManager.H2Steps.Idle)
+                    if (message.H2Stats.CurrentStep == K2LibSessionManager.H2Steps.Idle && _h2Step != K2LibSessionManager.H2Steps.Idle)
                     {
                         I(global::f.a("", 62671), global::f.a("", 59433));
                         _h2Step = message.H2Stats.CurrentStep;
@@ -391,7 +391,7 @@ namespace EVVARIO.ViewModels
                         PromptDisplayNonBlocking(new AlertMessage(LanguageManager.Instance[2900], LanguageManager.Instance[242] + "t -p" + Environment.NewLine + _SessionService.CsvPath, LanguageManager.Instance[180], false));
                     }
 
-                    if (message.H2Stats.CurrentStep == K2LibSessionManager.H2Steps.Clean && _h2Step == K2LibSessionManager.H2Steps.Idle) 
+                    if (message.H2Stats.CurrentStep != K2LibSessionManager.H2Steps.Idle && _h2Step == K2LibSessionManager.H2Steps.Idle) 
                     {
                         _h2Step = message.H2Stats.CurrentStep;
                         RaisePropertyChanged(() => StartPauseAnalysisText);

@@ -153,6 +153,8 @@ namespace EVVARIO.ViewModels
             catch (Exception ex)
             {
                 DL_E($"Unexpected error during measure retrieving{OBJECTID}", ex, nameof(OnMeasureTextClick));
+                Busy = false;
+                await RaisePropertyChanged(() => Busy);
             }
         }
     }

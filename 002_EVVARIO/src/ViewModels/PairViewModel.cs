@@ -86,6 +86,7 @@ namespace EVVARIO.ViewModels
                     {
                         this.bootstrapTask?.Dispose();
                         this.bootstrapTask = null;
+                        this.bootstrapTry = 1;
                         log("Bootstrap already in progress, not starting another one..");
                     }
                 }
@@ -108,7 +109,6 @@ namespace EVVARIO.ViewModels
             {
                 base.ViewDisappearing();
                 this.bootstrapTry = 4;
-                this.bootstrapping = false;
                 this.bootstrapTask?.Dispose();
                 this.bootstrapTask = null;
             }

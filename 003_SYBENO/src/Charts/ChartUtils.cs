@@ -22,7 +22,7 @@ namespace SYBENO.Charts
 
         public static Font FontFromWPF(System.Windows.Media.FontFamily fontFamily, System.Windows.FontWeight fontWeight, double fontSize)
         {
-            return new Font(fontFamily + ":" + fontWeight, (float)(fontSize * 72 / 96));
+            return new Font(fontFamily.Source, (float)(fontSize * 72 / 96), fontWeight >= System.Windows.FontWeights.Bold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
         }
 
         public static void ChartConfigApplyYAxis(YAxisRangeConfig yConfig, Axis axis)
@@ -202,7 +202,7 @@ namespace SYBENO.Charts
         }
 
 
-        public static void ResetXYZoomConstraints(Chart chartOne, bool x, bool y, System.Windows.Input.Cursor cursor)
+        public static System.Windows.Input.Cursor ResetXYZoomConstraints(Chart chartOne, bool x, bool y, System.Windows.Input.Cursor cursor)
         {
             chartOne.ChartAreas[0].AxisX.ScaleView.Zoomable = x;
             chartOne.ChartAreas[0].CursorX.IsUserEnabled = x;
@@ -224,6 +224,7 @@ namespace SYBENO.Charts
             {
                 cursor = System.Windows.Input.Cursors.ScrollNS;
             }
+            return cursor;
         }
 
         public static void ZoomReset(Chart chartOne)

@@ -409,15 +409,15 @@ namespace SYBENO.Views {
     }
 
     private void CmdChartResizeV_Click(object sender,RoutedEventArgs e) {
-      try { ChartUtils.ResetXYZoomConstraints(DialogChart,false,true,Cursor); } catch(Exception ex) { Log("#Eh0024",ex); }
+      try { Cursor = ChartUtils.ResetXYZoomConstraints(DialogChart,false,true,Cursor); } catch(Exception ex) { Log("#Eh0024",ex); }
     }
 
     private void CmdChartResizeH_Click(object sender,RoutedEventArgs e) {
-      try { ChartUtils.ResetXYZoomConstraints(DialogChart,true,false,Cursor); } catch(Exception ex) { Log("#Eh0023",ex); }
+      try { Cursor = ChartUtils.ResetXYZoomConstraints(DialogChart,true,false,Cursor); } catch(Exception ex) { Log("#Eh0023",ex); }
     }
 
     private void DialogChart_SelectionRangeChanged(object sender,CursorEventArgs e) {
-      try { ChartUtils.ResetXYZoomConstraints(DialogChart,true,true,Cursor); } catch(Exception ex) { Log("#Eh0025",ex); }
+      try { Cursor = ChartUtils.ResetXYZoomConstraints(DialogChart,true,true,Cursor); } catch(Exception ex) { Log("#Eh0025",ex); }
     }
     #endregion
   }

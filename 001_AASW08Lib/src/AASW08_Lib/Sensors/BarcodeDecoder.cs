@@ -177,7 +177,7 @@ namespace AASW08_Lib.Sensors
 
                 while (jumper < Format.Length)
                 {
-                    string rule = Format.Substring(jumper, 2);
+                    string rule = Format.Substring(jumper, Math.Min(2, Format.Length - jumper));
 
                     switch (rule)
                     {

@@ -173,7 +173,7 @@ namespace ApiService.Services
             {
                 if (uri.Contains(ApiConstants.API_THERMO_ADD(ApiConstants.API_V2)))
                 {
-                    if (ClusterTestData.FirstOrDefault(du => du.mac_address == gw.mac_address) != null)
+                    if (ClusterTestData.FirstOrDefault(du => du.GMAC == gw.GMAC) != null)
                     {
                         throw new ApiException(HttpStatusCode.RequestTimeout, "FAIL");
                     }
@@ -186,7 +186,7 @@ namespace ApiService.Services
                 }
                 else if (uri.Contains(ApiConstants.API_THERMO_EDIT(ApiConstants.API_V2)))
                 {
-                    var thermo = ClusterTestData.FirstOrDefault(du => du.mac_address == gw.mac_address);
+                    var thermo = ClusterTestData.FirstOrDefault(du => du.GMAC == gw.GMAC);
                     if (thermo != null)
                     {
                         ClusterTestData.Remove(thermo);
@@ -201,7 +201,7 @@ namespace ApiService.Services
                 }
                 else if (uri.Contains(ApiConstants.API_THERMO_DELETE(ApiConstants.API_V2)) || uri.Contains(ApiConstants.API_THERMO_DISASSOC(ApiConstants.API_V2)))
                 {
-                    var thermo = ClusterTestData.FirstOrDefault(du => du.mac_address == gw.mac_address);
+                    var thermo = ClusterTestData.FirstOrDefault(du => du.GMAC == gw.GMAC);
                     if (thermo != null)
                     {
                         ClusterTestData.Remove(thermo);

@@ -31,7 +31,7 @@ namespace AASW08_Lib.Core.Communication
         private int _defaultRetries;
         private int _currentRetries;
 
-        private bool _stopRequested;
+        private CancellationTokenSource _stopRequested = new CancellationTokenSource();
         private Stopwatch _ackStopwatch;
 
         private List<Request> _requestQueue;
@@ -222,20 +222,21 @@ namespace AASW08_Lib.Core.Communication
 
                 _vcom.ClearBuffer();
 
-                _readTask = Task.Run(ReadTask);
-                _writeTask = Task.Run(WriteTask);
+                var stopRequested = _stopRequested = new CancellationTokenSource();
+                _readTask = Task.Run(() => ReadTask(stopRequested.Token));
+                _writeTask = Task.Run(() => WriteTask(stopRequested.Token));
 
                 return 0;
             }
             catch (OperationCanceledException)
             {
-                _stopRequested = true;
+                _stopRequested.Cancel();
                 LogError(true, "Communication manager tasks canceled @ connect before os open");
                 return 0x102;
             }
             catch (Exception ex)
             {
-                _stopRequested = true;
+                _stopRequested.Cancel();
                 LogError(true, "Communication manager error @ connect before os open", null, ex);
                 return 0x101;
             }
@@ -252,7 +253,7 @@ namespace AASW08_Lib.Core.Communication
         {
             LogVerbose(true, $"Stopping LibCM, disconnect vcom : {disconnectVcom}");
 
-            _stopRequested = true;
+            _stopRequested.Cancel();
 
             if (_writeTask != null)
             {
@@ -697,17 +698,17 @@ namespace AASW08_Lib.Core.Communication
         /// <summary>
         /// Task to look for read data
         /// </summary>
-        private void ReadTask()
+        private void ReadTask(CancellationToken stopRequested)
         {
-            ReadLoop();
+            ReadLoop(stopRequested);
         }
 
         /// <summary>
         /// Task to process write data
         /// </summary>
-        private void WriteTask()
+        private void WriteTask(CancellationToken stopRequested)
         {
-            WriteLoop();
+            WriteLoop(stopRequested);
         }
 
         /// <summary>
@@ -802,12 +803,10 @@ namespace AASW08_Lib.Core.Communication
         }
         #endregion
         #region WRITER TASK SUPPORTING FUNCTIONS
-        private void WriteLoop()
+        private void WriteLoop(CancellationToken stopRequested)
         {
 
-            _stopRequested = false;
-
-            while (!_stopRequested)
+            while (!stopRequested.IsCancellationRequested)
             {
                 try
                 {
@@ -923,13 +922,11 @@ namespace AASW08_Lib.Core.Communication
         #endregion
 
         #region READER TASK SUPPORTING FUNCTIONS
-        private void ReadLoop()
+        private void ReadLoop(CancellationToken stopRequested)
         {
-            _stopRequested = false;
-
             byte[] _buffer = new byte[] { };
 
-            while (!_stopRequested)
+            while (!stopRequested.IsCancellationRequested)
             {
                 try
                 {
@@ -945,7 +942,7 @@ namespace AASW08_Lib.Core.Communication
                         _ackStopwatch?.Restart();
                         CommunicationUtils.GetLinearBuffer(ref _buffer, _ar);
 
-                        while (_buffer.Length != 0 && !_stopRequested)
+                        while (_buffer.Length != 0 && !stopRequested.IsCancellationRequested)
                         {
                             _isReading = true;
 

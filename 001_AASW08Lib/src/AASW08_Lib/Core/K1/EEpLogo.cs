@@ -23,7 +23,7 @@ namespace AASW08_Lib.Core.K1
             //~~~ toss the Logo\n:\n:\n 
             var end = s.IndexOf("{");
 
-            string dimsS = s.Remove(end);
+            string dimsS = s.Remove(end).Substring("Logo".Length);
             dimsS = dimsS.Trim(new char[] { '{', '}' });
             byte x = byte.Parse(dimsS.Split(new char[] { ',' })[0].Trim());
             byte y = byte.Parse(dimsS.Split(new char[] { ',' })[1].Trim());

@@ -517,6 +517,7 @@ namespace EVVARIO.ViewModels.WPF.H2
                             LogI(LanguageManager.Instance[TKeys.LOCAL_PREFERENCES_SAVE]);
                             bool rD = await _SessionService.UpdateRetailer(_cR, null).ConfigureAwait(true);
                             LogI(String.Format(LanguageManager.Instance[TKeys.LOCAL_PREFERENCES_SAVE_COUNT], rD));
+                            if (!rD) throw new Exception("Updating the dealer configuration failed");
                         }
                         // Si ha cambiado lo guardamos
                         if (IsChanged)

@@ -1234,7 +1234,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
           return cfg5.UnitCO;
 
         case MEAS_TYPE_ENUM.TYPE_CO_EXT:
-          return UNIT_GAS_ENUM.UNIT_ppm;
+          return cfg5.UnitCO;
 
         case MEAS_TYPE_ENUM.TYPE_NO:
         case MEAS_TYPE_ENUM.TYPE_NO_LOW:

@@ -331,7 +331,7 @@ namespace AASW08_Lib.Core.Data.Analyzer
         /// <param name="newStatus"></param>
         public static DataStructs.M64RAW SetM64RAWStatus(DataStructs.M64RAW m64Value, MEAS_STATUS_ENUM newStatus)
         {
-            m64Value.flags |= (((uint) newStatus) & 0x3F) << 18;
+            m64Value.flags = (m64Value.flags & ~(0x3Fu << 18)) | ((((uint) newStatus) & 0x3F) << 18);
             return m64Value;
         }
 
